@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No members; attaching it adds nothing.
+/// </summary>
+public class TGExternalEventListener : MonoBehaviour
+{
+}

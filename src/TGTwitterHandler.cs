@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class TGTwitterHandler : TGBaseHandler<TGTwitterHandler>
+{
+	public void TwitterLogin()
+	{
+
+	}
+
+
+	public void TwitterLogout()
+	{
+
+	}
+}

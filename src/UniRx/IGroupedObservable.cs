@@ -1,0 +1,13 @@
+using UniRx.Operators;
+using System;
+
+namespace UniRx
+{
+    public interface IGroupedObservable<TKey, TElement> : IObservable<TElement>
+    {
+        /// <summary>
+        /// Every element this observable emits shares this key.
+        /// </summary>
+        TKey Key { get; }
+    }
+}

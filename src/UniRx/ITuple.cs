@@ -1,0 +1,10 @@
+namespace UniRx
+{
+    internal interface ITuple
+    {
+        /// <summary>
+        /// Declared so tuple types expose ToString through this interface.
+        /// </summary>
+        new string ToString();
+    }
+}
