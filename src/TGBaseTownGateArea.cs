@@ -50,6 +50,7 @@ public class TGBaseTownGateArea : MonoBehaviour
 	public enum TownGateTypeEnum
 	{
 		MOVE_GATE,
-		DUNGEON_GATE
+		DUNGEON_GATE,
+		TOWN_GATE
 	}
 }

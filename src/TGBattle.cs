@@ -103,6 +103,8 @@ class TGBattle : MonoBehaviour
         BM_NORMAL,
         BM_ARENA,
         BM_RAID,
+        BM_ADVENTURE = BM_NORMAL,
+        BM_DUNGEON = BM_NORMAL,
     }    
     private TGBattle.BattleModeEnum mBattleMode = BattleModeEnum.BM_NORMAL;
     public TGBattle.BattleModeEnum BattleMode
@@ -1427,7 +1429,7 @@ class TGBattle : MonoBehaviour
                 // most 3 columns per row.
                 TGUIWndScrLoading.Instance.SetProgress(0.61f + (i * 3 + j) * 0.1f);
 
-                if (formation.Rows[i].Cols[j].Job == TGEnums.JobIndexs.None ||
+                if (formation.Rows[i].Cols[j].Job == TGEnums.CharFormationTypes.None ||
                     formation.Rows[i].Cols[j].IsFriend == true)
                 {
                     continue;

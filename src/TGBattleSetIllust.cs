@@ -20,7 +20,7 @@ public class TGBattleSetIllust : TGMovieDataHandler
 			TGUICharIllust[] componentsInChildren = base.GetComponentsInChildren<TGUICharIllust>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
-				TGUtil.SetIllustImage(componentsInChildren[i], relBattleCharacter.CharacterPrefab, TGADV.Facial.Battle, TGLoader.AssetType.VOLITILE, new bool?(false));
+				TGUtil.SetIllustImage(componentsInChildren[i], relBattleCharacter.CharacterPrefab, TGADV.Facial.Battle, TGLoader.AssetType.VOLITILE, false);
 			}
 		}
 	}

@@ -205,7 +205,7 @@ public class TGContEffectsUIMgr : MonoBehaviour
             FoF.spriteName = slot.Character.IsFriendly ? "UI_HeroInfo_Frame_02" : "UI_HeroInfo_Frame_01";
 
             // Weakening effects are red and the rest green; the target name takes the same color.
-            RemainTurn.color = (slot.EffectTable.ApplyingText.Type == TGContEffectAddEffectResultTypeTable.AddEffectResultType.WEAK) ? Color.red : Color.green;
+            RemainTurn.color = (slot.EffectTable.ApplyingText.Type == TGEnums.ContEffApplyingTextTypes.Negative) ? Color.red : Color.green;
             CharName.color = RemainTurn.color;
         }
     }

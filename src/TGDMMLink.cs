@@ -1,13 +1,9 @@
 using UnityEngine;
 using System;
-using TGUILib;
-using TGUtilLib;
 using LitJson;
-using TGEnums;
+using static TGEnums;
 using TORVATRA.Unity;
 using System.Collections.Generic;
-using TGClientProtocol.GSPMessage.Api;
-using TGOperdefine;
 
 ///
 /// TORVATRA 연동 UI Handler

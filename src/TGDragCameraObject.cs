@@ -26,7 +26,7 @@ public class TGDragCameraObject : MonoBehaviour
 
             if (TGHolyTownSystem.Instance)
             {
-                if (TGHolyTownSystem.Instance.IsConstructMode == TGHolyTownSystem.EditMode.None)
+                if (TGHolyTownSystem.Instance.IsConstructMode == TGHolyTownSystem.ConstructMODE.Normal)
                 {
                     // A release with no drag in between counts as a tap; it reports an empty click
                     // unless this object is a building or character.
@@ -83,7 +83,7 @@ public class TGDragCameraObject : MonoBehaviour
         delta *= TGGlobal.DefaultScreenPerScreen;
 
         #region HolyTown Construct
-        if (TGHolyTownSystem.Instance && TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.EditMode.None && isBuilding )
+        if (TGHolyTownSystem.Instance && TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructMODE.Normal && isBuilding )
         {
             // The held building is moved only while the pointer is over the ground object.
             if (UICamera.hoveredObject.name.Equals("HT_Ground"))

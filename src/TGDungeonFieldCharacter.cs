@@ -282,9 +282,9 @@ public class TGDungeonFieldCharacter : TGCharacterBase {
                 if (isFirstMove) {
                     float closestLength = float.MaxValue;
                     for (int i = 0; i < wayInfo.SamplePositions.Count; i++) {
-                        float gap = (wayInfo.SamplePositions[i] - transform.position).magnitude;
-                        if (gap < closestLength) {
-                            closestLength = gap;
+                        float sampleGap = (wayInfo.SamplePositions[i] - transform.position).magnitude;
+                        if (sampleGap < closestLength) {
+                            closestLength = sampleGap;
                             findCurNodeInSample = i;
                         }
                     }

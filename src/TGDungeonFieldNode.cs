@@ -16,6 +16,7 @@ public class TGDungeonFieldNode : TGBaseNode {
         FishingNode,    // 낚시터.
         GateNode,       // 입구.
         ExitNode,       // 출구.
+        EntryNode = GateNode,
     }
     public NodeType nodeType = NodeType.StageNode;
 

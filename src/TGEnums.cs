@@ -151,6 +151,18 @@ public class TGEnums : MonoBehaviour
         Exp, //Exp table
     }
 
+    /// <summary>
+    /// Job codes of the character table (Job), tens apart: Knight 10 ... Cleric 60.
+    /// </summary>
+    public enum CharJobTypes
+    {
+        Knight = 10,
+        Warrior = 20,
+        Thief = 30,
+        Archer = 40,
+        Wizard = 50,
+        Cleric = 60,
+    }
     public enum CharPrefabTypes
     {
        
@@ -298,6 +310,18 @@ public class TGEnums : MonoBehaviour
         Vampiric,
     }
 
+    /// <summary>
+    /// The job codes of CharJobTypes under the names the hero filters use.
+    /// </summary>
+    public enum Jobs
+    {
+        Knight = 10,
+        Warrior = 20,
+        Assassin = 30,
+        Archer = 40,
+        Wizard = 50,
+        Cleric = 60,
+    }
     public enum TORVATRAAccountType
     {
         WEB,
@@ -344,6 +368,7 @@ public class TGEnums : MonoBehaviour
         None,
         Flip,
         Rotation,
+        RotationByPot,
     }
     public enum EffectTypes
     {
@@ -404,7 +429,8 @@ public class TGEnums : MonoBehaviour
         /// <summary>
         /// All follows NA, so it takes the value 5.
         /// </summary>
-        All             
+        All,
+        Weapon = Arms,
     }
 
     public enum EventDungeonList
@@ -470,6 +496,7 @@ public class TGEnums : MonoBehaviour
         Resources,
         Function,
         Support,
+        Production = Resources,
     }
 
     public enum HolyTownFunctionSelect
@@ -583,6 +610,7 @@ public class TGEnums : MonoBehaviour
         Gold,
         GodStone,
         SuperGodStone,
+        Char,
     }
 
     /// <summary>
@@ -668,6 +696,7 @@ public class TGEnums : MonoBehaviour
         InstanceExit,   //instance exit node
         WarpTile,   //segment area moving node
         Exit,   //dungeon exit node
+        ActionNode,
     }
     public enum PassiveCondition
     {
@@ -778,6 +807,26 @@ public class TGEnums : MonoBehaviour
         SSR,//super secret rare
         UR, //ultra rare
     }
+    /// <summary>
+    /// Rarity grades of the slot frames, from Normal = 1 up.
+    /// </summary>
+    public enum RarityTypes
+    {
+        Normal = 1,
+        Mid,
+        Superior,
+        Heroic,
+        Legendary,
+        Epic,
+    }
+    /// <summary>
+    /// Production types of holy town buildings with no stock gauge: none (-1) and concert (4).
+    /// </summary>
+    public enum ResourceType
+    {
+        Invalid = -1,
+        Concert = 4,
+    }
     public enum ResourceTypes
     {
         SuperGodStone,
@@ -790,12 +839,14 @@ public class TGEnums : MonoBehaviour
         Daily,
         Monthly,
         Event,
+        Weekly,
     }
     public enum ScheduleEventScheduleType
     {
         Schedule,
         Date,
         TimeAttack,
+        Time,
     }
 
     public enum ScoutType
@@ -808,6 +859,8 @@ public class TGEnums : MonoBehaviour
         /// Tutorial is pinned to 5, leaving 4 unassigned after Brutua = 3.
         /// </summary>
         Tutorial = 5,
+        Mandole = SuperGodStone,
+        Seal = GodStone,
     }
 
     public enum ShopItemType
@@ -941,6 +994,11 @@ public class TGEnums : MonoBehaviour
         RangeAttack,
         Cast,
         ShadowStrike,
+        Normal = MeleeAttack,
+        MP = MeleeAttack,
+        Skill1 = 0,
+        Skill2 = 1,
+        Skill3 = 2,
 
     }
 
@@ -1119,5 +1177,27 @@ public class TGEnums : MonoBehaviour
     {
         Normal,
         LuckOnly,
+    }
+
+    /// <summary>
+    /// Main scenario quest progress at which tutorial steps end: before the intro, chat opens,
+    /// the holy town opens (the tutorial keeps it shut below 3500).
+    /// </summary>
+    public enum TutorialStep
+    {
+        IntroBefore = 0,
+        IsHolyTownActive = 3500,
+        IsChatActive = 7010,
+    }
+
+    /// <summary>
+    /// Battle voice numbers of a hero's voice set: hit by a critical (emCalled to emSurprised) and
+    /// landing one (emVict).
+    /// </summary>
+    public enum VoiceType
+    {
+        emCalled = 25,
+        emSurprised = 26,
+        emVict = 27,
     }
 }

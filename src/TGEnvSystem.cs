@@ -52,7 +52,7 @@ public class TGEnvSystem : MonoBehaviour
 	/// <summary>
 	/// A weak reference, so the static lookup does not keep a destroyed instance alive.
 	/// </summary>
-	static WeakReference s_Instance = new WeakReference(null);
+	static System.WeakReference s_Instance = new System.WeakReference(null);
 	
 	public enum TimeOfDay
 	{

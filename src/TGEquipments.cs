@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using TGEnums;
+using static TGEnums;
 using RalnoNor;
 
 public class TGEquipments : MonoBehaviour
@@ -246,7 +246,7 @@ public class TGEquipments : MonoBehaviour
 			return Value;
 		}
 
-		public int GetTotal(StatTypes InType, int BaseStat)
+		public int GetTotal(StatTypes InType, int BaseStat = 0)
 		{
 			return GetBase(InType) + GetAdd(InType) + GetOption(InType);
 		}

@@ -447,7 +447,7 @@ public class TGEventActor : TGEventValues
 			EventActorInterface.OnValueChanged(key);
 	}
 
-	public static long ComposeKey(int param1, int param2)
+	public static long ComposeKey(int param1, int param2 = 0)
 	{
 		// First value in the high 32 bits, second added below. ComposeKey(1, 2) = 4294967298. A
 		// negative second value borrows from the high part: ComposeKey(1, -1) = 4294967295.

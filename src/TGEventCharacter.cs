@@ -262,7 +262,7 @@ public class TGEventCharacter : TGCharacterBase
             listNodes.Clear();
             // Path is built from the goal back to the start argument order, and the loop consumes
             // it front first.
-            TGFieldNodeManager.Instance.CalcNodesOnWay(TGFieldNodeManager.Instance.GetNode(location), TGFieldNodeManager.Instance.GetNode(startLocation), ref listNodes);
+            TGFieldNodeManager.Instance.CalcNodesOnWay(TGFieldNodeManager.Instance.GetNode(location), TGFieldNodeManager.Instance.GetNode(startLocation), ref listNodes, false);
             while (listNodes.Count > 0)
             {
                 Vector3 startPos = transform.position;

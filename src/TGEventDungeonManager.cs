@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using TGUILibrary;
 using LitJson;
 
 public class TGEventDungeonManager : MonoBehaviour {

@@ -536,7 +536,7 @@ public class TGEventElementEvent : TGEventElement
                         }
                         else
                         {
-                            GameObject EventObj = Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
+                            GameObject EventObj = GameObject.Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
 
                             TGEventCharacter eventCharacter = EventObj.GetComponent<TGEventCharacter>();
                             eventCharacter.EventValues = this;
@@ -552,7 +552,7 @@ public class TGEventElementEvent : TGEventElement
                     else
                     {
                         // Outside battle, the event character is always a free-standing object.
-                        GameObject EventObj = Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
+                        GameObject EventObj = GameObject.Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
 
                         TGEventCharacter eventCharacter = EventObj.GetComponent<TGEventCharacter>();
                         eventCharacter.EventValues = this;
@@ -1138,7 +1138,7 @@ public class TGEventElementEvent : TGEventElement
                     // Class must be a type name that Type.GetType can resolve, and a live instance
                     // must be in the scene. Method is called by name with quest as the only
                     // argument.
-                    UnityEngine.Object targetObject = FindObjectOfType(System.Type.GetType(ClassType));
+                    UnityEngine.Object targetObject = GameObject.FindObjectOfType(System.Type.GetType(ClassType));
                     if (targetObject as MonoBehaviour)
                     {
                         if (NeedWait)
@@ -1887,7 +1887,7 @@ public class TGEventElementEvent : TGEventElement
                     }
                     else
                     {
-                        GameObject EventObj = Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
+                        GameObject EventObj = GameObject.Instantiate(TGLoader.Load("TogData/Common/EventCharacter", "prf")) as GameObject;
 
                         TGEventCharacter eventCharacter = EventObj.GetComponent<TGEventCharacter>();
                         eventCharacter.EventValues = this;
@@ -1917,7 +1917,7 @@ public class TGEventElementEvent : TGEventElement
             if (!NeedForceShow)
                 return;
 
-            UnityEngine.Object targetObject = FindObjectOfType(System.Type.GetType(ClassType));
+            UnityEngine.Object targetObject = GameObject.FindObjectOfType(System.Type.GetType(ClassType));
             if (targetObject as MonoBehaviour)
             {
                 (targetObject as MonoBehaviour).SendMessage(Method, quest);

@@ -1452,7 +1452,7 @@ public class TGEventManager : MonoBehaviour
         return Instantiate(newWnd) as GameObject;
     }
 
-    public GameObject ReqCreateIndicator(TGEventElement eventElement, TGIndicatorHandler baseNode)
+    public GameObject ReqCreateIndicator(TGEventElement eventElement, TGIndicatorHandler baseNode = null)
     {
         GameObject newIndicator = null;
 

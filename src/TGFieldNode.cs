@@ -1,8 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TGEvent;
-using TGEnums;
+using static TGEnums;
 
 [AddComponentMenu("TG/Field/FieldNode")]
 public class TGFieldNode : TGBaseNode
@@ -18,7 +17,8 @@ public class TGFieldNode : TGBaseNode
         RaidNode,
         FieldEventNode,
         EventNode,
-        FishingNode
+        FishingNode,
+        RouteNode = PathNode
     }
 
     private GameObject Exterior;

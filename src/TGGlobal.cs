@@ -19,7 +19,26 @@ public class TGGlobal
         TOG_SERVER,
         NARO_SERVER,
         LOCAL_SERVER,
-        MRH_SERVER
+        MRH_SERVER,
+        AWS,
+        MINONO_TEST,
+        MINONO_STAGING,
+        KAMIHORA_SERVER
+    }
+
+    /// <summary>
+    /// Character rarities as the character table numbers them, Normal = 1 up to Ultimate = 7
+    /// (TGEnums.Rarity N to UR).
+    /// </summary>
+    public enum Definition
+    {
+        Normal = 1,
+        HalfRare,
+        Rare,
+        HalfEpic,
+        Epic,
+        Legend,
+        Ultimate
     }
 
     public static TGServerType ServerType = TGServerType.TOG_SERVER;
@@ -64,7 +83,7 @@ public class TGGlobal
     public static int PartyColNum = 3;
     public static int DefaultSingleFormation = 1;
 
-    public static int MaxRarity = (int)TGEnums.Rarity.Rank7;           // 캐릭터 최대 랭크
+    public static int MaxRarity = (int)TGEnums.Rarity.UR;           // 캐릭터 최대 랭크
     public static int MaxBiography = 5;         // 최대 회상 회수
     public static int MaxHolytownGoods = 6;      // 주문의 성최대 구매가능 아이템 개념
 

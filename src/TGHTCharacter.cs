@@ -420,7 +420,7 @@ public class TGHTCharacter : TGCharacterBase
         }
         else
         {
-            if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructMode.None)
+            if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructMODE.Normal)
             {
                 return;
             }

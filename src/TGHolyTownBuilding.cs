@@ -1237,7 +1237,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 	/// </summary>
 	private void OnTryComplete()
 	{
-		if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructType.None)
+		if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructMODE.Normal)
 			return;
 		
 		
@@ -1468,7 +1468,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 	/// </summary>
 	public void OnClicked()
 	{
-		if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructType.None && transform.root.gameObject != TGHolyTownSystem.Instance.CurrentBuildingObject)
+		if (TGHolyTownSystem.Instance.IsConstructMode != TGHolyTownSystem.ConstructMODE.Normal && transform.root.gameObject != TGHolyTownSystem.Instance.CurrentBuildingObject)
 			return;
 		
 		

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TGEnums;
+using static TGEnums;
 using System;
 
 public class TGHolyTownUI : MonoBehaviour

@@ -82,7 +82,7 @@ public class TGIndicatorObject : MonoBehaviour
 		{
 			if(RelEventElements[i].quest != null)
 			{
-				if( RelEventElements[i].quest.Type == TGEnums.QUEST_TYPE.QUEST_SENARIO)
+				if( RelEventElements[i].quest.Type == TGQuest.QuestType.Senario)
 					return true;
 			}
 		}
@@ -100,7 +100,7 @@ public class TGIndicatorObject : MonoBehaviour
 		{
 			if( RelEventElements[i].quest != null )
 			{
-				if( RelEventElements[i].quest.Type == TGEnums.QUEST_TYPE.QUEST_SENARIO)
+				if( RelEventElements[i].quest.Type == TGQuest.QuestType.Senario)
 					return RelEventElements[i];
 			}
 		}
@@ -138,7 +138,7 @@ public class TGIndicatorObject : MonoBehaviour
 		}
 		else if (RelEventElements.Count > 0)
 		{
-			if (RelEventElements[0].quest.Type == TGEnums.QUEST_TYPE.QUEST_SENARIO)
+			if (RelEventElements[0].quest.Type == TGQuest.QuestType.Senario)
 			{
 				if (GetComponentInChildren<UIPanel>())
 					GetComponentInChildren<UIPanel>().depth = -1900;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using TGEnums;
+using static TGEnums;
 
 /// <summary>
 /// Inventory or shop slot that shows an item, piece of equipment or hero, and reports clicks to
@@ -337,7 +337,7 @@ public class TGItemSelSlot : MonoBehaviour
     /// <summary>
     /// 아이템 테이블 정보로 슬롯 정보 갱신
     /// </summary>
-    public void SetInfoByTable(TGItemsTable.Item InItemData, bool InIsSelected,  bool InIsDisable, bool InIsProper = false, long InReturnIndex = -1, string count = "" )
+    public void SetInfoByTable(TGItemsTable.Item InItemData, bool InIsSelected = false,  bool InIsDisable = false, bool InIsProper = false, long InReturnIndex = -1, string count = "" )
     {
         Init();
         ParentWndType       = ParentWndTypeEnum.ITEMSHOP;

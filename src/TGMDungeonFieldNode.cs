@@ -14,7 +14,8 @@ public class TGMDungeonFieldNode : TGBaseNode
 	{
 		ActionNode = 0,
 		WarpNode = 1,
-		PathNode = 2
+		PathNode = 2,
+		NormalNode = ActionNode
 	}
 
 	[System.NonSerialized][HideInInspector]public TGMassivedungeonfieldsTable.MassiveDungeonField.sDungeonTile.sNodes.sNode MDungeonFieldNodeData;

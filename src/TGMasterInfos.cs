@@ -60,7 +60,7 @@ public class TGMasterInfos : MonoBehaviour {
 			int MemberCount = 0;
 			for( int Row = 0; Row<formation.Rows.Count; ++Row ) {
 				for( int Col = 0; Col<formation.Rows[Row].Cols.Count; ++Col ) {
-					if( formation.Rows[Row].Cols[Col].Job == TGDefine.CharacterTypes.None 
+					if( formation.Rows[Row].Cols[Col].Job == TGEnums.CharFormationTypes.None 
 					   || formation.Rows[Row].Cols[Col].IsFriend )
 						continue;
 
@@ -81,7 +81,7 @@ public class TGMasterInfos : MonoBehaviour {
 			int MemberCount = 0;
 			for( int Row = 0; Row<formation.Rows.Count; ++Row ) {
 				for( int Col = 0; Col<formation.Rows[Row].Cols.Count; ++Col ) {
-					if( formation.Rows[Row].Cols[Col].Job == TGDefine.CharacterTypes.None 
+					if( formation.Rows[Row].Cols[Col].Job == TGEnums.CharFormationTypes.None 
 					   || formation.Rows[Row].Cols[Col].IsFriend )
 						continue;
 					
@@ -104,7 +104,7 @@ public class TGMasterInfos : MonoBehaviour {
 					int MemberCount = 0;
 					for( int Row = 0; Row<formation.Rows.Count; ++Row ) {
 						for( int Col = 0; Col<formation.Rows[Row].Cols.Count; ++Col ) {
-							if( formation.Rows[Row].Cols[Col].Job == TGDefine.CharacterTypes.None
+							if( formation.Rows[Row].Cols[Col].Job == TGEnums.CharFormationTypes.None
 							   || formation.Rows[Row].Cols[Col].IsFriend )
 								continue;
 
@@ -136,7 +136,7 @@ public class TGMasterInfos : MonoBehaviour {
 			int MemberCount = 0;
 			for( int Row = 0; Row<formation.Rows.Count; ++Row ) {
 				for( int Col = 0; Col<formation.Rows[Row].Cols.Count; ++Col ) {
-					if( formation.Rows[Row].Cols[Col].Job == TGDefine.CharacterTypes.None
+					if( formation.Rows[Row].Cols[Col].Job == TGEnums.CharFormationTypes.None
 					   || formation.Rows[Row].Cols[Col].IsFriend )
 						continue;
 
@@ -282,12 +282,12 @@ public class TGMasterInfos : MonoBehaviour {
 	}
 
 
-	public long[] GetCurrentMembers(bool isRaid)
+	public long[] GetCurrentMembers(bool isRaid = false)
 	{ 
 		return GetMembers ( isRaid ? CurrentRaidParty : CurrentParty );
 	}
 
-	public PartyInfo GetCurrentPartyInfo(bool isRaid)
+	public PartyInfo GetCurrentPartyInfo(bool isRaid = false)
 	{
 		return GetPartyInfo ( isRaid ? CurrentRaidParty : CurrentParty );}
 

@@ -10,7 +10,7 @@ public class TGPacketEquipItem : TGPacketBase {
 	long ItemID;
 	int InvenID;
 	
-	public TGPacketEquipItem(long InSpawnID, long InItemID, int InInvenID) {
+	public TGPacketEquipItem(long InSpawnID, long InItemID, int InInvenID = 0) {
 		
 		Command = "equip_equipitem";
 

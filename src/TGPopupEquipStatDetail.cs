@@ -105,7 +105,7 @@ public class TGPopupEquipStatDetail : TGWndBase
 		// Steps through stat types in order. At MAX it wraps to NA, which shows the hero's name
 		// rather than a stat.
 		CurrentStat++;
-		if( CurrentStat >= TGEnums.StatTypes.MAX ) CurrentStat = TGEnums.StatTypes.NA;
+		if( CurrentStat >= TGEnums.StatTypes.End ) CurrentStat = TGEnums.StatTypes.NA;
 		Refresh();
 	}
 
@@ -248,7 +248,7 @@ public class TGPopupEquipStatDetail : TGWndBase
 		TGUITopBar.Instance.UpdateSubBarResources( true, Localization.Get("UIEquipInfo"), string.Empty, string.Empty, TGUITopBar.SubType.Type1, false, false );
 		texEquipIcon.mainTexture = TGLoader.Load("Textures/Item_Icon/" + itemTable.Icon, "tex") as Texture;
 		sprEquipType.spriteName = TGUtil.GetItemCategoryIcon(itemTable.EquipCategory);
-		sprEquipRank.spriteName = TGUtil.GetRankIcon((TGEnums.Rarity)itemTable.Rarity);
+		sprEquipRank.spriteName = TGUtil.GetRankIcon(itemTable.Rarity);
 		
 		lblEquipJob.text = TGUtil.GetItemCategory(itemTable.EquipCategory);
 		

@@ -150,7 +150,8 @@ public class TGQualitySelector : MonoBehaviour
 	{
 		Fantastic,
 		Normal,
-		Fastest
+		Fastest,
+		VeryLow
 	}
 
 	public delegate void OnChangeQuality();

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using TGEnums;
+using static TGEnums;
 
 public class TGQuest : TGEventValues
 {
@@ -20,7 +20,9 @@ public class TGQuest : TGEventValues
         None,
         Start,
         Processs,
-        Finished
+        Finished,
+        NotTaken = None,
+        Ready = None
     }
 
     public enum QuestType  // 퀘스트 종류

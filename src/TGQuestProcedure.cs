@@ -3053,7 +3053,7 @@ public class TGQuestProcedure : MonoBehaviour
 							yield break;
 						}
 						
-						if(TGHolyTownSystem.Instance.IsConstructMode == TGHolyTownSystem.ConstructMode.CM_VIEW_MODE)
+						if(TGHolyTownSystem.Instance.IsConstructMode == TGHolyTownSystem.ConstructMODE.Normal)
 						{
 							TutoStep = 2;
 						}

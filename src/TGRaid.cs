@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using TGEnums;
+using static TGEnums;
 using RalnoNor;
 using UnityEngine;
 
@@ -374,7 +374,7 @@ internal class TGRaid : TGBattle
 					{
 						TGUIWndScrLoading.Instance.SetProgress(0.61f + (float)memberIndex * 0.03f);
 						yield return TGUtil.WaitForEndOfFrame;
-						if (formation.Rows[i].Cols[j].Job == Jobs.Unempoloyed || formation.Rows[i].Cols[j].IsFriend)
+						if (formation.Rows[i].Cols[j].Job == CharFormationTypes.None || formation.Rows[i].Cols[j].IsFriend)
 						{
 							continue;
 						}

@@ -204,7 +204,7 @@ public class TGSceneEffectManager : MonoBehaviour {
 		}		
 	}
 	
-	public IEnumerator StartDissolveEffectRoutine(float dissolveDuration) 
+	public IEnumerator StartDissolveEffectRoutine(float dissolveDuration = 0.5f) 
 	{
 		if(SceneEffectStarted) 
 			yield break;

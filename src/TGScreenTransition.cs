@@ -78,7 +78,7 @@ public class TGScreenTransition : MonoBehaviour
     }
 
     //Transition From Call
-    public void StartTransition(TransitionCallBack InCallBack, bool InForceLock = false, bool InUseRealTime = false)
+    public void StartTransition(TransitionCallBack InCallBack = null, bool InForceLock = false, bool InUseRealTime = false)
     {
         // While a forced lock is held, further start requests are dropped, callback included.
         if (!ForceLock)
@@ -127,7 +127,7 @@ public class TGScreenTransition : MonoBehaviour
     }
 
     //Transition End Call
-    public void EndTransition(TransitionCallBack InCallBack, bool InForceLock = false, bool InUseRealTime = false)
+    public void EndTransition(TransitionCallBack InCallBack = null, bool InForceLock = false, bool InUseRealTime = false)
     {
         // Passing InForceLock here clears an existing lock, so only an end call that asks for it
         // can release one; a plain end call is ignored while the lock is held.

@@ -625,7 +625,7 @@ public abstract class TGSkillBase
 
     public bool IsCastToFriend()
     {
-        if (SkillTable.Targetting.Faction == TGEnums.TargetFactions.Friendly)
+        if (SkillTable.Targetting.Faction == TGEnums.TargettingFactions.Ally)
         {
             return true;
         }
@@ -1308,7 +1308,7 @@ public abstract class TGSkillBase
                 break;
             case TGEnums.SkillApplyTypes.NA:
                 {
-                    if (SkillTable.Targetting.Faction == TGEnums.TargetFactions.Friendly)
+                    if (SkillTable.Targetting.Faction == TGEnums.TargettingFactions.Ally)
                     {
                         SetTargetForNA();
                     }

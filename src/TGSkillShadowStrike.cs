@@ -104,7 +104,7 @@ public class TGSkillShadowStrike : TGSkillBase
 	{
 		for (int i = ShadowStrikeEffects.Count - 1; i >= 0; i--)
 		{
-			Destroy(ShadowStrikeEffects[i]);
+			GameObject.Destroy(ShadowStrikeEffects[i]);
 		}
 		ShadowStrikeEffects.Clear();
 

@@ -110,6 +110,7 @@ public partial class TGSortPopup : MonoBehaviour
 		Job,
 		//	공속
 		Act,
+		Lv = Level,
 	}
 
 	public enum TGEquip

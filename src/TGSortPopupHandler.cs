@@ -1024,6 +1024,11 @@ partial class TGSortPopup
 	{
 		return a.CompareTo(b) * CheckUpAscending();
 	}
+
+	public static int CompareToEX(long a , long b)
+	{
+		return a.CompareTo(b) * CheckUpAscending();
+	}
 	
 	/// <summary>
 	/// Promotes the and get over check.

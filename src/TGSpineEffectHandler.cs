@@ -88,7 +88,7 @@ public class TGSpineEffectHandler : TGCharResourceEffectHandler
 	}
 
 	//애니메이션이 바뀌면 이펙트 삭제
-	public void AnimStart( AnimationState state, int trackIndex )
+	public void AnimStart( Spine.AnimationState state, int trackIndex )
 	{
 		if(	AnimationName.Equals( state.GetCurrent( trackIndex ).Animation.name ) == true && string.IsNullOrEmpty( EventName ) == true )
 		{
@@ -102,7 +102,7 @@ public class TGSpineEffectHandler : TGCharResourceEffectHandler
 			EffectObject = null;
 		}
 	}
-	public void Event( AnimationState state, int trackIndex, Spine.Event e )
+	public void Event( Spine.AnimationState state, int trackIndex, Spine.Event e )
 	{
 		if( e.ToString() == EventName && AnimationName == SA.AnimationName )
 		{

@@ -20,6 +20,7 @@ public class TGStageNode : MonoBehaviour
 		EnemyStay,
 		EnemyMove,
 		MoveTogether,
+		OneByOne,
 	};
 	public NodeType nodeType = NodeType.BattleNode;
 	public AnimationCurve CameraTransitionCurve;

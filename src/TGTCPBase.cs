@@ -320,6 +320,12 @@ abstract class TGTCPBase : MonoBehaviour
             PacketReceivers.Add(packetEnum, packetReceiver);
     }
 
+    public void RemoveListener(C2SPacketEnum packetEnum, TCPPacketDelegate packetReceiver)
+    {
+        if (PacketReceivers != null && PacketReceivers.ContainsKey(packetEnum) && PacketReceivers[packetEnum] == packetReceiver)
+            PacketReceivers.Remove(packetEnum);
+    }
+
     protected abstract void OnReqDisconnect();
     protected abstract void OnResDisconnect();
     public abstract void OnSocketConnected();

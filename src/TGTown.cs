@@ -183,7 +183,7 @@ class TGTown : MonoBehaviour
 
     private IEnumerator InitTown()
     {
-        TGUtil.ResetGlobalShaderProp();
+        TGUtil.ResetGlobalShaderProp(Color.white);
 
         if ((TownTouchPoint == null) && (TownTouchPointPrefab != null))
         {

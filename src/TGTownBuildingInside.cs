@@ -39,7 +39,7 @@ public class TGTownBuildingInside : TGNavGridHelper
         {
             // Only entrance-type areas fill a direction slot or become the main gate; when several
             // share a direction, the last one found wins.
-            if (areas[j].TownGateType != TGEnums.TownGateType.ENTRANCE)
+            if (areas[j].TownGateType != TGBaseTownGateArea.TownGateTypeEnum.MOVE_GATE)
                 continue;
 
             if (areas[j].IsMainGate)

@@ -159,7 +159,7 @@ public class TGTownCharacter : TGCharacterBase
 
         CharResource = TGCharResourceHandler.CreateCharResourceHandler(this, CharacterPrefab, Vector3.one * Scale.x);
         if (characterType == CharacterType.NPC_CHARACTER &&
-            CharacterPrefab.Type == TGPartyMemberPrefab.PrefabType.FIXED)
+            CharacterPrefab.Type == TGEnums.CharPrefabTypes.Native)
         {
             // The x scale is applied to z as well, so fixed NPC prefabs stay even in both ground
             // axes.

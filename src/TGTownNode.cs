@@ -10,6 +10,7 @@ public class TGTownNode : TGIndicatorHandler
 	{
 		NPCNode = 0,
 		EventNode = 1,
+		PLACEABLE = 2,
 	}
 
 	public NodeType nodeType;

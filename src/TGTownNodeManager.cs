@@ -104,7 +104,7 @@ public class TGTownNodeManager : TGNavGridHelper
 		for (int i = 0; i < Gates.Length; i++)
 		{
 			// Non-default gates go to the dungeon list and never fill a direction slot.
-			if (Gates[i].TownGateType != TGEnums.TownGateType.DEFAULT)
+			if (Gates[i].TownGateType != TGBaseTownGateArea.TownGateTypeEnum.MOVE_GATE)
 			{
 				mDungeonGateAreas.Add(Gates[i]);
 				continue;

@@ -55,7 +55,10 @@ public class TGUIMsg : MonoBehaviour
 		/// <summary>
 		/// ALTERNATIVE shows AlterRoot, whose buttons are not wired in this class.
 		/// </summary>
-		ALTERNATIVE
+		ALTERNATIVE,
+		YesOrNo,
+		LongYesOrNo,
+		YES_NO_CANCEL
 	}
 
 	public enum MoneyViewTpye

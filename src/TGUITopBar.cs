@@ -1783,7 +1783,7 @@ class TGUITopBar : MonoBehaviour
         MenuRoot.GetComponent<UIPanel>().depth = -200;
     }
 
-    public void ShowGrpToken(bool isActive, GameObject GrpRaidToken)
+    public void ShowGrpToken(bool isActive, GameObject GrpRaidToken = null)
     {
         if (GrpRaidToken == null)
         {

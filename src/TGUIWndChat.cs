@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using TGTable;
 using TGWeblGL;
 
 internal class TGUIWndChat : TGWndBase, IWebGLInputHandler

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TGEquipments;
+using static TGEquipments;
 
 public class TGUIWndEquipLevelUp : MonoBehaviour
 {

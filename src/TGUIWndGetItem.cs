@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TGPlatform;
 
 /// <summary>
 /// Popup for a newly received item or hero. A single scene instance is reached through Instance,

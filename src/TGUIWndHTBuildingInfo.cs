@@ -249,7 +249,7 @@ public class TGUIWndHTBuildingInfo : TGWndBase
 					// Fill is the elapsed share of one cycle, worked from the remaining time.
 					spProgress.fillAmount = (float)(totaltime.Ticks - remainTime.Ticks) / (float)totaltime.Ticks;
 				}
-				else if(BuildingData.Table.BuildingType == TGEnums.BuildingType.Resource)
+				else if(BuildingData.Table.BuildingType == TGEnums.HolyTownBuildingType.Resources)
 				{
 					
 					int PType = BuildingData.Table.Production.ProductionType;

@@ -260,7 +260,7 @@ public class TGUIWndHTBuildingUpgrade : TGWndBase
     {
         if (BuildingData.Table.FunctionSelect == TGEnums.HolyTownFunctionSelect.Forge)
         {
-            Data.Action[] actions = BuildingData.RelActions.ToArray();
+            TGHolyTownManager.HolyTownBuildingAction[] actions = BuildingData.RelActions.ToArray();
 
             for (int i = 0; i < actions.Length; ++i)
             {
@@ -280,7 +280,7 @@ public class TGUIWndHTBuildingUpgrade : TGWndBase
 
         if (BuildingData.Table.FunctionSelect == TGEnums.HolyTownFunctionSelect.Training)
         {
-            Data.Action[] actions = BuildingData.RelActions.ToArray();
+            TGHolyTownManager.HolyTownBuildingAction[] actions = BuildingData.RelActions.ToArray();
             for (int i = 0; i < actions.Length; ++i)
             {
                 if (actions[i].Values[0] > 0)

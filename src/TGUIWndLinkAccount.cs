@@ -1,5 +1,4 @@
 using UnityEngine;
-using TGPlatform;
 
 /// <summary>
 /// Lets a guest account either link to a TORVATRA login or register a 6–12 character alphanumeric link

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Spine.Unity;
 using UnityEngine.Experimental.Networking;
 
-using TGTool;
 
 class TGUIWndScrLoading : MonoBehaviour
 {

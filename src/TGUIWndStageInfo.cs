@@ -323,7 +323,7 @@ public class TGUIWndStageInfo : TGWndBase
 		bool is_have_special = false;
 		if( stage_info.SpecialLoot != null )
 		{
-			if( stage_info.SpecialLoot.Type == TGEnums.LoginRewardType.Character )
+			if( stage_info.SpecialLoot.Type == TGEnums.LoginRewardType.Hero )
 			{
 				TGCharsTable.Character char_info = TGCharsTable.Instance.GetCharacter( stage_info.SpecialLoot.Value );
 				if( char_info != null )
@@ -382,7 +382,7 @@ public class TGUIWndStageInfo : TGWndBase
 		// resolves to nothing is not touched here, so it keeps what it showed before.
 		for( int i=0; i<3; ++i )
 		{
-			if( stage_info.ClearLoots[i].Type == TGEnums.LoginRewardType.Character )
+			if( stage_info.ClearLoots[i].Type == TGEnums.LoginRewardType.Hero )
 			{
 				TGCharsTable.Character char_info = TGCharsTable.Instance.GetCharacter( stage_info.ClearLoots[i].Value );
 				if( char_info != null )

@@ -288,7 +288,7 @@ public class TGUtil
         }
     }
     
-    public static void SetIllustImage(TGUICharIllust charIllust, TGCharprefabsTable.CharPrefab charPrefab, TGADV.Facial Facial, TGLoader.AssetType assetType = TGLoader.AssetType.VOLITILE, bool LoadAssetBundle = true)
+    public static void SetIllustImage(TGUICharIllust charIllust, TGCharprefabsTable.CharPrefab charPrefab, TGADV.Facial Facial = TGADV.Facial.Normal, TGLoader.AssetType assetType = TGLoader.AssetType.VOLITILE, bool LoadAssetBundle = true)
     {
         TGLoader.Instance.StartCoroutine(SetIllustImageRoutine(charIllust, charPrefab, Facial, assetType, LoadAssetBundle));
     }
@@ -2218,7 +2218,7 @@ public class TGUtil
                 {
                     return "UI_Skill_Type_Block_Buff03_01";
                 }
-                else if(contEffTable.ApplyingText.Type == TGEnums.StatusTypes.MinusStatus)
+                else if(contEffTable.ApplyingText.Type == TGEnums.ContEffApplyingTextTypes.Negative)
                 {
                     return "UI_Skill_Type_Block_Debuff_01";
                 }
@@ -2321,7 +2321,7 @@ public class TGUtil
 
     public static bool CanCastShadow()
     {
-        return SystemInfo.supportsShadows && TGQualitySelector.Instance != null && TGQualitySelector.Instance.Quality == TGQualitySelector.ImageQuality.High && false;
+        return SystemInfo.supportsShadows && TGQualitySelector.Instance != null && TGQualitySelector.Instance.Quality == TGQualitySelector.QualityType.Fantastic && false;
     }
 
     /// <summary>

@@ -87,7 +87,7 @@ public class TGWWW :  MonoBehaviour {
         return false;
     }
 
-    public void RequestHttp (TGPacketBase InPacketBase, OnResponseDelegate InDelegate, bool InShowRing = false)
+    public void RequestHttp (TGPacketBase InPacketBase, OnResponseDelegate InDelegate = null, bool InShowRing = false)
     {
         if (AuthKeyFailed) {
 #if UNITY_EDITOR

@@ -685,7 +685,7 @@ public class TGWWWPacketHandler : MonoBehaviour {
     /// Applies a purchase and, unless silent is true, shows what was gained. Gold is listed under
     /// key 1 and super god stone under key 3, next to item and equipment indices.
     /// </summary>
-    public void HandlePurchaseItem(JsonData Recv, bool silent)
+    public void HandlePurchaseItem(JsonData Recv, bool silent = false)
     {
         JsonData UserData = JsonMapper.ToObject((string)Recv["userinfo"]);
         TGWndShopDetail.Instance.PurchaseItemAdjustCheck();

@@ -63,7 +63,7 @@ class TGWaitRing : MonoBehaviour
         }
     }
 
-    public void Show(string InText , bool isRing = true)
+    public void Show(string InText = "", bool isRing = true)
 	{
         ++ShowCount;        
         Text = InText;

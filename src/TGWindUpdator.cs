@@ -1,4 +1,3 @@
-using TG;
 
 using System;
 using System.Collections;

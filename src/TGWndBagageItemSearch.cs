@@ -385,7 +385,7 @@ public class TGWndBagageItemSearch : TGWndBase
             }
                         
             TGDungeon Dungeon = TGDungeonsTable.Instance.GetDungeon(dungeon.Dindex);
-            TGField Field = null;
+            TGFieldsTable.Field Field = null;
             if (Dungeon != null)
             {
                 Field = TGFieldsTable.Instance.GetField(Dungeon.AttachField);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UC;
 using UnityEngine;
 
 /// <summary>
@@ -200,7 +199,7 @@ public class TGWndEquipItem : TGWndEquipmentBase
 	public override void Hide()
 	{
 		base.Hide();
-		TGUITopBar.Instance.UpdateSubBarResources();
+		TGUITopBar.Instance.UpdateSubBarResources(false);
 		EquipmentSelectRoot.SetActive(value: false);
 	}
 
@@ -216,7 +215,7 @@ public class TGWndEquipItem : TGWndEquipmentBase
 
 	public override void Refresh(bool InResort = false, bool SelectChanged = false)
 	{
-		TGUITopBar.Instance.UpdateSubBarResources(isBtnUsable: true, Localization.Get("UIEquipItem"), Localization.Get("UIEquipItem"), Type: TGUITopBar.SubType.Type2);
+		TGUITopBar.Instance.UpdateSubBarResources(isActive: true, Localization.Get("UIEquipItem"), Localization.Get("UIEquipItem"), type: TGUITopBar.SubType.Type2);
 		if (InResort)
 		{
 			// Sorting reorders the shared ItemDatas list in place, so SlotList must be rebuilt

@@ -48,7 +48,7 @@ public class TGWndEquipmentBase : TGWndBase
 		// every stat type.
 		CurrentStat++;
 		
-		if( CurrentStat >= TGEnums.StatTypes.MAX )
+		if( CurrentStat >= TGEnums.StatTypes.End )
 			CurrentStat = TGEnums.StatTypes.NA;
 		
 		this.Refresh();

@@ -3,7 +3,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using TGEnums;
+using static TGEnums;
+using JobTypes = TGEnums.CharFormationTypes;
 
 public class TGWndFormationSelect : TGWndBase
 {

@@ -784,7 +784,7 @@ public class TGWndGacha : TGWndBase
 			// passes (96) but a ten-draw fails (105).
 			if (TGMasterInfos.Instance.EquipStorageExceed < TGEquipments.Instance.ItemDatas.Count + 1)
 			{
-				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGEnums.OpenStorageType.Equip);
+				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGUIFullGuidance.ExceedType.Equip);
 				return;
 			}
 		}
@@ -811,7 +811,7 @@ public class TGWndGacha : TGWndBase
 		{
 			if (TGMasterInfos.Instance.EquipStorageExceed < TGEquipments.Instance.ItemDatas.Count + 10)
 			{
-				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGEnums.OpenStorageType.Equip);
+				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGUIFullGuidance.ExceedType.Equip);
 				return;
 			}
 		}
@@ -964,7 +964,7 @@ public class TGWndGacha : TGWndBase
 		{
 			if (TGMasterInfos.Instance.EquipStorageExceed < TGEquipments.Instance.ItemDatas.Count + 1)
 			{
-				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGEnums.OpenStorageType.Equip);
+				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGUIFullGuidance.ExceedType.Equip);
 				return;
 			}
 		}
@@ -989,7 +989,7 @@ public class TGWndGacha : TGWndBase
 		{
 			if (TGMasterInfos.Instance.EquipStorageExceed < TGEquipments.Instance.ItemDatas.Count + 10)
 			{
-				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGEnums.OpenStorageType.Equip);
+				TGWndOpenHelper.Instance.ShowExtendWnd(this, "UIExtendEquipGacha", TGUIFullGuidance.ExceedType.Equip);
 				return;
 			}
 		}

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using TGLeaderSkill = TGLeaderskillsTable.LeaderSkill;
 
 /// <summary>
 /// Team-building window: edits the party chosen by CurrentMode (CurrentParty for Normal,
@@ -808,11 +809,11 @@ public class TGWndMakeTeam : TGWndBase
                     LeaderSkillInfo = TGLeaderskillsTable.Instance.GetLeaderSkill(LeaderInfo.Table.Skills.LeaderSkill);
                 }
 
-                // Walks the stat types from ATK through HP_R2, which assumes they sit next to each
-                // other in the enum. Bonuses are fractions: the two HP_R stats add the bonus sum
+                // Walks the stat types from ATK through CRITBonus, which assumes they sit next to each
+                // other in the enum. Bonuses are fractions: the two CRIT stats add the bonus sum
                 // times 100 as points, while other stats add base times the sum. For example, base
                 // 1000 with a 0.1 bonus shows 1100.
-                for (int k = (int)TGEnums.StatTypes.ATK; k <= (int)TGEnums.StatTypes.HP_R2; ++k)
+                for (int k = (int)TGEnums.StatTypes.ATK; k <= (int)TGEnums.StatTypes.CRITBonus; ++k)
                 {
                     float GodEffect = TGHolyTownManager.Instance.GetGodStat(hero.CharacterInfo.Table.Stats.ATTR, (TGEnums.StatTypes)k, CurrentMode == MakeTemMode.Normal ? false : true);
 
@@ -828,7 +829,7 @@ public class TGWndMakeTeam : TGWndBase
                     // label.
                     PartyMembers[i].LblHeroInfoDesc.text += (k == 1 ? string.Empty : "\n") + colorString + TGUtil.GetStatText((TGEnums.StatTypes)k);
 
-                    if (k == (int)TGEnums.StatTypes.HP_R1 || k == (int)TGEnums.StatTypes.HP_R2)
+                    if (k == (int)TGEnums.StatTypes.CRIT || k == (int)TGEnums.StatTypes.CRITBonus)
                     {
                         PartyMembers[i].LblHeroInfoStat.text += (k == 1 ? string.Empty : "\n") + colorString + TGUtil.GetStatValueText((TGEnums.StatTypes)k,
                             hero.CharacterInfo.GetBaseStat((TGEnums.StatTypes)k) +

@@ -572,7 +572,7 @@ public class TGWndOpenHelper : MonoBehaviour
 
 	#region SKILL_TOOLTIP
 
-	public void ShowSkillTooltip(Vector3 InPosition, int InSkillIndex, int InCasterIndex, int InExp, bool IsUlti)
+	public void ShowSkillTooltip(Vector3 InPosition, int InSkillIndex, int InCasterIndex, int InExp, bool IsUlti = false)
 	{
 		if (TGSkillTooltip.Instance)
 		{
@@ -2519,7 +2519,7 @@ public class TGWndOpenHelper : MonoBehaviour
 	/// Shows the entries of InGetItems one after another, waiting for each window to close before
 	/// showing the next. The caller has to run this as a coroutine.
 	/// </summary>
-	public IEnumerator ShowGetItems(Dictionary<int, int> InGetItems, string InTitle, long RandomBox = -1)
+	public IEnumerator ShowGetItems(Dictionary<int, int> InGetItems, string InTitle = "UITextGetItem", long RandomBox = -1)
 	{
 		// Counts down, so only the final entry gets RandomBoxLast true. For example, with 3
 		// entries the counter becomes 2, 1, 0, and the flags are false, false, true. An empty

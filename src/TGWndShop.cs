@@ -1,6 +1,6 @@
 using UnityEngine;
 using LitJson;
-using TGEnums;
+using static TGEnums;
 
 /// <summary>
 /// Menu window that routes to the item shop or to the shop detail window; only one live instance is

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using TGEnums;
+using static TGEnums;
 
 /// <summary>
 /// Lists currency packs or event offers from the shop table, keeps the free and paid balances

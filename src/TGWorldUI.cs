@@ -191,7 +191,7 @@ internal class TGWorldUI : MonoBehaviour
 
     private void DoMDungeonFieldAction()
     {
-        switch (CurMDungeonFieldNode.nodeType)
+        switch ((TGDungeonFieldNode.NodeType)CurMDungeonFieldNode.nodeType)
         {
             // Massive dungeon nodes are matched against TGDungeonFieldNode.NodeType.
             case TGDungeonFieldNode.NodeType.StageNode:

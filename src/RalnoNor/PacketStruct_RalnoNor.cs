@@ -997,6 +997,7 @@ public class TownInfo
 // Packet Header for Client to Server
 public class C2SPacketHeader
 {
+	public const int ProtocolID = (int)C2SPacketEnum.CMD_C2SPacketHeader;
 	public int mCode;
 	public int mTargetID;
 	public int mBodySize;
@@ -1062,6 +1063,7 @@ public class C2SPacketHeader
 // Packet Header for Server to Client
 public class SVCPacketHeader
 {
+	public const int ProtocolID = (int)C2SPacketEnum.CMD_SVCPacketHeader;
 	public short code;
 	public short bodyLength;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Security.Cryptography;
-using TBProtocol;
 
 namespace RalnoNor
 {

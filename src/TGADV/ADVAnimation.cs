@@ -20,6 +20,7 @@ namespace TGADV
 		Provoke,
 		Seeking,
 		Embrassed,
-		Laugh
+		Laugh,
+		NORMAL = None
 	}
 }

@@ -7,6 +7,7 @@ namespace TGADV
 		/// </summary>
 		Once,
 		Loop,
-		Duration
+		Duration,
+		Narration
 	}
 }

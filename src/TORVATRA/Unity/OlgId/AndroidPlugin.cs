@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UniRx;
 
 namespace TORVATRA.Unity.OlgId
 {
+    using UniRx;
     /// <summary>
     /// Forwards calls to the Java plugin object and turns its asynchronous replies into observables
     /// keyed by a per-call ID.

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UniRx;
 
 namespace TORVATRA.Unity.OlgId
 {
+    using UniRx;
     public static class Client
     {
         static Config config;

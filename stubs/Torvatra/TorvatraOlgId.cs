@@ -1,0 +1,8 @@
+// Stands in for the sign-in SDK's TORVATRA.Unity.Api.TorvatraOlgId, the OLG ID API object
+// that src/TORVATRA/Unity/Torvatra.cs creates when the SDK wakes. src/ calls no member of it.
+namespace TORVATRA.Unity.Api
+{
+	public class TorvatraOlgId
+	{
+	}
+}

@@ -1,0 +1,165 @@
+// Stands in for the Unity engine: WWW and UnityWebRequest, real HTTP through HttpClient
+// (which honours the standard HTTP proxy environment variables).
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	internal static class Http
+	{
+		internal static readonly HttpClient Client = new HttpClient();
+
+		internal sealed class Result
+		{
+			public byte[] body = new byte[0];
+			public long status;
+			public string error;
+			public Dictionary<string, string> headers = new Dictionary<string, string>();
+		}
+
+		// sends the request; the result comes back with error set on a failure or an HTTP error status
+		internal static async Task<Result> Send(string method, string url, byte[] body, Dictionary<string, string> headers, Action<float> progress, CancellationToken cancel)
+		{
+			Result r = new Result();
+			try
+			{
+				using (HttpRequestMessage req = new HttpRequestMessage(new HttpMethod(method), url))
+				{
+					if (body != null)
+					{
+						req.Content = new ByteArrayContent(body);
+						req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					}
+					if (headers != null)
+						foreach (KeyValuePair<string, string> h in headers)
+							if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
+							{
+								req.Content.Headers.Remove(h.Key);
+								req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+							}
+					using (HttpResponseMessage resp = await Client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, cancel).ConfigureAwait(false))
+					{
+						r.status = (long)resp.StatusCode;
+						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Content.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						long? total = resp.Content.Headers.ContentLength;
+						using (System.IO.Stream s = await resp.Content.ReadAsStreamAsync(cancel).ConfigureAwait(false))
+						using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+						{
+							byte[] buf = new byte[16384];
+							int n;
+							while ((n = await s.ReadAsync(buf, 0, buf.Length, cancel).ConfigureAwait(false)) > 0)
+							{
+								ms.Write(buf, 0, n);
+								if (total.HasValue && total.Value > 0) progress?.Invoke((float)ms.Length / total.Value);
+							}
+							r.body = ms.ToArray();
+						}
+						if (!resp.IsSuccessStatusCode) r.error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				r.error = e is OperationCanceledException ? "Request aborted" : (e.InnerException ?? e).Message;
+			}
+			return r;
+		}
+	}
+
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		readonly CancellationTokenSource cancel = new CancellationTokenSource();
+		volatile Http.Result result;
+		float m_Progress;
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			Task.Run(async () => result = await Http.Send(postData != null ? "POST" : "GET", url, postData, headers, p => m_Progress = p, cancel.Token));
+		}
+
+		public string url { get; private set; }
+		public bool isDone { get { return result != null; } }
+		public float progress { get { return isDone ? 1f : m_Progress; } }
+		public override bool keepWaiting { get { return !isDone; } }
+		public string error { get { return result?.error; } }
+		public byte[] bytes { get { return result != null ? result.body : new byte[0]; } }
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return System.Text.Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+
+		public void Dispose() { if (!isDone) cancel.Cancel(); }
+	}
+}
+
+namespace UnityEngine.Experimental.Networking
+{
+	public class DownloadHandler
+	{
+		internal byte[] m_Data = new byte[0];
+		public byte[] data { get { return m_Data; } }
+		public string text { get { return System.Text.Encoding.UTF8.GetString(m_Data); } }
+		public bool isDone { get; internal set; }
+	}
+
+	public class UnityWebRequest : IDisposable
+	{
+		readonly CancellationTokenSource cancel = new CancellationTokenSource();
+		readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
+		Http.Result result;
+		float m_Progress;
+		byte[] body;
+
+		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
+
+		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
+		public static UnityWebRequest Post(string uri, string postData)
+		{
+			UnityWebRequest r = new UnityWebRequest(uri, "POST");
+			r.body = System.Text.Encoding.UTF8.GetBytes(postData ?? "");
+			return r;
+		}
+
+		public string url { get; set; }
+		public string method { get; set; }
+		public DownloadHandler downloadHandler { get; set; }
+		public bool isDone { get { return result != null; } }
+		public string error { get { return result?.error; } }
+		public float downloadProgress { get { return isDone ? 1f : m_Progress; } }
+
+
+		public AsyncOperation Send()
+		{
+			AsyncOperation op = new AsyncOperation();
+			Task.Run(async () =>
+			{
+				Http.Result r = await Http.Send(method, url, body, requestHeaders, p => { m_Progress = p; op.SetProgress(p); }, cancel.Token);
+				if (downloadHandler != null) { downloadHandler.m_Data = r.body; downloadHandler.isDone = true; }
+				result = r;
+				op.Finish();
+			});
+			return op;
+		}
+
+		public void Abort() { cancel.Cancel(); }
+		public void Dispose() { if (!isDone) cancel.Cancel(); }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	// the namespace that `using UnityEngine.UI;` names in src; nothing in it is used
+	internal static class UnusedNamespace { }
+}

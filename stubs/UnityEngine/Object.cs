@@ -1,8 +1,0 @@
-// Stands in for the Unity engine: UnityEngine.Object, the base of every engine object.
-namespace UnityEngine
-{
-	public class Object
-	{
-		public string name { get; set; }
-	}
-}

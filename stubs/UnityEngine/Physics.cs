@@ -1,0 +1,101 @@
+// Stands in for the Unity engine: physics. Plain holders: colliders and bodies keep their settings,
+// nothing collides and Physics.Raycast finds nothing.
+using System;
+
+namespace UnityEngine
+{
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public struct Ray
+	{
+		Vector3 m_Origin;
+		Vector3 m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+
+	public static class Physics
+	{
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+	}
+
+	public class Collider : Component
+	{
+		bool m_Enabled = true;
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isTrigger { get; set; }
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		public new Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public int direction { get; set; } = 1;
+	}
+
+	public class CharacterController : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+	}
+
+	public class Rigidbody : Component
+	{
+		public float mass { get; set; } = 1f;
+		public bool useGravity { get; set; } = true;
+		public bool isKinematic { get; set; }
+		public Vector3 velocity { get; set; }
+		public float drag { get; set; }
+		public void AddForce(Vector3 force) { }
+		public void AddForce(Vector3 force, ForceMode mode) { }
+	}
+
+	public struct JointLimits
+	{
+		public float min { get; set; }
+		public float max { get; set; }
+	}
+
+	public class Joint : Component
+	{
+		public Rigidbody connectedBody { get; set; }
+		public Vector3 axis { get; set; } = Vector3.right;
+		public Vector3 anchor { get; set; }
+		public bool autoConfigureConnectedAnchor { get; set; } = true;
+	}
+
+	public class HingeJoint : Joint
+	{
+		public JointLimits limits { get; set; }
+		public bool useLimits { get; set; }
+	}
+}
