@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The HTTP packet path (TGPacketBase content through TGAES, as TGWWW sends it), the loader's
+	// missing-asset answer and a scene transition.
+	public class PacketTests
+	{
+		[Fact]
+		public void CreateUserPacketGoesThroughAesAndReadsBackWithTheBaseContent()
+		{
+			EngineHost.Reset();
+			TGMasterInfos master = new GameObject("master").AddComponent<TGMasterInfos>();
+			master.UserUID = 42;
+			master.SessionKey = "session";
+
+			// as TGWWW.RequestCoroutine builds and encrypts the body
+			JsonWriter json = new JsonWriter();
+			json.WriteObjectStart();
+			new TGPacketCreateUser("Nick", "GU1234", "abcd", 1).Encrypt(ref json);
+			json.WriteObjectEnd();
+
+			TGAES aes = new TGAES();
+			string wire = aes.Encrypt(json.ToString());
+			Assert.DoesNotContain("Nick", wire);
+
+			JsonData back = JsonMapper.ToObject(new TGAES().Decrypt(wire));
+			Assert.Equal("create_user", (string)back["cmd"]);
+			Assert.Equal(42L, (long)back["uid"]);
+			Assert.Equal("session", (string)back["session_key"]);
+			Assert.Equal("Nick", (string)back["nick"]);
+			Assert.Equal("GU1234", (string)back["userid"]);
+			Assert.Equal(1, (int)back["platform"]);
+		}
+
+		[Fact]
+		public void LoaderGivesNullForAMissingAssetSoNumberedTablesStop()
+		{
+			EngineHost.Reset();
+			string folder = Path.Combine(Path.GetTempPath(), "packettests-" + System.Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "Table"));
+			File.WriteAllText(Path.Combine(folder, "Table", "items_1.xml"), "<Items/>");
+			EngineHost.ResourcesFolder = folder;
+			try
+			{
+				TextAsset first = TGLoader.Load("Table/items_1", "txt") as TextAsset;
+				Assert.Equal("<Items/>", first.text);
+				Assert.Null(TGLoader.Load("Table/items_2", "txt"));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void SceneTransitionLoadsTheSceneByNameAndTellsListenersFirst()
+		{
+			EngineHost.Reset();
+			List<string> seen = new List<string>();
+			EngineHost.RegisterScene("TGHolyTown", () => seen.Add("scene TGHolyTown"));
+			TGSceneManager.SceneChangeCallback listener = scene => seen.Add("start " + scene);
+			TGSceneManager.OnSceneChangeStart += listener;
+			try
+			{
+				TGSceneManager manager = new GameObject("scenes").AddComponent<TGSceneManager>();
+				manager.StartCoroutine(manager.StartSceneTransition(TGSceneManager.TGScene.TG_HOLYTOWN));
+				for (int i = 0; i < 5; i++)
+					EngineHost.Frame(0.02f);
+
+				Assert.Equal(new[] { "start TG_HOLYTOWN", "scene TGHolyTown" }, seen);
+				Assert.Equal(TGSceneManager.TGScene.TG_HOLYTOWN, manager.GetCurrentScene());
+				Assert.Equal(TGSceneManager.TGScene.TG_START, manager.PrevScene);
+				Assert.False(manager.NowChangingScene);
+			}
+			finally
+			{
+				TGSceneManager.OnSceneChangeStart -= listener;
+			}
+		}
+	}
+}
