@@ -21,8 +21,6 @@ namespace UnityEngine
 		readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
 		public float length { get; set; }
-		public bool legacy { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public AnimationEvent[] events
 		{
 			get { return m_Events.ToArray(); }
@@ -39,24 +37,17 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
-		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
+		internal WrapMode wrapMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float time
 		{
 			get { return playing ? (Time.time - startTime) * speed : 0f; }
 			set { startTime = Time.time - (speed != 0f ? value / speed : 0f); }
 		}
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 1f; }
-			set { time = value * length; }
-		}
 		internal bool IsPlaying()
 		{
 			if (!playing) return false;
-			if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever) return true;
+			if (wrapMode == WrapMode.Loop) return true;
 			return time < length;
 		}
 	}
@@ -80,7 +71,7 @@ namespace UnityEngine
 
 		AnimationState Add(AnimationClip c, string name)
 		{
-			AnimationState s = new AnimationState { clip = c, name = name, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+			AnimationState s = new AnimationState { clip = c, name = name, wrapMode = wrapMode };
 			states.Add(s);
 			return s;
 		}
@@ -99,16 +90,12 @@ namespace UnityEngine
 			if (s == null) return false;
 			foreach (AnimationState o in states) o.playing = false;
 			s.playing = true;
-			s.enabled = true;
 			s.startTime = Time.time;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public bool IsPlaying(string name) { AnimationState s = State(name); return s != null && s.IsPlaying(); }
 		public void Stop() { foreach (AnimationState s in states) s.playing = false; }
-		public void Stop(string name) { AnimationState s = State(name); if (s != null) s.playing = false; }
-		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
 	}
@@ -121,7 +108,6 @@ namespace UnityEngine
 		public bool IsName(string name) { return m_Hash != 0 && m_Hash == Animator.StringToHash(name); }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 		public int fullPathHash { get { return m_Hash; } }
-		public float length { get { return 1f; } }
 	}
 
 	public class Animator : Behaviour
@@ -154,14 +140,12 @@ namespace UnityEngine
 		public bool HasState(int layerIndex, int stateID) { return false; }
 
 		public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
-		public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
 			stateHash = stateNameHash;
 			stateStart = Now - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void SetTimeUpdateMode(Experimental.Director.DirectorUpdateMode mode)
 		{
 			float elapsed = Now - stateStart;
@@ -170,10 +154,6 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { parameters[id] = value; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is float f ? f : 0f; }
 	}
 }
 
@@ -181,9 +161,6 @@ namespace UnityEngine.Experimental.Director
 {
 	public enum DirectorUpdateMode
 	{
-		DSPClock,
-		GameTime,
-		UnscaledGameTime,
-		Manual
+		UnscaledGameTime = 2
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Pose? pose)
+		internal static Object Instantiate(Object original)
 		{
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -27,13 +27,6 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> p in map)
 				if (p.Key is Component c && !(c is Transform)) CopyFields(c, (Component)p.Value, map);
 
-			Transform t = clone.transform;
-			if (parent != null) t.SetParent(parent, worldPositionStays && pose == null ? true : false);
-			if (pose != null)
-			{
-				t.position = pose.Value.position;
-				t.rotation = pose.Value.rotation;
-			}
 			if (clone.activeInHierarchy) EngineHost.ActiveChanged(clone, true);
 			return map[original];
 		}

@@ -45,16 +45,14 @@ namespace UnityEngine
 
 	public enum LogType
 	{
-		Error,
-		Assert,
-		Warning,
-		Log,
-		Exception
+		Error = 0,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
 	}
 
 	public static class Debug
 	{
-
 		static void Write(LogType type, string text)
 		{
 			string line = (type == LogType.Log ? "" : type + ": ") + text;
@@ -62,17 +60,10 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message?.ToString() ?? "Null"); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write(LogType.Error, message?.ToString() ?? "Null"); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception?.ToString() ?? "Null"); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message?.ToString() ?? "Assertion failed"); }
-		public static void Break() { }
 	}
 
 	// ---- script attributes: markers only ----
@@ -176,7 +167,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, "s" + value); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { string v = Get(key, 'f'); return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
@@ -199,15 +189,12 @@ namespace UnityEngine
 {
 	public enum ThreadPriority
 	{
-		Low = 0,
 		BelowNormal = 1,
-		Normal = 2,
 		High = 4
 	}
 
 	public static class Application
 	{
-
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
@@ -217,6 +204,5 @@ namespace UnityEngine
 		public static void Quit() { isQuitting = true; Debug.Log("Application.Quit"); }
 		// no browser here: the address is only shown
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
-
 	}
 }

@@ -57,19 +57,9 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		volatile bool m_IsDone;
-		float m_Progress;
 
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : m_Progress; } }
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
 
-		internal void SetProgress(float p) { m_Progress = p; }
-		internal void Finish()
-		{
-			m_IsDone = true;
-			Action<AsyncOperation> c = completed;
-			if (c != null) EngineHost.Post(() => c(this));
-		}
+		internal void Finish() { m_IsDone = true; }
 	}
 }

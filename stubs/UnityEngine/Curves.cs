@@ -7,11 +7,7 @@ namespace UnityEngine
 	public enum WrapMode
 	{
 		Default = 0,
-		Once = 1,
-		Clamp = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
+		Loop = 2
 	}
 
 	public struct Keyframe
@@ -36,9 +32,6 @@ namespace UnityEngine
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-		public WrapMode preWrapMode { get; set; } = WrapMode.Clamp;
-		public WrapMode postWrapMode { get; set; } = WrapMode.Clamp;
-
 		public Keyframe[] keys
 		{
 			get { return m_Keys.ToArray(); }
@@ -49,8 +42,6 @@ namespace UnityEngine
 				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
 			}
 		}
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key)
@@ -61,7 +52,6 @@ namespace UnityEngine
 			m_Keys.Insert(i, key);
 			return i;
 		}
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
 		public float Evaluate(float time)
 		{
@@ -69,8 +59,6 @@ namespace UnityEngine
 			if (n == 0) return 0f;
 			if (n == 1) return m_Keys[0].value;
 			float start = m_Keys[0].time, end = m_Keys[n - 1].time, len = end - start;
-			if (time < start) time = Wrap(time, start, len, preWrapMode);
-			else if (time > end) time = Wrap(time, start, len, postWrapMode);
 			if (time <= start) return m_Keys[0].value;
 			if (time >= end) return m_Keys[n - 1].value;
 			int i = 1;
@@ -82,14 +70,6 @@ namespace UnityEngine
 			float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
 			return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * a.outTangent * dt
 				+ (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * b.inTangent * dt;
-		}
-
-		static float Wrap(float time, float start, float len, WrapMode mode)
-		{
-			if (len <= 0f) return start;
-			if (mode == WrapMode.Loop) return start + Mathf.Repeat(time - start, len);
-			if (mode == WrapMode.PingPong) return start + Mathf.PingPong(time - start, len);
-			return Mathf.Clamp(time, start, start + len);
 		}
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

@@ -6,15 +6,13 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 
 	public enum IMECompositionMode
 	{
 		Auto,
-		On,
-		Off
+		On
 	}
 
 	public static class Input
@@ -26,10 +24,7 @@ namespace UnityEngine
 
 	public enum FullScreenMovieControlMode
 	{
-		Full,
-		Minimal,
-		CancelOnInput,
-		Hidden
+		CancelOnInput = 2
 	}
 
 	public static class Handheld
@@ -38,18 +33,17 @@ namespace UnityEngine
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return false; }
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 
-		public void Call(string methodName, params object[] args) { }
+		// There is no Java runtime behind the object, so a call whose answer would come back later
+		// (a sign-in request) fails at once, through the caller's own error path; the getters
+		// answer with nothing (not signed in).
+		public void Call(string methodName, params object[] args) { throw new System.NotSupportedException("no Java runtime: " + methodName); }
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public void Set<T>(string fieldName, T val) { }
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

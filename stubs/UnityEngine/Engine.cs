@@ -22,7 +22,6 @@ namespace UnityEngine
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		static readonly Queue<Action> posted = new Queue<Action>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static string pendingScene;
 		static bool inEndOfFrame;
@@ -37,15 +36,11 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action setup) { scenes[name] = setup; }
 
-		internal static string ActiveSceneName { get; private set; } = "";
-		internal static bool HasScene(string name) { return scenes.ContainsKey(name); }
 		internal static void RequestScene(string name) { pendingScene = name; }
-		internal static void Post(Action a) { lock (posted) posted.Enqueue(a); }
 
 		public static void Frame(float deltaTime)
 		{
 			Time.BeginFrame(deltaTime);
-			RunPosted();
 			RunStarts();
 
 			fixedAccumulator += Time.deltaTime;
@@ -79,9 +74,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			scenes.Clear();
-			lock (posted) posted.Clear();
 			pendingScene = null;
-			ActiveSceneName = "";
 			fixedAccumulator = 0f;
 			Time.Reset();
 			PlayerPrefs.Unload();
@@ -90,7 +83,6 @@ namespace UnityEngine
 		// ---- the tree ----
 
 		internal static void Register(GameObject go) { objects.Add(go); }
-		internal static IEnumerable<GameObject> AllGameObjects() { return objects.ToArray(); }
 
 		internal static IEnumerable<Object> FindObjects(Type type)
 		{
@@ -124,7 +116,7 @@ namespace UnityEngine
 			finally { constructingFor = saved; }
 		}
 
-		internal static Component AddComponent(GameObject go, Type type, bool wake)
+		internal static Component AddComponent(GameObject go, Type type)
 		{
 			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 			{
@@ -136,8 +128,8 @@ namespace UnityEngine
 			go.components.Add(c);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) AddComponent(go, t, wake);
-			if (wake && c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);
+					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+			if (c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);
 			return c;
 		}
 
@@ -284,7 +276,6 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.m_Destroyed && go.transform.parent == null && !go.dontDestroyOnLoad) DestroyNow(go);
-			ActiveSceneName = name;
 			Time.LevelLoaded();
 			Action setup;
 			if (scenes.TryGetValue(name, out setup)) setup?.Invoke();
@@ -472,11 +463,6 @@ namespace UnityEngine
 			invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(i => i.owner == owner && (method == null || i.method == method));
-		}
-
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry i in invokes.ToArray())
@@ -485,21 +471,6 @@ namespace UnityEngine
 				if (i.owner.m_Destroyed) { invokes.Remove(i); continue; }
 				invokes.Remove(i);
 				CallByName(i.owner, i.method, null, false);
-			}
-		}
-
-		static void RunPosted()
-		{
-			while (true)
-			{
-				Action a;
-				lock (posted)
-				{
-					if (posted.Count == 0) return;
-					a = posted.Dequeue();
-				}
-				try { a(); }
-				catch (Exception e) { Debug.LogException(e); }
 			}
 		}
 	}

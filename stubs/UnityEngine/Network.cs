@@ -74,19 +74,15 @@ namespace UnityEngine
 	{
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile Http.Result result;
-		float m_Progress;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
-			Task.Run(async () => result = await Http.Send(postData != null ? "POST" : "GET", url, postData, headers, p => m_Progress = p, cancel.Token));
+			Task.Run(async () => result = await Http.Send(postData != null ? "POST" : "GET", url, postData, headers, null, cancel.Token));
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return result != null; } }
-		public float progress { get { return isDone ? 1f : m_Progress; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return result?.error; } }
 		public byte[] bytes { get { return result != null ? result.body : new byte[0]; } }
@@ -109,52 +105,37 @@ namespace UnityEngine.Experimental.Networking
 	public class DownloadHandler
 	{
 		internal byte[] m_Data = new byte[0];
-		public byte[] data { get { return m_Data; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(m_Data); } }
-		public bool isDone { get; internal set; }
 	}
 
-	public class UnityWebRequest : IDisposable
+	public class UnityWebRequest
 	{
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
-		readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
-		Http.Result result;
+		volatile Http.Result result;
 		float m_Progress;
-		byte[] body;
 
-		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
+		UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, "POST");
-			r.body = System.Text.Encoding.UTF8.GetBytes(postData ?? "");
-			return r;
-		}
 
-		public string url { get; set; }
-		public string method { get; set; }
+		readonly string url, method;
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get { return result != null; } }
 		public string error { get { return result?.error; } }
 		public float downloadProgress { get { return isDone ? 1f : m_Progress; } }
-
 
 		public AsyncOperation Send()
 		{
 			AsyncOperation op = new AsyncOperation();
 			Task.Run(async () =>
 			{
-				Http.Result r = await Http.Send(method, url, body, requestHeaders, p => { m_Progress = p; op.SetProgress(p); }, cancel.Token);
-				if (downloadHandler != null) { downloadHandler.m_Data = r.body; downloadHandler.isDone = true; }
+				Http.Result r = await Http.Send(method, url, null, null, p => m_Progress = p, cancel.Token);
+				if (downloadHandler != null) downloadHandler.m_Data = r.body;
 				result = r;
 				op.Finish();
 			});
 			return op;
 		}
-
-		public void Abort() { cancel.Cancel(); }
-		public void Dispose() { if (!isDone) cancel.Cancel(); }
 	}
 }
 

@@ -58,21 +58,11 @@ namespace UnityEngine
 			EngineHost.QueueDestroy(obj, t);
 		}
 		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { EngineHost.KeepOnLoad(target); }
 
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, true, new Pose(position, rotation)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, true, new Pose(position, rotation)); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, true, new Pose(position, rotation)); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, true, new Pose(position, rotation)); }
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
 			foreach (Object o in EngineHost.FindObjects(type)) return o;
@@ -84,14 +74,6 @@ namespace UnityEngine
 			foreach (Object o in EngineHost.FindObjects(typeof(T))) list.Add((T)o);
 			return list.ToArray();
 		}
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(EngineHost.FindObjects(type)).ToArray(); }
-	}
-
-	internal struct Pose
-	{
-		public Vector3 position;
-		public Quaternion rotation;
-		public Pose(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 	}
 
 	public enum SendMessageOptions
@@ -124,44 +106,20 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.transform : null; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		// a component's name is its GameObject's
 		internal override string GetName() { return m_GameObject != null ? m_GameObject.name : base.GetName(); }
 		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
 
-		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
-
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public void GetComponents<T>(List<T> results) { gameObject.GetComponents(results); }
-		public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return gameObject.GetComponentInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(List<T> results) { gameObject.GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { gameObject.GetComponentsInChildren(includeInactive, results); }
-		public Component[] GetComponentsInChildren(Type type) { return gameObject.GetComponentsInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public Component GetComponentInParent(Type type) { return gameObject.GetComponentInParent(type); }
-		public T[] GetComponentsInParent<T>() { return gameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObject.GetComponentsInParent<T>(includeInactive); }
 
-		public void SendMessage(string methodName) { gameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObject.SendMessageUpwards(methodName, null, options); }
-		public void BroadcastMessage(string methodName) { gameObject.BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, parameter, options); }
 	}
 
 	public class Behaviour : Component
@@ -194,9 +152,6 @@ namespace UnityEngine
 		internal bool started;
 		internal bool startQueued;
 
-
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -207,13 +162,10 @@ namespace UnityEngine
 			return null;
 		}
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopRoutines(this, routine, null, null); }
-		public void StopCoroutine(Coroutine routine) { EngineHost.StopRoutines(this, null, routine, null); }
 		public void StopCoroutine(string methodName) { EngineHost.StopRoutines(this, null, null, methodName); }
 		public void StopAllCoroutines() { EngineHost.StopAllRoutines(this); }
 
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
 	}
 
 	public sealed class GameObject : Object
@@ -226,13 +178,12 @@ namespace UnityEngine
 		int m_Layer;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
+		public GameObject(string name, params Type[] components) : this(name)
 		{
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		internal GameObject(string name, bool register)
+		public GameObject(string name)
 		{
 			this.name = name;
 			m_Transform = (Transform)EngineHost.Construct(typeof(Transform), this);
@@ -252,7 +203,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public string tag { get { return m_Tag; } set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
 
@@ -266,14 +216,9 @@ namespace UnityEngine
 			bool after = activeInHierarchy;
 			if (before != after) EngineHost.ActiveChanged(this, after);
 		}
-		[Obsolete] public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_Transform) t.gameObject.SetActiveRecursively(state);
-			SetActive(state);
-		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type componentType) { return EngineHost.AddComponent(this, componentType, true); }
+		public Component AddComponent(Type componentType) { return EngineHost.AddComponent(this, componentType); }
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
@@ -281,25 +226,6 @@ namespace UnityEngine
 			foreach (Component c in components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
-		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			foreach (Component c in components)
-				if (!c.m_Destroyed && c is T t) results.Add(t);
-		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> l = new List<Component>();
-			foreach (Component c in components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) l.Add(c);
-			return l.ToArray();
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -320,14 +246,12 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			results.Clear();
-			CollectInChildren(typeof(T), includeInactive, c => results.Add((T)(object)c));
+			List<T> l = new List<T>();
+			CollectInChildren(typeof(T), includeInactive, c => l.Add((T)(object)c));
+			return l.ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> l = new List<Component>();
@@ -352,17 +276,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> l = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.parent)
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				foreach (Component c in t.gameObject.components) if (!c.m_Destroyed && c is T x) l.Add(x);
-			}
-			return l.ToArray();
-		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -372,33 +285,6 @@ namespace UnityEngine
 			if (!EngineHost.SendTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = m_Transform; t != null; t = t.parent) any |= EngineHost.SendTo(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		bool Broadcast(string methodName, object parameter)
-		{
-			if (!activeInHierarchy) return false;
-			bool any = EngineHost.SendTo(this, methodName, parameter);
-			foreach (Transform child in m_Transform.children.ToArray()) any |= child.gameObject.Broadcast(methodName, parameter);
-			return any;
-		}
-
 		public static GameObject Find(string name) { return EngineHost.Find(name); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.AllGameObjects()) if (go.activeInHierarchy && go.m_Tag == tag) return go;
-			return null;
-		}
 	}
 }

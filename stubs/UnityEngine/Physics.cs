@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Impulse = 1 }
 
 	public struct Ray
 	{
@@ -19,10 +19,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -37,19 +33,16 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get; set; }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 	}
 
 	public class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-		public new Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
 	}
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 	}
 
@@ -58,7 +51,6 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
-		public int direction { get; set; } = 1;
 	}
 
 	public class CharacterController : Collider
@@ -73,23 +65,17 @@ namespace UnityEngine
 		public float mass { get; set; } = 1f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public Vector3 velocity { get; set; }
-		public float drag { get; set; }
-		public void AddForce(Vector3 force) { }
 		public void AddForce(Vector3 force, ForceMode mode) { }
 	}
 
 	public struct JointLimits
 	{
-		public float min { get; set; }
-		public float max { get; set; }
 	}
 
 	public class Joint : Component
 	{
 		public Rigidbody connectedBody { get; set; }
 		public Vector3 axis { get; set; } = Vector3.right;
-		public Vector3 anchor { get; set; }
 		public bool autoConfigureConnectedAnchor { get; set; } = true;
 	}
 

@@ -5,11 +5,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2 }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextureFormat { Alpha8 = 1, RGBA32 = 4 }
+	public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2 }
+	public enum FontStyle { Normal }
 
 	public class Camera : Behaviour
 	{
@@ -23,13 +23,9 @@ namespace UnityEngine
 			get
 			{
 				cameras.RemoveAll(c => !IsAlive(c));
-				foreach (Camera c in cameras) if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+				foreach (Camera c in cameras) if (c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c;
 				return null;
 			}
-		}
-		public static Camera[] allCameras
-		{
-			get { cameras.RemoveAll(c => !IsAlive(c)); return cameras.FindAll(c => c.isActiveAndEnabled).ToArray(); }
 		}
 
 		public float fieldOfView { get; set; } = 60f;
@@ -37,7 +33,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = Color.black;
 		public RenderTexture targetTexture { get; set; }
@@ -92,11 +87,6 @@ namespace UnityEngine
 			Rect r = pixelRect;
 			return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
 		}
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -129,11 +119,8 @@ namespace UnityEngine
 			}
 		}
 		public static void SetGlobalColor(string name, Color value) { }
-		public static void SetGlobalColor(int nameID, Color value) { }
 		public static void SetGlobalVector(string name, Vector4 value) { }
-		public static void SetGlobalVector(int nameID, Vector4 value) { }
 		public static void SetGlobalTexture(string name, Texture value) { }
-		public static void SetGlobalTexture(int nameID, Texture value) { }
 	}
 
 	public class Material : Object
@@ -151,7 +138,6 @@ namespace UnityEngine
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
@@ -163,22 +149,14 @@ namespace UnityEngine
 		public bool HasProperty(int nameID) { return props.ContainsKey(Key(nameID)); }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public void SetColor(int nameID, Color value) { props[Key(nameID)] = value; }
-		public Color GetColor(string name) { return Get(name, Color.clear); }
 		public Color GetColor(int nameID) { return Get(Key(nameID), Color.clear); }
 		public void SetVector(string name, Vector4 value) { props[name] = value; }
 		public void SetVector(int nameID, Vector4 value) { props[Key(nameID)] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public Vector4 GetVector(int nameID) { return Get(Key(nameID), Vector4.zero); }
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public void SetFloat(int nameID, float value) { props[Key(nameID)] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public float GetFloat(int nameID) { return Get(Key(nameID), 0f); }
-		public void SetInt(string name, int value) { props[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
-		public void SetTexture(int nameID, Texture value) { props[Key(nameID)] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-		public Texture GetTexture(int nameID) { return Get<Texture>(Key(nameID), null); }
 		public void SetTextureOffset(string name, Vector2 value) { props[name + "_ST_offset"] = value; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 value) { props[name + "_ST_scale"] = value; }
@@ -199,22 +177,18 @@ namespace UnityEngine
 		Color[] pixels;
 		static Texture2D white, black;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 			pixels = new Color[Math.Max(0, width * height)];
 		}
-
-		public TextureFormat format { get; private set; }
 
 		public static Texture2D whiteTexture { get { return white ?? (white = Filled(Color.white)); } }
 		public static Texture2D blackTexture { get { return black ?? (black = Filled(Color.black)); } }
 		static Texture2D Filled(Color c)
 		{
-			Texture2D t = new Texture2D(4, 4);
+			Texture2D t = new Texture2D(4, 4, TextureFormat.RGBA32, false);
 			for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c;
 			return t;
 		}
@@ -222,8 +196,6 @@ namespace UnityEngine
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { if (colors.Length == pixels.Length) Array.Copy(colors, pixels, colors.Length); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; return true; }
 	}
 
 	public class RenderTexture : Texture
@@ -235,13 +207,9 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
 		}
 
 		public static RenderTexture active { get; set; }
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public bool Create() { created = true; return true; }
 		public bool IsCreated() { return created; }
 		public void Release() { created = false; }
@@ -252,7 +220,6 @@ namespace UnityEngine
 		public Texture2D texture { get; internal set; }
 		public Rect rect { get; internal set; }
 		public Rect textureRect { get { return rect; } }
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
 	}
 
 	public class Mesh : Object
@@ -264,16 +231,6 @@ namespace UnityEngine
 		public Color[] colors { get; set; } = new Color[0];
 		public int[] triangles { get; set; } = new int[0];
 		public int vertexCount { get { return vertices.Length; } }
-		public Bounds bounds { get; set; }
-
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
 	}
 
 	public class MeshFilter : Component
@@ -335,7 +292,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class Light : Behaviour

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		readonly byte[] m_Bytes;
 
-		public TextAsset() : this(new byte[0]) { }
 		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
@@ -37,7 +36,6 @@ namespace UnityEngine
 		static readonly string[] textKinds = { ".txt", ".xml", ".bytes", ".json" };
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (string.IsNullOrEmpty(path) || EngineHost.ResourcesFolder == null) return null;
@@ -56,8 +54,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			ResourceRequest r = new ResourceRequest { asset = Load(path, type) };

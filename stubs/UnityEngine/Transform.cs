@@ -39,7 +39,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Matrix4x4 localToWorldMatrix
@@ -108,15 +107,7 @@ namespace UnityEngine
 			if (before != after) EngineHost.ActiveChanged(gameObject, after);
 		}
 
-
 		public Transform GetChild(int index) { return children[index]; }
-		public void SetSiblingIndex(int index)
-		{
-			if (m_Parent == null) return;
-			List<Transform> l = m_Parent.children;
-			l.Remove(this);
-			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
-		}
 
 		public bool IsChildOf(Transform parent)
 		{

@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class EngineTests
+	{
+		[Fact]
+		public void CameraShakeStartsAfterItsDelayAndPutsTheCameraBack()
+		{
+			EngineHost.Reset();
+			GameObject cam = new GameObject("Camera");
+			cam.transform.localPosition = new Vector3(0f, 5f, -10f);
+			TGCameraShake shake = cam.AddComponent<TGCameraShake>();
+			Assert.Same(shake, TGCameraShake.Instance);
+
+			TGCameraShakeAutoStart auto = new GameObject("Shaker").AddComponent<TGCameraShakeAutoStart>();
+			auto.Delay = 0.3f;
+			auto.shakeDuration = 0.3f;
+			for (int i = 0; i < 3; i++) EngineHost.Frame(0.1f);
+			Assert.False(shake.IsPlaying);
+
+			EngineHost.Frame(0.1f);
+			Assert.True(shake.IsPlaying);
+			bool moved = false;
+			for (int i = 0; i < 40 && shake.IsPlaying; i++)
+			{
+				EngineHost.Frame(0.02f);
+				moved |= cam.transform.localPosition != new Vector3(0f, 5f, -10f);
+			}
+			Assert.True(moved);
+			Assert.False(shake.IsPlaying);
+			Assert.Equal(new Vector3(0f, 5f, -10f), cam.transform.localPosition);
+		}
+
+		[Fact]
+		public void DestroyWaitsForTheEndOfTheFrame()
+		{
+			EngineHost.Reset();
+			GameObject go = new GameObject("Doomed");
+			go.AddComponent<TGDontDestroyOnLoad>();
+			Object.Destroy(go);
+			Assert.True(go != null);
+			EngineHost.Frame(0.1f);
+			Assert.True(go == null);
+			Assert.Null(GameObject.Find("Doomed"));
+		}
+
+		[Fact]
+		public void LoadSceneKeepsOnlyWhatAskedToSurvive()
+		{
+			EngineHost.Reset();
+			GameObject kept = new GameObject("Kept");
+			kept.AddComponent<TGDontDestroyOnLoad>();
+			GameObject dropped = new GameObject("Dropped");
+			EngineHost.RegisterScene("Next", () => new GameObject("Made"));
+			string loaded = null;
+			EngineHost.SceneLoaded += name => loaded = name;
+
+			SceneManager.LoadScene("Next");
+			Assert.True(dropped != null);
+			EngineHost.Frame(0.1f);
+
+			Assert.Equal("Next", loaded);
+			Assert.True(kept != null);
+			Assert.True(dropped == null);
+			Assert.NotNull(GameObject.Find("Made"));
+		}
+	}
+}
