@@ -292,8 +292,7 @@ public class TGNavGridHelper : MonoBehaviour
         _gridpos[0] = temp[0];
         _gridpos[1] = temp[1];
        
-        // Uses > rather than >=, so an index equal to the data length gets past this check.
-        if (_gridpos[0] + _gridpos[1] * GridCount[0] > CurNavGrid.NavGridDatas.Length || _gridpos[0] + _gridpos[1] * GridCount[0] < 0)
+        if (_gridpos[0] + _gridpos[1] * GridCount[0] >= CurNavGrid.NavGridDatas.Length || _gridpos[0] + _gridpos[1] * GridCount[0] < 0)
         {
             return;
         }

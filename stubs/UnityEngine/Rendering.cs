@@ -246,7 +246,7 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material[] m_Shared = new Material[0];
+		[SerializeField] Material[] m_Shared = new Material[0];
 		Material[] m_Instances;
 		bool m_Enabled = true;
 
