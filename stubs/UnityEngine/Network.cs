@@ -10,7 +10,23 @@ namespace UnityEngine
 {
 	internal static class Http
 	{
-		internal static readonly HttpClient Client = new HttpClient();
+		static HttpClient client;
+		static string clientProxy;
+
+		// The proxy variable is read at each request, as a player started with it would see it.
+		internal static HttpClient Client
+		{
+			get
+			{
+				string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+				if (client == null || proxy != clientProxy)
+				{
+					clientProxy = proxy;
+					client = new HttpClient(string.IsNullOrEmpty(proxy) ? new HttpClientHandler { UseProxy = false } : new HttpClientHandler { Proxy = new System.Net.WebProxy(proxy) });
+				}
+				return client;
+			}
+		}
 
 		internal sealed class Result
 		{

@@ -24,6 +24,9 @@ namespace Game.Tests
 		[Fact]
 		public void SignInClientAnswersNotSignedInThroughItsErrorPath()
 		{
+			// as at a fresh start: a run of the start before this one initialized the client, and the
+			// world's reset destroyed its plugin
+			typeof(Client).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 			Client.Initialize(new Config { AppId = "app", ConsumerKey = "key", ConsumerSecret = "secret" });
 			Exception error = null;
 			bool answered = false;
