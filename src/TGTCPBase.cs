@@ -86,8 +86,8 @@ abstract class TGTCPBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the socket thread with Abort, so a loop iteration may end midway; IsDestroyed is set
-    /// first so other code can tell the object is going away.
+    /// IsDestroyed is set first so other code can tell the object is going away; the socket thread
+    /// ends at its next pass when it sees it.
     /// </summary>
     void OnDestroy()
     {
@@ -100,7 +100,6 @@ abstract class TGTCPBase : MonoBehaviour
 
         if (m_Thread != null)
         {
-            m_Thread.Abort();
             m_Thread = null;
         }
 
@@ -176,14 +175,14 @@ abstract class TGTCPBase : MonoBehaviour
 
     /// <summary>
     /// Worker loop, one pass per roughly 1 ms: a pending disconnect comes first, then connecting,
-    /// then send and receive. It never exits by itself.
+    /// then send and receive. It ends once the object is destroyed.
     /// </summary>
     void TCPHandleConnect()
     {
         int ReceivePacketCode = 0;
         object ReceivePacketBody = null;
 
-        while (true)
+        while (!IsDestroyed)
         {
             bool bNeedDisconnect = false;
             

@@ -189,6 +189,11 @@ class TGTCPCommunity : TGTCPBase
             
             case C2SPacketEnum.CMD_TGPacketS2CNotiUserState:
                 break;
+
+            case C2SPacketEnum.CMD_TGPacketS2CNotiRaidInviteFriend:
+                if (TGUIWndChat.Instance != null)
+                    TGUIWndChat.Instance.AddData((TGPacketS2CNotiRaidInviteFriend) packet.PacketBody);
+                break;
             
             case C2SPacketEnum.CMD_TGPacketS2CSystemMessage:
                 TGPacketS2CSystemMessage packetS2CSystemMessage = (TGPacketS2CSystemMessage) packet.PacketBody;

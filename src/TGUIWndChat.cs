@@ -585,7 +585,7 @@ internal class TGUIWndChat : TGWndBase, IWebGLInputHandler
     {
         GameObject notice = TGUtil.GetChild(TabBtnRaidInvite.transform, "notice");
         notice.SetActive(cnt);
-        notice.GetComponentInChildren<UILabel>().text = TGUtil.NoticeTextEX(cnt);
+        notice.GetComponentInChildren<UILabel>(true).text = TGUtil.NoticeTextEX(cnt);
 
         if (TGUIHome.Instance != null)
             TGUIHome.Instance.ChatCntSet(cnt);

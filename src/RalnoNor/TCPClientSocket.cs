@@ -406,9 +406,9 @@ namespace RalnoNor
             }
             catch (SocketException e)
             {
-                // 10035 is the non-blocking "would block" code; it means no data arrived yet, so
-                // the method falls through and returns true with nothing appended.
-                if ((uint)e.ErrorCode != 10035)
+                // WouldBlock (10035 on Windows) means no data arrived yet on the non-blocking
+                // socket, so the method falls through and returns true with nothing appended.
+                if (e.SocketErrorCode != SocketError.WouldBlock)
                 {
                     // OnDisconnect only notifies while the state is CONNECTED and then resets it,
                     // so a lost link is reported once even if ReceiveBuffer keeps failing.
