@@ -397,7 +397,8 @@ public class TGEventDungeonManager : MonoBehaviour {
 			DateTime newTime = GetDay (scheduleTable);
 
 			if (CheckDay (scheduleTable, time) == false) {
-				return new DateTime (newTime.Year, newTime.Month, newTime.Day, scheduleTable.Times.Times [0].EndTime, 0, 0);
+				// AddHours, since an end hour of 24 is midnight of the next day.
+				return new DateTime (newTime.Year, newTime.Month, newTime.Day, 0, 0, 0).AddHours (scheduleTable.Times.Times [0].EndTime);
 			}
 
 			for (int i = 0; i < scheduleTable.Times.Times.Count; ++i) {

@@ -118,6 +118,14 @@ namespace UnityEngine
 				return id;
 			}
 		}
+		// the name an id stands for, so a property set by name and read by id is the same property
+		internal static string NameOfID(int id)
+		{
+			lock (ids)
+				foreach (KeyValuePair<string, int> p in ids)
+					if (p.Value == id) return p.Key;
+			return "#" + id;
+		}
 		public static void SetGlobalColor(string name, Color value) { }
 		public static void SetGlobalVector(string name, Vector4 value) { }
 		public static void SetGlobalTexture(string name, Texture value) { }
@@ -142,7 +150,7 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
-		static string Key(int id) { return "#" + id; }
+		static string Key(int id) { return Shader.NameOfID(id); }
 		T Get<T>(string name, T fallback) { object v; return props.TryGetValue(name, out v) && v is T t ? t : fallback; }
 
 		public bool HasProperty(string name) { return props.ContainsKey(name); }
