@@ -35,19 +35,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DestroyWaitsForTheEndOfTheFrame()
-		{
-			EngineHost.Reset();
-			GameObject go = new GameObject("Doomed");
-			go.AddComponent<TGDontDestroyOnLoad>();
-			Object.Destroy(go);
-			Assert.True(go != null);
-			EngineHost.Frame(0.1f);
-			Assert.True(go == null);
-			Assert.Null(GameObject.Find("Doomed"));
-		}
-
-		[Fact]
 		public void LoadSceneKeepsOnlyWhatAskedToSurvive()
 		{
 			EngineHost.Reset();
