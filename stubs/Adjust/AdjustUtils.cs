@@ -1,10 +1,9 @@
 // Stands in for com.adjust.sdk.AdjustUtils, the Adjust SDK's helpers that
 // src/com/adjust/sdk reads the SDK's JSON answers with: the answers' key names, a string
 // value by key, a JSON object copied into a dictionary, and that dictionary written back as
-// compact JSON.
+// compact JSON by the LitJson package.
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
+using LitJson;
 
 namespace com.adjust.sdk
 {
@@ -23,122 +22,55 @@ namespace com.adjust.sdk
 		public static string GetJsonString(JSONNode node, string key)
 		{
 			JSONNode value = node[key];
-			return value == null ? null : value.Value;
+			return value == null ? null : Text(value.Data);
 		}
 
 		/// <summary>
 		/// Objects become nested dictionaries, arrays lists, and every other value its text.
 		/// </summary>
-		public static void WriteJsonResponseDictionary(JSONClass jsonObject, Dictionary<string, object> output)
+		public static void WriteJsonResponseDictionary(JSONNode jsonObject, Dictionary<string, object> output)
 		{
-			foreach (KeyValuePair<string, JSONNode> pair in jsonObject)
+			foreach (string key in jsonObject.Data.Keys)
 			{
-				output[pair.Key] = ToObject(pair.Value);
+				output[key] = ToObject(jsonObject.Data[key]);
 			}
 		}
 
 		public static string GetJsonResponseCompact(Dictionary<string, object> dictionary)
 		{
-			if (dictionary == null)
-			{
-				return string.Empty;
-			}
-			StringBuilder sb = new StringBuilder();
-			Write(sb, dictionary);
-			return sb.ToString();
+			return dictionary == null ? string.Empty : JsonMapper.ToJson(dictionary);
 		}
 
-		static object ToObject(JSONNode node)
+		static object ToObject(JsonData data)
 		{
-			JSONClass obj = node.AsObject;
-			if (obj != null)
+			if (data == null)
+			{
+				return null;
+			}
+			if (data.IsObject)
 			{
 				Dictionary<string, object> dictionary = new Dictionary<string, object>();
-				WriteJsonResponseDictionary(obj, dictionary);
+				WriteJsonResponseDictionary(new JSONNode(data), dictionary);
 				return dictionary;
 			}
-			JSONArray array = node as JSONArray;
-			if (array != null)
+			if (data.IsArray)
 			{
 				List<object> list = new List<object>();
-				foreach (JSONNode item in array)
+				for (int i = 0; i < data.Count; i++)
 				{
-					list.Add(ToObject(item));
+					list.Add(ToObject(data[i]));
 				}
 				return list;
 			}
-			return node.Value;
+			return Text(data);
 		}
 
-		static void Write(StringBuilder sb, object value)
+		/// <summary>
+		/// A string as it is; a number or boolean as its JSON text.
+		/// </summary>
+		static string Text(JsonData data)
 		{
-			Dictionary<string, object> dictionary = value as Dictionary<string, object>;
-			List<object> list = value as List<object>;
-			if (dictionary != null)
-			{
-				sb.Append('{');
-				bool first = true;
-				foreach (KeyValuePair<string, object> pair in dictionary)
-				{
-					if (!first)
-					{
-						sb.Append(',');
-					}
-					first = false;
-					WriteString(sb, pair.Key);
-					sb.Append(':');
-					Write(sb, pair.Value);
-				}
-				sb.Append('}');
-			}
-			else if (list != null)
-			{
-				sb.Append('[');
-				for (int i = 0; i < list.Count; i++)
-				{
-					if (i > 0)
-					{
-						sb.Append(',');
-					}
-					Write(sb, list[i]);
-				}
-				sb.Append(']');
-			}
-			else if (value == null)
-			{
-				sb.Append("null");
-			}
-			else
-			{
-				WriteString(sb, value.ToString());
-			}
-		}
-
-		static void WriteString(StringBuilder sb, string text)
-		{
-			sb.Append('"');
-			foreach (char c in text)
-			{
-				switch (c)
-				{
-					case '"': sb.Append("\\\""); break;
-					case '\\': sb.Append("\\\\"); break;
-					case '\n': sb.Append("\\n"); break;
-					case '\r': sb.Append("\\r"); break;
-					case '\t': sb.Append("\\t"); break;
-					default:
-						if (c < ' ')
-						{
-							sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-						}
-						else
-						{
-							sb.Append(c);
-						}
-						break;
-				}
-			}
-			sb.Append('"');
+			return data.IsString ? (string)data : data.ToJson();
 		}
 	}
 }
