@@ -1,6 +1,7 @@
 // Stands in for the game server's command handlers: it answers each command the client sends with
 // a plain success built from the request and the account it stores, in the fields the client's
-// handlers read (empty lists and zeros where nothing is stored). Accounts are kept in a file in the
+// handlers read (empty lists and zeros where nothing is stored); the billing check answers unpaid
+// and the platform sign-in is refused, through the error answer the client reads. Accounts are kept in a file in the
 // data folder, beside the player's saved preferences, so a later run finds them again.
 using System;
 using System.Collections.Generic;
@@ -81,6 +82,9 @@ namespace GameServer
 					return Error(cmd, "UIMsgAccountNotExist");
 				return AccountAnswer(cmd, account, 1);
 			}
+			// no platform sign-in service stands behind this server: its accounts are never found
+			if (cmd == "validate_torvatra_account" || cmd == "get_torvatra_account")
+				return Error(cmd, "UIMsgAccountNotExist");
 
 			Account user = accounts.Find(a => a.uid == (long)req["uid"]);
 			if (user == null || user.session_key != (string)req["session_key"])
@@ -97,6 +101,9 @@ namespace GameServer
 				Save();
 				return Answer(cmd, true);
 			}
+			// no store stands behind this server: a receipt never checks out, so nothing is paid
+			if (cmd == "check_and_inapp_billing")
+				return Error(cmd, "UIMsgInvalidArgument");
 			JsonData ans = Answer(cmd, true);
 			if (cmd == "get_event_dungeons")
 				ans["eventdungeon"] = "[]";

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: input and devices. Plain holders: no keys are pressed, there are no
-// touches, no movie plays, and there is no Java VM (calls return nothing).
+// touches, no movie plays, and there is no Java VM: a call on a Java object fails (it throws), a
+// static call does nothing, and a call or field read that asks Java for a value gets nothing back.
 using System;
 
 namespace UnityEngine

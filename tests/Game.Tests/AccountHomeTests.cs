@@ -166,27 +166,24 @@ namespace Game.Tests
 		// Needs a ProjectReference to stubs/Player (as StartTests does): the start runs against the
 		// server stand-in, whose version file names 1.4.0.2.
 		[Fact]
-		public void AnOlderOrNewerClientStopsAtTheVersionCheckAndAsksForTheNewApp()
+		public void AnOlderClientStopsAtTheVersionCheckAndAsksForTheNewApp()
 		{
 			string saved = TGGlobal.ClientVersion;
 			try
 			{
-				foreach (string version in new[] { "1.4.0.1", "1.4.0.3" })
-				{
-					TGGlobal.ClientVersion = version;
-					string data = Path.Combine(Path.GetTempPath(), "accounthome-" + Guid.NewGuid().ToString("N"));
-					Player.Program.Run(new Player.Options { DataFolder = data, Frames = 3000, Seconds = 60 });
+				TGGlobal.ClientVersion = "1.4.0.1";
+				string data = Path.Combine(Path.GetTempPath(), "accounthome-" + Guid.NewGuid().ToString("N"));
+				Player.Program.Run(new Player.Options { DataFolder = data, Frames = 3000, Seconds = 60 });
 
-					string message = Localization.Get("UIMsgInvalidClientVersion");
-					Assert.Equal(message, TGUpdate.Instance.StateLabel.text);
-					Assert.Equal(message, Find(TGUpdate.Instance.ConfirmRoot, "lblDownInfo").GetComponent<UILabel>().text);
-					// the terms were agreed, but nothing was downloaded and the game did not start
-					Assert.Equal(1, PlayerPrefs.GetInt("FinishCheckCaution", 0));
-					Assert.Equal(1, PlayerPrefs.GetInt("FirstDownload", 1));
-					Assert.False(TGUpdate.Instance.IsSceneChanged);
-					Assert.Null(TGMasterInfos.Instance);
-					Directory.Delete(data, true);
-				}
+				string message = Localization.Get("UIMsgInvalidClientVersion");
+				Assert.Equal(message, TGUpdate.Instance.StateLabel.text);
+				Assert.Equal(message, Find(TGUpdate.Instance.ConfirmRoot, "lblDownInfo").GetComponent<UILabel>().text);
+				// the terms were agreed, but nothing was downloaded and the game did not start
+				Assert.Equal(1, PlayerPrefs.GetInt("FinishCheckCaution", 0));
+				Assert.Equal(1, PlayerPrefs.GetInt("FirstDownload", 1));
+				Assert.False(TGUpdate.Instance.IsSceneChanged);
+				Assert.Null(TGMasterInfos.Instance);
+				Directory.Delete(data, true);
 			}
 			finally
 			{

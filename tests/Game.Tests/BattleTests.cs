@@ -254,6 +254,7 @@ namespace Game.Tests
 			// rarity 2 reads the second grade of the level-1 correction row: 400
 			TGBattleCharacter earth = Enemy(Character(2, TGEnums.AttrTypes.Earth, 5000, 300, 400, 0, 2));
 			TGBattleCharacter aqua = Enemy(Character(3, TGEnums.AttrTypes.Aqua, 5000, 300, 400, 0, 2));
+			TGBattleCharacter fireFoe = Enemy(Character(4, TGEnums.AttrTypes.Fire, 5000, 300, 400, 0, 2));
 			TGDamageCalculator.ForcedCritical = false;
 			try
 			{
@@ -268,8 +269,8 @@ namespace Game.Tests
 				Assert.Equal(TGDamageCalculator.DamageInfo.DamageType.CRITICAL, crit.damageType);
 				Assert.Equal(750, crit.damage);
 
-				// enemies get no synergy; HP-based damage skips defence; nothing hits for less than 1
-				Assert.Equal(150, TGDamageCalculator.CalcDamage(earth, aqua, TGEnums.StatTypes.ATK, TGEnums.IntensityAdjTypes.Multiply, 1f, 0f).damage);
+				// enemies get no synergy, fire on earth included; HP-based damage skips defence; nothing hits for less than 1
+				Assert.Equal(150, TGDamageCalculator.CalcDamage(fireFoe, earth, TGEnums.StatTypes.ATK, TGEnums.IntensityAdjTypes.Multiply, 1f, 0f).damage);
 				Assert.Equal(500, TGDamageCalculator.CalcDamage(master, aqua, TGEnums.StatTypes.HP, TGEnums.IntensityAdjTypes.Multiply, 0.1f, 0f).damage);
 				Assert.Equal(1, TGDamageCalculator.CalcDamage(master, aqua, TGEnums.StatTypes.ATK, TGEnums.IntensityAdjTypes.Multiply, 0f, 0f).damage);
 			}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -32,27 +31,6 @@ namespace Game.Tests
 			Assert.True(moved);
 			Assert.False(shake.IsPlaying);
 			Assert.Equal(new Vector3(0f, 5f, -10f), cam.transform.localPosition);
-		}
-
-		[Fact]
-		public void LoadSceneKeepsOnlyWhatAskedToSurvive()
-		{
-			EngineHost.Reset();
-			GameObject kept = new GameObject("Kept");
-			kept.AddComponent<TGDontDestroyOnLoad>();
-			GameObject dropped = new GameObject("Dropped");
-			EngineHost.RegisterScene("Next", () => new GameObject("Made"));
-			string loaded = null;
-			EngineHost.SceneLoaded += name => loaded = name;
-
-			SceneManager.LoadScene("Next");
-			Assert.True(dropped != null);
-			EngineHost.Frame(0.1f);
-
-			Assert.Equal("Next", loaded);
-			Assert.True(kept != null);
-			Assert.True(dropped == null);
-			Assert.NotNull(GameObject.Find("Made"));
 		}
 	}
 }

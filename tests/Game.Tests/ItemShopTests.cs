@@ -396,7 +396,7 @@ namespace Game.Tests
 			Assert.Equal(0, TGMasterInfos.Instance.MasterSuperGodStone);
 
 			// the game server rejects a receipt: nothing is granted either
-			Answer(billing, "OnResponsePurchase", "{\"cmd\":\"check_and_in_app_billing\",\"ret\":false,\"token\":\"t\"," +
+			Answer(billing, "OnResponsePurchase", "{\"cmd\":\"check_and_inapp_billing\",\"ret\":false,\"token\":\"t\"," +
 				"\"userinfo\":" + Quote("{\"supergodstone\":120}") + "}");
 			Assert.Equal(0, TGMasterInfos.Instance.MasterSuperGodStone);
 		}

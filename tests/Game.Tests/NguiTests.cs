@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The NGUI stand-in (stubs/NGUI) as the game's own code drives it, frame by frame.
+	// The game's own scripts on NGUI widgets, frame by frame: the splash and UIButton.
 	public class NguiTests
 	{
 		static UITexture Texture(string name)
@@ -11,8 +11,9 @@ namespace Game.Tests
 			return new GameObject(name).AddComponent<UITexture>();
 		}
 
+		// The splash holds the update step off while its logos play and starts it once they are done.
 		[Fact]
-		public void SplashFadesTheLogoInAndTheTweenRunsItsFinishedDelegate()
+		public void SplashStartsTheUpdateOnlyAfterItsLogos()
 		{
 			EngineHost.Reset();
 			new GameObject("Quality").AddComponent<TGQualitySelector>();
@@ -27,24 +28,16 @@ namespace Game.Tests
 			splash.DMMBG = Texture("DMMBG");
 			splash.ElrivexBG = Texture("ElrivexBG");
 			splash.ElrivexLogo = new GameObject("ElrivexLogo");
+			splash.ElrivexLogoAni = splash.ElrivexLogo.AddComponent<Animator>();
+			splash.ElrivexCI = go.AddComponent<AudioSource>();
 			splash.SplashVoice = new GameObject("Voice").AddComponent<TGSplashVoice>();
 			go.SetActive(true);
 
-			// after the splash's first 0.1 s wait it begins the logo's fade-in (0 to 1 over 1 s)
-			for (int i = 0; i < 4; i++) EngineHost.Frame(0.05f);
-			TweenAlpha tween = splash.TORVATRALogo.GetComponent<TweenAlpha>();
-			Assert.NotNull(tween);
-			bool finished = false;
-			EventDelegate.Add(tween.onFinished, () => finished = true);
-
-			for (int i = 0; i < 10; i++) EngineHost.Frame(0.05f);
-			Assert.InRange(splash.TORVATRALogo.alpha, 0.3f, 0.7f);
-			Assert.False(finished);
-
-			for (int i = 0; i < 14; i++) EngineHost.Frame(0.05f);
-			Assert.True(finished);
-			Assert.Equal(1f, splash.TORVATRALogo.alpha);
-			Assert.False(tween.enabled);
+			// the logos and their fades take 7.8 s
+			for (int i = 0; i < 150; i++) EngineHost.Frame(0.05f);
+			Assert.False(splash.TGUpdate.enabled);
+			for (int i = 0; i < 30; i++) EngineHost.Frame(0.05f);
+			Assert.True(splash.TGUpdate.enabled);
 		}
 
 		[Fact]

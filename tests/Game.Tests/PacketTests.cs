@@ -1,42 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	// The HTTP packet path (TGPacketBase content through TGAES, as TGWWW sends it), the loader's
-	// missing-asset answer and a scene transition.
+	// The loader's missing-asset answer and a scene transition (the HTTP packets and TGAES run in
+	// StartTests, against the server stand-in).
 	public class PacketTests
 	{
-		[Fact]
-		public void CreateUserPacketGoesThroughAesAndReadsBackWithTheBaseContent()
-		{
-			EngineHost.Reset();
-			TGMasterInfos master = new GameObject("master").AddComponent<TGMasterInfos>();
-			master.UserUID = 42;
-			master.SessionKey = "session";
-
-			// as TGWWW.RequestCoroutine builds and encrypts the body
-			JsonWriter json = new JsonWriter();
-			json.WriteObjectStart();
-			new TGPacketCreateUser("Nick", "GU1234", "abcd", 1).Encrypt(ref json);
-			json.WriteObjectEnd();
-
-			TGAES aes = new TGAES();
-			string wire = aes.Encrypt(json.ToString());
-			Assert.DoesNotContain("Nick", wire);
-
-			JsonData back = JsonMapper.ToObject(new TGAES().Decrypt(wire));
-			Assert.Equal("create_user", (string)back["cmd"]);
-			Assert.Equal(42L, (long)back["uid"]);
-			Assert.Equal("session", (string)back["session_key"]);
-			Assert.Equal("Nick", (string)back["nick"]);
-			Assert.Equal("GU1234", (string)back["userid"]);
-			Assert.Equal(1, (int)back["platform"]);
-		}
-
 		[Fact]
 		public void LoaderGivesNullForAMissingAssetSoNumberedTablesStop()
 		{

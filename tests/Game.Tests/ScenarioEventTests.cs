@@ -164,27 +164,41 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Hit" }, events);
 		}
 
-		// The bag-full guidance starts hidden and shows the warning with the caller's text.
+		// The bag-full guidance's sell button: an item overflow opens the sell list (which loads
+		// behind the wait ring first); a hero overflow only closes the window.
 		[Fact]
-		public void FullGuidanceShowsTheWarningText()
+		public void FullGuidanceSellOpensTheSellListOnlyForAnItemOverflow()
 		{
 			EngineHost.Reset();
+			Type ringType = typeof(TGHeroes).Assembly.GetType("TGWaitRing");
+			Component ring = new GameObject("WaitRing").AddComponent(ringType);
+			foreach (string field in new[] { "RingPanel", "LabelRoot", "RingImgRoot" })
+				ringType.GetField(field).SetValue(ring, new GameObject(field));
+			ringType.GetField("RingInfo").SetValue(ring, new GameObject("RingInfo").AddComponent<UILabel>());
+			new GameObject("OpenHelper").AddComponent<TGWndOpenHelper>();
+			TGScreenTransition transition = new GameObject("ScreenTransition").AddComponent<TGScreenTransition>();
+			transition.TransitionRoot = new GameObject("TransitionRoot");
+			transition.TransitionRoot.AddComponent<UIPanel>();
+			transition.TransitionRoot.SetActive(false);
+
 			GameObject wnd = new GameObject("UIFullGuidance");
 			GameObject root = new GameObject("root");
 			root.transform.parent = wnd.transform;
-			UILabel title = new GameObject("lbl_title").AddComponent<UILabel>();
-			title.transform.parent = root.transform;
-			UILabel text = new GameObject("lbl_text").AddComponent<UILabel>();
-			text.transform.parent = root.transform;
+			new GameObject("lbl_title").AddComponent<UILabel>().transform.parent = root.transform;
+			new GameObject("lbl_text").AddComponent<UILabel>().transform.parent = root.transform;
 			TGUIFullGuidance guidance = wnd.AddComponent<TGUIFullGuidance>();
-			Assert.False(root.activeSelf);
+			TGWndBase bag = new GameObject("Bag").AddComponent<TGWndBase>();
 
-			guidance.ShowExtentionMsg(null, "The bag is full", TGUIFullGuidance.ExceedType.Item);
-			Assert.True(root.activeSelf);
-			Assert.Equal("The bag is full", text.text);
-			Assert.Equal(Localization.Get("UIWarrning"), title.text);
-			guidance.Hide();
+			guidance.ShowExtentionMsg(bag, string.Empty, TGUIFullGuidance.ExceedType.Hero);
+			guidance.OnGoSell();
 			Assert.False(root.activeSelf);
+			for (int i = 0; i < 5; i++) EngineHost.Frame(0.05f);
+			Assert.Equal(0, (int)ringType.GetField("ShowCount").GetValue(ring));
+
+			guidance.ShowExtentionMsg(bag, string.Empty, TGUIFullGuidance.ExceedType.Item);
+			guidance.OnGoSell();
+			for (int i = 0; i < 5; i++) EngineHost.Frame(0.05f);
+			Assert.Equal(1, (int)ringType.GetField("ShowCount").GetValue(ring));
 		}
 
 		// The event manager reads its quest scripts (CSV) and event actors (XML) on Start; an actor

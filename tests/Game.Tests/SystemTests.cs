@@ -159,8 +159,8 @@ namespace Game.Tests
 			Assert.InRange(ap.DelaySeconds, 2998, 3000);
 			Assert.Equal(0, ap.RepeatSeconds);
 
-			// a time already past schedules nothing; a weekly reminder repeats every 7 days
-			LocalPushManager.NotificationMessage(5, "t", "m", TGUtil.CurTime().AddSeconds(-1));
+			// a time already past schedules nothing, even for a repeating reminder; a weekly one repeats every 7 days
+			LocalPushManager.NotificationMessage(5, "t", "m", TGUtil.CurTime().AddSeconds(-1), false, true);
 			Assert.DoesNotContain(LocalNotification.Notifications, n => n.Id == 5);
 			LocalPushManager.NotificationMessage(6, "t", "m", TGUtil.CurTime().AddHours(1), false, true);
 			Assert.Equal(604800, LocalNotification.Notifications.Find(n => n.Id == 6).RepeatSeconds);
