@@ -83,7 +83,7 @@ namespace GameServer
 				return AccountAnswer(cmd, account, 1);
 			}
 			// no platform sign-in service stands behind this server: its accounts are never found
-			if (cmd == "validate_torvatra_account" || cmd == "get_torvatra_account")
+			if (cmd.EndsWith("_torvatra_account"))
 				return Error(cmd, "UIMsgAccountNotExist");
 
 			Account user = accounts.Find(a => a.uid == (long)req["uid"]);
