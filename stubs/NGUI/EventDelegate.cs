@@ -1,5 +1,5 @@
 // Stands in for NGUI (a Unity UI library no registry serves): EventDelegate, a callback held in
-// the lists that buttons, triggers and tweens execute. It holds either a C# delegate or a target
+// the lists that buttons, triggers and tweens run. It holds either a C# delegate or a target
 // component with a method name, called by reflection with its parameters.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ public class EventDelegate
 	public delegate void Callback();
 
 	/// <summary>
-	/// One argument of a method called by name: the value passed to it.
+	/// One argument of a method called by name.
 	/// </summary>
 	public class Parameter
 	{
@@ -25,100 +25,80 @@ public class EventDelegate
 		}
 	}
 
-	const BindingFlags MethodFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
+	Callback mCallback;
 	MonoBehaviour mTarget;
 	string mMethodName;
 	Parameter[] mParameters;
-	Callback mCachedCallback;
-	MethodInfo mMethod;
-
-	/// <summary>
-	/// Removed from its list after it has run once.
-	/// </summary>
-	public bool oneShot = false;
 
 	public EventDelegate() { }
 
-	public EventDelegate(Callback call)
+	EventDelegate(Callback call)
 	{
-		mCachedCallback = call;
+		mCallback = call;
 	}
 
+	/// <summary>
+	/// Calls the target's method of that name. There is a parameter slot for each of the method's
+	/// arguments, which callers fill after construction.
+	/// </summary>
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		mTarget = target;
 		mMethodName = methodName;
-		// The parameter slots follow the named method, so callers fill parameters[i] after
-		// construction.
-		if (target != null && !string.IsNullOrEmpty(methodName))
-		{
-			mMethod = FindMethod(target.GetType(), methodName);
-			int count = mMethod != null ? mMethod.GetParameters().Length : 0;
-			mParameters = new Parameter[count];
-			for (int i = 0; i < count; i++) mParameters[i] = new Parameter();
-		}
+		MethodInfo method = Method();
+		int count = method != null ? method.GetParameters().Length : 0;
+		mParameters = new Parameter[count];
+		for (int i = 0; i < count; i++) mParameters[i] = new Parameter();
 	}
 
 	public MonoBehaviour target
 	{
 		get { return mTarget; }
-		set
-		{
-			mTarget = value;
-			mMethod = null;
-		}
+		set { mTarget = value; }
 	}
 
 	public string methodName
 	{
 		get { return mMethodName; }
-		set
-		{
-			mMethodName = value;
-			mMethod = null;
-		}
+		set { mMethodName = value; }
 	}
 
 	public Parameter[] parameters
 	{
-		get
-		{
-			if (mParameters == null) mParameters = new Parameter[0];
-			return mParameters;
-		}
+		get { return mParameters ?? new Parameter[0]; }
 	}
 
-	static MethodInfo FindMethod(Type type, string name)
+	/// <summary>
+	/// The target's method of that name, public or not, declared on its class or a base class.
+	/// </summary>
+	MethodInfo Method()
 	{
-		for (Type t = type; t != null; t = t.BaseType)
-		{
-			MethodInfo[] methods = t.GetMethods(MethodFlags | BindingFlags.DeclaredOnly);
-			for (int i = 0; i < methods.Length; i++)
-				if (methods[i].Name == name) return methods[i];
-		}
+		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return null;
+		for (Type t = mTarget.GetType(); t != null; t = t.BaseType)
+			foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (method.Name == mMethodName) return method;
 		return null;
 	}
 
 	/// <summary>
-	/// Runs the callback, or the target's method with the parameters. False when there is
-	/// nothing to call.
+	/// Runs the callback, or the target's method with the parameters' values (a missing value is
+	/// the argument type's default).
 	/// </summary>
-	public bool Execute()
+	void Execute()
 	{
-		if (mCachedCallback != null)
+		if (mCallback != null)
 		{
-			mCachedCallback();
-			return true;
+			mCallback();
+			return;
 		}
-		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
-		if (mMethod == null) mMethod = FindMethod(mTarget.GetType(), mMethodName);
-		if (mMethod == null)
+		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return;
+		MethodInfo method = Method();
+		if (method == null)
 		{
 			Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName);
-			return false;
+			return;
 		}
-		ParameterInfo[] infos = mMethod.GetParameters();
+		ParameterInfo[] infos = method.GetParameters();
 		object[] args = new object[infos.Length];
 		for (int i = 0; i < infos.Length; i++)
 		{
@@ -127,79 +107,40 @@ public class EventDelegate
 		}
 		try
 		{
-			mMethod.Invoke(mTarget, args);
+			method.Invoke(mTarget, args);
 		}
 		catch (TargetInvocationException e)
 		{
 			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 		}
-		return true;
 	}
 
 	/// <summary>
-	/// Runs the delegates of the list in order; one-shot ones are removed after they run. What a
-	/// delegate adds to the list runs next time, what it removes does not run now.
+	/// Runs the delegates of the list in order. What a delegate adds to the list runs next time,
+	/// what it removes does not run now.
 	/// </summary>
 	static public void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
-		EventDelegate[] snapshot = list.ToArray();
-		for (int i = 0; i < snapshot.Length; i++)
-		{
-			EventDelegate del = snapshot[i];
-			if (del == null || !list.Contains(del)) continue;
-			del.Execute();
-			if (del.oneShot) list.Remove(del);
-		}
+		foreach (EventDelegate del in list.ToArray())
+			if (del != null && list.Contains(del)) del.Execute();
 	}
 
+	/// <summary>
+	/// Makes the callback the list's only delegate.
+	/// </summary>
 	static public void Set(List<EventDelegate> list, Callback callback)
 	{
-		if (list == null) return;
 		list.Clear();
-		if (callback != null) list.Add(new EventDelegate(callback));
+		Add(list, callback);
 	}
 
-	static public void Set(List<EventDelegate> list, EventDelegate del)
+	/// <summary>
+	/// Adds the callback unless the list already holds it.
+	/// </summary>
+	static public void Add(List<EventDelegate> list, Callback callback)
 	{
-		if (list == null) return;
-		list.Clear();
-		if (del != null) list.Add(del);
-	}
-
-	static public EventDelegate Add(List<EventDelegate> list, Callback callback)
-	{
-		return Add(list, callback, false);
-	}
-
-	static public EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-	{
-		if (list == null || callback == null) return null;
-		for (int i = 0; i < list.Count; i++)
-			if (list[i] != null && list[i].mCachedCallback == callback) return list[i];
-		EventDelegate del = new EventDelegate(callback);
-		del.oneShot = oneShot;
-		list.Add(del);
-		return del;
-	}
-
-	static public void Add(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null || del == null) return;
-		if (!list.Contains(del)) list.Add(del);
-	}
-
-	static public bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; i++)
-		{
-			if (list[i] != null && list[i].mCachedCallback == callback)
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
+		if (callback == null || list.Exists(d => d != null && d.mCallback == callback)) return;
+		list.Add(new EventDelegate(callback));
 	}
 }

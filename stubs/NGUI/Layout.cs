@@ -1,47 +1,28 @@
 // Stands in for NGUI (a Unity UI library no registry serves): the layout and value components.
-// UIGrid places its active children in cells; UIScrollView measures its content and moves its
-// panel (shifting the clip region the other way) to show a part of it; UICenterOnChild springs
-// the panel to the child nearest the clip centre; UIScrollBar and UISlider hold a 0..1 value and
-// run onChange when it changes; UIInput holds typed text; UITextList keeps chat paragraphs on a
-// label. There is no input: nothing is dragged or typed.
+// UIGrid puts its active children in a row of cells; UIScrollView measures its content (a panel
+// here clips nothing, so nothing needs scrolling); UICenterOnChild moves the panel so the child
+// nearest the view's centre sits on it; UISlider and UIScrollBar hold a 0..1 value and run
+// onChange when it changes; UIInput holds typed text; UITextList keeps chat lines on a label.
+// There is no input: nothing is dragged or typed.
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public enum Sorting
-	{
-		None,
-		Alphabetic,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public Sorting sorting = Sorting.None;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-
-	/// <summary>
-	/// Cells in a row (or column when vertical) before the next one starts; 0 is no limit.
-	/// </summary>
-	public int maxPerLine = 0;
-	public bool hideInactive = true;
+	// No scene sets a cell size here, yet the code lays children out with it (the terms list,
+	// the event rewards): a cell of 100 keeps them apart.
+	public float cellWidth = 100f;
+	public float cellHeight = 100f;
 
 	/// <summary>
 	/// Lays the children out on the next update.
 	/// </summary>
-	public bool repositionNow = false;
+	public bool repositionNow;
 
 	/// <summary>
 	/// Asks for the slots' appearing animation on the next layout (a look, not a position).
 	/// </summary>
-	public bool NeedShowAni = false;
+	public bool NeedShowAni;
 
 	void Start()
 	{
@@ -50,52 +31,24 @@ public class UIGrid : MonoBehaviour
 
 	void Update()
 	{
-		if (repositionNow)
-		{
-			repositionNow = false;
-			Reposition();
-		}
+		if (!repositionNow) return;
+		repositionNow = false;
+		Reposition();
 	}
 
 	/// <summary>
-	/// Puts the children in cells from the grid's origin: right then down when horizontal, down
-	/// then right when vertical; in child order, or by name when sorted alphabetically.
+	/// Puts the active children one cell apart, left to right from the grid's origin, in child
+	/// order.
 	/// </summary>
 	public void Reposition()
 	{
-		List<Transform> list = new List<Transform>();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; i++)
+		int cell = 0;
+		for (int i = 0; i < transform.childCount; i++)
 		{
-			Transform child = t.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
-		if (sorting == Sorting.Alphabetic)
-		{
-			// stable, so equal names keep child order
-			List<Transform> sorted = new List<Transform>(list);
-			list.Clear();
-			foreach (Transform c in sorted)
-			{
-				int at = list.Count;
-				while (at > 0 && string.CompareOrdinal(list[at - 1].name, c.name) > 0) at--;
-				list.Insert(at, c);
-			}
-		}
-
-		int x = 0, y = 0;
-		for (int i = 0; i < list.Count; i++)
-		{
-			Transform c = list[i];
-			float z = c.localPosition.z;
-			c.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				y++;
-			}
+			Transform child = transform.GetChild(i);
+			if (!child.gameObject.activeSelf) continue;
+			child.localPosition = new Vector3(cellWidth * cell, 0f, child.localPosition.z);
+			cell++;
 		}
 	}
 }
@@ -106,32 +59,21 @@ public class UIScrollView : MonoBehaviour
 	{
 		Horizontal,
 		Vertical,
-		Unrestricted,
 	}
 
 	public enum DragEffect
 	{
-		None,
-		Momentum,
 		MomentumAndSpring,
 	}
 
-	public delegate void OnDragNotification();
-
-	public Movement movement = Movement.Horizontal;
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
-	public OnDragNotification onDragStarted;
-	public OnDragNotification onDragFinished;
-
-	UIPanel mPanel;
+	public Movement movement;
+	public DragEffect dragEffect;
+	public System.Action onDragStarted;
+	public System.Action onDragFinished;
 
 	public UIPanel panel
 	{
-		get
-		{
-			if (mPanel == null) mPanel = GetComponent<UIPanel>();
-			return mPanel;
-		}
+		get { return GetComponent<UIPanel>(); }
 	}
 
 	/// <summary>
@@ -150,62 +92,34 @@ public class UIScrollView : MonoBehaviour
 		get { return NGUITools.CalculateRelativeWidgetBounds(transform, transform); }
 	}
 
-	bool clipped
-	{
-		get { return panel != null && panel.baseClipRegion.z > 0f && panel.baseClipRegion.w > 0f; }
-	}
-
+	/// <summary>
+	/// False: with no clip region all of the content shows.
+	/// </summary>
 	public bool shouldMoveHorizontally
 	{
-		get { return clipped && bounds.size.x > panel.baseClipRegion.z; }
+		get { return false; }
 	}
 
 	public bool shouldMoveVertically
 	{
-		get { return clipped && bounds.size.y > panel.baseClipRegion.w; }
+		get { return false; }
 	}
 
 	/// <summary>
-	/// Shows the part of the content at the amounts: x 0 shows its left edge and 1 its right edge,
-	/// y 0 its top and 1 its bottom; only along the view's movement.
+	/// Would show the part of the content at the amounts; all of it shows already.
 	/// </summary>
 	public void SetDragAmount(float x, float y, bool updateScrollbars)
 	{
-		if (!clipped) return;
-		Bounds b = bounds;
-		Vector4 clip = panel.finalClipRegion;
-		float left = clip.x - clip.z * 0.5f, right = clip.x + clip.z * 0.5f;
-		float bottom = clip.y - clip.w * 0.5f, top = clip.y + clip.w * 0.5f;
-
-		Vector3 move = Vector3.zero;
-		if (movement != Movement.Vertical)
-			move.x = Mathf.Lerp(left - b.min.x, right - b.max.x, x);
-		if (movement != Movement.Horizontal)
-			move.y = Mathf.Lerp(top - b.max.y, bottom - b.min.y, y);
-		MoveRelative(move);
 	}
 
-	/// <summary>
-	/// Shows the start of the content (its top-left).
-	/// </summary>
 	public void ResetPosition()
 	{
-		SetDragAmount(0f, 0f, false);
-	}
-
-	void MoveRelative(Vector3 move)
-	{
-		transform.localPosition += move;
-		panel.clipOffset -= new Vector2(move.x, move.y);
 	}
 }
 
 public class UICenterOnChild : MonoBehaviour
 {
-	public delegate void OnCenterCallback(GameObject centeredObject);
-
-	public OnCenterCallback onCenter;
-	public float springStrength = 8f;
+	public System.Action<GameObject> onCenter;
 
 	void OnEnable()
 	{
@@ -213,42 +127,37 @@ public class UICenterOnChild : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Springs the panel so the active child nearest the clip centre sits on it.
+	/// Moves the panel so the active child nearest the view's centre (the panel's origin moved by
+	/// its clip offset) sits on it, the clip offset the other way, and reports that child.
 	/// </summary>
-	public void Recenter()
+	void Recenter()
 	{
 		UIPanel panel = GetComponentInParent<UIPanel>();
 		if (panel == null) return;
 		Transform pt = panel.transform;
-		Vector4 clip = panel.finalClipRegion;
-		Vector3 centre = pt.TransformPoint(new Vector3(clip.x, clip.y, 0f));
+		Vector3 centre = new Vector3(panel.clipOffset.x, panel.clipOffset.y, 0f);
 
 		Transform closest = null;
 		float min = float.MaxValue;
 		for (int i = 0; i < transform.childCount; i++)
 		{
-			Transform t = transform.GetChild(i);
-			if (!t.gameObject.activeInHierarchy) continue;
-			float d = (t.position - centre).sqrMagnitude;
+			Transform child = transform.GetChild(i);
+			if (!child.gameObject.activeInHierarchy) continue;
+			float d = (pt.InverseTransformPoint(child.position) - centre).sqrMagnitude;
 			if (d < min)
 			{
 				min = d;
-				closest = t;
+				closest = child;
 			}
 		}
 		if (closest == null) return;
 
-		Vector3 offset = pt.InverseTransformPoint(closest.position) - new Vector3(clip.x, clip.y, 0f);
+		Vector3 offset = pt.InverseTransformPoint(closest.position) - centre;
 		UIScrollView view = panel.GetComponent<UIScrollView>();
 		if (view != null && view.movement == UIScrollView.Movement.Horizontal) offset.y = 0f;
 		if (view != null && view.movement == UIScrollView.Movement.Vertical) offset.x = 0f;
-		offset.z = 0f;
-
-		SpringPanel sp = panel.GetComponent<SpringPanel>();
-		if (sp == null) sp = panel.gameObject.AddComponent<SpringPanel>();
-		sp.target = pt.localPosition - offset;
-		sp.strength = springStrength;
-		sp.enabled = true;
+		pt.localPosition -= new Vector3(offset.x, offset.y, 0f);
+		panel.clipOffset += new Vector2(offset.x, offset.y);
 
 		if (onCenter != null) onCenter(closest.gameObject);
 	}
@@ -264,51 +173,43 @@ public class UIDragDropItem : MonoBehaviour
 /// <summary>
 /// A 0..1 value (a gauge or a bar) that runs onChange when it changes.
 /// </summary>
-public class UIProgressBar : MonoBehaviour
+public class UISlider : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	[SerializeField] float mValue = 1f;
+	float mValue;
 
 	public float value
 	{
 		get { return mValue; }
 		set
 		{
-			float val = Mathf.Clamp01(value);
-			if (mValue == val) return;
-			mValue = val;
+			value = Mathf.Clamp01(value);
+			if (mValue == value) return;
+			mValue = value;
 			EventDelegate.Execute(onChange);
 		}
 	}
 }
 
-public class UISlider : UIProgressBar
-{
-}
-
-public class UIScrollBar : UIProgressBar
+public class UIScrollBar : UISlider
 {
 }
 
 public class UIInput : MonoBehaviour
 {
 	/// <summary>
-	/// The label that shows the text.
-	/// </summary>
-	public UILabel label;
-
-	/// <summary>
 	/// Most characters the text may hold; 0 is no limit.
 	/// </summary>
-	public int characterLimit = 0;
+	public int characterLimit;
 
 	/// <summary>
 	/// Whether the field has the keyboard focus.
 	/// </summary>
 	public bool isSelected;
 
-	[SerializeField] string mValue = "";
+	// an untouched field reads as empty text
+	string mValue = "";
 
 	public string value
 	{
@@ -318,53 +219,30 @@ public class UIInput : MonoBehaviour
 			if (value == null) value = "";
 			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 			mValue = value;
-			if (label != null) label.SetText(value);
 		}
 	}
 }
 
 /// <summary>
-/// A chat log: the newest paragraphs (up to paragraphHistory) shown on a label, one a line.
+/// A chat log: the lines said, "nickname : text" one a line, shown on a label.
 /// </summary>
 public class UITextList : MonoBehaviour
 {
 	public UILabel textLabel;
-	public int paragraphHistory = 100;
 
-	class Paragraph
-	{
-		public long userID;
-		public string nickname;
-		public string text;
-		public System.Enum type;
-	}
-
-	List<Paragraph> mParagraphs = new List<Paragraph>();
+	List<string> mLines = new List<string>();
 
 	/// <summary>
 	/// Adds a line said by the user; rebuild shows it at once.
 	/// </summary>
 	public void Add(long userID, string nickname, string text, System.Enum type, bool rebuild)
 	{
-		Paragraph p = new Paragraph();
-		p.userID = userID;
-		p.nickname = nickname;
-		p.text = text;
-		p.type = type;
-		mParagraphs.Add(p);
-		while (mParagraphs.Count > paragraphHistory) mParagraphs.RemoveAt(0);
+		mLines.Add(nickname + " : " + text);
 		if (rebuild) Rebuild();
 	}
 
 	public void Rebuild()
 	{
-		if (textLabel == null) return;
-		StringBuilder sb = new StringBuilder();
-		for (int i = 0; i < mParagraphs.Count; i++)
-		{
-			if (i > 0) sb.Append('\n');
-			sb.Append(mParagraphs[i].nickname).Append(" : ").Append(mParagraphs[i].text);
-		}
-		textLabel.SetText(sb.ToString());
+		if (textLabel != null) textLabel.SetText(string.Join("\n", mLines));
 	}
 }

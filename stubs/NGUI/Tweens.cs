@@ -1,18 +1,13 @@
-// Stands in for NGUI (a Unity UI library no registry serves): the tweens. A UITweener advances a
-// factor from 0 to 1 over its duration each frame (after its delay, in real or scaled time),
-// shapes it by its method and animation curve, and applies the value between from and to; when a
-// one-shot tween ends it holds the end value, disables itself and runs its onFinished delegates.
-// SpringPosition and SpringPanel ease a position toward a target.
+// Stands in for NGUI (a Unity UI library no registry serves): the tweens. A UITweener moves a
+// value from where it was at Begin to the end given there over its duration, after its delay,
+// shaped by its method and (when one is given) its animation curve. A one-way tween ends on the
+// end value, disables itself and runs its onFinished delegates; a ping-pong one goes back and
+// forth until it is disabled. SpringPosition eases a position toward a target.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	/// <summary>
-	/// The tween whose onFinished delegates are running.
-	/// </summary>
-	static public UITweener current;
-
 	public enum Method
 	{
 		Linear,
@@ -25,27 +20,28 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style
 	{
 		Once,
-		Loop,
 		PingPong,
 	}
 
-	public Method method = Method.Linear;
-	public Style style = Style.Once;
-	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+	public Method method;
+	public Style style;
+	public AnimationCurve animationCurve;
+
+	/// <summary>
+	/// Runs on real time; the callers that want the game's time scale clear it.
+	/// </summary>
 	public bool ignoreTimeScale = true;
-	public float delay = 0f;
-	public float duration = 1f;
+
+	public float delay;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	/// <summary>
-	/// When cleared, the tween no longer advances by itself; its owner calls UpdateFunction.
+	/// Runs the tween each frame; cleared, its owner calls UpdateFunction itself.
 	/// </summary>
 	public bool UseUpdateFunction = true;
 
-	bool mStarted = false;
-	float mStartTime = 0f;
-	float mFactor = 0f;
-	float mDirection = 1f;
+	float mDuration;
+	float mElapsed;
 
 	void Update()
 	{
@@ -53,189 +49,135 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Advances the tween by one frame's time.
+	/// Moves the tween on by one frame's time.
 	/// </summary>
 	public void UpdateFunction()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
-
-		if (!mStarted)
+		mElapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		float t = mElapsed - delay;
+		if (t < 0f) return;
+		float laps = mDuration > 0f ? t / mDuration : 1f;
+		if (style == Style.PingPong)
 		{
-			mStarted = true;
-			mStartTime = time + delay;
+			// even laps go forth, odd laps come back
+			float lap = laps % 2f;
+			Apply(lap <= 1f ? lap : 2f - lap);
 		}
-		if (time < mStartTime) return;
-
-		float amountPerDelta = duration > 0f ? 1f / duration : 1000f;
-		mFactor += amountPerDelta * mDirection * delta;
-
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mDirection = -1f;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mFactor -= Mathf.Floor(mFactor);
-				mDirection = 1f;
-			}
-		}
-
-		if (style == Style.Once && (duration <= 0f || mFactor > 1f || mFactor < 0f))
-		{
-			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor, true);
-			enabled = false;
-
-			UITweener before = current;
-			current = this;
-			EventDelegate.Execute(onFinished);
-			current = before;
-		}
-		else Sample(mFactor, false);
+		else if (laps < 1f) Apply(laps);
+		else Finish();
 	}
 
-	/// <summary>
-	/// Applies the value at the factor, shaped by the method and the animation curve.
-	/// </summary>
-	public void Sample(float factor, bool isFinished)
+	void Apply(float t)
 	{
-		float val = Mathf.Clamp01(factor);
 		switch (method)
 		{
-			case Method.EaseIn: val = 1f - Mathf.Cos(val * Mathf.PI * 0.5f); break;
-			case Method.EaseOut: val = Mathf.Sin(val * Mathf.PI * 0.5f); break;
-			case Method.EaseInOut: val = 0.5f - 0.5f * Mathf.Cos(val * Mathf.PI); break;
-			case Method.BounceIn: val = 1f - BounceOut(1f - val); break;
+			case Method.EaseIn: t = t * t; break;
+			case Method.EaseOut: t = t * (2f - t); break;
+			case Method.EaseInOut: t = t * t * (3f - 2f * t); break;
+			// hops of growing height, the last one up to 1
+			case Method.BounceIn: t = Mathf.Abs(Mathf.Sin(t * 2.5f * Mathf.PI)) * t; break;
 		}
-		if (animationCurve != null) val = animationCurve.Evaluate(val);
-		OnUpdate(val, isFinished);
+		if (animationCurve != null) t = animationCurve.Evaluate(t);
+		OnUpdate(t);
 	}
 
-	/// <summary>
-	/// Rises to 1 in four arcs of falling height, each landing on 1.
-	/// </summary>
-	static float BounceOut(float t)
+	void Finish()
 	{
-		if (t < 1f / 2.75f) return 7.5625f * t * t;
-		if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-		if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-		t -= 2.625f / 2.75f;
-		return 7.5625f * t * t + 0.984375f;
+		Apply(1f);
+		enabled = false;
+		EventDelegate.Execute(onFinished);
 	}
 
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	/// <summary>
+	/// Sets the value at t: 0 is where the tween began, 1 its end.
+	/// </summary>
+	protected abstract void OnUpdate(float t);
 
 	/// <summary>
-	/// The tween of type T on the object (added when missing), set to play once from the start
-	/// over the duration. A duration of 0 shows the end value at once.
+	/// The tween of type T on the object (added when missing), restarted one way over the duration.
 	/// </summary>
-	static public T Begin<T>(GameObject go, float duration) where T : UITweener
+	static protected T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
 		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.mFactor = 0f;
-		comp.mDirection = 1f;
-		comp.duration = duration;
+		comp.mDuration = duration;
+		comp.mElapsed = 0f;
 		comp.style = Style.Once;
 		comp.enabled = true;
 		return comp;
 	}
+
+	/// <summary>
+	/// A tween of no duration shows its end at once (callers snap a value with one); it finishes
+	/// on its next update, so delegates added after Begin still run.
+	/// </summary>
+	protected void EndAtOnce()
+	{
+		if (mDuration <= 0f) Apply(1f);
+	}
 }
 
+/// <summary>
+/// Fades the alpha of the UIRect on the object, or else the first one below it.
+/// </summary>
 public class TweenAlpha : UITweener
 {
-	public float from = 1f;
-	public float to = 1f;
+	public float from;
+	public float to;
 
-	UIRect mRect;
-
-	UIRect cachedRect
+	UIRect Target()
 	{
-		get
-		{
-			if (mRect == null)
-			{
-				mRect = GetComponent<UIRect>();
-				if (mRect == null) mRect = GetComponentInChildren<UIRect>();
-			}
-			return mRect;
-		}
+		UIRect rect = GetComponent<UIRect>();
+		return rect != null ? rect : GetComponentInChildren<UIRect>();
 	}
 
-	public float value
+	protected override void OnUpdate(float t)
 	{
-		get { return cachedRect != null ? cachedRect.alpha : 1f; }
-		set { if (cachedRect != null) cachedRect.alpha = value; }
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		value = Mathf.Lerp(from, to, factor);
+		UIRect rect = Target();
+		if (rect != null) rect.alpha = from + (to - from) * t;
 	}
 
 	static public TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
 		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
+		UIRect rect = comp.Target();
+		comp.from = rect != null ? rect.alpha : alpha;
 		comp.to = alpha;
-		if (duration <= 0f) comp.Sample(1f, true);
+		comp.EndAtOnce();
 		return comp;
 	}
 }
 
+/// <summary>
+/// Tints the UIWidget on the object, or else the first one below it.
+/// </summary>
 public class TweenColor : UITweener
 {
-	public Color from = Color.white;
-	public Color to = Color.white;
+	Color mStart;
+	Color mEnd;
 
-	UIWidget mWidget;
-
-	UIWidget cachedWidget
+	UIWidget Target()
 	{
-		get
-		{
-			if (mWidget == null)
-			{
-				mWidget = GetComponent<UIWidget>();
-				if (mWidget == null) mWidget = GetComponentInChildren<UIWidget>();
-			}
-			return mWidget;
-		}
+		UIWidget widget = GetComponent<UIWidget>();
+		return widget != null ? widget : GetComponentInChildren<UIWidget>();
 	}
 
-	public Color value
+	protected override void OnUpdate(float t)
 	{
-		get { return cachedWidget != null ? cachedWidget.color : Color.white; }
-		set { if (cachedWidget != null) cachedWidget.color = value; }
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		value = Color.Lerp(from, to, factor);
+		UIWidget widget = Target();
+		if (widget != null) widget.color = Color.Lerp(mStart, mEnd, t);
 	}
 
 	static public TweenColor Begin(GameObject go, float duration, Color color)
 	{
 		TweenColor comp = Begin<TweenColor>(go, duration);
-		comp.from = comp.value;
-		comp.to = color;
-		if (duration <= 0f) comp.Sample(1f, true);
+		UIWidget widget = comp.Target();
+		comp.mStart = widget != null ? widget.color : color;
+		comp.mEnd = color;
+		comp.EndAtOnce();
 		return comp;
 	}
 
-	/// <summary>
-	/// As Begin, running in real time when ignoreTimeScale is set and in game time otherwise.
-	/// </summary>
 	static public TweenColor Begin(GameObject go, float duration, Color color, bool ignoreTimeScale)
 	{
 		TweenColor comp = Begin(go, duration, color);
@@ -244,185 +186,159 @@ public class TweenColor : UITweener
 	}
 }
 
+/// <summary>
+/// Moves the object, in its parent's space or, with worldSpace, in the world.
+/// </summary>
 public class TweenPosition : UITweener
 {
-	public Vector3 from;
-	public Vector3 to;
-
-	bool mWorldSpace = false;
+	bool mWorld;
+	Vector3 mStart;
+	Vector3 mEnd;
 
 	/// <summary>
-	/// Tweens the world position instead of the local one. Switching keeps the start point where
-	/// it is (from is carried into the other space); to is taken as given in the new space.
+	/// Switching keeps the start where it is (carried into the other space); the end is taken as
+	/// given in the new space.
 	/// </summary>
 	public bool worldSpace
 	{
-		get { return mWorldSpace; }
+		get { return mWorld; }
 		set
 		{
-			if (mWorldSpace == value) return;
-			mWorldSpace = value;
+			if (mWorld == value) return;
+			mWorld = value;
 			Transform parent = transform.parent;
-			if (parent != null) from = value ? parent.TransformPoint(from) : parent.InverseTransformPoint(from);
+			if (parent != null) mStart = value ? parent.TransformPoint(mStart) : parent.InverseTransformPoint(mStart);
 		}
 	}
 
-	public Vector3 value
+	protected override void OnUpdate(float t)
 	{
-		get { return mWorldSpace ? transform.position : transform.localPosition; }
-		set
-		{
-			if (mWorldSpace) transform.position = value;
-			else transform.localPosition = value;
-		}
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		value = from * (1f - factor) + to * factor;
+		Vector3 pos = mStart + (mEnd - mStart) * t;
+		if (mWorld) transform.position = pos;
+		else transform.localPosition = pos;
 	}
 
 	/// <summary>
-	/// Tweens to the position, in the space the tween is already set to (local on a new one).
+	/// Moves to the position in the space the tween is set to (its parent's on a new one).
 	/// </summary>
 	static public TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = comp.value;
-		comp.to = pos;
-		if (duration <= 0f) comp.Sample(1f, true);
-		return comp;
+		TweenPosition comp = go.GetComponent<TweenPosition>();
+		return Begin(go, duration, pos, comp != null && comp.mWorld);
 	}
 
 	static public TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
 	{
 		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.mWorldSpace = worldSpace;
-		return Begin(go, duration, pos);
+		comp.mWorld = worldSpace;
+		comp.mStart = worldSpace ? go.transform.position : go.transform.localPosition;
+		comp.mEnd = pos;
+		comp.EndAtOnce();
+		return comp;
 	}
 }
 
+/// <summary>
+/// Turns the object in its parent's space: each Euler angle on its own, or with quaternionLerp
+/// along the shortest arc.
+/// </summary>
 public class TweenRotation : UITweener
 {
-	public Vector3 from;
-	public Vector3 to;
+	public bool quaternionLerp;
 
-	/// <summary>
-	/// Turns along the shortest arc between the two rotations instead of lerping the angles.
-	/// </summary>
-	public bool quaternionLerp = false;
+	Quaternion mStart;
+	Quaternion mEnd;
 
-	public Quaternion value
+	protected override void OnUpdate(float t)
 	{
-		get { return transform.localRotation; }
-		set { transform.localRotation = value; }
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		value = quaternionLerp
-			? Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor)
-			: Quaternion.Euler(new Vector3(
-				Mathf.Lerp(from.x, to.x, factor),
-				Mathf.Lerp(from.y, to.y, factor),
-				Mathf.Lerp(from.z, to.z, factor)));
+		if (quaternionLerp)
+		{
+			transform.localRotation = Quaternion.Slerp(mStart, mEnd, t);
+			return;
+		}
+		Vector3 a = mStart.eulerAngles;
+		Vector3 b = mEnd.eulerAngles;
+		transform.localRotation = Quaternion.Euler(a + (b - a) * t);
 	}
 
 	static public TweenRotation Begin(GameObject go, float duration, Quaternion rot)
 	{
 		TweenRotation comp = Begin<TweenRotation>(go, duration);
-		comp.from = comp.value.eulerAngles;
-		comp.to = rot.eulerAngles;
-		if (duration <= 0f) comp.Sample(1f, true);
+		comp.mStart = go.transform.localRotation;
+		comp.mEnd = rot;
+		comp.EndAtOnce();
 		return comp;
 	}
 }
 
 public class TweenScale : UITweener
 {
-	public Vector3 from = Vector3.one;
-	public Vector3 to = Vector3.one;
+	Vector3 mStart;
+	Vector3 mEnd;
 
-	public Vector3 value
+	protected override void OnUpdate(float t)
 	{
-		get { return transform.localScale; }
-		set { transform.localScale = value; }
-	}
-
-	protected override void OnUpdate(float factor, bool isFinished)
-	{
-		value = from * (1f - factor) + to * factor;
+		transform.localScale = mStart + (mEnd - mStart) * t;
 	}
 
 	static public TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
 		TweenScale comp = Begin<TweenScale>(go, duration);
-		comp.from = comp.value;
-		comp.to = scale;
-		if (duration <= 0f) comp.Sample(1f, true);
+		comp.mStart = go.transform.localScale;
+		comp.mEnd = scale;
+		comp.EndAtOnce();
 		return comp;
 	}
 }
 
+/// <summary>
+/// A widget's width or height tween, which comes with its sizes in a prefab: the code only turns
+/// it on and off, and no prefab here has one, so it changes nothing.
+/// </summary>
 public class TweenWidth : UITweener
 {
-	public int from = 100;
-	public int to = 100;
-
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float t)
 	{
-		UIWidget w = GetComponent<UIWidget>();
-		if (w != null) w.width = Mathf.RoundToInt(from * (1f - factor) + to * factor);
 	}
 }
 
 public class TweenHeight : UITweener
 {
-	public int from = 100;
-	public int to = 100;
-
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float t)
 	{
-		UIWidget w = GetComponent<UIWidget>();
-		if (w != null) w.height = Mathf.RoundToInt(from * (1f - factor) + to * factor);
 	}
 }
 
 /// <summary>
-/// Eases the object's position toward a target, faster the higher the strength, and stops on it.
+/// Eases the object's local position toward a target, faster the higher the strength, and stops
+/// on it.
 /// </summary>
 public class SpringPosition : MonoBehaviour
 {
-	public delegate void OnFinished();
+	public System.Action onFinished;
 
-	public Vector3 target = Vector3.zero;
-	public float strength = 10f;
-	public bool worldSpace = false;
-	public bool ignoreTimeScale = false;
-	public OnFinished onFinished;
+	Vector3 mTarget;
+	float mStrength;
 
 	void Update()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		Vector3 pos = worldSpace ? transform.position : transform.localPosition;
-		pos = Vector3.Lerp(pos, target, 1f - Mathf.Exp(-strength * delta));
-		bool done = (pos - target).sqrMagnitude < 0.0001f;
-		if (done) pos = target;
-		if (worldSpace) transform.position = pos;
-		else transform.localPosition = pos;
-		if (done)
+		Vector3 pos = Vector3.Lerp(transform.localPosition, mTarget, 1f - Mathf.Exp(-mStrength * Time.deltaTime));
+		if ((pos - mTarget).sqrMagnitude > 0.0001f)
 		{
-			enabled = false;
-			if (onFinished != null) onFinished();
+			transform.localPosition = pos;
+			return;
 		}
+		transform.localPosition = mTarget;
+		enabled = false;
+		if (onFinished != null) onFinished();
 	}
 
 	static public SpringPosition Begin(GameObject go, Vector3 pos, float strength)
 	{
 		SpringPosition sp = go.GetComponent<SpringPosition>();
 		if (sp == null) sp = go.AddComponent<SpringPosition>();
-		sp.target = pos;
-		sp.strength = strength;
+		sp.mTarget = pos;
+		sp.mStrength = strength;
 		sp.onFinished = null;
 		sp.enabled = true;
 		return sp;
@@ -430,27 +346,8 @@ public class SpringPosition : MonoBehaviour
 }
 
 /// <summary>
-/// Eases a clipped panel toward a local position, moving its clip region the other way so the
-/// visible area stays in place.
+/// A panel's spring toward a child; UICenterOnChild centres at once here, so none runs.
 /// </summary>
 public class SpringPanel : MonoBehaviour
 {
-	public Vector3 target = Vector3.zero;
-	public float strength = 10f;
-
-	void Update()
-	{
-		UIPanel panel = GetComponent<UIPanel>();
-		Vector3 before = transform.localPosition;
-		Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * Time.unscaledDeltaTime));
-		bool done = (after - target).sqrMagnitude < 0.0001f;
-		if (done) after = target;
-		transform.localPosition = after;
-		if (panel != null)
-		{
-			Vector3 moved = after - before;
-			panel.clipOffset -= new Vector2(moved.x, moved.y);
-		}
-		if (done) enabled = false;
-	}
 }

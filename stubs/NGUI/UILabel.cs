@@ -8,15 +8,14 @@ public class UILabel : UIWidget
 {
 	public enum Effect
 	{
-		None,
-		Shadow,
 		Outline,
-		Outline8,
 	}
 
+	/// <summary>
+	/// ClampContent keeps the label's size; the others size it to its text.
+	/// </summary>
 	public enum Overflow
 	{
-		ShrinkContent,
 		ClampContent,
 		ResizeFreely,
 		ResizeHeight,
@@ -28,16 +27,17 @@ public class UILabel : UIWidget
 	/// </summary>
 	public bool mAutoSetLocalizedString = true;
 
-	[SerializeField] string mText = "";
-	[SerializeField] int mFontSize = 16;
-	[SerializeField] FontStyle mFontStyle = FontStyle.Normal;
-	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+	// the text as shown, never null
+	string mText = "";
+	int mFontSize;
+	Overflow mOverflow;
 
-	public Effect effectStyle = Effect.None;
-	public Color effectColor = Color.black;
-	public bool applyGradient = false;
-	public Color gradientTop = Color.white;
-	public Color gradientBottom = new Color(0.7f, 0.7f, 0.7f);
+	public FontStyle fontStyle;
+	public Effect effectStyle;
+	public Color effectColor;
+	public bool applyGradient;
+	public Color gradientTop;
+	public Color gradientBottom;
 
 	/// <summary>
 	/// The font, bitmap (UIFont) or dynamic.
@@ -59,7 +59,7 @@ public class UILabel : UIWidget
 		if (mText == value) return;
 		mText = value;
 		MarkAsChanged();
-		ProcessOverflow();
+		FitText();
 	}
 
 	public int fontSize
@@ -67,25 +67,10 @@ public class UILabel : UIWidget
 		get { return mFontSize; }
 		set
 		{
-			if (mFontSize != value)
-			{
-				mFontSize = value;
-				MarkAsChanged();
-				ProcessOverflow();
-			}
-		}
-	}
-
-	public FontStyle fontStyle
-	{
-		get { return mFontStyle; }
-		set
-		{
-			if (mFontStyle != value)
-			{
-				mFontStyle = value;
-				MarkAsChanged();
-			}
+			if (mFontSize == value) return;
+			mFontSize = value;
+			MarkAsChanged();
+			FitText();
 		}
 	}
 
@@ -94,12 +79,10 @@ public class UILabel : UIWidget
 		get { return mOverflow; }
 		set
 		{
-			if (mOverflow != value)
-			{
-				mOverflow = value;
-				MarkAsChanged();
-				ProcessOverflow();
-			}
+			if (mOverflow == value) return;
+			mOverflow = value;
+			MarkAsChanged();
+			FitText();
 		}
 	}
 
@@ -111,18 +94,12 @@ public class UILabel : UIWidget
 		get { return NGUIText.CalculatePrintedSize(mText, mFontSize, mOverflow == Overflow.ResizeFreely ? 0 : width); }
 	}
 
-	void ProcessOverflow()
+	void FitText()
 	{
-		if (mOverflow == Overflow.ResizeFreely)
-		{
-			Vector2 size = printedSize;
-			width = Mathf.CeilToInt(size.x);
-			height = Mathf.CeilToInt(size.y);
-		}
-		else if (mOverflow == Overflow.ResizeHeight)
-		{
-			height = Mathf.CeilToInt(printedSize.y);
-		}
+		if (mOverflow == Overflow.ClampContent) return;
+		Vector2 size = printedSize;
+		if (mOverflow == Overflow.ResizeFreely) width = Mathf.CeilToInt(size.x);
+		height = Mathf.CeilToInt(size.y);
 	}
 }
 
@@ -186,7 +163,7 @@ static public class NGUIText
 	/// <summary>
 	/// Width of the widest line and height of all lines, wrapping at maxWidth when it is above 0.
 	/// </summary>
-	static public Vector2 CalculatePrintedSize(string text, int fontSize, int maxWidth)
+	static internal Vector2 CalculatePrintedSize(string text, int fontSize, int maxWidth)
 	{
 		if (string.IsNullOrEmpty(text)) return Vector2.zero;
 		text = StripSymbols(text);

@@ -1,9 +1,8 @@
 // Stands in for NGUI (a Unity UI library no registry serves): the widgets. They keep their state
-// (text, colour, alpha, sprite and texture, size, depth) and the layout sizes that the game
-// computes with; nothing is drawn. A widget under a panel that has a material or texture gets a
-// draw-call record on the frame after it changes, as NGUI builds its draw calls a frame late.
+// (colour, alpha, sprite and texture, size, depth) and the layout sizes that the game computes
+// with; nothing is drawn. A widget under a panel that has a material or texture gets a draw-call
+// record on the frame after it changes, a frame late as the code expects.
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -20,12 +19,10 @@ public abstract class UIRect : MonoBehaviour
 	{
 		get
 		{
-			Transform t = transform.parent;
-			while (t != null)
+			for (Transform t = transform.parent; t != null; t = t.parent)
 			{
 				UIRect r = t.GetComponent<UIRect>();
 				if (r != null) return r;
-				t = t.parent;
 			}
 			return null;
 		}
@@ -34,57 +31,45 @@ public abstract class UIRect : MonoBehaviour
 
 public class UIWidget : UIRect
 {
+	/// <summary>
+	/// Where the widget's position sits on its top edge.
+	/// </summary>
 	public enum Pivot
 	{
 		TopLeft,
 		Top,
 		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight,
 	}
-
-	public delegate void OnRenderCallback(Material mat);
 
 	/// <summary>
 	/// Called with the draw call's material each frame the widget has one.
 	/// </summary>
-	public OnRenderCallback onRender;
+	public System.Action<Material> onRender;
 
-	[SerializeField] protected Color mColor = Color.white;
-	[SerializeField] protected Pivot mPivot = Pivot.Center;
-	[SerializeField] protected int mWidth = 100;
-	[SerializeField] protected int mHeight = 100;
-	[SerializeField] protected int mDepth = 0;
-
-	protected bool mChanged = true;
+	Color mColour;
+	Pivot mPivot;
+	int mWidth;
+	int mHeight;
+	int mDepth;
+	bool mChanged = true;
 	UIDrawCall mDrawCall;
+	Material mDrawnFrom;
 
 	public virtual Color color
 	{
-		get { return mColor; }
+		get { return mColour; }
 		set
 		{
-			if (mColor != value)
-			{
-				mColor = value;
-				MarkAsChanged();
-			}
+			if (mColour == value) return;
+			mColour = value;
+			MarkAsChanged();
 		}
 	}
 
 	public override float alpha
 	{
-		get { return mColor.a; }
-		set
-		{
-			Color c = mColor;
-			c.a = value;
-			color = c;
-		}
+		get { return mColour.a; }
+		set { color = new Color(mColour.r, mColour.g, mColour.b, value); }
 	}
 
 	public Pivot pivot
@@ -92,11 +77,9 @@ public class UIWidget : UIRect
 		get { return mPivot; }
 		set
 		{
-			if (mPivot != value)
-			{
-				mPivot = value;
-				MarkAsChanged();
-			}
+			if (mPivot == value) return;
+			mPivot = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -106,11 +89,9 @@ public class UIWidget : UIRect
 		set
 		{
 			value = Mathf.Max(value, 0);
-			if (mWidth != value)
-			{
-				mWidth = value;
-				MarkAsChanged();
-			}
+			if (mWidth == value) return;
+			mWidth = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -120,11 +101,9 @@ public class UIWidget : UIRect
 		set
 		{
 			value = Mathf.Max(value, 0);
-			if (mHeight != value)
-			{
-				mHeight = value;
-				MarkAsChanged();
-			}
+			if (mHeight == value) return;
+			mHeight = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -133,11 +112,9 @@ public class UIWidget : UIRect
 		get { return mDepth; }
 		set
 		{
-			if (mDepth != value)
-			{
-				mDepth = value;
-				MarkAsChanged();
-			}
+			if (mDepth == value) return;
+			mDepth = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -159,31 +136,19 @@ public class UIWidget : UIRect
 	public virtual Shader shader { get; set; }
 
 	/// <summary>
-	/// The widget's rectangle in its own space (x, y the lower-left corner), from its pivot and size.
+	/// The widget's rectangle in its own space (x, y the lower-left corner): below its position,
+	/// which is its top-left corner, the middle of its top edge or its top-right corner.
 	/// </summary>
 	internal Rect localRect
 	{
 		get
 		{
-			Vector2 po = PivotOffset(mPivot);
-			return new Rect(-po.x * mWidth, -po.y * mHeight, mWidth, mHeight);
+			float left = mPivot == Pivot.TopLeft ? 0f : mPivot == Pivot.Top ? -mWidth / 2f : -mWidth;
+			return new Rect(left, -mHeight, mWidth, mHeight);
 		}
 	}
 
-	/// <summary>
-	/// The pivot as a fraction of the size from the lower-left corner.
-	/// </summary>
-	static Vector2 PivotOffset(Pivot pv)
-	{
-		Vector2 v = Vector2.zero;
-		if (pv == Pivot.Top || pv == Pivot.Center || pv == Pivot.Bottom) v.x = 0.5f;
-		else if (pv == Pivot.TopRight || pv == Pivot.Right || pv == Pivot.BottomRight) v.x = 1f;
-		if (pv == Pivot.Left || pv == Pivot.Center || pv == Pivot.Right) v.y = 0.5f;
-		else if (pv == Pivot.TopLeft || pv == Pivot.Top || pv == Pivot.TopRight) v.y = 1f;
-		return v;
-	}
-
-	public virtual void MarkAsChanged()
+	public void MarkAsChanged()
 	{
 		mChanged = true;
 	}
@@ -194,10 +159,7 @@ public class UIWidget : UIRect
 	public virtual void MakePixelPerfect()
 	{
 		Vector3 pos = transform.localPosition;
-		pos.x = Mathf.Round(pos.x);
-		pos.y = Mathf.Round(pos.y);
-		pos.z = Mathf.Round(pos.z);
-		transform.localPosition = pos;
+		transform.localPosition = new Vector3(Mathf.Round(pos.x), Mathf.Round(pos.y), Mathf.Round(pos.z));
 	}
 
 	/// <summary>
@@ -225,21 +187,21 @@ public class UIWidget : UIRect
 
 	void LateUpdate()
 	{
-		UIPanel p;
-		if (mChanged && (material != null || mainTexture != null) && (p = panel) != null)
+		UIPanel p = panel;
+		if (mChanged && (material != null || mainTexture != null) && p != null)
 		{
 			if (mDrawCall == null)
 			{
 				mDrawCall = new UIDrawCall();
-				mDrawCall.widgetCount = 1;
-				p.AddDrawCall(mDrawCall);
+				p.drawCalls.Add(mDrawCall);
+				mDrawCall.finalRenderQueue = p.drawCalls.Count - 1;
 			}
-			// a new material gets a new copy to draw with
-			Material source = material;
-			if (mDrawCall.dynamicMaterial == null || mDrawCall.baseMaterial != source)
+			// the draw call draws with its own copy of the widget's material, made anew when that
+			// material changes
+			if (mDrawCall.dynamicMaterial == null || mDrawnFrom != material)
 			{
-				mDrawCall.baseMaterial = source;
-				mDrawCall.dynamicMaterial = source != null ? new Material(source) : new Material(shader);
+				mDrawnFrom = material;
+				mDrawCall.dynamicMaterial = material != null ? new Material(material) : new Material(shader);
 			}
 			mDrawCall.dynamicMaterial.mainTexture = mainTexture;
 		}
@@ -247,7 +209,7 @@ public class UIWidget : UIRect
 		if (mDrawCall != null && onRender != null) onRender(mDrawCall.dynamicMaterial);
 	}
 
-	protected virtual void OnDisable()
+	void OnDisable()
 	{
 		if (mDrawCall != null)
 		{
@@ -260,32 +222,33 @@ public class UIWidget : UIRect
 }
 
 /// <summary>
-/// What a UIPanel draws its widgets with: the render queue and the material in use.
+/// What a UIPanel draws a widget with: its place in the panel's drawing order and its material.
 /// </summary>
 public class UIDrawCall
 {
 	public int finalRenderQueue;
-	public int widgetCount;
 	public Material dynamicMaterial;
-	internal Material baseMaterial;
+
+	/// <summary>
+	/// Each widget draws with a draw call of its own here.
+	/// </summary>
+	public int widgetCount
+	{
+		get { return 1; }
+	}
 }
 
+/// <summary>
+/// A panel of widgets. No clip region is set here (it comes with a scene), so a panel shows all of
+/// its content; its clip offset is kept for the code that moves it.
+/// </summary>
 public class UIPanel : UIRect
 {
-	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth = 0;
+	// shown in full until faded: TGUIConv reads it before anything sets it
+	float mAlpha = 1f;
 
-	/// <summary>
-	/// The clipping rectangle: x, y its centre and z, w its size, in the panel's space.
-	/// </summary>
-	public Vector4 baseClipRegion = Vector4.zero;
-
-	/// <summary>
-	/// Moves the clipping rectangle; a scroll view shifts it opposite to the panel's position.
-	/// </summary>
-	public Vector2 clipOffset = Vector2.zero;
-
-	public int startingRenderQueue = 3000;
+	public Vector2 clipOffset;
+	public int depth;
 
 	public List<UIDrawCall> drawCalls = new List<UIDrawCall>();
 
@@ -295,85 +258,41 @@ public class UIPanel : UIRect
 		set { mAlpha = Mathf.Clamp01(value); }
 	}
 
-	public int depth
-	{
-		get { return mDepth; }
-		set { mDepth = value; }
-	}
-
-	public Vector4 finalClipRegion
-	{
-		get { return new Vector4(baseClipRegion.x + clipOffset.x, baseClipRegion.y + clipOffset.y, baseClipRegion.z, baseClipRegion.w); }
-	}
-
 	/// <summary>
-	/// The size of the clipped area, or of the screen when the panel does not clip.
+	/// The size of the view: with no clip region, the screen.
 	/// </summary>
 	public Vector2 GetViewSize()
 	{
-		if (baseClipRegion.z > 0f && baseClipRegion.w > 0f) return new Vector2(baseClipRegion.z, baseClipRegion.w);
 		return new Vector2(Screen.width, Screen.height);
 	}
 
-	/// <summary>
-	/// The height of the view.
-	/// </summary>
 	public float height
 	{
-		get { return GetViewSize().y; }
+		get { return Screen.height; }
 	}
 
 	/// <summary>
-	/// How far content spanning min..max (in the panel's space) must move to sit inside the clip
-	/// region: content larger than the region is moved to cover it, smaller content to lie in it.
-	/// Zero when the panel does not clip.
+	/// How far content spanning min..max must move to sit in the view: never, as nothing clips it.
 	/// </summary>
 	public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max)
 	{
-		if (baseClipRegion.z <= 0f || baseClipRegion.w <= 0f) return Vector3.zero;
-		Vector4 clip = finalClipRegion;
-		float x = ConstrainAxis(min.x, max.x, clip.x - clip.z * 0.5f, clip.x + clip.z * 0.5f);
-		float y = ConstrainAxis(min.y, max.y, clip.y - clip.w * 0.5f, clip.y + clip.w * 0.5f);
-		return new Vector3(x, y, 0f);
-	}
-
-	static float ConstrainAxis(float min, float max, float clipMin, float clipMax)
-	{
-		if (max - min > clipMax - clipMin)
-		{
-			if (min > clipMin) return clipMin - min;
-			if (max < clipMax) return clipMax - max;
-		}
-		else
-		{
-			if (min < clipMin) return clipMin - min;
-			if (max > clipMax) return clipMax - max;
-		}
-		return 0f;
-	}
-
-	internal void AddDrawCall(UIDrawCall dc)
-	{
-		drawCalls.Add(dc);
-		dc.finalRenderQueue = startingRenderQueue + drawCalls.Count - 1;
+		return Vector3.zero;
 	}
 }
 
 public class UIBasicSprite : UIWidget
 {
-	[SerializeField] protected float mFillAmount = 1f;
+	float mFillAmount;
 
 	public float fillAmount
 	{
 		get { return mFillAmount; }
 		set
 		{
-			float val = Mathf.Clamp01(value);
-			if (mFillAmount != val)
-			{
-				mFillAmount = val;
-				MarkAsChanged();
-			}
+			value = Mathf.Clamp01(value);
+			if (mFillAmount == value) return;
+			mFillAmount = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -400,77 +319,65 @@ public class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-	[SerializeField] UIAtlas mAtlas;
-	[SerializeField] string mSpriteName;
+	UIAtlas mAtlas;
+	string mName;
 
 	public UIAtlas atlas
 	{
 		get { return mAtlas; }
 		set
 		{
-			if (mAtlas != value)
-			{
-				mAtlas = value;
-				MarkAsChanged();
-			}
+			if (mAtlas == value) return;
+			mAtlas = value;
+			MarkAsChanged();
 		}
 	}
 
 	public string spriteName
 	{
-		get { return mSpriteName; }
+		get { return mName; }
 		set
 		{
-			if (mSpriteName != value)
-			{
-				mSpriteName = value;
-				MarkAsChanged();
-			}
+			if (mName == value) return;
+			mName = value;
+			MarkAsChanged();
 		}
 	}
 }
 
 public class UITexture : UIBasicSprite
 {
-	[SerializeField] protected Rect mRect = new Rect(0f, 0f, 1f, 1f);
-	[SerializeField] protected Texture mTexture;
-	[SerializeField] protected Material mMat;
-	[SerializeField] protected Shader mShader;
-	[SerializeField] protected Vector4 mBorder = Vector4.zero;
-	Texture mSecondTexture;
+	// the part of the texture shown (0..1 of it) and the material drawn with: TGUICharIllust
+	// reads both fields
+	protected Rect mRect;
+	protected Material mMat;
+	Texture mTexture;
+	Shader mShader;
 
 	public override Texture mainTexture
 	{
 		get { return mTexture != null ? mTexture : (mMat != null ? mMat.mainTexture : null); }
 		set
 		{
-			if (mTexture != value)
-			{
-				mTexture = value;
-				MarkAsChanged();
-			}
+			if (mTexture == value) return;
+			mTexture = value;
+			MarkAsChanged();
 		}
 	}
 
 	/// <summary>
 	/// A second texture the material samples besides the main one.
 	/// </summary>
-	public virtual Texture secondTexture
-	{
-		get { return mSecondTexture; }
-		set { mSecondTexture = value; }
-	}
+	public virtual Texture secondTexture { get; set; }
 
 	public override Material material
 	{
 		get { return mMat; }
 		set
 		{
-			if (mMat != value)
-			{
-				mMat = value;
-				MarkAsChanged();
-			}
+			if (mMat == value) return;
+			mMat = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -479,11 +386,9 @@ public class UITexture : UIBasicSprite
 		get { return mMat != null ? mMat.shader : mShader; }
 		set
 		{
-			if (mShader != value)
-			{
-				mShader = value;
-				MarkAsChanged();
-			}
+			if (mShader == value) return;
+			mShader = value;
+			MarkAsChanged();
 		}
 	}
 
@@ -492,18 +397,10 @@ public class UITexture : UIBasicSprite
 		get { return mRect; }
 		set
 		{
-			if (mRect != value)
-			{
-				mRect = value;
-				MarkAsChanged();
-			}
+			if (mRect == value) return;
+			mRect = value;
+			MarkAsChanged();
 		}
-	}
-
-	public override Vector4 border
-	{
-		get { return mBorder; }
-		set { mBorder = value; }
 	}
 
 	/// <summary>
@@ -523,25 +420,22 @@ public class UITexture : UIBasicSprite
 
 public class UI2DSprite : UIBasicSprite
 {
-	[SerializeField] Sprite mSprite;
+	Sprite mSprite;
 
 	public Sprite sprite2D
 	{
 		get { return mSprite; }
 		set
 		{
-			if (mSprite != value)
-			{
-				mSprite = value;
-				MarkAsChanged();
-			}
+			if (mSprite == value) return;
+			mSprite = value;
+			MarkAsChanged();
 		}
 	}
 
 	public override Texture mainTexture
 	{
 		get { return mSprite != null ? mSprite.texture : null; }
-		set { }
 	}
 
 	/// <summary>
