@@ -3,14 +3,16 @@ using UnityEngine.Experimental.Networking;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// Loads the game's assets by path and kind ("txt" text, "prf" prefab, "tex" texture, "adc" audio
-/// clip, "ani" animation, "sce" scene). An asset is read from Resources; one that is not there can
-/// be downloaded from the first of ServerURLs (only text becomes an asset then). Loaded assets are
-/// kept by path in one of three sets (AssetType): PERMANENT for the whole run, VOLITILE until the
-/// next scene drops them, LOADINGIMG for the loading screen's images. A missing asset comes back
-/// null.
+/// clip, "ani" animation, "sce" scene). The release data of the asset version (a TGRelDataInfo from
+/// the first of ServerURLs) names the asset bundle that holds an asset path, and each bundle's size
+/// and version; a bundle is opened from the local cache at that version, or downloaded into it
+/// first. An asset its bundle does not hold is read from Resources. Loaded assets are kept by path in
+/// one of three sets (AssetType): PERMANENT for the whole run, VOLITILE until the next scene drops
+/// them, LOADINGIMG for the loading screen's images. A missing asset comes back null.
 /// </summary>
 public class TGLoader : MonoBehaviour
 {
@@ -56,8 +58,7 @@ public class TGLoader : MonoBehaviour
 	[NonSerialized] public string TextureType = string.Empty;
 	[NonSerialized] public bool bDownload;
 	[NonSerialized] public bool IsTutorial;
-	[NonSerialized] public int AssetVersion = -1;
-	[NonSerialized] public uint AssetCRC;
+	TGRelDataInfo RelData;
 
 	void Awake()
 	{
@@ -130,13 +131,24 @@ public class TGLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Loads the asset at InPath into the InType set and reports progress to InCallback. A text
-	/// asset not in Resources is downloaded from the file server when InDownload is set.
+	/// Loads the asset at InPath into the InType set and reports progress to InCallback: from its
+	/// bundle when the release data names one (downloaded first when it is not cached; InDownload
+	/// shows that download in curWWW), else from Resources.
 	/// </summary>
 	public static IEnumerator LoadAsync(string InPath, string InExt, AssetType InType = AssetType.VOLITILE, LoadingCallback InCallback = null, bool InDownload = false)
 	{
 		string key = Key(InPath, InExt);
 		UnityEngine.Object asset = Find(key);
+
+		TGRelDataInfo.TGAssetBundleInfo bundle = asset == null ? BundleOf(InPath) : null;
+		if (bundle != null)
+		{
+			yield return LoadBundle(bundle, InCallback, InDownload, opened =>
+			{
+				asset = opened.LoadAsset(System.IO.Path.GetFileName(InPath), AssetKind(InExt));
+				opened.Unload(false);
+			});
+		}
 
 		if (asset == null && !string.IsNullOrEmpty(InPath))
 		{
@@ -145,40 +157,11 @@ public class TGLoader : MonoBehaviour
 			asset = request.asset;
 		}
 
-		if (asset == null && InDownload && InExt == "txt")
-		{
-			yield return Instance.StartCoroutine(Download(InPath + "." + InExt, InCallback));
-			UnityWebRequest www = curWWW.Target as UnityWebRequest;
-			if (www != null && www.error == null)
-			{
-				asset = new TextAsset(www.downloadHandler.text);
-				asset.name = System.IO.Path.GetFileName(InPath);
-			}
-			curWWW.Target = null;
-		}
-
 		if (asset != null)
 			Keep(InType, key, asset);
 
 		if (InCallback != null)
 			InCallback(1f);
-	}
-
-	static IEnumerator Download(string InFile, LoadingCallback InCallback)
-	{
-		UnityWebRequest www = UnityWebRequest.Get(Instance.GetServerUrl() + "/" + Instance.BuildTarget + "/" + Instance.TextureType + "/" + InFile);
-		curWWW.Target = www;
-		Instance.bDownload = true;
-
-		AsyncOperation op = www.Send();
-		while (!op.isDone)
-		{
-			if (InCallback != null)
-				InCallback(www.downloadProgress);
-			yield return null;
-		}
-
-		Instance.bDownload = false;
 	}
 
 	/// <summary>
@@ -248,10 +231,7 @@ public class TGLoader : MonoBehaviour
 	/// </summary>
 	public IEnumerator LoadShader(LoadingCallback InCallback)
 	{
-		yield return null;
-
-		if (InCallback != null)
-			InCallback(1f);
+		yield return LoadPackBundle("shaderpack.sha.unity3d", InCallback, false);
 	}
 
 	public static Shader FindShader(string InName)
@@ -406,44 +386,153 @@ public class TGLoader : MonoBehaviour
 		return ServerURLs.Count > 0 ? ServerURLs[0].TrimEnd('/') : string.Empty;
 	}
 
+	string FileUrl(string InFile)
+	{
+		return GetServerUrl() + "/" + BuildTarget + "/" + TextureType + "/" + InFile;
+	}
+
 	/// <summary>
-	/// Takes the asset version and CRC of the server's AssetVersion.xml.
+	/// Gets the release data of asset version InAssetVersion from the file server, beside
+	/// AssetVersion.xml: RelDataInfo_N.json (N the asset version) holds the serialized lists of a
+	/// TGRelDataInfo (a plain file, so InCRC checks nothing). Without it nothing is downloaded and
+	/// every asset comes from Resources.
 	/// </summary>
 	public IEnumerator LoadRelData(int InAssetVersion, uint InCRC)
 	{
-		AssetVersion = InAssetVersion;
-		AssetCRC = InCRC;
-		yield break;
+		RelData = null;
+		using (WWW www = new WWW(FileUrl("RelDataInfo_" + InAssetVersion + ".json")))
+		{
+			yield return www;
+			if (www.error != null)
+			{
+				Debug.LogError("TGLoader: no release data of asset version " + InAssetVersion + ": " + www.error);
+				yield break;
+			}
+			RelData = JsonMapper.ToObject<TGRelDataInfo>(www.text);
+			RelData.Load();
+		}
 	}
 
 	/// <summary>
-	/// Bytes still to download of InFiles. Assets are read from Resources here, so there are none.
+	/// The release data's entry of the bundle InName, or of the bundle that holds the asset at path
+	/// InName; null when it names neither.
+	/// </summary>
+	static TGRelDataInfo.TGAssetBundleInfo BundleOf(string InName)
+	{
+		TGRelDataInfo data = s_Instance != null ? s_Instance.RelData : null;
+		TGRelDataInfo.TGAssetBundleInfo bundle;
+		TGRelDataInfo.TGAssetData asset;
+		if (data == null || string.IsNullOrEmpty(InName))
+			return null;
+		if (!data.AssetVersions.TryGetValue(InName, out bundle) && data.RelAssetBundles.TryGetValue(InName.GetHashCode(), out asset))
+			data.AssetVersions.TryGetValue(asset.AssetBundleName, out bundle);
+		return bundle;
+	}
+
+	static bool IsCached(TGRelDataInfo.TGAssetBundleInfo InBundle)
+	{
+		return Caching.IsVersionCached(Instance.FileUrl(InBundle.Filename), InBundle.Version);
+	}
+
+	/// <summary>
+	/// Opens InBundle from the local cache at its version, or downloads it into the cache first,
+	/// reporting the request's progress to InCallback; an InDownload request is the one curWWW
+	/// shows. InOpened gets the bundle; a failure is logged.
+	/// </summary>
+	static IEnumerator LoadBundle(TGRelDataInfo.TGAssetBundleInfo InBundle, LoadingCallback InCallback, bool InDownload, Action<AssetBundle> InOpened)
+	{
+		UnityWebRequest www = UnityWebRequest.GetAssetBundle(Instance.FileUrl(InBundle.Filename), (uint)InBundle.Version, InBundle.CRCCode);
+		if (InDownload)
+		{
+			curWWW.Target = www;
+			Instance.bDownload = true;
+		}
+
+		AsyncOperation op = www.Send();
+		while (!op.isDone)
+		{
+			if (InCallback != null)
+				InCallback(www.downloadProgress);
+			yield return null;
+		}
+
+		if (InDownload)
+		{
+			Instance.bDownload = false;
+			curWWW.Target = null;
+		}
+
+		if (www.error != null)
+			Debug.LogError("TGLoader: " + InBundle.Filename + " not loaded: " + www.error);
+		else
+			InOpened(((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle);
+	}
+
+	/// <summary>
+	/// Bytes of the bundles that InFiles name (bundle names, or asset paths, which may end in their
+	/// kind as "Scene/TGInit.sce") and that are not in the local cache at the release data's
+	/// version; each bundle counts once.
 	/// </summary>
 	public static long CheckAndGetDownloadFileSize(string[] InFiles)
 	{
-		return 0;
-	}
-
-	public long GetTotalDownloadSize()
-	{
-		return 0;
-	}
-
-	public IEnumerator DownloadAllFile(long InTotalSize, Action<float> InProgress)
-	{
-		if (InProgress != null)
-			InProgress(InTotalSize);
-		yield break;
+		HashSet<string> counted = new HashSet<string>();
+		long size = 0;
+		for (int i = 0; i < InFiles.Length; i++)
+		{
+			TGRelDataInfo.TGAssetBundleInfo bundle = BundleOf(InFiles[i]) ?? BundleOf(System.IO.Path.ChangeExtension(InFiles[i], null));
+			if (bundle != null && counted.Add(bundle.Filename) && !IsCached(bundle))
+				size += bundle.Filesize;
+		}
+		return size;
 	}
 
 	/// <summary>
-	/// A pack bundle holds many assets; here they are read one by one from Resources.
+	/// Bytes of every bundle the release data lists.
+	/// </summary>
+	public long GetTotalDownloadSize()
+	{
+		long size = 0;
+		if (RelData != null)
+		{
+			foreach (TGRelDataInfo.TGAssetBundleInfo bundle in RelData.AssetVersions.Values)
+				size += bundle.Filesize;
+		}
+		return size;
+	}
+
+	/// <summary>
+	/// Downloads into the local cache, one at a time, every bundle of the release data that is not
+	/// cached at its version, reporting to InProgress the bytes received so far (a cached bundle
+	/// counts as received, so the last report is InTotalSize when all went well).
+	/// </summary>
+	public IEnumerator DownloadAllFile(long InTotalSize, Action<float> InProgress)
+	{
+		if (RelData == null)
+			yield break;
+
+		long received = 0;
+		foreach (TGRelDataInfo.TGAssetBundleInfo bundle in RelData.AssetVersions.Values)
+		{
+			if (!IsCached(bundle))
+				yield return LoadBundle(bundle, progress => InProgress(received + progress * bundle.Filesize), true, opened => opened.Unload(false));
+			if (IsCached(bundle))
+				received += bundle.Filesize;
+			InProgress(received);
+		}
+	}
+
+	/// <summary>
+	/// Brings the pack bundle InBundle into the local cache at its version (InDownload: the download
+	/// is shown in curWWW); its assets are opened from it as they are loaded.
 	/// </summary>
 	public IEnumerator LoadPackBundle(string InBundle, LoadingCallback InCallback, bool InDownload)
 	{
+		TGRelDataInfo.TGAssetBundleInfo bundle = BundleOf(InBundle);
+		if (bundle != null)
+			yield return LoadBundle(bundle, InCallback, InDownload, opened => opened.Unload(false));
+
 		if (InCallback != null)
 			InCallback(1f);
-		yield break;
 	}
 	#endregion
 }

@@ -2,7 +2,8 @@
 // starts the server stand-in on 127.0.0.1 (the code's other hosts reach it through HTTP_PROXY),
 // builds the first scene, registers what each scene name the game loads builds, and runs frames,
 // printing what the screens show. It also plays the user: it answers each window the way a player
-// taps through it (agree to the terms, tap the title, enter a nickname, close messages).
+// taps through it (agree to the terms, download all of the data, tap the title, enter a nickname,
+// close messages).
 //   dotnet run --project stubs/Player -- [--frames N] [--seconds S] [--data DIR] [--nick NAME] [--link ID:KEY]
 using System;
 using System.Diagnostics;

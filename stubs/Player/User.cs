@@ -75,6 +75,10 @@ namespace Player
 					Tap(checks[checks.Length - 1].gameObject);
 					Tap(Child(window, "btnOK"));
 					break;
+				case "ConfirmRootAll":
+					// the first run's download window: all of the data
+					Tap(Child(window, "btnAll"));
+					break;
 				case "SelPlatformRoot":
 					Tap(Child(window, "btnLinkGuest"));
 					break;

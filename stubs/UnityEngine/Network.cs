@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: WWW and UnityWebRequest, real HTTP through HttpClient
-// (which honours the standard HTTP proxy environment variables).
+// (which honours the standard HTTP proxy environment variables); an asset bundle request goes
+// through Caching (AssetBundles.cs).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -133,6 +134,12 @@ namespace UnityEngine.Experimental.Networking
 		UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
+		// the bundle at uri, from the local cache at this version or downloaded into it (the CRC is
+		// not checked: every bundle here is a blank placeholder)
+		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc)
+		{
+			return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle(version) };
+		}
 
 		readonly string url, method;
 		public DownloadHandler downloadHandler { get; set; }
@@ -143,9 +150,16 @@ namespace UnityEngine.Experimental.Networking
 		public AsyncOperation Send()
 		{
 			AsyncOperation op = new AsyncOperation();
+			DownloadHandlerAssetBundle bundle = downloadHandler as DownloadHandlerAssetBundle;
 			Task.Run(async () =>
 			{
-				Http.Result r = await Http.Send(method, url, null, null, p => m_Progress = p, cancel.Token);
+				byte[] cached = bundle != null ? Caching.Read(url, bundle.m_Version) : null;
+				Http.Result r = cached != null ? new Http.Result { body = cached } : await Http.Send(method, url, null, null, p => m_Progress = p, cancel.Token);
+				if (bundle != null && r.error == null)
+				{
+					if (cached == null) Caching.Write(url, bundle.m_Version, r.body);
+					bundle.m_Opened = true;
+				}
 				if (downloadHandler != null) downloadHandler.m_Data = r.body;
 				result = r;
 				op.Finish();
