@@ -1,6 +1,7 @@
 // Stands in for the LocalNotification plug-in (the device's local push notifications), as
-// src/LocalPushManager.cs calls it. Nothing is shown: what is scheduled is kept in a list,
-// one entry per id, until it is cancelled.
+// src/LocalPushManager.cs calls it. Nothing is shown: when each id is due, and how often it
+// repeats, is kept in a list, one entry per id, until it is cancelled. The texts and icons are
+// for the device to show, so they are not kept.
 using System.Collections.Generic;
 
 public static class LocalNotification
@@ -10,10 +11,6 @@ public static class LocalNotification
 		public int Id;
 		public long DelaySeconds;
 		public long RepeatSeconds;
-		public string Title;
-		public string Message;
-		public string BigIcon;
-		public string SmallIcon;
 	}
 
 	public static readonly List<Scheduled> Notifications = new List<Scheduled>();
@@ -33,11 +30,7 @@ public static class LocalNotification
 		{
 			Id = id,
 			DelaySeconds = delaySeconds,
-			RepeatSeconds = repeatSeconds,
-			Title = title,
-			Message = message,
-			BigIcon = bigIcon,
-			SmallIcon = smallIcon
+			RepeatSeconds = repeatSeconds
 		});
 	}
 

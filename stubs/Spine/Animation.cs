@@ -1,5 +1,5 @@
 // Stands in for the Spine runtime's Spine.Animation: a named animation, its length in seconds
-// and its timelines.
+// and its timelines, among which src/ looks for the animation's events (an EventTimeline).
 using System.Collections.Generic;
 
 namespace Spine
@@ -8,33 +8,6 @@ namespace Spine
 	{
 		public string name;
 		public float duration;
-		public List<Timeline> Timelines;
-
-		public Animation(string name, List<Timeline> timelines, float duration)
-		{
-			this.name = name;
-			Timelines = timelines;
-			this.duration = duration;
-		}
-
-		/// <summary>
-		/// Applies the timelines between lastTime and time; a looping animation wraps both
-		/// times into its length first.
-		/// </summary>
-		internal void Apply(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events)
-		{
-			if (loop && duration > 0)
-			{
-				time %= duration;
-				if (lastTime > 0)
-				{
-					lastTime %= duration;
-				}
-			}
-			foreach (Timeline timeline in Timelines)
-			{
-				timeline.Apply(skeleton, lastTime, time, events, 1f);
-			}
-		}
+		public List<Timeline> Timelines = new List<Timeline>();
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the Spine runtime's Spine.AnimationState: the tracks of one skeleton, each
-// playing an animation, advanced by Update and applied by Apply, with the Start, Event and
-// Complete callbacks src/ listens to. Animations are found by name in the skeleton's data; a
-// skeleton without data plays any name as an animation with no data, which lasts 1 s.
+// playing an animation, advanced by Update, with the Start, Event and Complete callbacks src/
+// listens to. Without skeleton data (there are no data files here) any name is an animation
+// that lasts 1 s and has no events.
 using System;
 using System.Collections.Generic;
 
@@ -18,7 +18,8 @@ namespace Spine
 		/// </summary>
 		public event StartDelegate Start;
 		/// <summary>
-		/// When a track's time passes one of its animation's events.
+		/// When a track's time passes one of its animation's events; no animation here has any,
+		/// so it never fires.
 		/// </summary>
 		public event EventDelegate Event;
 		/// <summary>
@@ -29,31 +30,11 @@ namespace Spine
 
 		const float NoDataDuration = 1f;
 
-		readonly SkeletonData data;
-		readonly Dictionary<string, Animation> noDataAnimations = new Dictionary<string, Animation>();
 		readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
-		public AnimationState(SkeletonData data)
-		{
-			this.data = data;
-		}
-
-		/// <summary>
-		/// Null when the skeleton's data has no animation of that name.
-		/// </summary>
 		public Animation GetAnimation(string animationName)
 		{
-			if (data != null)
-			{
-				return data.FindAnimation(animationName);
-			}
-			Animation animation;
-			if (!noDataAnimations.TryGetValue(animationName, out animation))
-			{
-				animation = new Animation(animationName, new List<Timeline>(), NoDataDuration);
-				noDataAnimations.Add(animationName, animation);
-			}
-			return animation;
+			return new Animation { name = animationName, duration = NoDataDuration };
 		}
 
 		public TrackEntry GetCurrent(int trackIndex)
@@ -64,24 +45,17 @@ namespace Spine
 		/// <summary>
 		/// Replaces what plays on the track, from time 0.
 		/// </summary>
-		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+		public void SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			Animation animation = GetAnimation(animationName);
-			if (animation == null)
-			{
-				throw new ArgumentException("Animation not found: " + animationName, "animationName");
-			}
 			while (tracks.Count <= trackIndex)
 			{
 				tracks.Add(null);
 			}
-			TrackEntry entry = new TrackEntry(animation, loop);
-			tracks[trackIndex] = entry;
+			tracks[trackIndex] = new TrackEntry(GetAnimation(animationName), loop);
 			if (Start != null)
 			{
 				Start(this, trackIndex);
 			}
-			return entry;
 		}
 
 		public void ClearTracks()
@@ -89,64 +63,32 @@ namespace Spine
 			tracks.Clear();
 		}
 
+		/// <summary>
+		/// Moves each track's time on by delta and fires Complete once for a track whose time
+		/// has passed the end of its animation again since the last update; without Loop an
+		/// animation ends once. A callback may set a new animation or clear the tracks.
+		/// </summary>
 		public void Update(float delta)
 		{
-			foreach (TrackEntry entry in tracks)
-			{
-				if (entry != null)
-				{
-					entry.Time += delta;
-				}
-			}
-		}
-
-		/// <summary>
-		/// Fires the events and ends that each track's time passed over since the last Apply
-		/// (since -1 for a new entry, so events at time 0 fire too). A callback may
-		/// set a new animation; the track's old entry then fires nothing more.
-		/// </summary>
-		public void Apply(Skeleton skeleton)
-		{
-			List<Event> events = new List<Event>();
 			for (int i = 0; i < tracks.Count; i++)
 			{
 				TrackEntry entry = tracks[i];
-				if (entry == null || entry.LastTime == entry.Time)
+				if (entry == null)
 				{
 					continue;
 				}
-				float lastTime = entry.LastTime;
-				float time = entry.Time;
-				events.Clear();
-				entry.Animation.Apply(skeleton, lastTime, time, entry.Loop, events);
-				foreach (Event e in events)
-				{
-					if (Event != null)
-					{
-						Event(this, i, e);
-					}
-					if (GetCurrent(i) != entry)
-					{
-						break;
-					}
-				}
-				if (GetCurrent(i) != entry)
-				{
-					continue;
-				}
-				float duration = entry.Animation.duration;
-				int endsBefore = lastTime < 0 ? 0 : duration <= 0 ? 1 : (int)(lastTime / duration);
-				int endsNow = duration <= 0 ? 1 : (int)(time / duration);
+				entry.Time += delta;
+				int ends = (int)(entry.Time / entry.Animation.duration);
 				if (!entry.Loop)
 				{
-					endsBefore = Math.Min(endsBefore, 1);
-					endsNow = Math.Min(endsNow, 1);
+					ends = Math.Min(ends, 1);
 				}
-				if (endsNow > endsBefore && Complete != null)
+				bool ended = ends > entry.Ends;
+				entry.Ends = ends;
+				if (ended && Complete != null)
 				{
-					Complete(this, i, endsNow - 1);
+					Complete(this, i, ends - 1);
 				}
-				entry.LastTime = time;
 			}
 		}
 	}

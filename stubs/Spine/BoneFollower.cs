@@ -1,6 +1,6 @@
 // Stands in for the Spine runtime's BoneFollower: keeps its object on a bone (boneName) of a
-// skeleton (skeletonRenderer), and turned with it if followBoneRotation, each frame after the
-// skeleton's update.
+// skeleton (skeletonRenderer), each frame after the skeleton's update. src/ adds it with
+// followBoneRotation off, so it only moves.
 using Spine;
 using UnityEngine;
 
@@ -8,7 +8,7 @@ public class BoneFollower : MonoBehaviour
 {
 	public SkeletonRenderer skeletonRenderer;
 	public string boneName;
-	public bool followBoneRotation = true;
+	public bool followBoneRotation;
 
 	void LateUpdate()
 	{
@@ -21,11 +21,6 @@ public class BoneFollower : MonoBehaviour
 		{
 			return;
 		}
-		Transform skeletonTransform = skeletonRenderer.transform;
-		transform.position = skeletonTransform.TransformPoint(new Vector3(bone.worldX, bone.worldY, 0f));
-		if (followBoneRotation)
-		{
-			transform.rotation = skeletonTransform.rotation * Quaternion.Euler(0f, 0f, bone.WorldRotation);
-		}
+		transform.position = skeletonRenderer.transform.TransformPoint(new Vector3(bone.worldX, bone.worldY, 0f));
 	}
 }

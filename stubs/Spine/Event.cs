@@ -6,11 +6,6 @@ namespace Spine
 	{
 		public EventData Data;
 
-		public Event(EventData data)
-		{
-			Data = data;
-		}
-
 		public override string ToString()
 		{
 			return Data.name;

@@ -4,10 +4,5 @@ namespace Spine
 	public class EventData
 	{
 		public string name;
-
-		public EventData(string name)
-		{
-			this.name = name;
-		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the Spine runtime's SkeletonAnimation: a SkeletonRenderer whose AnimationState
 // plays animations on the skeleton. Each frame's Update advances the state by the frame time
-// (times timeScale and AdditionalTimeScale) and applies it, which fires the state's callbacks,
-// unless this one (StopAni) or all (GlobalStopAni) are stopped.
+// (times timeScale and AdditionalTimeScale), which fires the state's callbacks, unless this one
+// (StopAni) or all (GlobalStopAni) are stopped.
 using Spine;
 using UnityEngine;
 
@@ -57,7 +57,7 @@ public class SkeletonAnimation : SkeletonRenderer
 	protected override void Initialize()
 	{
 		base.Initialize();
-		state = new Spine.AnimationState(skeleton.Data);
+		state = new Spine.AnimationState();
 	}
 
 	/// <summary>
@@ -79,6 +79,5 @@ public class SkeletonAnimation : SkeletonRenderer
 			return;
 		}
 		state.Update(Time.deltaTime * timeScale * AdditionalTimeScale);
-		state.Apply(skeleton);
 	}
 }

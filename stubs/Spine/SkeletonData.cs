@@ -1,25 +1,11 @@
-// Stands in for the Spine runtime's Spine.SkeletonData: a skeleton's bones (parents before
-// children) and its animations, as loaded from a skeleton's data file. Without data files here,
-// one is only made when someone fills it.
+// Stands in for the Spine runtime's Spine.SkeletonData, a skeleton's data file as loaded, of
+// which src/ reads the animations. There are no such files here, so none is ever made.
 using System.Collections.Generic;
 
 namespace Spine
 {
 	public class SkeletonData
 	{
-		public List<BoneData> bones = new List<BoneData>();
 		public List<Animation> animations = new List<Animation>();
-
-		public Animation FindAnimation(string animationName)
-		{
-			foreach (Animation animation in animations)
-			{
-				if (animation.name == animationName)
-				{
-					return animation;
-				}
-			}
-			return null;
-		}
 	}
 }

@@ -1,6 +1,6 @@
-// Stands in for the Spine runtime's SkeletonDataAsset, the asset a SkeletonRenderer reads its
-// skeleton data from (skeletonData: bones and animations). No skeleton files exist here, so a
-// renderer without one plays the data-less skeleton (see Spine.Skeleton, Spine.AnimationState).
+// Stands in for the Spine runtime's SkeletonDataAsset, the asset holding a skeleton's data, whose
+// animations src/ reads. No skeleton files exist here, so no renderer has one and every skeleton
+// plays without data (see Spine.Skeleton, Spine.AnimationState).
 using Spine;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 // Stands in for the Spine runtime's SkeletonRenderer: the component holding one skeleton instance
-// (made from skeletonDataAsset, or without data) and the draw settings src/ changes on it: the
-// materials' shader, colour property and render queue, the tint. Nothing is drawn: LateUpdate,
+// (without data: there are no skeleton data files here) and the draw settings src/ changes on
+// it: the materials' shader, colour property and render queue, the tint. Nothing is drawn: LateUpdate,
 // where the runtime builds its mesh, only marks the bounds as recalculated.
 using Spine;
 using UnityEngine;
@@ -40,11 +40,11 @@ public class SkeletonRenderer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new skeleton instance from the data (a new one for a copy made by Instantiate).
+	/// A new skeleton instance (a new one for a copy made by Instantiate).
 	/// </summary>
 	protected virtual void Initialize()
 	{
-		skeleton = new Skeleton(skeletonDataAsset != null ? skeletonDataAsset.skeletonData : null);
+		skeleton = new Skeleton();
 	}
 
 	public virtual void LateUpdate()

@@ -1,5 +1,6 @@
 // Stands in for the Spine runtime's Spine.TrackEntry: the animation playing on one track of an
 // AnimationState, whether it loops, and its time in seconds (which callers may set to seek).
+// Its string form is the animation's name (src/ logs it).
 namespace Spine
 {
 	public class TrackEntry
@@ -9,9 +10,9 @@ namespace Spine
 		public float Time;
 
 		/// <summary>
-		/// The time at the last Apply; events and the end are looked for from there to Time.
+		/// How many times the animation had ended at the last update (at most 1 without Loop).
 		/// </summary>
-		internal float LastTime = -1f;
+		internal int Ends;
 
 		internal TrackEntry(Animation animation, bool loop)
 		{

@@ -127,8 +127,7 @@ namespace UnityEngine
 			c.m_GameObject = go;
 			go.components.Add(c);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+				if (go.GetComponent(rc.type) == null) AddComponent(go, rc.type);
 			if (c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);
 			return c;
 		}

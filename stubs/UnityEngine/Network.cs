@@ -31,7 +31,6 @@ namespace UnityEngine
 		internal sealed class Result
 		{
 			public byte[] body = new byte[0];
-			public long status;
 			public string error;
 			public Dictionary<string, string> headers = new Dictionary<string, string>();
 		}
@@ -58,7 +57,6 @@ namespace UnityEngine
 							}
 					using (HttpResponseMessage resp = await Client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, cancel).ConfigureAwait(false))
 					{
-						r.status = (long)resp.StatusCode;
 						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
 						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Content.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
 						long? total = resp.Content.Headers.ContentLength;

@@ -6,15 +6,8 @@ namespace UnityEngine
 {
 	public enum ForceMode { Impulse = 1 }
 
-	public struct Ray
-	{
-		Vector3 m_Origin;
-		Vector3 m_Direction;
-
-		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-	}
+	// what Camera.ScreenPointToRay hands to Physics.Raycast; as Raycast finds nothing, the ray carries nothing
+	public struct Ray { }
 
 	public struct RaycastHit
 	{

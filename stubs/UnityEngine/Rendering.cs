@@ -66,33 +66,13 @@ namespace UnityEngine
 			float w = clip.w != 0f ? clip.w : 1f;
 			return new Vector3((clip.x / w + 1f) * 0.5f, (clip.y / w + 1f) * 0.5f, -view.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			Matrix4x4 inv = (projectionMatrix * worldToCameraMatrix).inverse;
-			float ndcX = position.x * 2f - 1f, ndcY = position.y * 2f - 1f;
-			// a point at view depth position.z
-			Vector4 clipDepth = projectionMatrix * new Vector4(0f, 0f, -position.z, 1f);
-			float w = clipDepth.w != 0f ? clipDepth.w : 1f;
-			Vector4 p = inv * new Vector4(ndcX * w, ndcY * w, clipDepth.z, w);
-			return new Vector3(p.x / (p.w != 0f ? p.w : 1f), p.y / (p.w != 0f ? p.w : 1f), p.z / (p.w != 0f ? p.w : 1f));
-		}
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = WorldToViewportPoint(position);
 			Rect r = pixelRect;
 			return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
-		}
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
-			return new Ray(near, far - near);
-		}
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(); }
 
 		public void Render() { }
 		public void RenderWithShader(Shader shader, string replacementTag) { }
