@@ -746,9 +746,8 @@ public class TGPacketC2CRelayPacket
 		// instead of allocating a huge buffer.
 		int T_MAX_MEG_SIZE = ReadLength(src);
 		// A count of 0 gives an empty array, which decodes to an empty string.
-		byte[] messageBytes = new byte[T_MAX_MEG_SIZE];
-		src.Read(messageBytes, 0, T_MAX_MEG_SIZE);
-		// Decodes exactly the bytes allocated above. Invalid UTF-8 sequences are replaced rather
+		byte[] messageBytes = src.ReadBytes(T_MAX_MEG_SIZE);
+		// Decodes exactly the bytes read above. Invalid UTF-8 sequences are replaced rather
 		// than thrown on by Encoding.UTF8.
 		this.message = System.Text.Encoding.UTF8.GetString(messageBytes);
 	}
