@@ -930,14 +930,12 @@ public class TGPacketL2CResRaidStart
 		// Each string's length is validated separately before its buffer is allocated, so an
 		// oversized prefix throws EndOfStreamException.
 		int T_MAX_MEG_SIZE_apoint_update_time = ReadLength(src);
-		byte[] apoint_update_timeBytes = new byte[T_MAX_MEG_SIZE_apoint_update_time];
-		src.Read(apoint_update_timeBytes, 0, T_MAX_MEG_SIZE_apoint_update_time);
+		byte[] apoint_update_timeBytes = src.ReadBytes(T_MAX_MEG_SIZE_apoint_update_time);
 		this.apoint_update_time = System.Text.Encoding.UTF8.GetString(apoint_update_timeBytes);
 		// The B-team length prefix starts right after the A-team bytes. A wrong A-team length
 		// misaligns this read and every field after it.
 		int T_MAX_MEG_SIZE_bpoint_update_time = ReadLength(src);
-		byte[] bpoint_update_timeBytes = new byte[T_MAX_MEG_SIZE_bpoint_update_time];
-		src.Read(bpoint_update_timeBytes, 0, T_MAX_MEG_SIZE_bpoint_update_time);
+		byte[] bpoint_update_timeBytes = src.ReadBytes(T_MAX_MEG_SIZE_bpoint_update_time);
 		this.bpoint_update_time = System.Text.Encoding.UTF8.GetString(bpoint_update_timeBytes);
 		// errCode is read last, after both strings, mirroring its position in the encoder.
 		this.errCode = src.ReadInt32();
