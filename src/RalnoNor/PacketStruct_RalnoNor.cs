@@ -144,10 +144,8 @@ public class RaidRoomUserInfoDigest
 		{
 			throw new EndOfStreamException();
 		}
-		byte[] userNameBytes = new byte[userNameBytesLength];
-		// The bytes read here are passed straight to GetString. The field after the string starts
-		// wherever the stream position ends up.
-		src.Read(userNameBytes, 0, userNameBytesLength);
+		// The bytes read here are passed straight to GetString.
+		byte[] userNameBytes = src.ReadBytes(userNameBytesLength);
 		userName = System.Text.Encoding.UTF8.GetString(userNameBytes);
 
 		masterExp = src.ReadInt32();
@@ -259,8 +257,7 @@ public class RaidRoomDigestInfo
 		{
 			throw new EndOfStreamException();
 		}
-		byte[] createdTimeBytes = new byte[createdTimeBytesLength];
-		src.Read(createdTimeBytes, 0, createdTimeBytesLength);
+		byte[] createdTimeBytes = src.ReadBytes(createdTimeBytesLength);
 		createdTime = System.Text.Encoding.UTF8.GetString(createdTimeBytes);
 	}
 }
@@ -345,8 +342,7 @@ public class RaidRoomUserInfo
 		{
 			throw new EndOfStreamException();
 		}
-		byte[] userNameBytes = new byte[userNameBytesLength];
-		src.Read(userNameBytes, 0, userNameBytesLength);
+		byte[] userNameBytes = src.ReadBytes(userNameBytesLength);
 		userName = System.Text.Encoding.UTF8.GetString(userNameBytes);
 
 		masterExp = src.ReadInt32();
@@ -569,8 +565,7 @@ public class HeroInfo
 		{
 			throw new EndOfStreamException();
 		}
-		byte[] skillsBytes = new byte[skillsBytesLength];
-		src.Read(skillsBytes, 0, skillsBytesLength);
+		byte[] skillsBytes = src.ReadBytes(skillsBytesLength);
 		skills = System.Text.Encoding.UTF8.GetString(skillsBytes);
 
 		int TPointCount = src.ReadInt32();
@@ -1290,8 +1285,7 @@ public class TGPacketC2SReqLoginCommunity
 		{
 			throw new EndOfStreamException();
 		}
-		byte[] nicknameBytes = new byte[nicknameBytesLength];
-		src.Read(nicknameBytes, 0, nicknameBytesLength);
+		byte[] nicknameBytes = src.ReadBytes(nicknameBytesLength);
 		nickname = System.Text.Encoding.UTF8.GetString(nicknameBytes);
 		
 		selectedHero = src.ReadInt32();
