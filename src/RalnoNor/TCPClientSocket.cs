@@ -258,7 +258,18 @@ namespace RalnoNor
 
                 // Sends everything queued so far, including leftovers from earlier partial sends;
                 // a return of 0 leaves the data queued for the next Send.
-                int numBytesSend = this.m_socket.Send(this.m_sendBuffer, this.mSendPacketOUTIndex, this.mSendPacketINIndex - this.mSendPacketOUTIndex, SocketFlags.None);
+                int numBytesSend = 0;
+                try
+                {
+                    numBytesSend = this.m_socket.Send(this.m_sendBuffer, this.mSendPacketOUTIndex, this.mSendPacketINIndex - this.mSendPacketOUTIndex, SocketFlags.None);
+                }
+                catch (SocketException se)
+                {
+                    if (se.SocketErrorCode != SocketError.WouldBlock)
+                    {
+                        throw;
+                    }
+                }
                 if (numBytesSend > 0)
                 {
                     this.mSendPacketOUTIndex += numBytesSend;
@@ -362,7 +373,18 @@ namespace RalnoNor
                 totalSendBuf.CopyTo(this.m_sendBuffer, this.mSendPacketINIndex);
                 this.mSendPacketINIndex += totalSendBuf.Length;
 
-                int numBytesSend = this.m_socket.Send(this.m_sendBuffer, this.mSendPacketOUTIndex, this.mSendPacketINIndex - this.mSendPacketOUTIndex, SocketFlags.None);
+                int numBytesSend = 0;
+                try
+                {
+                    numBytesSend = this.m_socket.Send(this.m_sendBuffer, this.mSendPacketOUTIndex, this.mSendPacketINIndex - this.mSendPacketOUTIndex, SocketFlags.None);
+                }
+                catch (SocketException se)
+                {
+                    if (se.SocketErrorCode != SocketError.WouldBlock)
+                    {
+                        throw;
+                    }
+                }
                 if (numBytesSend > 0)
                 {
                     this.mSendPacketOUTIndex += numBytesSend;
@@ -398,6 +420,15 @@ namespace RalnoNor
             try
             {
                 var num_bytes = m_socket.Receive(this.m_tempRecvBuffer);
+                if (num_bytes == 0)
+                {
+                    if (this.m_prev == PREV_STATUS.CONNECTED)
+                    {
+                        this.OnDisconnect();
+                    }
+                    ClientErrorLogger.PrintLog("TCPClientSocket.ReceiveBuffer() : connection closed by remote host");
+                    return false;
+                }
 
                 // Appends at m_recvedBufferSize, which counts unread bytes from index 0; this only
                 // lines up because Receive moves leftovers to index 0 before returning 2.
