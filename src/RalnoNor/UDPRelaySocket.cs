@@ -224,7 +224,7 @@ namespace RalnoNor
 				//!< note!! recvfrom은 데이터가 없는 경우 SocketError.WouldBlock 예외 발생
 
 				//!< 최소 header size 이상인지 체크
-				if (lengthRead <= 20)
+				if (lengthRead < 20)
 				{
 					ClientErrorLogger.PrintLog("UDPRelaySocket.ReceiveFrom() : not enough received packet size " + lengthRead);
 					return 1;			//!< skip
