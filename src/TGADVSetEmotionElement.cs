@@ -32,7 +32,7 @@ public class TGADVSetEmotionElement:TGADVElement
 		TGADVSystem.Instance.CharSprites[Narrator - 1].SetSpotlightIn(0.2f);
 		while(processedTime < Duration)
 		{
-			if(aniObj != null && !ParentSystem.NeedSkip && ( TGADVSystem.Instance.CharSprites[Narrator - 1] != null || TGADVSystem.Instance.CharSprites[Narrator - 1].enabled ))
+			if(aniObj != null && !ParentSystem.NeedSkip && ( TGADVSystem.Instance.CharSprites[Narrator - 1] != null && TGADVSystem.Instance.CharSprites[Narrator - 1].enabled ))
 			{
 				// The icon follows the character's current tint and is hidden while the dialog log
 				// window is open.
