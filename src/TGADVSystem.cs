@@ -804,8 +804,8 @@ public class TGADVSystem : MonoBehaviour {
 				if (CharTables [narrator [i] - 1] != null) {
 					if (TGCharsTable.Instance.GetCharacter (CharTables [narrator [i] - 1].Index) != null) {
 						narratorName += TGCharsTable.Instance.GetCharacter (CharTables [narrator [i] - 1].Index).NameSID;
-					} else if (TGNpcsTable.Instance.GetNPC (narrator [i] - 1) != null) {
-						narratorName += TGNpcsTable.Instance.GetNPC (narrator [i] - 1).NameSID;
+					} else if (TGNpcsTable.Instance.GetNPC (CharTables [narrator [i] - 1].Index) != null) {
+						narratorName += TGNpcsTable.Instance.GetNPC (CharTables [narrator [i] - 1].Index).NameSID;
 					}else{
 						narratorName = string.Empty;
 					}
@@ -1558,10 +1558,10 @@ public class TGADVSystem : MonoBehaviour {
 	{
 		Color32 result = (Color32)Color.white;
 		// Each channel is doubled to brighten the emoticon to match a dimmed character. The clamp
-		// allows 256, and casting 256 to byte does not keep the value.
-		result.r = (byte)Mathf.Clamp(CharImgColor.r * 2f, 0f, 256f);
-		result.g = (byte)Mathf.Clamp(CharImgColor.g * 2f, 0f, 256f);
-		result.b = (byte)Mathf.Clamp(CharImgColor.b * 2f, 0f, 256f);
+		// keeps the value within the byte range.
+		result.r = (byte)Mathf.Clamp(CharImgColor.r * 2f, 0f, 255f);
+		result.g = (byte)Mathf.Clamp(CharImgColor.g * 2f, 0f, 255f);
+		result.b = (byte)Mathf.Clamp(CharImgColor.b * 2f, 0f, 255f);
 		result.a = CharImgColor.a;
 
 		return TGColors.ConvertColor(result.r,result.g, result.b, result.a);
@@ -1605,10 +1605,12 @@ public class TGADVSystem : MonoBehaviour {
 		Instance.ADVToolFadeEffectPanel.alpha = fadein ? 1f : 0f;
 		if (duration > 0f) {
 			TweenAlpha Tween = TweenAlpha.Begin(Instance.ADVToolFadeEffectPanel.gameObject,duration , fadein ? 0f : 1f);
-			// The panel is hidden when the tween finishes, so it does not stay on screen after the
-			// fade.
-			EventDelegate.Add(Tween.onFinished,delegate() {
-				Instance.ADVToolFadeEffectPanel.gameObject.SetActive(false);
+			// After a fade in, the panel is hidden when the tween finishes, so it does not stay on
+			// screen after the fade.
+			EventDelegate.Set(Tween.onFinished,delegate() {
+				if (fadein) {
+					Instance.ADVToolFadeEffectPanel.gameObject.SetActive(false);
+				}
 			});
 			yield return TGUtil.GetWaitForSeconds(duration);
 			
