@@ -154,6 +154,8 @@ public class TGAchievement : MonoBehaviour
 
     public void Reset()
     {
+        TempMasterLevel = 0;
+        TempFormationMaster = 0;
         Achievements.Clear();
         EventMissions.Clear();
         DailyMissions.Clear();
@@ -167,6 +169,8 @@ public class TGAchievement : MonoBehaviour
     /// </summary>
     public void SetCompleteMissions( string InCompleteMissions )
     {
+        TempMasterLevel = 0;
+        TempFormationMaster = 0;
         Achievements.Clear();
 
         //achievement
@@ -571,10 +575,11 @@ public class TGAchievement : MonoBehaviour
                         break;
                     default:
                         // Counter missions compare Values[0] with the tracked counter. Event
-                        // missions also fall through to here but read Achievements, which throws
-                        // if the index is absent.
+                        // missions also fall through to here and read EventMissions; the lookup
+                        // throws if the index is absent.
                         if (Achieve.Values.Count == 0) return false;
-                        if (Instance.Achievements[Achieve.Index].Value >= Achieve.Values[0])
+                        Dictionary<int, Achievement> counters = (Achieve.Type == TGEnums.Missiontypes.Event) ? Instance.EventMissions : Instance.Achievements;
+                        if (counters[Achieve.Index].Value >= Achieve.Values[0])
                             isClear = true;
                         break;
 

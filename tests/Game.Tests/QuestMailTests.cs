@@ -58,6 +58,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEventMissionIsClearedByItsOwnCounter()
+		{
+			TGAchievement missions = Missions();
+			TGAchievementsTable table = TGAchievementsTable.Instance;
+			table.m_Achievements.Add(Row(30, Missiontypes.Event, AchievementType.StageComplete, 2));
+			table.ResetDictionary();
+			missions.SetCompleteMissions("[]");
+
+			missions.IncreaseValue(AchievementType.StageComplete, 2);
+
+			Assert.Equal(2, missions.EventMissions[30].Value);
+			Assert.True(TGAchievement.isClearCheck(table.GetAchievement(30)));
+		}
+
+		[Fact]
 		public void DailyListIsKeptWhileItsIdsAreKnownAndTheDailyClearWaitsForEveryOtherDaily()
 		{
 			TGAchievement missions = Missions();
