@@ -35,7 +35,7 @@ public class TGAnimPlayTrack : TGTrackBase
 	public override void End()
 	{
 		base.End();
-		if (this.animPlayType == TGAnimPlayTrack.AnimPlayType.TIMESCALE)
+		if (this.animPlayType == TGAnimPlayTrack.AnimPlayType.TIMESCALE && this.Actor != null)
 		{
 			SkeletonAnimation componentInChildren = this.Actor.GetComponentInChildren<SkeletonAnimation>();
 			if (componentInChildren)
