@@ -54,6 +54,8 @@ public class TGAnimationEventHelperSpine : MonoBehaviour
 	{
 		if(!ReferenceEquals(SA.state, null))
 		{
+			SA.state.Event				-= Event;
+			SA.state.Complete			-= Complete;
 			SA.state.Event				+= Event;
 			SA.state.Complete			+= Complete;
 		}
