@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Xml;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class TGBalconstsTable
 {
@@ -72,10 +73,10 @@ public class TGBalconstsTable
                     tConst.Index = (Node0.Attributes["Index"].Value != null && Node0.Attributes["Index"].Value != string.Empty) ? Convert.ToInt32(Node0.Attributes["Index"].Value) : -1;
                 if (Node0.Attributes["Name"] != null)
                     tConst.Name = Node0.Attributes["Name"].Value;
-                // Parsed as double with the current culture, then narrowed to float; a missing
+                // Parsed as double with the invariant culture, then narrowed to float; a missing
                 // Value stays 0.
                 if (Node0.Attributes["Value"] != null)
-                    tConst.Value = (float)Convert.ToDouble(Node0.Attributes["Value"].Value);
+                    tConst.Value = (float)Convert.ToDouble(Node0.Attributes["Value"].Value, CultureInfo.InvariantCulture);
 
                 // Dictionary.Add throws on a repeated Index, and every Const without a usable
                 // Index shares -1, so at most one such entry can load.
