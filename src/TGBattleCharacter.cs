@@ -661,14 +661,14 @@ public class TGBattleCharacter : TGCharacterBase
                         TGFormation.Formation formation = TGFormation.Instance.GetFormation(TGBattle.Instance.PartyFormation.Index);
                         num += Mathf.Lerp((float)formation.FormationTable.Effects[i].MinValue, (float)formation.FormationTable.Effects[i].MaxValue, (float)formation.Level / (float)formation.MaxLevel);
                     }
-                    // GetIndexBySlot gives a cell from 0 to 8 in this corps's 3×3 grid; /3 picks
-                    // the row and %3 the column.
-                    int num2 = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
-                    if (InStat == TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].EffectType)
-                    {
-                        TGFormation.Formation formation2 = TGFormation.Instance.GetFormation(TGBattle.Instance.PartyFormation.Index);
-                        num += Mathf.Lerp((float)TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].MinValue, (float)TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].MaxValue, (float)formation2.Level / (float)formation2.MaxLevel);
-                    }
+                }
+                // GetIndexBySlot gives a cell from 0 to 8 in this corps's 3×3 grid; /3 picks
+                // the row and %3 the column.
+                int num2 = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
+                if (InStat == TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].EffectType)
+                {
+                    TGFormation.Formation formation2 = TGFormation.Instance.GetFormation(TGBattle.Instance.PartyFormation.Index);
+                    num += Mathf.Lerp((float)TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].MinValue, (float)TGBattle.Instance.PartyFormation.Rows[num2 / 3].Cols[num2 % 3].MaxValue, (float)formation2.Level / (float)formation2.MaxLevel);
                 }
             }
         }
@@ -846,7 +846,7 @@ public class TGBattleCharacter : TGCharacterBase
             {
                 num = 1f;
             }
-            int y = (int)(num * this.EventCharADJ);
+            int y = (int)num;
             return y;
         }
     }

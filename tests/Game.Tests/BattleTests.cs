@@ -281,6 +281,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EventAdjustmentScalesAnEnemysMaxHpOnceAndLeavesTheMasters()
+		{
+			EngineHost.Reset();
+			BattleTables();
+			TGBattleCharacter foe = Enemy(Character(2, TGEnums.AttrTypes.Dark, 1000, 100, 0, 0, 1));
+			foe.EventCharADJ = 1.5f;
+			Assert.Equal(1500, foe.MAXHP);
+			TGBattleCharacter master = Master(Character(1, TGEnums.AttrTypes.Fire, 1000, 100, 0, 0, 1));
+			master.EventCharADJ = 1.5f;
+			Assert.Equal(1000, master.MAXHP);
+		}
+
+		[Fact]
 		public void ComboBonusIsReadFromItsTableAndTheComboBannerShowsItsKind()
 		{
 			EngineHost.Reset();
