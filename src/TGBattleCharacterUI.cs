@@ -165,6 +165,7 @@ public class TGBattleCharacterUI : MonoBehaviour
         // maximum.
         if( InDestHP < InCurrentHP )
         {   // 데미지
+            StopCoroutine("UpdateHPGauge");
             m_HP.fillAmount = (float)InDestHP / (float)InMaxHP;
             yield return TGUtil.GetWaitForSeconds(TGBattleConst.Instance.HPAnimationDur);
         }
