@@ -82,6 +82,7 @@ public class TGBattleStageManager : MonoBehaviour
             lightMapHandler = null;
             CurPrefabName = string.Empty;
             passedNode.Clear();
+            CheckedBattleIndex = -1;
         }
     }
 
@@ -90,6 +91,7 @@ public class TGBattleStageManager : MonoBehaviour
         CurrentNode = FindFirstNode();
         passedNode.Clear();
         CurBattleIdx = 0;
+        CheckedBattleIndex = -1;
     }
 
     public IEnumerator InitDungeon()

@@ -459,6 +459,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EnemyHpFollowsTheAdjustmentOfTheStageNowLoaded()
+		{
+			EngineHost.Reset();
+			BattleTables();
+			TGBattleStageManager stages = new GameObject("Stage").AddComponent<TGBattleStageManager>();
+			TGStagesTable.Stage Stage(float adj)
+			{
+				TGStagesTable.Stage stage = new TGStagesTable.Stage();
+				stage.Battles.Battles.Add(new TGStagesTable.Stage.sBattles.sBattle { AIAdj = adj });
+				return stage;
+			}
+			TGBattleCharacter foe = Enemy(Character(2, TGEnums.AttrTypes.Dark, 1000, 100, 0, 0, 1));
+			stages.stage = Stage(2f);
+			Assert.Equal(2000, foe.MAXHP);
+
+			// the next stage on another map clears the old one; one on the same map only resets
+			Set(stages, "dungeonObject", new GameObject("Dungeon"));
+			stages.stage = Stage(1.5f);
+			stages.Clear();
+			Assert.Equal(1500, foe.MAXHP);
+			stages.stage = Stage(3f);
+			stages.Reset();
+			Assert.Equal(3000, foe.MAXHP);
+		}
+
+		[Fact]
 		public void StageInfosReadTheServersClearsAndAchievementBits()
 		{
 			EngineHost.Reset();
