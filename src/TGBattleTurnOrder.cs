@@ -412,9 +412,9 @@ class TGBattleTurnOrder : MonoBehaviour
                 }
                 float P = (LastChars[index].RemainActionTime + TGGlobal.GlobalActTime * BeforeCount) / LastChars[index].ACT;
 
-                // With no unit after the target, ACT is added to the target's fraction so the
-                // dragged unit falls behind it.
-                PercentTime = P + LastChars[0].ACT;
+                // With no unit after the target, one full ACT (a fraction of 1) is added to the
+                // target's fraction so the dragged unit falls behind it.
+                PercentTime = P + 1;
             }
             // SavedActionTime keeps the added delay, the new remaining time minus the old one,
             // before RemainActionTime is overwritten on the next line. This order matters.
@@ -439,6 +439,7 @@ class TGBattleTurnOrder : MonoBehaviour
     public void OnDragStart()
     {
         Instance.CurrentIndex = -1;
+        Instance.SelectedIndex = -1;
     }
 
     public void ResetTarget()
