@@ -273,9 +273,9 @@ public class TGAddeffectsTable : TGTableBase
                     }
                     else if( dataNode.Name.Equals( "Value" ) ){
                         // An unparsable Value leaves 0, because TryParse writes 0 on failure.
-                        // Parsing uses the current culture's decimal separator.
+                        // Parsing always takes a point as the decimal separator.
                         newData.Value = 0.0f;
-                        float.TryParse( dataNode.InnerText != null ? dataNode.InnerText : "0" , out newData.Value );
+                        float.TryParse( dataNode.InnerText != null ? dataNode.InnerText : "0" , System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out newData.Value );
                     }
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -115,19 +116,19 @@ public class TGBattleconstsTable : TGTableBase
 							{
 								sBattleSpeed.Fast = 0f;
 								// float.TryParse also yields 0 on failure and parses in the
-								// current culture, so "1,5" may fail or be read differently
-								// depending on the device locale.
-								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, out sBattleSpeed.Fast);
+								// invariant culture, so the decimal separator is always a dot
+								// whatever the device locale.
+								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sBattleSpeed.Fast);
 							}
 							else if (xmlNode4.Name.Equals("Fast2"))
 							{
 								sBattleSpeed.Fast2 = 0f;
-								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, out sBattleSpeed.Fast2);
+								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sBattleSpeed.Fast2);
 							}
 							else if (xmlNode4.Name.Equals("Normal"))
 							{
 								sBattleSpeed.Normal = 0f;
-								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, out sBattleSpeed.Normal);
+								float.TryParse((xmlNode4.InnerText == null) ? "0" : xmlNode4.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sBattleSpeed.Normal);
 							}
 						}
 						consts.BattleSpeed = sBattleSpeed;
@@ -188,12 +189,12 @@ public class TGBattleconstsTable : TGTableBase
 								if (xmlNode7.Attributes["Multiply"] != null)
 								{
 									sDamage.Multiply = 0f;
-									float.TryParse((xmlNode7.Attributes["Multiply"].Value == null) ? "0" : xmlNode7.Attributes["Multiply"].Value, out sDamage.Multiply);
+									float.TryParse((xmlNode7.Attributes["Multiply"].Value == null) ? "0" : xmlNode7.Attributes["Multiply"].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sDamage.Multiply);
 								}
 								if (xmlNode7.Attributes["Prob"] != null)
 								{
 									sDamage.Prob = 0f;
-									float.TryParse((xmlNode7.Attributes["Prob"].Value == null) ? "0" : xmlNode7.Attributes["Prob"].Value, out sDamage.Prob);
+									float.TryParse((xmlNode7.Attributes["Prob"].Value == null) ? "0" : xmlNode7.Attributes["Prob"].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sDamage.Prob);
 								}
 								sDamageTable.Damages.Add(sDamage);
 							}
@@ -209,7 +210,7 @@ public class TGBattleconstsTable : TGTableBase
 							if (xmlNode8.Name.Equals("ProbPerLvDiff"))
 							{
 								sDeterEffectProb.ProbPerLvDiff = 0f;
-								float.TryParse((xmlNode8.InnerText == null) ? "0" : xmlNode8.InnerText, out sDeterEffectProb.ProbPerLvDiff);
+								float.TryParse((xmlNode8.InnerText == null) ? "0" : xmlNode8.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sDeterEffectProb.ProbPerLvDiff);
 							}
 						}
 						consts.DeterEffectProb = sDeterEffectProb;
@@ -223,7 +224,7 @@ public class TGBattleconstsTable : TGTableBase
 							if (xmlNode9.Name.Equals("FinishPhase"))
 							{
 								sFinishStats.FinishPhase = 0f;
-								float.TryParse((xmlNode9.InnerText == null) ? "0" : xmlNode9.InnerText, out sFinishStats.FinishPhase);
+								float.TryParse((xmlNode9.InnerText == null) ? "0" : xmlNode9.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sFinishStats.FinishPhase);
 							}
 							else if (xmlNode9.Name.Equals("MiddlePhase"))
 							{
@@ -236,7 +237,7 @@ public class TGBattleconstsTable : TGTableBase
 							else if (xmlNode9.Name.Equals("StartPhase"))
 							{
 								sFinishStats.StartPhase = 0f;
-								float.TryParse((xmlNode9.InnerText == null) ? "0" : xmlNode9.InnerText, out sFinishStats.StartPhase);
+								float.TryParse((xmlNode9.InnerText == null) ? "0" : xmlNode9.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sFinishStats.StartPhase);
 							}
 						}
 						consts.FinishStats = sFinishStats;
@@ -340,17 +341,17 @@ public class TGBattleconstsTable : TGTableBase
 							if (xmlNode13.Name.Equals("FinishPhase"))
 							{
 								sStartStats.FinishPhase = 0f;
-								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, out sStartStats.FinishPhase);
+								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sStartStats.FinishPhase);
 							}
 							else if (xmlNode13.Name.Equals("MiddlePhase"))
 							{
 								sStartStats.MiddlePhase = 0f;
-								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, out sStartStats.MiddlePhase);
+								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sStartStats.MiddlePhase);
 							}
 							else if (xmlNode13.Name.Equals("StartPhase"))
 							{
 								sStartStats.StartPhase = 0f;
-								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, out sStartStats.StartPhase);
+								float.TryParse((xmlNode13.InnerText == null) ? "0" : xmlNode13.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sStartStats.StartPhase);
 							}
 						}
 						consts.StartStats = sStartStats;
@@ -384,12 +385,12 @@ public class TGBattleconstsTable : TGTableBase
 									else if (xmlNode15.Name.Equals("DEF"))
 									{
 										sStats.DEF = 0f;
-										float.TryParse((xmlNode15.InnerText == null) ? "0" : xmlNode15.InnerText, out sStats.DEF);
+										float.TryParse((xmlNode15.InnerText == null) ? "0" : xmlNode15.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sStats.DEF);
 									}
 									else if (xmlNode15.Name.Equals("HP"))
 									{
 										sStats.HP = 0f;
-										float.TryParse((xmlNode15.InnerText == null) ? "0" : xmlNode15.InnerText, out sStats.HP);
+										float.TryParse((xmlNode15.InnerText == null) ? "0" : xmlNode15.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sStats.HP);
 									}
 								}
 								sStatsRatio.Statss.Add(sStats);
@@ -416,7 +417,7 @@ public class TGBattleconstsTable : TGTableBase
 								if (xmlNode16.Attributes["Multiply"] != null)
 								{
 									sPairs.Multiply = 0f;
-									float.TryParse((xmlNode16.Attributes["Multiply"].Value == null) ? "0" : xmlNode16.Attributes["Multiply"].Value, out sPairs.Multiply);
+									float.TryParse((xmlNode16.Attributes["Multiply"].Value == null) ? "0" : xmlNode16.Attributes["Multiply"].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sPairs.Multiply);
 								}
 								if (xmlNode16.Attributes["Target"] != null)
 								{

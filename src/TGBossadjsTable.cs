@@ -358,7 +358,7 @@ public class TGBossadjsTable : TGTableBase
                                 // float.Parse throw and aborts loading the rest of this asset. The
                                 // order of the Value elements is kept, so positions in the list
                                 // carry meaning.
-                                tempAttrResist.Values.Add((subchild_BossAdj.InnerText == null || subchild_BossAdj.InnerText.Equals(string.Empty)) ? 0.0f : float.Parse(subchild_BossAdj.InnerText));
+                                tempAttrResist.Values.Add((subchild_BossAdj.InnerText == null || subchild_BossAdj.InnerText.Equals(string.Empty)) ? 0.0f : float.Parse(subchild_BossAdj.InnerText, System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
                         tempchild_BossAdj.AttrResist = tempAttrResist;
@@ -431,9 +431,9 @@ public class TGBossadjsTable : TGTableBase
                             else if (subchild_BossAdj.Name.Equals("ConditionHP"))
                             {
                                 tempPhase.ConditionHP = 0.0f;
-                                // Parsed with the current culture. Unparsable or absent text
+                                // Parsed with the invariant culture. Unparsable or absent text
                                 // leaves ConditionHP at 0.
-                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", out tempPhase.ConditionHP);
+                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempPhase.ConditionHP);
                             }
                             else if (subchild_BossAdj.Name.Equals("ConditionTime"))
                             {
@@ -492,7 +492,7 @@ public class TGBossadjsTable : TGTableBase
                                                     // Unparsable ADJ or Puri attributes yield 0, which
                                                     // is also the value used when the attribute is
                                                     // absent.
-                                                    float.TryParse(subchild_BossAdj3.Attributes["ADJ"].Value != null ? subchild_BossAdj3.Attributes["ADJ"].Value : "0", out tempCol.ADJ);
+                                                    float.TryParse(subchild_BossAdj3.Attributes["ADJ"].Value != null ? subchild_BossAdj3.Attributes["ADJ"].Value : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempCol.ADJ);
                                                 }
                                                 if (subchild_BossAdj3.Attributes["Lv"] != null)
                                                 {
@@ -504,7 +504,7 @@ public class TGBossadjsTable : TGTableBase
                                                 if (subchild_BossAdj3.Attributes["Puri"] != null)
                                                 {
                                                     tempCol.Puri = 0.0f;
-                                                    float.TryParse(subchild_BossAdj3.Attributes["Puri"].Value != null ? subchild_BossAdj3.Attributes["Puri"].Value : "0", out tempCol.Puri);
+                                                    float.TryParse(subchild_BossAdj3.Attributes["Puri"].Value != null ? subchild_BossAdj3.Attributes["Puri"].Value : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempCol.Puri);
                                                 }
                                                 if (subchild_BossAdj3.Attributes["StatType"] != null)
                                                 {
@@ -575,12 +575,12 @@ public class TGBossadjsTable : TGTableBase
                             else if (subchild_BossAdj.Name.Equals("ATK"))
                             {
                                 tempStatMulties.ATK = 0.0f;
-                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", out tempStatMulties.ATK);
+                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempStatMulties.ATK);
                             }
                             else if (subchild_BossAdj.Name.Equals("DEF"))
                             {
                                 tempStatMulties.DEF = 0.0f;
-                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", out tempStatMulties.DEF);
+                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempStatMulties.DEF);
                             }
                             else if (subchild_BossAdj.Name.Equals("DPEN"))
                             {
@@ -590,7 +590,7 @@ public class TGBossadjsTable : TGTableBase
                             else if (subchild_BossAdj.Name.Equals("HP"))
                             {
                                 tempStatMulties.HP = 0.0f;
-                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", out tempStatMulties.HP);
+                                float.TryParse(subchild_BossAdj.InnerText != null ? subchild_BossAdj.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempStatMulties.HP);
                             }
                         }
                         // An empty StatMulties element still replaces the defaults with a fresh
@@ -650,7 +650,7 @@ public class TGBossadjsTable : TGTableBase
     Vector2 GetVector2(string data)
     {
         string[] raw = data.Split(',');
-        Vector2 v = new Vector2(float.Parse(raw[0]), raw.Length > 1 ? (string.IsNullOrEmpty(raw[1]) ? 1 : float.Parse(raw[1])) : 1);
+        Vector2 v = new Vector2(float.Parse(raw[0], System.Globalization.CultureInfo.InvariantCulture), raw.Length > 1 ? (string.IsNullOrEmpty(raw[1]) ? 1 : float.Parse(raw[1], System.Globalization.CultureInfo.InvariantCulture)) : 1);
 
         return v;
     }

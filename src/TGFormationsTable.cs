@@ -260,11 +260,11 @@ public class TGFormationsTable : TGTableBase {
                                 // A value that fails to parse leaves 0 here, the same as the
                                 // default.
                                 effect.MaxValue = 0;
-                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", out effect.MaxValue);
+                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out effect.MaxValue);
                             }
                             else if (eachBuff.Name.Equals("MinValue")) {
                                 effect.MinValue = 0;
-                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", out effect.MinValue);
+                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out effect.MinValue);
                             }
                         }
                         // Every Effect element is appended, so a formation can carry several

@@ -162,7 +162,7 @@ public class TGStagesTable : TGTableBase
 						if(xml_sub.Attributes["Multi"] != null)
 						{
 							AIGlobalAdj.Multi = 0;
-							float.TryParse(xml_sub.Attributes["Multi"].Value != null ? xml_sub.Attributes["Multi"].Value : "0", out AIGlobalAdj.Multi);
+							float.TryParse(xml_sub.Attributes["Multi"].Value != null ? xml_sub.Attributes["Multi"].Value : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out AIGlobalAdj.Multi);
 						}
 						stage.AIGlobalAdj = AIGlobalAdj;
 					}
@@ -199,7 +199,7 @@ public class TGStagesTable : TGTableBase
 									if(xml_sub_sub_sub.Name.Equals("AIAdj"))
 									{
 										Battle.AIAdj = 0;
-										float.TryParse(xml_sub_sub_sub.InnerText != null ? xml_sub_sub_sub.InnerText : "0", out Battle.AIAdj);
+										float.TryParse(xml_sub_sub_sub.InnerText != null ? xml_sub_sub_sub.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Battle.AIAdj);
 									}
 									else if(xml_sub_sub_sub.Name.Equals("AIParty"))
 									{
@@ -218,7 +218,7 @@ public class TGStagesTable : TGTableBase
 														if(xml_sub_sub_sub_sub_sub.Attributes["ADJ"] != null)
 														{
 															Col.ADJ = 0;
-															float.TryParse(xml_sub_sub_sub_sub_sub.Attributes["ADJ"].Value != null ? xml_sub_sub_sub_sub_sub.Attributes["ADJ"].Value : "0", out Col.ADJ);
+															float.TryParse(xml_sub_sub_sub_sub_sub.Attributes["ADJ"].Value != null ? xml_sub_sub_sub_sub_sub.Attributes["ADJ"].Value : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Col.ADJ);
 														}
 														if(xml_sub_sub_sub_sub_sub.Attributes["BossAdj"] != null)
 														{
@@ -238,7 +238,7 @@ public class TGStagesTable : TGTableBase
 														if(xml_sub_sub_sub_sub_sub.Attributes["Puri"] != null)
 														{
 															Col.Puri = 0;
-															float.TryParse(xml_sub_sub_sub_sub_sub.Attributes["Puri"].Value != null ? xml_sub_sub_sub_sub_sub.Attributes["Puri"].Value : "0", out Col.Puri);
+															float.TryParse(xml_sub_sub_sub_sub_sub.Attributes["Puri"].Value != null ? xml_sub_sub_sub_sub_sub.Attributes["Puri"].Value : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Col.Puri);
 														}
 														if(xml_sub_sub_sub_sub_sub.Attributes["StatType"] != null)
 														{

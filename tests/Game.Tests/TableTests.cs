@@ -43,6 +43,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BattleConstantsReadTheirDecimalPointsOnADeviceThatWritesDecimalCommas()
+		{
+			EngineHost.Reset();
+			string folder = Path.Combine(Path.GetTempPath(), "tabletests-" + System.Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "Table"));
+			File.WriteAllText(Path.Combine(folder, "Table", "battleconsts.xml"),
+				"<BattleConsts><Consts><DamageTable><Damage Multiply=\"1.5\" Prob=\"0.25\"/></DamageTable></Consts></BattleConsts>");
+			EngineHost.ResourcesFolder = folder;
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				ScriptableObject.CreateInstance<TGBattleconstsTable>().PopulateDataTable();
+				TGBattleconstsTable.Consts.sDamageTable.sDamage damage = TGBattleconstsTable.Instance.MainConsts.DamageTable.Damages[0];
+				Assert.Equal(1.5f, damage.Multiply);
+				Assert.Equal(0.25f, damage.Prob);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void BagAppliesServerRowsAndTheItemScreensReadTheStacksBack()
 		{
 			EngineHost.Reset();
