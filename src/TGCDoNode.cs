@@ -457,7 +457,7 @@ public class TGCDoNode : TGCinematicNode
 					
 					if (TGTownNodeManager.Instance != null)
 					{
-						UITweener	tweener = TweenPosition.Begin(entityNode.RelGameObject, GetFloat("Delay", 0.0f), TGTownNodeManager.Instance.GetGridPos(GridPos[0], GridPos[1]));
+						UITweener	tweener = TweenPosition.Begin(entityNode.RelGameObject, GetFloat("Delay", 0.0f), TGTownNodeManager.Instance.GetGridPos(GridPos[0], GridPos[1]) + TGCinematicManager.Instance.CinematicRoot.transform.position);
 						
 						tweener.ignoreTimeScale = false;
 						tweener.method = Method;
