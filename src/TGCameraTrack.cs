@@ -119,6 +119,7 @@ public class TGCameraTrack : TGTrackBase
 		}
 		else if (this.CameraAnimType == TGCameraTrack.AnimType.Shake)
 		{
+			this.CameraShakeComp = TGCameraShake.Instance;
 			if (TGCameraShake.Instance)
 			{
 				// The shake runs for the whole track duration with StartValue.x as its initial
