@@ -148,8 +148,8 @@ public class TGCharResourceEffectHandler : MonoBehaviour
 
 		ParticleSystems = EffectObject.GetComponentsInChildren<ParticleSystem>();
 		MeshRenderers = EffectObject.GetComponentsInChildren<MeshRenderer>();
-		// transform.parent is used with no null check, so this needs a parent.
-		ParentBillboard = transform.parent.GetComponent<TGBillboard>();
+		// Without a parent there is no parent billboard.
+		ParentBillboard = transform.parent ? transform.parent.GetComponent<TGBillboard>() : null;
 
 		MeshOriScales = new Vector3[MeshRenderers.Length];
 		for(int i= 0; i < MeshRenderers.Length; i++)
