@@ -757,9 +757,8 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
             (MovieB && MovieB.HasMovie(AnimationName))))
         {
             List<TGMovie.MovieEvent> events = null;
-            // Movie events are read from MovieF whenever it exists, even if only MovieB holds this
-            // movie.
-            if (MovieF)
+            // Movie events are read from MovieF when it holds this movie, otherwise from MovieB.
+            if (MovieF && MovieF.HasMovie(AnimationName))
             {
                 MovieF.Init();
                 events = MovieF.GetAnimEvents(AnimationName);
@@ -962,11 +961,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
     }
 
     /// <summary>
-    /// This returns true only while SAF is null.
+    /// This returns true while either skeleton is set.
     /// </summary>
     public override bool IsLoaded()
     {
-        if (SAF != null)
+        if (SAF == null && SAB == null)
         {
             return false;
         }
