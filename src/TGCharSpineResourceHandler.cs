@@ -224,11 +224,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 		// SAF is null and the back skeleton provides the starting matrix.
 		if (SAF)
 		{
-            MatrixToParent = SAF.gameObject.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAF.gameObject.transform.localToWorldMatrix;
         }
 		else
 		{
-            MatrixToParent = SAB.gameObject.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAB.gameObject.transform.localToWorldMatrix;
 		}
         // RotateData does nothing until this flag is set, so turning a half-loaded character
         // cannot switch models.
@@ -430,11 +430,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
         // coordinates through it into the character's local space.
         if (curResource == m_charResourceF)
         {
-            MatrixToParent = SAF.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAF.transform.localToWorldMatrix;
         }
         else
         {
-            MatrixToParent = SAB.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAB.transform.localToWorldMatrix;
         }
 
         // When the visible side changes, the new skeleton takes over the same animation name, loop

@@ -79,7 +79,7 @@ public class TGCharSpineSingleResourceHandler : TGCharResourceHandler
 			
 		// Skeleton-local to character-base space; GetBonePosition multiplies bone world
 		// coordinates by this.
-		MatrixToParent = SA.gameObject.transform.localToWorldMatrix*CharBase.transform.worldToLocalMatrix;
+		MatrixToParent = CharBase.transform.worldToLocalMatrix*SA.gameObject.transform.localToWorldMatrix;
 	}
 	
     public override void AddEventHandleDatas()

@@ -140,6 +140,6 @@ public class TGCommonSlot : MonoBehaviour
         }
 
         // Maps the bone from skeleton space into the character object's space.
-        return SA.gameObject.transform.localToWorldMatrix * CharacterObject.transform.worldToLocalMatrix * (new Vector3(b.worldX, b.worldY, 0f));
+        return CharacterObject.transform.worldToLocalMatrix * SA.gameObject.transform.localToWorldMatrix * (new Vector3(b.worldX, b.worldY, 0f));
     }
 }
