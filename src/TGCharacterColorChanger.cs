@@ -31,7 +31,7 @@ public class TGCharacterColorChanger : MonoBehaviour
             ColorKey = GetInstanceID();
         }
 
-        CharacterBase = TargetObject.GetComponent<TGCharacterBase>();
+        CharacterBase = ApplyToTargetCharacter ? TargetObject.GetComponent<TGCharacterBase>() : GetComponent<TGCharacterBase>();
         if (CharacterBase == null)
             return;
 
