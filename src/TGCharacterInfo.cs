@@ -130,11 +130,15 @@ public class TGCharacterInfo
 
 		Overlap		= InCharInfo.Overlap;
 
+		HeroInfoData		= InCharInfo.HeroInfoData;
+		HeroEquipItemDatas	= InCharInfo.HeroEquipItemDatas;
+		CorpsNum			= InCharInfo.CorpsNum;
+
 		for (int i = 0; i < TGGlobal.MaxEquipPartsNum; i++)
 		{
-			// Slot references are shared, not copied, and friend gear, skill levels and
-			// HeroInfoData are not carried over, so the copy always uses the local equipment
-			// lookup.
+			// Slot references are shared, not copied, and friend gear and skill levels are not
+			// carried over. Server data and its gear are shared, so a copy of a server-built hero
+			// reads the same gear as the original.
 			EquipItems[i]	= InCharInfo.EquipItems[i];
 		}
 
@@ -923,7 +927,7 @@ public class TGCharacterInfo
 				// remainder. There is no upgrade bonus for this stat.
 				return Mathf.CeilToInt((_Table.Stats.DAA.Base + ((Level - 1) * IntervalValue)) * Table.Stats.DAA.Ratio) / 100;
 			}
-			return Mathf.CeilToInt(_Table.Stats.DAA.Base);
+			return Mathf.CeilToInt(_Table.Stats.DAA.Base * Table.Stats.DAA.Ratio) / 100;
 		}
 	}
 	
@@ -1003,7 +1007,7 @@ public class TGCharacterInfo
 				float IntervalValue = (float)(_Table.Stats.DAR.Max - _Table.Stats.DAR.Base) / (float)(Table.MaxLv - 1);
 				return Mathf.CeilToInt((_Table.Stats.DAR.Base + ((Level - 1) * IntervalValue)) * Table.Stats.DAR.Ratio) / 100;
 			}
-			return Mathf.CeilToInt(_Table.Stats.DAR.Base);
+			return Mathf.CeilToInt(_Table.Stats.DAR.Base * Table.Stats.DAR.Ratio) / 100;
 		}
 	}
 	
@@ -1084,7 +1088,7 @@ public class TGCharacterInfo
 				float IntervalValue = (float)(_Table.Stats.CRIT.Max - _Table.Stats.CRIT.Base) / (float)(Table.MaxLv - 1);
 				return Mathf.CeilToInt((_Table.Stats.CRIT.Base + ((Level - 1) * IntervalValue)) * Table.Stats.CRIT.Ratio) / 100;
 			}
-			return Mathf.CeilToInt(_Table.Stats.CRIT.Base);
+			return Mathf.CeilToInt(_Table.Stats.CRIT.Base * Table.Stats.CRIT.Ratio) / 100;
 		}
 	}
 	

@@ -133,6 +133,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHeroWhoseTableMaxLevelIsOneGetsItsCritAndDodgeInPercent()
+		{
+			World();
+			// the table holds these stats times 100
+			TGCharsTable.Character table = TGCharsTable.Instance.GetCharacter(1011);
+			table.MaxLv = 1;
+			table.Stats.CRIT.Base = 500;
+			table.Stats.CRIT.Ratio = 1;
+			table.Stats.DAA.Base = 300;
+			table.Stats.DAA.Ratio = 1;
+			TGHeroes.Instance.SetInventory("[" + Row(7, 1011, 0) + "]");
+
+			Assert.Equal(5, TGHeroes.Instance.GetHero(7).CharacterInfo.CRIT);
+			Assert.Equal(3, TGHeroes.Instance.GetHero(7).CharacterInfo.DAA);
+		}
+
+		[Fact]
 		public void StageEndLevelsHeroesUpAndRecordsTheExpGained()
 		{
 			World();
