@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Holds per-character display data; as with the experience table, the list is filled on load and
@@ -373,8 +374,8 @@ public class TGCharprefabsTable : TGTableBase
 			','
 		});
 		// Missing or empty trailing components default to 1, for example "3" gives (3, 1);
-		// float.Parse uses the current culture, so the decimal separator depends on it.
-		return new Vector2(float.Parse(array[0]), (array.Length <= 1 || string.IsNullOrEmpty(array[1])) ? 1f : float.Parse(array[1]));
+		// float.Parse uses the invariant culture, so the decimal separator is always a period.
+		return new Vector2(float.Parse(array[0], CultureInfo.InvariantCulture), (array.Length <= 1 || string.IsNullOrEmpty(array[1])) ? 1f : float.Parse(array[1], CultureInfo.InvariantCulture));
 	}
 
 	private Vector3 GetVector3(string data)
