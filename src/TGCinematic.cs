@@ -16,7 +16,7 @@ public class TGCinematic {
 
 	// xml파일로 초기화.
 	public IEnumerator Load(string filename) {
-		// The wait ring stays up during the load; an early yield break below leaves it shown.
+		// The wait ring stays up during the load and is hidden on every exit below.
 		if (TGWaitRing.Instance) {
 			TGWaitRing.Instance.Show(string.Empty, true);
 		}
@@ -25,10 +25,16 @@ public class TGCinematic {
 		yield return TGLoader.Instance.StartCoroutine(TGLoader.LoadAsync("Events/Scripts/Cinematic/" + filename, "txt", TGLoader.AssetType.VOLITILE));
 
 		TextAsset xmlTextAsset = TGLoader.Load("Events/Scripts/Cinematic/" + filename, "txt") as TextAsset;
-		if (xmlTextAsset == null) { yield break; }
+		if (xmlTextAsset == null) {
+			if (TGWaitRing.Instance) { TGWaitRing.Instance.Hide(); }
+			yield break;
+		}
 
 		XmlDocument xmlDoc = TGXmlReader.loadXml( xmlTextAsset );
-		if (xmlDoc.DocumentElement == null) { yield break; }
+		if (xmlDoc.DocumentElement == null) {
+			if (TGWaitRing.Instance) { TGWaitRing.Instance.Hide(); }
+			yield break;
+		}
 
 		// Children are handled in document order; a second Initials element replaces the first.
 		foreach ( XmlNode xmlNode in xmlDoc.DocumentElement.ChildNodes) {
@@ -59,11 +65,10 @@ public class TGCinematic {
 
 	// 재생.
 	public IEnumerator Play() {
-		// Set before the null check, so a cinematic with no Initials stays "playing" and Stop is
-		// never called.
+		// Set before the null check; a cinematic with no Initials clears it again before returning.
 		isPlaying = true;
 		
-		if (InitialsNode == null) { yield break; }
+		if (InitialsNode == null) { isPlaying = false; yield break; }
 		// 초기화 정보가 설정되면 배경과 BGM그리고 캐릭터들을 로드한다.
 		yield return TGCinematicManager.Instance.StartCoroutine(InitialsNode.Play());
 		// 이벤트 정보대로 배치 시킨다.
@@ -152,7 +157,7 @@ public class TGCinematic {
 		GameObject ActorObject = GameObject.Instantiate( actorPrefab ) as GameObject;
 		if (ActorObject != null) {
 			ActorObject.transform.parent = TGCinematicManager.Instance.CinematicRoot.transform;
-			ActorObject.transform.localPosition = entityNode.GetVector3( "Pos" ) + TGCinematicManager.Instance.CinematicRoot.transform.position;
+			ActorObject.transform.localPosition = entityNode.GetVector3( "Pos" );
 			ActorObject.transform.localRotation = Quaternion.Euler( entityNode.GetVector3("Rot") );
 			// Shares the name space with CreateActor, so names must be unique across both.
 			CharActors.Add( entityNode.GetString( "EntityName" ), ActorObject );

@@ -125,6 +125,37 @@ namespace Game.Tests
 			}
 		}
 
+		// A cinematic whose file is missing, or whose file has no Initials, ends at once: the wait
+		// ring its load showed goes away and no cinematic is left playing.
+		[Fact]
+		public void CinematicWithoutFileOrInitialsEndsAndHidesTheWaitRing()
+		{
+			string folder = NewResources();
+			try
+			{
+				Write(folder, "Events/Scripts/Cinematic/Tog_NoInitials.xml", "<Cinematic><EventSequence SequenceIndex=\"0\"/></Cinematic>");
+				Type ringType = typeof(TGHeroes).Assembly.GetType("TGWaitRing");
+				Component ring = new GameObject("WaitRing").AddComponent(ringType);
+				foreach (string field in new[] { "RingPanel", "LabelRoot", "RingImgRoot" })
+					ringType.GetField(field).SetValue(ring, new GameObject(field));
+				ringType.GetField("RingInfo").SetValue(ring, new GameObject("RingInfo").AddComponent<UILabel>());
+				TGCinematicManager manager = new GameObject("CinematicManager").AddComponent<TGCinematicManager>();
+
+				manager.PlayCinematic("Tog_NoSuchFile");
+				for (int i = 0; i < 5; i++) EngineHost.Frame(0.1f);
+				Assert.Equal(0, (int)ringType.GetField("ShowCount").GetValue(ring));
+
+				manager.PlayCinematic("Tog_NoInitials");
+				for (int i = 0; i < 5; i++) EngineHost.Frame(0.1f);
+				Assert.Equal(0, (int)ringType.GetField("ShowCount").GetValue(ring));
+				Assert.False(TGCinematic.isPlaying);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		// A movie: its tracks start at their times on their actors, its events fire once at their
 		// times, and at the end the track restores the actor and the movie reports completion.
 		[Fact]
