@@ -128,7 +128,7 @@ public class TGCommonSlot : MonoBehaviour
 
         if (b == null)
         {
-            if (SAActive.skeleton == null)
+            if (SAActive == null || SAActive.skeleton == null)
                 return Vector3.zero;
 
             b = SAActive.skeleton.FindBone(InBoneName);
