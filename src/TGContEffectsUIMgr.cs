@@ -90,6 +90,7 @@ public class TGContEffectsUIMgr : MonoBehaviour
 
 	void Awake()
 	{
+        s_Instance.Target = this;
         m_ListView.OnUpdateItem = OnUpdateItem;
         m_ListView.OnGetItemCount = OnGetItemCount;
 
@@ -202,7 +203,7 @@ public class TGContEffectsUIMgr : MonoBehaviour
             // keeps the previous row's text.
             RemainTurn.text = Localization.Get(slot.Caster.CharacterTable.NameSID) + " > " + CharName.text + " " + string.Format(Localization.Get("UILeaveTurn"), slot.RemainTurn.ToString());
 
-            FoF.spriteName = slot.Character.IsFriendly ? "UI_HeroInfo_Frame_02" : "UI_HeroInfo_Frame_01";
+            FoF.spriteName = (slot.Character != null && slot.Character.IsFriendly) ? "UI_HeroInfo_Frame_02" : "UI_HeroInfo_Frame_01";
 
             // Weakening effects are red and the rest green; the target name takes the same color.
             RemainTurn.color = (slot.EffectTable.ApplyingText.Type == TGEnums.ContEffApplyingTextTypes.Negative) ? Color.red : Color.green;

@@ -8,6 +8,11 @@ namespace TGWeblGL
 
         static System.WeakReference s_Instance = new System.WeakReference(null);
 
+        void Awake()
+        {
+            s_Instance.Target = this;
+        }
+
         public void SetHandler(IWebGLInputHandler handler)
         {
             InputHandler = handler;
