@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class TGConteffectsTable : TGTableBase
 {
@@ -379,8 +380,8 @@ public class TGConteffectsTable : TGTableBase
 					{
 						if (inNode.Name.Equals("SuckingType")) { bloodSucking.SuckingType = GetStatTypes(inNode.InnerText); }
 						// float.TryParse writes 0 to its out argument on failure, so the ternary
-						// gives 0 either way. Parsing follows the current culture's number format.
-						if (inNode.Name.Equals("SuckingValue")) { bloodSucking.SuckingValue = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", out bloodSucking.SuckingValue) ? bloodSucking.SuckingValue : 0.0f; }
+						// gives 0 either way. Parsing uses the invariant culture's number format.
+						if (inNode.Name.Equals("SuckingValue")) { bloodSucking.SuckingValue = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out bloodSucking.SuckingValue) ? bloodSucking.SuckingValue : 0.0f; }
 					}
 
 					newContEff.BloodSucking = bloodSucking;
@@ -400,10 +401,10 @@ public class TGConteffectsTable : TGTableBase
 							{
 								// An unparsable Calc or Value becomes 0. Each BuffItem element
 								// adds one entry, in file order, and no items are merged.
-								if (inInNode.Name.Equals("Calc")) { buffItem.Calc = float.TryParse(inInNode.InnerText != null ? inInNode.InnerText : "0", out buffItem.Calc) ? buffItem.Calc : 0.0f; }
+								if (inInNode.Name.Equals("Calc")) { buffItem.Calc = float.TryParse(inInNode.InnerText != null ? inInNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out buffItem.Calc) ? buffItem.Calc : 0.0f; }
 								if (inInNode.Name.Equals("CalcType")) { buffItem.CalcType = GetContEffCalcTypes(inInNode.InnerText); }
 								if (inInNode.Name.Equals("Target")) { buffItem.Target = GetStatTypes(inInNode.InnerText); }
-								if (inInNode.Name.Equals("Value")) { buffItem.Value = float.TryParse(inInNode.InnerText != null ? inInNode.InnerText : "0", out buffItem.Value) ? buffItem.Value : 0.0f; }
+								if (inInNode.Name.Equals("Value")) { buffItem.Value = float.TryParse(inInNode.InnerText != null ? inInNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out buffItem.Value) ? buffItem.Value : 0.0f; }
 							}
 
 							// BuffItems keeps duplicates. Two BuffItem elements on the same Target
@@ -424,8 +425,8 @@ public class TGConteffectsTable : TGTableBase
 					foreach (XmlNode inNode in subNode.ChildNodes)
 					{
 						if (inNode.Name.Equals("CasterStat")) { dot.CasterStat = GetStatTypes(inNode.InnerText); }
-						if (inNode.Name.Equals("InfectProb")) { dot.InfectProb = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", out dot.InfectProb) ? dot.InfectProb : 0.0f; }
-						if (inNode.Name.Equals("Value")) { dot.Value = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", out dot.Value) ? dot.Value : 0.0f; }
+						if (inNode.Name.Equals("InfectProb")) { dot.InfectProb = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dot.InfectProb) ? dot.InfectProb : 0.0f; }
+						if (inNode.Name.Equals("Value")) { dot.Value = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dot.Value) ? dot.Value : 0.0f; }
 					}
 
 					newContEff.DOT = dot;
@@ -451,7 +452,7 @@ public class TGConteffectsTable : TGTableBase
 					foreach (XmlNode inNode in subNode.ChildNodes)
 					{
 						if (inNode.Name.Equals("CasterStat")) { dotHeal.CasterStat = GetStatTypes(inNode.InnerText); }
-						if (inNode.Name.Equals("Value")) { dotHeal.Value = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", out dotHeal.Value) ? dotHeal.Value : 0.0f; }
+						if (inNode.Name.Equals("Value")) { dotHeal.Value = float.TryParse(inNode.InnerText != null ? inNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dotHeal.Value) ? dotHeal.Value : 0.0f; }
 					}
 
 					newContEff.DotHeal = dotHeal;
