@@ -358,14 +358,14 @@ public class TGContinousEffect : MonoBehaviour
                 if(Character)
                 Character.RecoverSkill(EffectTable.ModifySkill.Index);
             }
+        }
 
-            if (EffectTable.IsIgnoreAni)
+        if (EffectTable.IsIgnoreAni && Character)
+        {
+            var anim = Character.GetComponentInChildren<SkeletonAnimation>();
+            if (anim != null)
             {
-                var anim = Character.GetComponentInChildren<SkeletonAnimation>();
-                if (anim != null)
-                {
-                    anim.AdditionalTimeScale = 1f;
-                }
+                anim.AdditionalTimeScale = 1f;
             }
         }
 
