@@ -309,8 +309,8 @@ public class TGDMMLink : MonoBehaviour
       // The start screen handles the outcome; this panel only decides whether to close.
       TGStart.Instance.OnResponseCheckAccout(Success, Recv);
 
-      // Uses "or", so a successful request closes the popup even when "ret" is false.
-      if (Success == true || (bool)Recv["ret"] == true)
+      // The popup closes only when the request succeeds and "ret" is true.
+      if (Success == true && (bool)Recv["ret"] == true)
         OnCloseLinkCodePopup();
     }
   }
