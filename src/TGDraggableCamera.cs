@@ -194,8 +194,9 @@ public class TGDraggableCamera : MonoBehaviour {
 
         position.y = CameraMoveBound.center.y;
 
-        // The second offset uses the same unchanged rects, so it equals the first; the result
-        // applies the offset twice.
+        // The second offset uses the rect at the corrected position, so it is zero once the
+        // position lies inside the bound.
+        CameraRect = new Rect( position.x, position.z, 0, 0 );
         Offset = GetConstOffset( ref CameraRect, ref BounderRect );
 
         return position + Offset;

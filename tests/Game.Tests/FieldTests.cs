@@ -258,6 +258,24 @@ namespace Game.Tests
 			Assert.Empty(walker.ReservedNodes);
 		}
 
+		[Fact]
+		public void FieldCameraMovedPastItsBoundStopsAtTheEdge()
+		{
+			EngineHost.Reset();
+			new GameObject("Scenes").AddComponent<TGSceneManager>();
+			GameObject rig = new GameObject("CameraRig");
+			GameObject cam = new GameObject("FieldCamera");
+			cam.transform.parent = rig.transform;
+			cam.AddComponent<Camera>();
+			TGDraggableCamera drag = cam.AddComponent<TGDraggableCamera>();
+
+			// the field model's bound: x -10..10, z -5..5 at height 2
+			drag.SetBounds(new Bounds(new Vector3(0, 2, 0), new Vector3(20, 0, 10)));
+			Assert.Equal(new Vector3(0, 2, 0), rig.transform.position);
+			drag.ForceSetPos(new Vector3(30, 0, -8));
+			Assert.Equal(new Vector3(10, 2, -5), rig.transform.position);
+		}
+
 		// The town's 5x4 nav grid: a wall at x=2 up to y=2, and a closed pocket at (1,2).
 		static TGTownNodeManager TownGrid()
 		{
