@@ -242,12 +242,14 @@ public class TGDungeonFieldCharacter : TGCharacterBase {
             // For characters other than the main one, the current node is prepended when the
             // character is off its line. That happens when the directions to the first node, from
             // the character and from the current node, differ by more than about 45 degrees (a dot
-            // product below 0.7). This code reads ReservedNodes[0], so it assumes the route is
-            // non-empty.
-            Vector3 curToDest = ReservedNodes[0].transform.position - transform.position;
-            Vector3 NodeToDest = ReservedNodes[0].transform.position - TGDungeonFieldNodeManager.Instance.GetNode (_Location).transform.position;
-            if (Vector3.Dot (curToDest.normalized, NodeToDest.normalized) < 0.7f) {
-                ReservedNodes.Insert (0, TGDungeonFieldNodeManager.Instance.GetNode (_Location));
+            // product below 0.7). This code reads ReservedNodes[0], so it is skipped when the
+            // route is empty.
+            if (ReservedNodes.Count > 0) {
+                Vector3 curToDest = ReservedNodes[0].transform.position - transform.position;
+                Vector3 NodeToDest = ReservedNodes[0].transform.position - TGDungeonFieldNodeManager.Instance.GetNode (_Location).transform.position;
+                if (Vector3.Dot (curToDest.normalized, NodeToDest.normalized) < 0.7f) {
+                    ReservedNodes.Insert (0, TGDungeonFieldNodeManager.Instance.GetNode (_Location));
+                }
             }
         }
 
@@ -363,7 +365,7 @@ public class TGDungeonFieldCharacter : TGCharacterBase {
             if (characterType == CharacterType.MAIN_CHARACTER) {
                 // Arrival is reported with the node actually reached, Location, which can differ
                 // from _GoalLocation when an event stopped the walk early.
-                TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex = _GoalLocation;
+                TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex = _Location;
                 TGDungeonField.Instance.OnNodeArrive (TGDungeonFieldNodeManager.Instance.GetNode (Location));
             }
         }
