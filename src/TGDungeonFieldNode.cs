@@ -171,17 +171,23 @@ public class TGDungeonFieldNode : TGBaseNode {
     /// the search on to its neighbours.
     /// </summary>
     bool CheckHasOpenNode (TGDungeonFieldNode node, TGDungeonFieldNode ParentNode) {
+        return CheckHasOpenNode (node, ParentNode, new HashSet<TGDungeonFieldNode> ());
+    }
+    bool CheckHasOpenNode (TGDungeonFieldNode node, TGDungeonFieldNode ParentNode, HashSet<TGDungeonFieldNode> visited) {
         if (node.nodeType == NodeType.GateNode) {
             return true;
         } else if (node.nodeType == NodeType.StageNode && node.StageTableData != null) {
             int beforeStage = TGStagesTable.Instance.GetBaseStage (node.StageTableData.Index).Index;
             return TGStageInfos.Instance.IsClearStage (beforeStage);
         } else {
+            if (!visited.Add (node)) {
+                return false;
+            }
             for (int m = 0; m < node.linkedNodes.Count; m++) {
                 if (node.linkedNodes[m] == ParentNode) {
                     continue;
                 }
-                if (CheckHasOpenNode (node.linkedNodes[m] as TGDungeonFieldNode, node) == true) {
+                if (CheckHasOpenNode (node.linkedNodes[m] as TGDungeonFieldNode, node, visited) == true) {
                     return true;
                 }
             }
