@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class TGEconomyconstsTable : TGTableBase
@@ -118,12 +119,12 @@ public class TGEconomyconstsTable : TGTableBase
 							System.Xml.XmlNode field = (System.Xml.XmlNode)fieldObj;
 							if (field.Name.Equals("Bonus"))
 							{
-								// float.TryParse uses the current culture. Under a culture whose
-								// decimal separator is a comma, "1.5" fails to parse and gives 0.
+								// float.TryParse uses the invariant culture, so "1.5" parses the
+								// same whatever the device's decimal separator is.
 								// Failed text also gives 0, so a bad float cannot be told apart
 								// from a real 0 here or in any float field below.
 								sCharCompose.Bonus = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sCharCompose.Bonus);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sCharCompose.Bonus);
 							}
 							else if (field.Name.Equals("EarningEXP"))
 							{
@@ -139,7 +140,7 @@ public class TGEconomyconstsTable : TGTableBase
 							else if (field.Name.Equals("Ratio"))
 							{
 								sCharCompose.Ratio = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sCharCompose.Ratio);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sCharCompose.Ratio);
 							}
 						}
 						consts.CharCompose = sCharCompose;
@@ -250,7 +251,7 @@ public class TGEconomyconstsTable : TGTableBase
 							else if (field.Name.Equals("StatBonus"))
 							{
 								sCharGetOver.StatBonus = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sCharGetOver.StatBonus);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sCharGetOver.StatBonus);
 							}
 						}
 						consts.CharGetOver = sCharGetOver;
@@ -466,7 +467,7 @@ public class TGEconomyconstsTable : TGTableBase
 							else if (field.Name.Equals("Ratio"))
 							{
 								sItemCompose.Ratio = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sItemCompose.Ratio);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sItemCompose.Ratio);
 							}
 						}
 						consts.ItemCompose = sItemCompose;
@@ -529,7 +530,7 @@ public class TGEconomyconstsTable : TGTableBase
 							else if (field.Name.Equals("StatBonus"))
 							{
 								sItemGetOver.StatBonus = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sItemGetOver.StatBonus);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sItemGetOver.StatBonus);
 							}
 						}
 						consts.ItemGetOver = sItemGetOver;
@@ -546,7 +547,7 @@ public class TGEconomyconstsTable : TGTableBase
 								// is an int and defaults to -1. The absence marker therefore
 								// differs within this one section.
 								sRaidBonus.First = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sRaidBonus.First);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sRaidBonus.First);
 							}
 							else if (field.Name.Equals("Owner"))
 							{
@@ -556,12 +557,12 @@ public class TGEconomyconstsTable : TGTableBase
 							else if (field.Name.Equals("Second"))
 							{
 								sRaidBonus.Second = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sRaidBonus.Second);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sRaidBonus.Second);
 							}
 							else if (field.Name.Equals("Third"))
 							{
 								sRaidBonus.Third = 0f;
-								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, out sRaidBonus.Third);
+								float.TryParse((field.InnerText == null) ? "0" : field.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sRaidBonus.Third);
 							}
 						}
 						consts.RaidBonus = sRaidBonus;
