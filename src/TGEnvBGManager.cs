@@ -32,6 +32,8 @@ public class TGEnvBGManager : MonoBehaviour
 
 	void OnDestroy()
 	{
+		TGEnvSystem.OnTODChanged	-= onTODChanged;
+
 		if ( BGMesh ) {
 			DestroyImmediate(BGMesh);
 		}
