@@ -436,7 +436,7 @@ public class TGEquipments : MonoBehaviour
 	public void AddItem(JsonData JsonData)
 	{
 		TGEquipmentData Slot = FindItem((long)JsonData["item_id"]);
-		if (Slot == null)
+		if (Slot == null && TGItemsTable.Instance.GetItem((int)JsonData["itemindex"]) != null)
 		{
 			// New items go to the front so the newest show first. Items whose ID is already held
 			// are ignored, with no flag and no achievement.
@@ -472,12 +472,15 @@ public class TGEquipments : MonoBehaviour
 
 	public bool HasItem(int InItemIndex, int InItemCount)
 	{
+		int Count = 0;
 		for(int i = 0; i < ItemDatas.Count; ++i)
 		{
 			TGEquipmentData ItemData = ItemDatas[i] as TGEquipmentData;
 			if(ItemData.ItemIndex == InItemIndex)
 			{
-				return true;
+				Count++;
+				if(Count >= InItemCount)
+					return true;
 			}
 		}
 		return false;

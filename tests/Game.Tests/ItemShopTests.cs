@@ -274,6 +274,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NewEquipmentWhoseIndexTheItemTableLacksIsLeftOutAsAtLogin()
+		{
+			World();
+			TGEquipments.Instance.SetBagage("[" + Equip(20, 0) + "]");
+
+			TGEquipments.Instance.AddItem(Equip(21, 0).Replace("\"itemindex\":2001", "\"itemindex\":2999"));
+
+			Assert.Single(TGEquipments.Instance.ItemDatas);
+			Assert.Null(TGEquipments.Instance.GetItem(21));
+		}
+
+		[Fact]
 		public void ScoutShowsTheDrawnHeroCardAndClosingItGoesBack()
 		{
 			World();
