@@ -47,7 +47,7 @@ public class TGEventCharacter : TGCharacterBase
             // Vector3.Angle returns only 0 to 180, so the cross product sign picks the other half
             // circle to give a full 0 to 360 turn.
             float fAngle = Vector3.Angle(Forward, new Vector3(1, 0, 0));
-            if (Vector3.Cross(Forward, new Vector3(1, 0, 0)).z > 0)
+            if (Vector3.Cross(Forward, new Vector3(1, 0, 0)).y > 0)
             {
                 fAngle = 360 - fAngle;
             }
