@@ -632,9 +632,9 @@ public class TGEventElementCondition : TGEventElement
 			}
 			else if (type == ConditionType.DungeonFieldNodeArrive)
 			{
-				// The match uses CurDungeonFieldNodeIndex, but the reserved event carries
-				// CurStage, which is what Check compares for this type.
-				if (TGMasterLocationInfo.Instance.IsInDungeonField && TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex == GetInt("StageIndex"))
+				// The match and the reserved event both use CurStage, which is what Check
+				// compares for this type.
+				if (TGMasterLocationInfo.Instance.IsInDungeonField && TGMasterLocationInfo.Instance.CurStage == GetInt("StageIndex"))
 				{
 					TGEventManager.Instance.ReservedConditions.Add(TGEventConditionDungeonFieldNodeArrive.Create(TGMasterLocationInfo.Instance.CurStage));
 				}
