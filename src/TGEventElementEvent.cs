@@ -822,7 +822,7 @@ public class TGEventElementEvent : TGEventElement
                         // DeactivateByEvents, because GameObject.Find cannot see inactive objects.
                         // FindObject checks this map first, so a later step can switch them back
                         // on.
-                        if (ObjectName != string.Empty)
+                        if (ObjectName != string.Empty && quest != null)
                         {
                             if (GetBool("Value", false) == false)
                             {
@@ -1801,9 +1801,10 @@ public class TGEventElementEvent : TGEventElement
             {
                 for (int chidx = 0; chidx < TGBattle.Instance.m_allies.Count; chidx++)
                 {
-                    // Unlike Execute, this walks the live dictionaries and does not destroy the
-                    // characters.
-                    Dictionary<TGSlotPosition, TGBattleCharacter>.Enumerator iter = TGBattle.Instance.m_allies[chidx].GetEnumerator();
+                    // Unlike Execute, this does not destroy the characters.
+                    Dictionary<TGSlotPosition, TGBattleCharacter> allychars =
+                        new Dictionary<TGSlotPosition, TGBattleCharacter>(TGBattle.Instance.m_allies[chidx]);
+                    Dictionary<TGSlotPosition, TGBattleCharacter>.Enumerator iter = allychars.GetEnumerator();
                     while (iter.MoveNext())
                     {
                         if (iter.Current.Value != null)
@@ -1820,7 +1821,9 @@ public class TGEventElementEvent : TGEventElement
         {
             if (TGBattle.Instance)
             {
-                Dictionary<TGSlotPosition, TGBattleCharacter>.Enumerator iter = TGBattle.Instance.m_enemies.GetEnumerator();
+                Dictionary<TGSlotPosition, TGBattleCharacter> enemychars =
+                    new Dictionary<TGSlotPosition, TGBattleCharacter>(TGBattle.Instance.m_enemies);
+                Dictionary<TGSlotPosition, TGBattleCharacter>.Enumerator iter = enemychars.GetEnumerator();
                 while (iter.MoveNext())
                 {
                     if (iter.Current.Value != null)
