@@ -249,6 +249,11 @@ internal class TGField : MonoBehaviour
 		TGSceneManager.Instance.ResetReources();
 		
 		CurFieldTable = TGFieldsTable.Instance.GetField(TGMasterLocationInfo.Instance.CurFieldIndex);
+		if (CurFieldTable == null)
+		{
+			TGMasterLocationInfo.Instance.CurFieldIndex = TGGlobal.StartFieldIndex;
+			CurFieldTable = TGFieldsTable.Instance.GetField(TGMasterLocationInfo.Instance.CurFieldIndex);
+		}
 		
 		yield return StartCoroutine(LoadGlobalResources());
 		
@@ -258,16 +263,10 @@ internal class TGField : MonoBehaviour
 		
 		Instantiate (FieldConstPrefab);
 		TGUIWndScrLoading.Instance.SetProgress(0.10f);
-		// CurFieldTable is dereferenced here and in LoadGlobalResources before the null fallback
-		// below, so that fallback only helps the code that runs after it.
+		// CurFieldTable already had the start-field fallback applied above, so it is set here and
+		// in LoadGlobalResources.
 		FieldShipPrefab = TGLoader.Load(CurFieldTable.Ship.ShipPrefab, "prf") as GameObject;
 		TGUIWndScrLoading.Instance.SetProgress(0.12f);
-		
-		if (CurFieldTable == null)
-		{
-			TGMasterLocationInfo.Instance.CurFieldIndex = TGGlobal.StartFieldIndex;
-			CurFieldTable = TGFieldsTable.Instance.GetField(TGMasterLocationInfo.Instance.CurFieldIndex);
-		}
 		
 		TGSoundManager.Instance.PlayDefaultBGM(); 
 		
@@ -932,6 +931,7 @@ internal class TGField : MonoBehaviour
 		if(TGWWWPacketHandler.Instance.ReqEnterFieldNode)
 			return;
 
+		TGWWWPacketHandler.Instance.ReqEnterFieldNode = true;
 		StartCoroutine( OnEnterTownRoutine( InTownIndex ) );
 	}
 
