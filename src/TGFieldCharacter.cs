@@ -144,7 +144,8 @@ public class TGFieldCharacter : TGCharacterBase
 		CharacterShadow.SetActive(true);
 
 		IsNowLoading = false;
-		CharacterUI.SetActive(true);
+		if (CharacterUI)
+			CharacterUI.SetActive(true);
 
 		StickToGround();
 	}
