@@ -150,7 +150,7 @@ public class TGFieldEventManager : MonoBehaviour
 
     /// <summary>
     /// Full reload that replaces every stored event; a node index repeated within the same field
-    /// throws from Add.
+    /// keeps the later event.
     /// </summary>
     public void DecryptFieldEvent(string InRecv)
     {
@@ -179,7 +179,7 @@ public class TGFieldEventManager : MonoBehaviour
             eventInfo.IsCleared = false;
             eventInfo.IsAdded = false;
 
-            FieldEventInfos[eventInfo.FieldIndex].Add(eventInfo.FieldNodeIndex, eventInfo);
+            FieldEventInfos[eventInfo.FieldIndex][eventInfo.FieldNodeIndex] = eventInfo;
         }
 
         ResetEventActor();

@@ -276,6 +276,28 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(10, 2, -5), rig.transform.position);
 		}
 
+		static string FieldEvent(long id, int node)
+		{
+			return "{\"id\":" + id + ",\"field_index\":1,\"field_node_index\":" + node
+				+ ",\"eventtype\":0,\"stage\":9001,\"spawntime\":\"2026-01-01 10:00:00\"}";
+		}
+
+		[Fact]
+		public void LoginFieldEventsKeepTheLaterEventOfANodeAndLoadTheRest()
+		{
+			EngineHost.Reset();
+			EventManager();
+			TGStagesTable stages = ScriptableObject.CreateInstance<TGStagesTable>();
+			stages.m_Stages.Add(new TGStagesTable.Stage { Index = 9001 });
+			stages.ResetDictionary();
+			TGFieldEventManager events = new GameObject("FieldEvents").AddComponent<TGFieldEventManager>();
+
+			// the login's field_events: an expired event and its successor on node 510, then node 520
+			events.DecryptFieldEvent("[" + FieldEvent(1, 510) + "," + FieldEvent(2, 510) + "," + FieldEvent(3, 520) + "]");
+			Assert.Equal(2, events.GetFieldEventInfo(1, 510).id);
+			Assert.Equal(3, events.GetFieldEventInfo(1, 520).id);
+		}
+
 		// The town's 5x4 nav grid: a wall at x=2 up to y=2, and a closed pocket at (1,2).
 		static TGTownNodeManager TownGrid()
 		{
