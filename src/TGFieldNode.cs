@@ -573,11 +573,11 @@ public class TGFieldNode : TGBaseNode
                     }
                 }
 
-                // Any forced neighbour ends the whole search with this node's own forced value,
-                // without checking further links.
-                if (tmpLinkedNodes.mIsSetForceReachable == true)
+                // A neighbour forced unreachable blocks the search through it; other links are
+                // still checked.
+                if (tmpLinkedNodes.mIsSetForceReachable == true && tmpLinkedNodes.mForceReachable == false)
                 {
-                    return mForceReachable;
+                    continue;
                 }
 
                 List<int> tmpCheckNodes = new List<int>();
