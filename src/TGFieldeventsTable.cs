@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class TGFieldeventsTable : TGTableBase
 {
@@ -103,7 +104,7 @@ public class TGFieldeventsTable : TGTableBase
                     foreach (XmlNode subchildNode in childNode.ChildNodes)
                     {
                         if (subchildNode.Name.Equals("Name")) 				{ __Stage.Name = subchildNode.InnerText; continue; }
-                        else if (subchildNode.Name.Equals("Prob")) 			{ __Stage.Prob = 0.0f; float.TryParse(subchildNode.InnerText != null ? subchildNode.InnerText : "0", out __Stage.Prob);
+                        else if (subchildNode.Name.Equals("Prob")) 			{ __Stage.Prob = 0.0f; float.TryParse(subchildNode.InnerText != null ? subchildNode.InnerText : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out __Stage.Prob);
 																				continue; }
                         else if (subchildNode.Name.Equals("StageIndex")) 	{ __Stage.StageIndex = -1; int.TryParse(subchildNode.InnerText != null ? subchildNode.InnerText : "-1", out __Stage.StageIndex);
 																				continue; }
