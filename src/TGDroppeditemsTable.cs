@@ -48,8 +48,8 @@ public class TGDroppeditemsTable : TGTableBase
 	}
 	
 	public override void ResetDictionary () {
-		// Neither clears nor skips duplicates: a repeated Index in the list, or a second call
-		// without clearing, throws ArgumentException from Add.
+		// Does not skip duplicates: a repeated Index in the list throws ArgumentException from Add.
+		m_DroppedItemsDict.Clear();
 		foreach(DroppedItem data in m_DroppedItems) m_DroppedItemsDict.Add(data.Index, data);
 	}
 	

@@ -53,11 +53,12 @@ public class TGFieldobjsTable : TGTableBase
 	
 	#region functions - implementation : TGTableBase
 	/// <summary>
-	/// Unlike the other tables, this does not clear the dictionary first and does not skip
-	/// duplicates. A repeated Index, or a second call without resetting, throws ArgumentException.
+	/// This clears the dictionary first but does not skip duplicates. A repeated Index
+	/// throws ArgumentException.
 	/// </summary>
 	public override void ResetDictionary()
 	{
+		m_FieldObjsDict.Clear();
 		foreach (var item in m_FieldObjs)
 		{
 			m_FieldObjsDict.Add(item.Index, item);

@@ -49,11 +49,11 @@ public class TGShopTable : TGTableBase
 	
 
 	/// <summary>
-	/// The dictionary is not cleared and Add throws on a duplicate Index, so a second call without
-	/// a fresh instance, or two groups sharing an Index, throws ArgumentException.
+	/// Add throws on a duplicate Index, so two groups sharing an Index throw ArgumentException.
 	/// </summary>
 	public override void ResetDictionary()
 	{
+		m_ShopGroupsDict.Clear();
 		foreach(ShopGroup shopgroup in m_ShopGroups)
 		{
 			m_ShopGroupsDict.Add(shopgroup.Index, shopgroup);
