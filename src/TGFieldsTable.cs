@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class TGFieldsTable : TGTableBase
 {
@@ -133,8 +134,8 @@ public class TGFieldsTable : TGTableBase
                 {
                     Field.sShip __Ship = new Field.sShip();
                     if (childNode.Attributes["ShipPrefab"] != null) { __Ship.ShipPrefab = childNode.Attributes["ShipPrefab"].Value; }
-                    // An unparsable ShipSpeed becomes 0. Parsing is culture-dependent.
-                    if (childNode.Attributes["ShipSpeed"] != null) { __Ship.ShipSpeed = 0; float.TryParse(childNode.Attributes["ShipSpeed"].Value != null ? childNode.Attributes["ShipSpeed"].Value : "0", out __Ship.ShipSpeed); }
+                    // An unparsable ShipSpeed becomes 0. Parsing uses the invariant culture.
+                    if (childNode.Attributes["ShipSpeed"] != null) { __Ship.ShipSpeed = 0; float.TryParse(childNode.Attributes["ShipSpeed"].Value != null ? childNode.Attributes["ShipSpeed"].Value : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out __Ship.ShipSpeed); }
 
                     foreach (XmlNode subchildNode in childNode.ChildNodes)
                     {
