@@ -551,13 +551,31 @@ public class TGFishingOcean: MonoBehaviour
 	                if (IsBeach)
 		                fadeFactor = Mathf.Max(0, 0.8f - ((float)j/(float)HeightCount) ) * 1.25f;
 		                
-                    // Only the first HeightCount rows and columns are written. The closing row and
-                    // column keep their initial positions.
+                    // The first HeightCount rows and columns are written here. The closing column
+                    // repeats column 0, and the closing row is filled after this loop.
                     MeshVert[idx1].y = HeightBuffer[curStage, idx].x * sign * fadeFactor;
                     MeshVert[idx1].x = Position[idx1].x + DisplacementBuffer[curStage, idx].x * len * sign * fadeFactor;
                     MeshVert[idx1].z = Position[idx1].z + DisplacementBuffer[curStage, idx].z * len * sign * fadeFactor;
                     n = new Vector3(-SlopeBuffer[curStage, idx].x * sign, 1.0f, -SlopeBuffer[curStage, idx].z * sign);
                     Normals[idx1] = n.normalized;
+                    if (k == 0)
+                    {
+                        int idx2 = idx1 + HeightCount;
+                        MeshVert[idx2] = Position[idx2] + (MeshVert[idx1] - Position[idx1]);
+                        Normals[idx2] = Normals[idx1];
+                    }
+                }
+            }
+
+            // The closing row repeats row 0. For the beach that row fades to 0 and keeps its
+            // initial position.
+            if (!IsBeach)
+            {
+                for (int k = 0; k < HeightCountPlus1; k++)
+                {
+                    int dst = HeightCount * HeightCountPlus1 + k;
+                    MeshVert[dst] = Position[dst] + (MeshVert[k] - Position[k]);
+                    Normals[dst] = Normals[k];
                 }
             }
 
