@@ -315,15 +315,15 @@ public class TGFishingRod : MonoBehaviour
                 {
                     BubbleEffect = Instantiate(TGLoader.Load("Effect/Fish/FishingBubble", "prf")) as GameObject;
                 }
-                // The search runs from the lure end backwards, so the bubble sits above the last
-                // joint found under water, flattened to y = 0.
+                // The search runs from the lure end backwards, so the bubble sits where the line
+                // leaves the water, flattened to y = 0.
                 for (int i = Joints.Count - 1; i >= 0; --i )
                 {
                     Vector3 JointPos = Joints[i].transform.position;
                     if (JointPos.y < 0.0f)
                     {
                         //물'수면방죽' 사이 찾았을 경우
-                        if (i < Joints.Count - 1)
+                        if (i == Joints.Count - 1)
                         {
                             BubbleEffect.transform.position = new Vector3(JointPos.x, 0.0f, JointPos.z);
                         }
