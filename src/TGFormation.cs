@@ -213,9 +213,11 @@ public class TGFormation : MonoBehaviour
 						return lv.Lvl;
 				}
 			}
-			// Returns 0 when no band holds the exp, which makes Level-1 in ExpMin, ExpMax and
-			// GetLevelData index -1 and throw.
-			return 0;
+			// Exp past the last band takes the last level (capped at MaxLevel); any other exp
+			// that no band holds counts as level 1.
+			if (table.Lvs.Count > 0 && InExp > table.Lvs[table.Lvs.Count-1].ExpMax)
+				return Math.Min(table.Lvs[table.Lvs.Count-1].Lvl, MaxLevel);
+			return 1;
 		}
 		
 		public TGFormationexpsTable.FormationExpTable.sLv GetLevelData(int InExp)

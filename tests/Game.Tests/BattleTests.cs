@@ -584,6 +584,10 @@ namespace Game.Tests
 				// no level past the formation's own MaxLv
 				Assert.Equal(1, TGFormation.Instance.GetFormation(2).Level);
 				Assert.Equal(2, TGFormation.Instance.GetCount());
+				// exp past the exp table's last band is the top level
+				TGFormation.Instance.UpdateFormation("[{\"formation_index\":1,\"exp\":5000}]");
+				Assert.Equal(5, wedge.Level);
+				Assert.Equal(400, wedge.ExpMin);
 			}
 			finally
 			{
