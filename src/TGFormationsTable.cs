@@ -379,7 +379,7 @@ public class TGFormationsTable : TGTableBase {
         Formation InFormation = GetFormation( formationIndex );
         for( int i = 0 ; i < InFormation.Rows.Count; i++ ) {
             for( int j = 0 ; j < InFormation.Rows[i].Cols.Count; j++ ) {
-                if( slotIndex == i * TGGlobal.PartyColNum + j ) {
+                if( slotIndex == i * TGGlobal.PartyColNum + j && InFormation.Rows[i].Cols[j].IsLeader ) {
                     return true;
                 }
             }
@@ -430,7 +430,7 @@ public class TGFormationsTable : TGTableBase {
         for( int i = 0 ; i < InFormation.Rows.Count; i++ ) {
             for( int j = 0 ; j < InFormation.Rows[i].Cols.Count; j++) {
                 if( InFormation.Rows[i].Cols[j].IsFriend ) {
-                    return i * InFormation.Rows[i].Cols.Count + j;
+                    return i * TGGlobal.PartyColNum + j;
                 }
             }
         }
