@@ -87,7 +87,7 @@ class TGHeroLimitExceedSlot : MonoBehaviour
 			// Materials are only reported missing when both the same-rarity count is below Equal
 			// and the one-lower-rarity count is below Under; with activedLimit of 1 or less, no
 			// lower rarity is checked.
-			if ((TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 1]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Equal) && (activedLimit > 1) && (TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 2]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under)) {
+			if ((TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 1]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Equal) && ((activedLimit <= 1) || (TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 2]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under))) {
 				LblError.text = TGColors.StrNegative + Localization.Get("UINeedMaterialLimit");
 			} else {
 				LblError.text = TGColors.StrPositive + Localization.Get("UILimitExceedOK");
