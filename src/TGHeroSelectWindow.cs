@@ -259,7 +259,7 @@ public class TGHeroSlotPortrait : MonoBehaviour
 
         // With no party, the leader mark follows the default character index for the normal or
         // raid list.
-        if (PartyNum == -1)
+        if (SpriteReaderMark != null && PartyNum == -1)
         {
             if (IsRaidParty == false ? TGMasterInfos.Instance.DefaultcharacterIndex == HeroID : TGMasterInfos.Instance.DefaultRaidcharacterIndex == HeroID)
             {
@@ -270,7 +270,7 @@ public class TGHeroSlotPortrait : MonoBehaviour
                 SpriteReaderMark.gameObject.SetActive(false);
             }
         }
-        else
+        else if (SpriteReaderMark != null)
         {
             // The Leader value indexes the member array, and the mark shows when the hero at that
             // position is this slot's hero.
