@@ -161,8 +161,8 @@ public class TGHeroes : MonoBehaviour
 
                 // The count is the index of the first condition not yet passed, e.g. CurProgress 5
                 // with Progress values 2, 5, 9 gives 1. If every condition is passed, the loop
-                // never breaks and the result is 0.
-                int clearBiogorphyCount = 0;
+                // never breaks and the result is the full condition count.
+                int clearBiogorphyCount = BiographyQuest.BiographyStartConditions.Count;
 
                 for (int i = 0; i < BiographyQuest.BiographyStartConditions.Count; i++)
                 {

@@ -289,6 +289,9 @@ namespace Game.Tests
 			quest.CurProgress = 3;
 			Assert.Equal(1, hero.ClearBiographyCount);
 			Assert.False(hero.HasAvailableBioography());
+			// past the last chapter while the quest is still open: all of them read
+			quest.CurProgress = 6;
+			Assert.Equal(2, hero.ClearBiographyCount);
 
 			quest.State = TGQuest.QuestState.Finished;
 			Assert.Equal(2, hero.ClearBiographyCount);
