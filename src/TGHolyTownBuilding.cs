@@ -1012,6 +1012,11 @@ public class TGHolyTownBuilding : MonoBehaviour
 		if (ActionProgressUI)
 		{
 			GameObject.Destroy(ActionProgressUI);
+			ActionProgressUI = null;
+		}
+		if (ProgressUI)
+		{
+			GameObject.Destroy(ProgressUI);
 			ProgressUI = null;
 		}
 		ProgressUI = TGHolyTownUI.Instance.CreateProgressUI();
