@@ -486,15 +486,16 @@ public class TGHolyTownManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This resets TownHallID and rebuilds the grid. Every cell is cleared, areas locked by the
-    /// town hall level are filled, and then the owner's building footprints are laid on top.
+    /// This resets TownHallID and rebuilds the grid. Outside a friend's town every cell is cleared
+    /// (a friend's grid is cleared when its data is parsed), areas locked by the town hall level
+    /// are filled, and then the owner's building footprints are laid on top.
     /// </summary>
     public void ValidateGrid()
     {
         var townHallData = GetTownBuildingData(TGHolytownconstTable.Instance.MainConsts.TownHallIndex);
         this.TownHallID = townHallData.BuildingID;
 
-        for(int y = 0; y < HolyTownGridSize; ++y)
+        for(int y = 0; y < HolyTownGridSize && !IsFriendTown(); ++y)
         {
             for(int x = 0; x < HolyTownGridSize; ++x)
             {
@@ -2002,6 +2003,7 @@ public class TGHolyTownManager : MonoBehaviour
         this.CurFriendNick = string.Empty;
 
         this.FriendBuildingDatas.Clear();
+        this.FriendHeroes.Clear();
         for (int y = 0; y < HolyTownGridSize; ++y)
         {
             this.FriendGrids[y] = new bool[HolyTownGridSize];
