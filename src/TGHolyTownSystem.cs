@@ -717,7 +717,7 @@ public class TGHolyTownSystem : MonoBehaviour
 	{
 		if (IsConstructMode != ConstructMODE.Normal)
 		{
-			int rotate = (int)(CurrentBuildingObject.transform.eulerAngles.y / 90.0f);
+			int rotate = Mathf.RoundToInt((CurrentBuildingObject.transform.eulerAngles.y / 90.0f));
 
 			AdjustPos(UICamera.lastWorldPosition, rotate);
 		}
