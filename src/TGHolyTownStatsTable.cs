@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Town stat bonuses keyed by an int Index, each with one stat type and a list of values in XML
@@ -147,9 +148,9 @@ public class TGHolyTownStatsTable : TGTableBase {
                         station.Stat = GetStatTypes(eachNode.InnerText);
                     }
                     if (eachNode.Name.Equals("Value")) {
-                        // Empty text maps to 0. float.Parse uses the current culture and throws on
+                        // Empty text maps to 0. float.Parse uses the invariant culture and throws on
                         // non-numeric text, which aborts loading the rest of this file.
-                        station.Values.Add( ( eachNode.InnerText == null || eachNode.InnerText.Equals(string.Empty) ) ? 0 : float.Parse( eachNode.InnerText ) );
+                        station.Values.Add( ( eachNode.InnerText == null || eachNode.InnerText.Equals(string.Empty) ) ? 0 : float.Parse( eachNode.InnerText, CultureInfo.InvariantCulture ) );
                     }
                 }
                 m_HolyTownStats.Add(station);

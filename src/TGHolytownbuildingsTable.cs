@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -280,10 +281,10 @@ public class TGHolytownbuildingsTable : TGTableBase
 						if (childnode0.Attributes["LevelBonus"] != null) 
 						{
 							// Float fields fall back to 0, unlike the -1 used for ints.
-							// float.TryParse here follows the current culture, so "1.5" may fail
-							// to parse on a system that uses a comma for decimals.
+							// float.TryParse here uses the invariant culture, so "1.5" parses
+							// the same on every system.
 							newProduction.LevelBonus = 0;
-							float.TryParse(childnode0.Attributes["LevelBonus"].Value != null ? childnode0.Attributes["LevelBonus"].Value : "0", out newProduction.LevelBonus);
+							float.TryParse(childnode0.Attributes["LevelBonus"].Value != null ? childnode0.Attributes["LevelBonus"].Value : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out newProduction.LevelBonus);
 						}
 						if (childnode0.Attributes["MaxTime"] != null) 
 						{
@@ -303,7 +304,7 @@ public class TGHolytownbuildingsTable : TGTableBase
 						if (childnode0.Attributes["ProductionPerHour"] != null) 
 						{
 							newProduction.ProductionPerHour = 0;
-							float.TryParse(childnode0.Attributes["ProductionPerHour"].Value != null ? childnode0.Attributes["ProductionPerHour"].Value : "0", out newProduction.ProductionPerHour);
+							float.TryParse(childnode0.Attributes["ProductionPerHour"].Value != null ? childnode0.Attributes["ProductionPerHour"].Value : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out newProduction.ProductionPerHour);
 						}
 						if (childnode0.Attributes["ProductionType"] != null) 
 						{
