@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -266,10 +267,10 @@ public class TGHolytownconstTable : TGTableBase
                                     else if (xmlSecondNodeAdd.Name.Equals("Prop"))
                                     {
                                         good.Prop = 0;
-                                        // Prop parses with the current culture, so a decimal point
-                                        // may not parse under a culture that uses a comma; the
+                                        // Prop parses with the invariant culture, so a decimal
+                                        // point reads the same under every device culture; a
                                         // failure leaves 0.
-                                        float.TryParse(xmlSecondNodeAdd.InnerText != null ? xmlSecondNodeAdd.InnerText : "0", out good.Prop);
+                                        float.TryParse(xmlSecondNodeAdd.InnerText != null ? xmlSecondNodeAdd.InnerText : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out good.Prop);
                                     }
                                     else if (xmlSecondNodeAdd.Name.Equals("Type"))
                                     {
