@@ -362,6 +362,7 @@ public class TGItemSelSlot : MonoBehaviour
         ParentWndType       = ParentWndTypeEnum.ITEMSHOP;
         ItemData            = null;
         HeroTable           = InCharacter;
+        ItemTableData       = null;
         ItemID              = 0L;
         ReturnIndex         = -1;
         ItemCount.text      = string.Empty;
@@ -424,6 +425,9 @@ public class TGItemSelSlot : MonoBehaviour
 		if (LblWear != null)
 			LblWear.gameObject.SetActive(false);
 
+        if (SpriteRank != null)
+            SpriteRank.gameObject.SetActive(true);
+
         TGEnums.StatTypes pStatType = TGEnums.StatTypes.NA;
         // The stat label follows whichever equip window is open, with the equip-item window
         // checked first; NA shows the item name.
@@ -471,7 +475,7 @@ public class TGItemSelSlot : MonoBehaviour
 
 				if(LblWear != null)
 					LblWear.gameObject.SetActive(false);
-				else
+				else if(TGUtil.GetChild(transform, "lblWearing") != null)
 					TGUtil.GetChild(transform, "lblWearing").SetActive(false);
                 // The Wearing label appears when ReturnIndex is in the master's battle item set.
                 for(int i=0; i<TGMasterInfos.Instance.BattleItems.Length; i++)
@@ -480,7 +484,7 @@ public class TGItemSelSlot : MonoBehaviour
                     {
 						if(LblWear != null)
 							LblWear.gameObject.SetActive(true);
-						else
+						else if(TGUtil.GetChild(transform, "lblWearing") != null)
 							TGUtil.GetChild(transform, "lblWearing").SetActive(true);
                         break;
                     }
