@@ -26,10 +26,12 @@ class TGItemSkillButtonPanel : MonoBehaviour
     public void SetSkill(TGSkillBase InSkill)
     {
         this.ClearButtons();
+        this.PanelRoot.SetActive(true);
 
         TGSkillButton component = this.Buttons[0].GetComponent<TGSkillButton>();
         component.SetSkill(InSkill, true);
-        this.Buttons.Add(component);
+        if (!this.Buttons.Contains(component))
+            this.Buttons.Add(component);
         this.IsShow = true;
     }
 
