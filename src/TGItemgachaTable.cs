@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -184,7 +185,7 @@ public class TGItemgachaTable : TGTableBase
 							aItemGachaGroup.Prob = 0.0f;
 							// A malformed Prob becomes 0, so that group carries no weight; a
 							// missing Prob also stays 0 by default.
-							Single.TryParse(bNode.Attributes["Prob"].Value != null? bNode.Attributes["Prob"].Value : "0", out aItemGachaGroup.Prob);
+							Single.TryParse(bNode.Attributes["Prob"].Value != null? bNode.Attributes["Prob"].Value : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out aItemGachaGroup.Prob);
 						}			
 						if (bNode.Attributes["Rarity"] != null)
 						{
