@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -235,11 +236,10 @@ public class TGBoostitemsTable : TGTableBase
                     }
                     else if (child_BoostItem.Name.Equals("Value"))
                     {
-                        // Value is parsed with the current culture. Where the decimal separator is
-                        // a comma, text such as "1.5" may parse to a different number or fail and
-                        // give 0.
+                        // Value is parsed with the invariant culture, so "1.5" reads the same
+                        // under every device culture.
                         tempchild_BoostItem.Value = 0.0f;
-                        float.TryParse(child_BoostItem.InnerText != null ? child_BoostItem.InnerText : "0", out tempchild_BoostItem.Value);
+                        float.TryParse(child_BoostItem.InnerText != null ? child_BoostItem.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tempchild_BoostItem.Value);
                     }
                 }
                 m_BoostItems.Add(tempchild_BoostItem);

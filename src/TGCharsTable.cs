@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class TGCharsTable : TGTableBase
@@ -462,9 +463,8 @@ public class TGCharsTable : TGTableBase
 					else if(tableChildElement.Name.Equals("CompositePriceRate"))
 					{
 						// Float fields parse the same way: malformed text gives 0f. The parse uses
-						// the current culture, so a decimal comma or point may be read differently
-						// on some devices.
-						_Character.CompositePriceRate = 0f; float.TryParse(tableChildElement.InnerText != null ? tableChildElement.InnerText : "0" ,out _Character.CompositePriceRate);
+						// the invariant culture, so the decimal separator is always a point.
+						_Character.CompositePriceRate = 0f; float.TryParse(tableChildElement.InnerText != null ? tableChildElement.InnerText : "0" , NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture ,out _Character.CompositePriceRate);
 					}
 					else if(tableChildElement.Name.Equals("Cost"))
 					{
@@ -670,7 +670,7 @@ public class TGCharsTable : TGTableBase
 									}
 									else if(__ACTChildElement.Name.Equals("Ratio"))
 									{
-										__ACT.Ratio = 0f; float.TryParse(__ACTChildElement.InnerText != null ? __ACTChildElement.InnerText : "0" ,out __ACT.Ratio);
+										__ACT.Ratio = 0f; float.TryParse(__ACTChildElement.InnerText != null ? __ACTChildElement.InnerText : "0" , NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture ,out __ACT.Ratio);
 									}
 									else if(__ACTChildElement.Name.Equals("StartAct"))
 									{
@@ -694,7 +694,7 @@ public class TGCharsTable : TGTableBase
 									}
 									else if(__ATKChildElement.Name.Equals("Ratio"))
 									{
-										__ATK.Ratio = 0f; float.TryParse(__ATKChildElement.InnerText != null ? __ATKChildElement.InnerText : "0" ,out __ATK.Ratio);
+										__ATK.Ratio = 0f; float.TryParse(__ATKChildElement.InnerText != null ? __ATKChildElement.InnerText : "0" , NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture ,out __ATK.Ratio);
 									}
 								}
 								__Stats.ATK = __ATK;
@@ -801,7 +801,7 @@ public class TGCharsTable : TGTableBase
 									}
 									else if(__DEFChildElement.Name.Equals("Ratio"))
 									{
-										__DEF.Ratio = 0f; float.TryParse(__DEFChildElement.InnerText != null ? __DEFChildElement.InnerText : "0" ,out __DEF.Ratio);
+										__DEF.Ratio = 0f; float.TryParse(__DEFChildElement.InnerText != null ? __DEFChildElement.InnerText : "0" , NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture ,out __DEF.Ratio);
 									}
 								}
 								__Stats.DEF = __DEF;
@@ -841,7 +841,7 @@ public class TGCharsTable : TGTableBase
 									}
 									else if(__HPChildElement.Name.Equals("Ratio"))
 									{
-										__HP.Ratio = 0f; float.TryParse(__HPChildElement.InnerText != null ? __HPChildElement.InnerText : "0" ,out __HP.Ratio);
+										__HP.Ratio = 0f; float.TryParse(__HPChildElement.InnerText != null ? __HPChildElement.InnerText : "0" , NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture ,out __HP.Ratio);
 									}
 								}
 								__Stats.HP = __HP;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 
@@ -668,7 +669,7 @@ public class TGItemsTable : TGTableBase
                     }
                     else if (childNode.Name.Equals("Usable")) { Info.Usable = childNode.InnerText.ToUpper().Equals("TRUE"); }
                     else if (childNode.Name.Equals("UseType")) { Info.UseType = GetItemUseTypes(childNode.InnerText); }
-                    else if (childNode.Name.Equals("UseValue")) { Info.UseValue = 0f; float.TryParse(childNode.InnerText != null ? childNode.InnerText : "0", out Info.UseValue); }
+                    else if (childNode.Name.Equals("UseValue")) { Info.UseValue = 0f; float.TryParse(childNode.InnerText != null ? childNode.InnerText : "0", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Info.UseValue); }
                     else if (childNode.Name.Equals("isDisposable")) { Info.isDisposable = childNode.InnerText.ToUpper().Equals("TRUE"); }
                     else if (childNode.Name.Equals("isSellable")) { Info.isSellable = childNode.InnerText.ToUpper().Equals("TRUE"); }
                     else if (childNode.Name.Equals("isStackable")) { Info.isStackable = childNode.InnerText.ToUpper().Equals("TRUE"); }
