@@ -163,7 +163,7 @@ public class TGLightMapDataHandler : MonoBehaviour
 			TGLightMapData data = LightMapDatas[i];
 			if(data.LightMapObject)
 			{
-                if (IsTownInside)
+                if (IsTownInside && data.LightMapIndex != 65535)
                 {
                     // Inside objects were baked with indices from 0 and are shifted to the inside
                     // slots, so index 2 becomes slot 7.
