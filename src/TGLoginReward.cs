@@ -123,7 +123,7 @@ public class TGLoginReward : MonoBehaviour
 
     /// <summary>
     /// Entries are matched by id. An existing entry is updated in place and returned; otherwise a
-    /// new one is appended. Both paths write "type" into Index and never set Type.
+    /// new one is appended. Both paths write "type" into Type.
     /// </summary>
     public LoginReward UpdateLoginReward(string InLoginReward)
     {
@@ -137,7 +137,7 @@ public class TGLoginReward : MonoBehaviour
             if(LoginRewards[i].ID == long.Parse( Attrib["id"].ToString() ))
             {
                 LoginRewards[i].ID = long.Parse( Attrib["id"].ToString() );
-                LoginRewards[i].Index = (int)Attrib["type"];
+                LoginRewards[i].Type = (TGEnums.LoginEventType)(int)Attrib["type"];
                 LoginRewards[i].Reward = (int)Attrib["reward"];
                 LoginRewards[i].LastTime = DateTime.Parse( (string)Attrib["time"] );
 
@@ -150,7 +150,9 @@ public class TGLoginReward : MonoBehaviour
             LoginReward = new LoginReward();
 
             LoginReward.ID = long.Parse( Attrib["id"].ToString() );
-            LoginReward.Index = (int)Attrib["type"];
+            LoginReward.Type = (TGEnums.LoginEventType)(int)Attrib["type"];
+            if (Attrib.HasValue("rewardid") == true)
+                LoginReward.Index = (int)Attrib["rewardid"];
             LoginReward.Reward = (int)Attrib["reward"];
             LoginReward.LastTime = DateTime.Parse( (string)Attrib["time"] );
 
@@ -161,8 +163,8 @@ public class TGLoginReward : MonoBehaviour
     }
 
     /// <summary>
-    /// Looks up by Index, which is the first matching entry. Through UpdateLoginReward that field
-    /// holds the server "type".
+    /// Looks up by Index, which is the first matching entry. That field holds the server
+    /// "rewardid".
     /// </summary>
     public LoginReward GetLoginReward(int InIndex)
     {

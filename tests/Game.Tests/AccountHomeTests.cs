@@ -566,6 +566,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AClaimForARewardNotYetListedIsAddedAsItsKind()
+		{
+			NewWorld();
+			TGLoginReward rewards = Add(null, "Globals").AddComponent<TGLoginReward>();
+			// the server's login answer listed no claimed rewards, so the first claim adds its entry
+			TGLoginReward.LoginReward claimed = rewards.UpdateLoginReward("{\"id\":71,\"type\":1,\"reward\":1,\"time\":\"2026-12-13 10:00:00\"}");
+			Assert.Same(claimed, rewards.GetLoginRewardByType(TGEnums.LoginEventType.Daily));
+		}
+
+		[Fact]
 		public void GlobalNotificationsStackNewestBelowAndGoAwayAfterTheirLifeTime()
 		{
 			NewWorld();
