@@ -827,12 +827,18 @@ public class TGMDungeonField : UnityEngine.MonoBehaviour {
     }
     /// <summary>
     /// Depth-first search over WarpTile and InstanceExit links. CurTile is the tile just come from
-    /// and is skipped, which stops direct back-and-forth steps only. A longer cycle such as A to B
-    /// to C to A is not blocked.
+    /// and is skipped. Tiles already visited in the search are not entered again, so a longer
+    /// cycle such as A to B to C to A also ends.
     /// </summary>
     public bool IsLinkToTile (int InDestTileIndex, int InStartTileIndex, int CurTile) {
+        return this.IsLinkToTile(InDestTileIndex, InStartTileIndex, CurTile, new System.Collections.Generic.HashSet<int>());
+    }
+    private bool IsLinkToTile (int InDestTileIndex, int InStartTileIndex, int CurTile, System.Collections.Generic.HashSet<int> visitedTiles) {
         if (InDestTileIndex == InStartTileIndex) {
             return true;
+        }
+        if (!visitedTiles.Add(InStartTileIndex)) {
+            return false;
         }
         TGMassivedungeonfieldsTable.MassiveDungeonField.sDungeonTile findTile = null;
         TGMassivedungeonfieldsTable.MassiveDungeonField.sDungeonTile findStartTile = null;
@@ -854,7 +860,7 @@ public class TGMDungeonField : UnityEngine.MonoBehaviour {
             if (findStartTile.Links.LinkInfos[i].Value == CurTile) {
                 continue;
             }
-            if (this.IsLinkToTile(InDestTileIndex, findStartTile.Links.LinkInfos[i].Value, InStartTileIndex)) {
+            if (this.IsLinkToTile(InDestTileIndex, findStartTile.Links.LinkInfos[i].Value, InStartTileIndex, visitedTiles)) {
                 return true;
             }
         }
