@@ -335,7 +335,7 @@ public class TGMDungeonFieldCharacter : TGCharacterBase
                 TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex =
                     TGMDungeonField.ComposeNodeIndex(
                         TGMDungeonField.Instance.CurTileIndex,
-                        _GoalLocation);
+                        _Location);
                 // Reached after a walk or an early stop; Location is the node actually stood on,
                 // which can differ from _GoalLocation after an early stop.
                 TGMDungeonFieldNode.NodeType NodeType =
