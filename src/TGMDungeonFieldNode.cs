@@ -73,6 +73,9 @@ public class TGMDungeonFieldNode : TGBaseNode
 		//Tile
 		TGMassivedungeonfieldsTable.MassiveDungeonField.sDungeonTile a = TGMDungeonField.Instance.CurTile;
 		StageTableData = null;
+		MDungeonFieldNodeData = null;
+		TreasureBoxInfo = null;
+		mIsConquered = false;
 		if(nodeType == NodeType.WarpNode)
 		{
 			LinkInfo = null;
@@ -101,7 +104,7 @@ public class TGMDungeonFieldNode : TGBaseNode
 					{
 						int sindex = a.Nodes.Nodes[i].Value;
 						StageTableData = TGStagesTable.Instance.GetDiffStage(sindex, TGMasterInfos.GetCurrentDifficulty());
-						if(TGStageInfos.Instance.IsClearStage(sindex))
+						if(StageTableData != null && TGStageInfos.Instance.IsClearStage(StageTableData.Index))
 						{
 							mIsConquered = true;
 						}
@@ -116,8 +119,11 @@ public class TGMDungeonFieldNode : TGBaseNode
 
 							// For a stage set, the stage comes from the per-instance node info
 							// rather than from the tile's Value.
-							StageTableData = TGStagesTable.Instance.GetStage(nInfo.NodeIndex);
-							if(nInfo.IsCleared) mIsConquered = true;
+							if(nInfo != null)
+							{
+								StageTableData = TGStagesTable.Instance.GetStage(nInfo.NodeIndex);
+								if(nInfo.IsCleared) mIsConquered = true;
+							}
 						}
 					}
 					else if(MDungeonFieldNodeData.Type == TGEnums.NodeType.TreasureBox)
@@ -425,6 +431,7 @@ public class TGMDungeonFieldNode : TGBaseNode
 				GameObject dTreasureRes = TGLoader.Load("TogData/DungeonField/"+TreasureBoxInfo.Prefab, "prf") as GameObject;
 				if(dTreasureRes)
 				{
+					if(TreasureBox) GameObject.Destroy(TreasureBox);
 					TreasureBox = (GameObject) GameObject.Instantiate(dTreasureRes);
 					TreasureBox.transform.parent = transform;
 					TreasureBox.transform.localPosition = Vector3.zero;
@@ -598,15 +605,9 @@ public class TGMDungeonFieldNode : TGBaseNode
 				{
 					TGEventElementIndicator NewStageInfo = pair.Value;
 					
-					// A quest on another difficulty removes the whole mark, including elements
-					// added earlier in this call.
+					// A quest on another difficulty is skipped.
 					if(NewStageInfo.quest.Difficulty != TGMasterInfos.GetCurrentDifficulty())
 					{
-						if(EventMark != null)
-						{
-							GameObject.Destroy(EventMark);
-							EventMark = null;
-						}
 						continue;
 					}
 					
@@ -699,11 +700,6 @@ public class TGMDungeonFieldNode : TGBaseNode
 					
 					if(NewStageInfo.quest.Difficulty != TGMasterInfos.GetCurrentDifficulty())
 					{
-						if(EventMark != null)
-						{
-							GameObject.Destroy(EventMark);
-							EventMark = null;
-						}
 						continue;
 					}
 					
