@@ -159,6 +159,11 @@ public class TGMaterialAnimTrack : TGTrackBase
 		{
 			Color color = this.StartColor * (1f - single) + this.EndColor * single;
 			this.RendererMaterial.SetColor(this.PropertyID, color);
+			return;
+		}
+		if (this.animType == TGMaterialAnimTrack.AnimType.FloatProp)
+		{
+			this.RendererMaterial.SetFloat(this.PropertyID, this.StartFloat * (1f - single) + this.EndFloat * single);
 		}
 	}
 
