@@ -25,6 +25,7 @@ public class TGMessageTrack : TGTrackBase
 		this.CloneProps(tGMessageTrack);
 		tGMessageTrack.MsgType = this.MsgType;
 		tGMessageTrack.Text = this.Text;
+		tGMessageTrack.Name = this.Name;
 		tGMessageTrack.Icon = this.Icon;
 		tGMessageTrack.FollowBone = this.FollowBone;
 		return tGMessageTrack;
