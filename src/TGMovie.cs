@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Plays one TGMovieData at a time from a set of per-movie track clones built once in Init, so the
@@ -203,7 +204,7 @@ public class TGMovie : MonoBehaviour {
 			MovieEvent tmp = new MovieEvent();
 			char [] delimiter = new char[1]{':'};
 			string [] arr = MovieData.Events[i].Split(delimiter);
-			tmp.Time = (float)Convert.ToDouble(arr[0]);
+			tmp.Time = (float)Convert.ToDouble(arr[0], CultureInfo.InvariantCulture);
 			tmp.Event = arr[1];
 			tmp.isTriggered = false;
 			DestEvents.Add(tmp);
@@ -261,16 +262,12 @@ public class TGMovie : MonoBehaviour {
                 break;
             }
         }
+        Stop();
         ReloadMovieData(MovieDataIdx);
         Play();
     }
 	
 	public void Play() {
-        // The camera position is captured before Stop, so Stop restores the position from this
-        // call rather than the previous one.
-        if (Camera.main) {
-            OriCameraPos = Camera.main.transform.position;
-        }
 		if (!isInitialized) {
             Init();
         }
@@ -281,6 +278,12 @@ public class TGMovie : MonoBehaviour {
 
         // Stop ends tracks still running from an earlier play and resets ProcessedTime to 0.
         Stop();
+
+        // The camera position is captured after Stop, so a replay keeps the position restored
+        // by Stop rather than one taken mid-animation.
+        if (Camera.main) {
+            OriCameraPos = Camera.main.transform.position;
+        }
         
         Length = 0;
 
@@ -295,7 +298,7 @@ public class TGMovie : MonoBehaviour {
         }
 
         CurAnimIdx = 0;
-        // Stop leaves curEventIdx alone, so it is reset only here.
+        // Stop leaves curEventIdx alone, so it is reset here on play.
         curEventIdx = 0;
         _isPlaying = true;
 
@@ -448,8 +451,14 @@ public class TGMovie : MonoBehaviour {
 		
 		UpdateTrack();
 		
-		// Events are fired by index from curEventIdx, so order follows the sort done in
-		// GatherEvents. isTriggered is not consulted.
+		FireDueEvents();
+		
+	}
+	
+	// Events are fired by index from curEventIdx, so order follows the sort done in
+	// GatherEvents. isTriggered is not consulted.
+	private void FireDueEvents()
+	{
 		for (int i=curEventIdx;i<Events.Count;i++)
 		{
 			MovieEvent tmp = Events[i];
@@ -460,9 +469,8 @@ public class TGMovie : MonoBehaviour {
 				curEventIdx++;
 			}
 		}
-		
 	}
-	
+
 	private void UpdateTrack()
 	{
 		for (int i = CurAnimIdx; i < Tracks.Count; i++) {
@@ -490,11 +498,13 @@ public class TGMovie : MonoBehaviour {
 		}
 
         // Looping subtracts Length to carry over the excess, for example 5.02 with Length 5
-        // becomes 0.02. Events are not rewound here.
+        // becomes 0.02. Events due before the wrap or stop fire first, and looping rewinds them.
         if (ProcessedTime > Length) {
+            FireDueEvents();
             if (IsLoop) {
                 ProcessedTime -= Length;
                 CurAnimIdx = 0;
+                curEventIdx = 0;
             } else {
                 // Stop runs before OnComplete, so a handler may call Play again.
                 Stop();

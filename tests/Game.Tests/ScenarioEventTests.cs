@@ -195,6 +195,36 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Hit" }, events);
 		}
 
+		// Events due in the frame that passes a movie's end still fire, and a looping movie fires its
+		// events again on every pass.
+		[Fact]
+		public void MovieFiresEventsDueAtItsEndAndOnEveryLoop()
+		{
+			EngineHost.Reset();
+			TGMovieData data = ScriptableObject.CreateInstance<TGMovieData>();
+			data.name = "Swing";
+			data.ObjectActiveTracks.Add(new TGObjectActiveTrack { ActorInTrack = "Blade", StartTime = 0f, Duration = 1f, IsActive = true });
+			data.Events.Add("1:Return");
+			GameObject owner = new GameObject("Hero");
+			new GameObject("Blade").transform.parent = owner.transform;
+			TGMovie movie = owner.AddComponent<TGMovie>();
+			movie.MovieDatas.Add(data);
+			List<string> events = new List<string>();
+			movie.OnEvent = e => events.Add(e);
+
+			movie.Play("Swing");
+			for (int i = 0; i < 4; i++) EngineHost.Frame(0.3f);
+			Assert.False(movie.isPlaying);
+			Assert.Equal(new[] { "Return" }, events);
+
+			events.Clear();
+			movie.IsLoop = true;
+			movie.Play("Swing");
+			for (int i = 0; i < 7; i++) EngineHost.Frame(0.3f);
+			Assert.True(movie.isPlaying);
+			Assert.Equal(new[] { "Return", "Return" }, events);
+		}
+
 		// The bag-full guidance's sell button: an item overflow opens the sell list (which loads
 		// behind the wait ring first); a hero overflow only closes the window.
 		[Fact]
