@@ -62,6 +62,7 @@ public class TGNative3DEffectHandler : TGCharResourceEffectHandler
 					break;
 				}
 			}
+			_Clip.events = _Events;
 		}
 		else
 		{
@@ -124,7 +125,7 @@ public class TGNative3DEffectHandler : TGCharResourceEffectHandler
 		{
 			// Without FollowBone, the position uses LocalToWorld as captured when the effect was
 			// spawned.
-			EffectObject.transform.position = (Vector3)(LocalToWorld * (Vector4)newPos + (Vector4)transform.parent.position);
+			EffectObject.transform.position = (Vector3)(LocalToWorld * (Vector4)newPos + (Vector4)(transform.parent ? transform.parent.position : Vector3.zero));
 		}
 
 		if(useIdentifyRot)

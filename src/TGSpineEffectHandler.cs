@@ -137,7 +137,7 @@ public class TGSpineEffectHandler : TGCharResourceEffectHandler
 		else
 		{
 			//위치를 월드로
-			EffectObject.transform.position = LocalToWorld * newpos + (Vector4)transform.parent.position;
+			EffectObject.transform.position = LocalToWorld * newpos + (Vector4)(transform.parent ? transform.parent.position : Vector3.zero);
 		}
 
 		if( NeedParticleSystemFlipFront == true || NeedParticleSystemFlip == true )
