@@ -20,6 +20,7 @@ public class TGOverlayEffectManager : MonoBehaviour {
         public Color color = Color.white;
         public List<Material> OriMaterials = new List<Material>();
         public bool incWeight = true;
+        public bool[] IsSpine;
         /// <summary>
         /// Drops references only; it does not restore materials, so RevertMaterial must run first.
         /// </summary>
@@ -97,6 +98,7 @@ public class TGOverlayEffectManager : MonoBehaviour {
 
         tempInfo.color = color;
         tempInfo.ProcessedTime = 0.0f;
+        tempInfo.IsSpine = new bool[tempInfo.Renderers.Length];
 
         // Spine renderers are skipped here because they restore their own shader, so OriMaterials
         // is shorter than Renderers whenever Spine is present.
@@ -104,7 +106,8 @@ public class TGOverlayEffectManager : MonoBehaviour {
         {
 			Renderer rnd = tempInfo.Renderers[i];
 
-			if(rnd.GetComponent<SkeletonRenderer>()==null)
+			tempInfo.IsSpine[i] = rnd.GetComponent<SkeletonRenderer>()!=null;
+			if(!tempInfo.IsSpine[i])
 				tempInfo.OriMaterials.Add(rnd.material);
         }
 
@@ -142,9 +145,13 @@ public class TGOverlayEffectManager : MonoBehaviour {
         {
             Renderer rnd = selCharInfo.Renderers[i];
 
-			// A destroyed renderer is skipped without advancing index, so later materials can land
-			// on the wrong renderer.
-			if ( rnd==null ) continue;
+			// A destroyed renderer is skipped, but index still advances past its saved material
+			// when it was not a Spine renderer.
+			if ( rnd==null )
+			{
+				if (!selCharInfo.IsSpine[i]) index++;
+				continue;
+			}
 
 			SkeletonRenderer skeletonRendere = rnd.GetComponent<SkeletonRenderer>();
 
