@@ -108,10 +108,8 @@ public class TGPacketS2CResEnterChannel
         if (data_size_ipAddress < 0 || (src.BaseStream.CanSeek && data_size_ipAddress > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_ipAddress = new byte[ data_size_ipAddress ];
-        // Read may return fewer bytes than asked for; the return value is not checked, so any
-        // unread tail of the buffer stays zero and is decoded as NUL characters.
-        src.Read(data_array_ipAddress, 0, data_size_ipAddress);
+        // ReadBytes keeps reading until the count is met or the stream ends.
+        byte[] data_array_ipAddress = src.ReadBytes( data_size_ipAddress );
         ipAddress = Encoding.UTF8.GetString(data_array_ipAddress); 
 		port = src.ReadInt32();
 	}
@@ -175,8 +173,7 @@ public class TGPacketS2CNotiEnterUserInfo
         if (data_size_nickname < 0 || (src.BaseStream.CanSeek && data_size_nickname > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_nickname = new byte[ data_size_nickname ];
-        src.Read(data_array_nickname, 0, data_size_nickname);
+        byte[] data_array_nickname = src.ReadBytes( data_size_nickname );
         nickname = Encoding.UTF8.GetString(data_array_nickname); 
 		clientId = src.ReadUInt32();
 		selectedHero = src.ReadInt64();
@@ -420,8 +417,7 @@ public class TGPacketC2SReqChatNormal
         if (data_size_InText < 0 || (src.BaseStream.CanSeek && data_size_InText > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_InText = new byte[ data_size_InText ];
-        src.Read(data_array_InText, 0, data_size_InText);
+        byte[] data_array_InText = src.ReadBytes( data_size_InText );
         InText = Encoding.UTF8.GetString(data_array_InText); 
 	}
 };
@@ -490,15 +486,13 @@ public class TGPacketS2CResChatNormal
         if (data_size_nickname < 0 || (src.BaseStream.CanSeek && data_size_nickname > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_nickname = new byte[ data_size_nickname ];
-        src.Read(data_array_nickname, 0, data_size_nickname);
+        byte[] data_array_nickname = src.ReadBytes( data_size_nickname );
         nickname = Encoding.UTF8.GetString(data_array_nickname); 
         int data_size_InText = src.ReadInt32();
         if (data_size_InText < 0 || (src.BaseStream.CanSeek && data_size_InText > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_InText = new byte[ data_size_InText ];
-        src.Read(data_array_InText, 0, data_size_InText);
+        byte[] data_array_InText = src.ReadBytes( data_size_InText );
         InText = Encoding.UTF8.GetString(data_array_InText); 
 	}
 };
@@ -548,8 +542,7 @@ public class TGPacketC2SNotiChatP2P
         if (data_size_InText < 0 || (src.BaseStream.CanSeek && data_size_InText > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_InText = new byte[ data_size_InText ];
-        src.Read(data_array_InText, 0, data_size_InText);
+        byte[] data_array_InText = src.ReadBytes( data_size_InText );
         InText = Encoding.UTF8.GetString(data_array_InText); 
 	}
 };
@@ -608,15 +601,13 @@ public class TGPacketS2CNotiChatP2P
         if (data_size_fromNickName < 0 || (src.BaseStream.CanSeek && data_size_fromNickName > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_fromNickName = new byte[ data_size_fromNickName ];
-        src.Read(data_array_fromNickName, 0, data_size_fromNickName);
+        byte[] data_array_fromNickName = src.ReadBytes( data_size_fromNickName );
         fromNickName = Encoding.UTF8.GetString(data_array_fromNickName); 
         int data_size_InText = src.ReadInt32();
         if (data_size_InText < 0 || (src.BaseStream.CanSeek && data_size_InText > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_InText = new byte[ data_size_InText ];
-        src.Read(data_array_InText, 0, data_size_InText);
+        byte[] data_array_InText = src.ReadBytes( data_size_InText );
         InText = Encoding.UTF8.GetString(data_array_InText); 
 	}
 };
@@ -832,8 +823,7 @@ public class TGPacketS2CNotiRaidInviteFriend
         if (data_size_senderNick < 0 || (src.BaseStream.CanSeek && data_size_senderNick > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_senderNick = new byte[ data_size_senderNick ];
-        src.Read(data_array_senderNick, 0, data_size_senderNick);
+        byte[] data_array_senderNick = src.ReadBytes( data_size_senderNick );
         senderNick = Encoding.UTF8.GetString(data_array_senderNick); 
 		senderChar = src.ReadInt32();
 		roomIndex = src.ReadInt32();
@@ -938,8 +928,7 @@ public class TGPacketS2CResRaidRoomInfo
         if (data_size_relayHostname < 0 || (src.BaseStream.CanSeek && data_size_relayHostname > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_relayHostname = new byte[ data_size_relayHostname ];
-        src.Read(data_array_relayHostname, 0, data_size_relayHostname);
+        byte[] data_array_relayHostname = src.ReadBytes( data_size_relayHostname );
         relayHostname = Encoding.UTF8.GetString(data_array_relayHostname); 
 		relayPort = src.ReadInt32();
 		roomIndex = src.ReadInt32();
@@ -1107,8 +1096,7 @@ public class TGPacketC2LReqLoginRelayServer
         if (data_size_userNick < 0 || (src.BaseStream.CanSeek && data_size_userNick > src.BaseStream.Length - src.BaseStream.Position)) {
             throw new EndOfStreamException();
         }
-        byte[] data_array_userNick = new byte[ data_size_userNick ];
-        src.Read(data_array_userNick, 0, data_size_userNick);
+        byte[] data_array_userNick = src.ReadBytes( data_size_userNick );
         userNick = Encoding.UTF8.GetString(data_array_userNick); 
 		commServerId = src.ReadInt32();
 	}
