@@ -47,7 +47,16 @@ public class TGPacketS2CSystemMessage
 			throw new System.IO.EndOfStreamException("String length exceeds remaining packet data.");
 		}
 		var buf_8f779eee_438f_4314_b8f9_8377f2f008e2 = new byte[remaining_8f779eee_438f_4314_b8f9_8377f2f008e2];
-		src.Read(buf_8f779eee_438f_4314_b8f9_8377f2f008e2, 0, remaining_8f779eee_438f_4314_b8f9_8377f2f008e2);
+		var offset_8f779eee_438f_4314_b8f9_8377f2f008e2 = 0;
+		while(offset_8f779eee_438f_4314_b8f9_8377f2f008e2 < remaining_8f779eee_438f_4314_b8f9_8377f2f008e2)
+		{
+			var read_8f779eee_438f_4314_b8f9_8377f2f008e2 = src.Read(buf_8f779eee_438f_4314_b8f9_8377f2f008e2, offset_8f779eee_438f_4314_b8f9_8377f2f008e2, remaining_8f779eee_438f_4314_b8f9_8377f2f008e2 - offset_8f779eee_438f_4314_b8f9_8377f2f008e2);
+			if(read_8f779eee_438f_4314_b8f9_8377f2f008e2 <= 0)
+			{
+				throw new System.IO.EndOfStreamException("String length exceeds remaining packet data.");
+			}
+			offset_8f779eee_438f_4314_b8f9_8377f2f008e2 += read_8f779eee_438f_4314_b8f9_8377f2f008e2;
+		}
 		message = System.Text.Encoding.UTF8.GetString(buf_8f779eee_438f_4314_b8f9_8377f2f008e2);
 	}
 }
