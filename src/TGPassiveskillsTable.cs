@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Table of passive skills read from XML text assets; the list holds every parsed entry in load
@@ -436,9 +437,9 @@ public class TGPassiveskillsTable : TGTableBase
 									else if (xmlNode5.Name.Equals("Value"))
 									{
 										sBuffItem.Value = 0f;
-										// Parsed with the current culture's number format, so the
-										// decimal separator of the running device matters.
-										float.TryParse(xmlNode5.InnerText != null ? xmlNode5.InnerText : "0", out sBuffItem.Value);
+										// Parsed with the invariant culture's number format, so the
+										// decimal separator is always a point on every device.
+										float.TryParse(xmlNode5.InnerText != null ? xmlNode5.InnerText : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out sBuffItem.Value);
 									}
 								}
 								// Each BuffItem is appended, so a Buff may carry several stat
