@@ -215,6 +215,7 @@ using UnityEngine;
 			}
 			else
 			{
+				SkeletonRenderers = new SkeletonRenderer[0];
 				Renderers = (Renderer[])gameObject.GetComponentsInChildren<Renderer>(true);
 				
 				for (int i=0;i<Renderers.Length;i++) 
