@@ -114,7 +114,7 @@ public class TGPointLight : MonoBehaviour
 
 	private void UpdateLight()
 	{
-		this.CurveUpdateTime += Time.deltaTime;
+		this.CurveUpdateTime += this.processedTime;
 		if (this.UseCurve && this.LightItensityCurve != null)
 		{
 			// Keeps the curve time in the range 0 to 1, so the curve repeats with a period of one.
