@@ -116,7 +116,7 @@ public class TGQuest : TGEventValues
         if (conditions.Count == 0)
             return Desc;
 
-        return conditions[0].GetString("Desc", string.Empty);
+        return conditions[0].GetString("Desc", Desc);
     }
 
     // 퀘스트를 시작할 수 있는지 판단
