@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Table of character races read from a single races file, with names, category and per-stat
@@ -119,11 +120,11 @@ public class TGRacesTable : TGTableBase
 							// empty text into -1.
 							if (xmlNode3.Name.Equals("ACT"))
 							{
-								sStatBonuses.ACT = float.Parse(xmlNode3.InnerText);
+								sStatBonuses.ACT = float.Parse(xmlNode3.InnerText, CultureInfo.InvariantCulture);
 							}
 							else if (xmlNode3.Name.Equals("ATK"))
 							{
-								sStatBonuses.ATK = float.Parse(xmlNode3.InnerText);
+								sStatBonuses.ATK = float.Parse(xmlNode3.InnerText, CultureInfo.InvariantCulture);
 							}
 							else if (xmlNode3.Name.Equals("CRIT"))
 							{
@@ -145,7 +146,7 @@ public class TGRacesTable : TGTableBase
 							}
 							else if (xmlNode3.Name.Equals("DEF"))
 							{
-								sStatBonuses.DEF = float.Parse(xmlNode3.InnerText);
+								sStatBonuses.DEF = float.Parse(xmlNode3.InnerText, CultureInfo.InvariantCulture);
 							}
 							else if (xmlNode3.Name.Equals("DPEN"))
 							{
@@ -153,7 +154,7 @@ public class TGRacesTable : TGTableBase
 							}
 							else if (xmlNode3.Name.Equals("HP"))
 							{
-								sStatBonuses.HP = float.Parse(xmlNode3.InnerText);
+								sStatBonuses.HP = float.Parse(xmlNode3.InnerText, CultureInfo.InvariantCulture);
 							}
 						}
 						// Stats absent from StatBonuses keep their defaults: 0 for the float
