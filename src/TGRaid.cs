@@ -876,7 +876,7 @@ internal class TGRaid : TGBattle
 			}
 			CurrentCharacter = null;
 			CurrentSkill = null;
-			if (CurrentPhase != RaidBoss.BossAdj.Phases.Count - 1)
+			if ((bool)RaidBoss && RaidBoss.BossAdj != null && RaidBoss.BossAdj.Phases.Count > 0 && CurrentPhase != RaidBoss.BossAdj.Phases.Count - 1)
 			{
 				if ((bool)RaidBoss && RaidBoss.BossAdj.Phases[RaidBoss.BossAdj.Phases.Count - 1].ConditionTime < Time.realtimeSinceStartup - RaidStartTime - raidInstance.StoppedRaidTime)
 				{
