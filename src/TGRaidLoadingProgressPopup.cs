@@ -47,6 +47,7 @@ public class TGRaidLoadingProgressPopup : MonoBehaviour
 
 		}
 
+		System.Array.Clear(IsCharacterAnims, 0, IsCharacterAnims.Length);
 		StartCoroutine("ShowLoop");
 		Root.SetActive(true);
 	}
