@@ -2161,7 +2161,7 @@ public class TGBattleCharacter : TGCharacterBase
                     if (TGRaidManager.Instance.CorpsDatas[this.CorpsNum].heros[i].characterindex == this.CharacterTable.Index)
                     {
                         TGRaidUI.RaidInstance.DieCharacterUI(this.CorpsNum, i);
-                        TGRaidUI.RaidInstance.DieHPGage(this.CorpsNum, this._charInfo.CharacterPrefab.Index);
+                        TGRaidUI.RaidInstance.DieHPGage(this.CorpsNum, this.CharacterTable.Index);
                         break;
                     }
                 }

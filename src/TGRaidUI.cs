@@ -312,9 +312,9 @@ public class TGRaidUI : TGBattleUI
 					
 					// HP gauges are keyed by character index per party, so two heroes with the
 					// same index in one party share the first one's gauge.
-					if (!HPStats[i].HPGageIcons.ContainsKey(htprefab.Index))
+					if (!HPStats[i].HPGageIcons.ContainsKey(TGRaidManager.Instance.CorpsDatas[i].heros[j].characterindex))
 					{
-						HPStats[i].HPGageIcons.Add(htprefab.Index, TGUtil.GetChild(SubSubGroup.transform, "Gauge").GetComponent<UISprite>());
+						HPStats[i].HPGageIcons.Add(TGRaidManager.Instance.CorpsDatas[i].heros[j].characterindex, TGUtil.GetChild(SubSubGroup.transform, "Gauge").GetComponent<UISprite>());
 					}
 				}
 				else
