@@ -37,6 +37,7 @@ public class TGScaleAnimTrack : TGTrackBase
 	{
 		// Past the end Update stops writing, leaving End to set the exact final scale.
 		if(movieTime > StartTime + Duration ) return;
+		if(Actor == null) return;
 		
 		// Normalized time; e.g. StartTime 2, Duration 4, movieTime 3 gives 0.25. Duration must be
 		// nonzero.
@@ -46,7 +47,7 @@ public class TGScaleAnimTrack : TGTrackBase
 		float yscale = ScaleYCurve.Evaluate(curPos);
 		float zscale = ScaleZCurve.Evaluate(curPos);
 		
-		// Unlike Start and End, Update has no null Actor check.
+		// Like Start and End, Update returns early when Actor is null.
 		Actor.transform.localScale = new Vector3(xscale,yscale,zscale);
 	}
 	
