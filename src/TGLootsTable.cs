@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Loot table read from "Table/loots" plus numbered extra files; entries are kept in load order in
@@ -109,7 +110,7 @@ public class TGLootsTable : TGTableBase
 							else if (child_child.Name.Equals("prob"))
 							{
 								addChar.prob = 0;
-								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), out addChar.prob);
+								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), NumberStyles.Float, CultureInfo.InvariantCulture, out addChar.prob);
 							}
 						}
 						// A repeated Char element replaces the earlier one; only the last one read
@@ -129,7 +130,7 @@ public class TGLootsTable : TGTableBase
 							else if (child_child.Name.Equals("prob"))
 							{
 								addGold.prob = 0;
-								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), out addGold.prob);
+								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), NumberStyles.Float, CultureInfo.InvariantCulture, out addGold.prob);
 							}
 						}
 						addLoot.Gold = addGold;
@@ -163,7 +164,7 @@ public class TGLootsTable : TGTableBase
 										if (child_child_child.Attributes["prob"] != null)
 										{
 											addItemInfo.prob = 0;
-											float.TryParse((child_child_child.Attributes["prob"].Value!=null?child_child_child.Attributes["prob"].Value:"0"), out addItemInfo.prob);
+											float.TryParse((child_child_child.Attributes["prob"].Value!=null?child_child_child.Attributes["prob"].Value:"0"), NumberStyles.Float, CultureInfo.InvariantCulture, out addItemInfo.prob);
 										}
 										
 										// The item number is the element's own text, while
@@ -213,7 +214,7 @@ public class TGLootsTable : TGTableBase
 							if (child_child.Name.Equals("prob"))
 							{
 								addSpirit.prob = 0;
-								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), out addSpirit.prob);
+								float.TryParse((child_child.InnerText!=null?child_child.InnerText:"0"), NumberStyles.Float, CultureInfo.InvariantCulture, out addSpirit.prob);
 							}
 						}
 						addLoot.Spirit = addSpirit;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
+using System.Globalization;
 
 /// <summary>
 /// Holds the recruitment pool table: each Scout has groups with a Prob, and each group has items
@@ -187,10 +188,9 @@ public class TGScoutsTable : TGTableBase
 						if(SubNode.Attributes["Prob"] != null)
 						{
 							subItem.Prob = 0;
-							// float.TryParse here follows the current culture, so a value such as
-							// "0.5" may fail under a culture that uses a comma decimal and become
-							// 0.
-							float.TryParse(SubNode.Attributes["Prob"].Value != null ? SubNode.Attributes["Prob"].Value: "0", out subItem.Prob);
+							// float.TryParse here uses the invariant culture, so a value such as
+							// "0.5" parses the same under a culture that uses a comma decimal.
+							float.TryParse(SubNode.Attributes["Prob"].Value != null ? SubNode.Attributes["Prob"].Value: "0", NumberStyles.Float, CultureInfo.InvariantCulture, out subItem.Prob);
 						}
 
 						if(SubNode.Attributes["Rarity"] != null)
@@ -223,7 +223,7 @@ public class TGScoutsTable : TGTableBase
 								if(SubData.Attributes["Prob"] != null)
 								{
 									grandItem.Prob = 0;
-									float.TryParse(SubData.Attributes["Prob"].Value != null ? SubData.Attributes["Prob"].Value: "0", out grandItem.Prob);
+									float.TryParse(SubData.Attributes["Prob"].Value != null ? SubData.Attributes["Prob"].Value: "0", NumberStyles.Float, CultureInfo.InvariantCulture, out grandItem.Prob);
 								}
 
 								subItem.ScoutItems.Add(grandItem);
