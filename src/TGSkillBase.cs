@@ -441,10 +441,9 @@ public abstract class TGSkillBase
 
                                 if (SkillTable.Targetting.isCanCastSummon == false)
                                 {
-                                    // IsEnable has already returned true here. This line reads
-                                    // LinkedCharacter without a null check, so it relies on
-                                    // IsEnable rejecting slots that have no character.
-                                    if (SlotObj.LinkedCharacter.CharacterType == TGBattleCharacter.CharacterTypeEnum.SUMMON)
+                                    // IsEnable has already returned true here. Empty slots have
+                                    // no character, so they are not treated as summons.
+                                    if (SlotObj.LinkedCharacter != null && SlotObj.LinkedCharacter.CharacterType == TGBattleCharacter.CharacterTypeEnum.SUMMON)
                                     {
                                         continue;
                                     }

@@ -680,6 +680,17 @@ namespace Game.Tests
 			Assert.False(skill.IsUsable());
 			enemy.ReservedHP = enemy.MAXHP;
 
+			// an area heal aimed at the party's slots takes the empty slots too
+			TGSkillsTable.Skill heal = new TGSkillsTable.Skill { Index = 300, SkillType = TGEnums.SkillTypes.Cast, ApplyType = TGEnums.SkillApplyTypes.Heal, CastType = TGEnums.SkillCastTypes.Active };
+			heal.Targetting.Target = TGEnums.TargettingDests.Slot;
+			heal.Targetting.Type = TGEnums.TargettingApplyTypes.Entireness;
+			heal.Targetting.Faction = TGEnums.TargettingFactions.Ally;
+			TGSkillsTable.Instance.m_Skills.Add(heal);
+			TGSkillsTable.Instance.ResetDictionary();
+			TGSkillBase areaHeal = TGSkillFactory.Instance.CreateSkill(300, "heal", hero);
+			Assert.True(areaHeal.IsUsable());
+			Assert.Equal(TGGlobal.MaxSlots, areaHeal.GetAvailableSlots().Count);
+
 			// the master's item skill serves once per battle and takes no cool time
 			TGSkillBase item = TGSkillFactory.Instance.CreateSkill(100, string.Empty, master);
 			master.Skills.Add(item);
