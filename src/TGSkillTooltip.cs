@@ -80,13 +80,15 @@ class TGSkillTooltip : MonoBehaviour
 		if (InPosition.x > MaxX)
 			InPosition = new Vector3(MaxX, InPosition.y, InPosition.z);
 
-		// Leader skills have no cooldown or type icon, so those fields are cleared; the range icon
-		// and effect line keep whatever the last skill set.
+		// Leader skills have no cooldown, type icon, range icon or effect line, so those fields
+		// are cleared.
 		TGLeaderskillsTable.LeaderSkill skillTable = TGLeaderskillsTable.Instance.GetLeaderSkill(InSkillIndex);
 
 		LabelName.text = skillTable.NameSID;
 		LabelCool.text = string.Empty;
 		SpriteType.spriteName = string.Empty;
+		SpriteRange.spriteName = string.Empty;
+		LabelEffectDesc.text = string.Empty;
 		LabelDesc.text = skillTable.Desc;
 
 		MsgRoot.transform.localPosition = InPosition;
