@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Holds every skill row read from the skill tables, keeping both the list in load order and a
@@ -309,7 +310,7 @@ public class TGSkillsTable : TGTableBase {
 							}else if(lv1.Name.Equals("prob")) {
 								// A failed float.TryParse leaves 0, which matches the fallback, so
 								// a missing or bad probability reads as zero chance.
-								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.prob) ;
+								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.prob) ;
 							}
 						}
 						script.AddEffect = data;
@@ -329,9 +330,9 @@ public class TGSkillsTable : TGTableBase {
 							if(lv1.Name.Equals("DecreaseFactor")) {
 								data.DecreaseFactor = -1; int.TryParse(lv1.InnerText != null? lv1.InnerText : "-1" , out data.DecreaseFactor) ;
 							}else if(lv1.Name.Equals("ShakeAmount")) {
-								data.ShakeAmount = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.ShakeAmount) ;
+								data.ShakeAmount = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.ShakeAmount) ;
 							}else if(lv1.Name.Equals("ShakeDurationTime")) {
-								data.ShakeDurationTime = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.ShakeDurationTime) ;
+								data.ShakeDurationTime = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.ShakeDurationTime) ;
 							}
 						}
 						script.CameraEffects = data;
@@ -348,7 +349,7 @@ public class TGSkillsTable : TGTableBase {
 							if(lv1.Name.Equals("Index")) {
 								data.Index = -1; int.TryParse(lv1.InnerText != null? lv1.InnerText : "-1" , out data.Index) ;
 							}else if(lv1.Name.Equals("prob")) {
-								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.prob) ;
+								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.prob) ;
 							}
 						}
 						script.ContEffect = data;
@@ -368,7 +369,7 @@ public class TGSkillsTable : TGTableBase {
 						script.ContEffect_Advanced = data;
 					}
 					if(sicon.Name.Equals("CritBonus")) {
-						script.CritBonus = 0f; float.TryParse(sicon.InnerText != null? sicon.InnerText : "0" , out script.CritBonus) ;
+						script.CritBonus = 0f; float.TryParse(sicon.InnerText != null? sicon.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out script.CritBonus) ;
 					}
 					if(sicon.Name.Equals("Desc")) {
 						script.Desc = sicon.InnerText;
@@ -471,13 +472,13 @@ public class TGSkillsTable : TGTableBase {
 							}else if(lv1.Name.Equals("AttackCount")) {
 								data.AttackCount = -1; int.TryParse(lv1.InnerText != null? lv1.InnerText : "-1" , out data.AttackCount) ;
 							}else if(lv1.Name.Equals("Calc")) {
-								data.Calc = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.Calc) ;
+								data.Calc = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.Calc) ;
 							}else if(lv1.Name.Equals("HealType")) {
 								data.HealType = GetHealAddTypes(lv1.InnerText);
 							}else if(lv1.Name.Equals("Stat")) {
 								data.Stat = GetStatTypes(lv1.InnerText);
 							}else if(lv1.Name.Equals("Value")) {
-								data.Value = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.Value) ;
+								data.Value = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.Value) ;
 							}
 						}
 						script.Intensity = data;
@@ -490,11 +491,11 @@ public class TGSkillsTable : TGTableBase {
 							}else if(lv1.Name.Equals("ContEffect")) {
 								data.ContEffect = -1; int.TryParse(lv1.InnerText != null? lv1.InnerText : "-1" , out data.ContEffect) ;
 							}else if(lv1.Name.Equals("PowerUp")) {
-								data.PowerUp = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.PowerUp) ;
+								data.PowerUp = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.PowerUp) ;
 							}else if(lv1.Name.Equals("Type")) {
 								data.Type = GetLinkEffectType(lv1.InnerText);
 							}else if(lv1.Name.Equals("prob")) {
-								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , out data.prob) ;
+								data.prob = 0f; float.TryParse(lv1.InnerText != null? lv1.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out data.prob) ;
 							}
 						}
 						script.LinkEffect = data;
@@ -511,11 +512,11 @@ public class TGSkillsTable : TGTableBase {
 									if(lv2.Name.Equals("Count")) {
 										ilv2.Count = -1; int.TryParse(lv2.InnerText != null? lv2.InnerText : "-1" , out ilv2.Count) ;
 									}else if(lv2.Name.Equals("EffectWaitTime")) {
-										ilv2.EffectWaitTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , out ilv2.EffectWaitTime) ;
+										ilv2.EffectWaitTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out ilv2.EffectWaitTime) ;
 									}else if(lv2.Name.Equals("FireDelay")) {
 										ilv2.FireDelay = -1; int.TryParse(lv2.InnerText != null? lv2.InnerText : "-1" , out ilv2.FireDelay) ;
 									}else if(lv2.Name.Equals("Interval")) {
-										ilv2.Interval = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , out ilv2.Interval) ;
+										ilv2.Interval = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out ilv2.Interval) ;
 									}
 								}
 								data.Cast = ilv2;
@@ -535,7 +536,7 @@ public class TGSkillsTable : TGTableBase {
 									}else if(lv2.Name.Equals("FireDelay")) {
 										ilv2.FireDelay = -1; int.TryParse(lv2.InnerText != null? lv2.InnerText : "-1" , out ilv2.FireDelay) ;
 									}else if(lv2.Name.Equals("FlyingTime")) {
-										ilv2.FlyingTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , out ilv2.FlyingTime) ;
+										ilv2.FlyingTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out ilv2.FlyingTime) ;
 									}else if(lv2.Name.Equals("FlyingType")) {
 										ilv2.FlyingType = GetRangeAttackFlyingTypes(lv2.InnerText);
 									}else if(lv2.Name.Equals("FlyingValue")) {
@@ -549,7 +550,7 @@ public class TGSkillsTable : TGTableBase {
 									}else if(lv2.Name.Equals("SplashRad")) {
 										ilv2.SplashRad = -1; int.TryParse(lv2.InnerText != null? lv2.InnerText : "-1" , out ilv2.SplashRad) ;
 									}else if(lv2.Name.Equals("SpreadFlyingTime")) {
-										ilv2.SpreadFlyingTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , out ilv2.SpreadFlyingTime) ;
+										ilv2.SpreadFlyingTime = 0f; float.TryParse(lv2.InnerText != null? lv2.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out ilv2.SpreadFlyingTime) ;
 									}
 								}
 								data.RangeAttack = ilv2;
@@ -574,7 +575,7 @@ public class TGSkillsTable : TGTableBase {
 						script.Rank = -1; int.TryParse(sicon.InnerText != null? sicon.InnerText : "-1" , out script.Rank) ;
 					}
 					if(sicon.Name.Equals("SDDelay")) {
-						script.SDDelay = 0f; float.TryParse(sicon.InnerText != null? sicon.InnerText : "0" , out script.SDDelay) ;
+						script.SDDelay = 0f; float.TryParse(sicon.InnerText != null? sicon.InnerText : "0" , NumberStyles.Float, CultureInfo.InvariantCulture, out script.SDDelay) ;
 					}
 					if(sicon.Name.Equals("SkillType")) {
 						script.SkillType = GetSkillTypes(sicon.InnerText);
