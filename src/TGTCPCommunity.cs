@@ -29,6 +29,8 @@ class TGTCPCommunity : TGTCPBase
     public List<ChannelInfo> ChannelList = new List<ChannelInfo>();
 
     private bool _IsChannelConnected = false;
+
+    private int PrevCommServerId = -1;
     
     /// <summary>
     /// Refreshed by login, enter-channel and ping packets; after a minute without them OnUpdate
@@ -236,11 +238,17 @@ class TGTCPCommunity : TGTCPBase
     public void OnResponseEnterChannel(bool Success, JsonData Recv)
     {
         if (Success == false)
+        {
+            commServerId = PrevCommServerId;
             return;
+        }
 
         bool Return = (bool)Recv["ret"];
         if (Return == false)
+        {
+            commServerId = PrevCommServerId;
             return;
+        }
 
         // The server may assign a channel other than the one requested, for example when it is
         // full. The user is told only when they already had a channel and the chat window is open.
@@ -291,6 +299,7 @@ class TGTCPCommunity : TGTCPBase
         }
         else
         {
+            PrevCommServerId = commServerId;
             commServerId = channelNum;
             TGWWW.Instance.RequestHttp(new TGPacketEnterChannel(channelNum), OnResponseEnterChannel, false);
         }

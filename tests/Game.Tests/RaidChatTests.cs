@@ -461,6 +461,23 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AChannelTheServerRefusedCanBeAskedForAgain()
+		{
+			World();
+			using (HttpPeer server = new HttpPeer())
+			{
+				Http(server);
+				object community = Add(new GameObject("community"), "TGTCPCommunity");
+				Member(community, "ReqConnectChannel", new object[] { 5 });
+				Assert.Equal(5, (int)server.Answer("{\"ret\":false}")["channel_id"]);
+				// the refusal puts the channel back, so asking for the same one sends again
+				Pump(() => (int)Member(community, "commServerId") == -1);
+				Member(community, "ReqConnectChannel", new object[] { 5 });
+				Assert.Equal(5, (int)server.Answer("{\"ret\":false}")["channel_id"]);
+			}
+		}
+
 		static RalnoNor.RaidRoomUserInfoDigest RoomUser(long uid, string name, int mercenary = 0)
 		{
 			return new RalnoNor.RaidRoomUserInfoDigest { userUID = uid, userName = name, mercenaryIndex = mercenary };
