@@ -117,9 +117,9 @@ public class TGTouchMessage : MonoBehaviour
 		
 		while (AccumTime < PressTime)
 		{
-			// Dividing by timeScale keeps the hold threshold in real seconds when the game is
-			// slowed or sped up; a timeScale of zero would make this infinite or NaN.
-			AccumTime += Time.deltaTime / Time.timeScale;
+			// Unscaled time keeps the hold threshold in real seconds when the game is
+			// slowed, sped up or paused.
+			AccumTime += Time.unscaledDeltaTime;
 
 			yield return TGUtil.WaitForEndOfFrame;
 		}
