@@ -452,8 +452,10 @@ public class TGTownNode : TGIndicatorHandler
 					if (TGTownNodeManager.Instance.mTownNodes.ContainsKey(NewNodeKey))
 					{
 						// When the next cell is taken the NPC is sent back to its current cell;
-						// the loop repeats without yielding.
+						// the loop repeats after waiting a frame.
 						NPCCharacter.Location = curGridPos;
+						yield return TGUtil.WaitForEndOfFrame;
+						if (NPCCharacter == null) yield break;
 						continue;
 					}
 					else
