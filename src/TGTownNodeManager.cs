@@ -128,9 +128,15 @@ public class TGTownNodeManager : TGNavGridHelper
 
 		if (MainGateArea == null)
 		{
-			// Without a gate flagged as main, the first child gate is taken, which may be a
-			// dungeon gate.
-			MainGateArea = Gates[0];
+			// Without a gate flagged as main, the first default child gate is taken, or the
+			// first child gate when no default gate exists.
+			for (int i = 0; i < Gates.Length && MainGateArea == null; i++)
+			{
+				if (Gates[i].TownGateType == TGBaseTownGateArea.TownGateTypeEnum.MOVE_GATE)
+					MainGateArea = Gates[i];
+			}
+			if (MainGateArea == null)
+				MainGateArea = Gates[0];
 		}
 
 		for (int i = 0; i < mGateAreas.Count; i++)

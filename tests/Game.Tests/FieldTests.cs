@@ -352,6 +352,37 @@ namespace Game.Tests
 			Assert.Empty(way);
 		}
 
+		static TGTownGateArea Gate(TGTownNodeManager grid, TGBaseTownGateArea.TownGateTypeEnum type, TGEnums.TownGateDir dir, int x, int y)
+		{
+			GameObject go = new GameObject("Gate");
+			go.SetActive(false);
+			go.transform.parent = grid.transform;
+			TGTownGateArea gate = go.AddComponent<TGTownGateArea>();
+			gate.TownGateType = type;
+			gate.GateDir = dir;
+			gate.RelGridPos = new[] { x, y };
+			go.SetActive(true);
+			return gate;
+		}
+
+		[Fact]
+		public void TownEntryStartsAtATownGateWhenNoGateIsMarkedMain()
+		{
+			EngineHost.Reset();
+			Prefab("TogData/Common/F_O_Arrow_Blue");
+			TGMasterLocationInfo location = new GameObject("Location").AddComponent<TGMasterLocationInfo>();
+			TGTownNodeManager grid = TownGrid();
+			// the first gate is the one to a dungeon, the south gate leads out to the field
+			Gate(grid, TGBaseTownGateArea.TownGateTypeEnum.DUNGEON_GATE, TGEnums.TownGateDir.WEST, 4, 0);
+			Gate(grid, TGBaseTownGateArea.TownGateTypeEnum.MOVE_GATE, TGEnums.TownGateDir.SOUTH, 1, 3);
+
+			location.TownEnterDir = TGEnums.TownGateDir.END;
+			Assert.Equal(TGNavGridHelper.ComposePos(1, 3), grid.GetStartComposedPos());
+			// coming in from the north, where the town has no gate
+			location.TownEnterDir = TGEnums.TownGateDir.NORTH;
+			Assert.Equal(TGNavGridHelper.ComposePos(1, 3), grid.GetStartComposedPos());
+		}
+
 		[Fact]
 		public void ClearedDungeonsConquerTheirRoadsAndTheCheckedSearchStopsAtTheLastOpenNode()
 		{
