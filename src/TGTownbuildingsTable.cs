@@ -3,6 +3,7 @@ using System;
 using System.Xml;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Town building table, loaded from a base XML asset plus numbered extras, looked up by Index.
@@ -230,17 +231,17 @@ public class TGTownbuildingsTable : TGTableBase {
     private Vector2 GetVector2(string data) {
         string[] item = data.Split(',');
         Vector2 rnTemp;
-        rnTemp.x = float.Parse(item[0]);
-        rnTemp.y = ((item.Length <= 1) || string.IsNullOrEmpty(item[1])) ? 1 : float.Parse(item[1]);
+        rnTemp.x = float.Parse(item[0], CultureInfo.InvariantCulture);
+        rnTemp.y = ((item.Length <= 1) || string.IsNullOrEmpty(item[1])) ? 1 : float.Parse(item[1], CultureInfo.InvariantCulture);
         return rnTemp;
     }
     
     private Vector3 GetVector3(string data) {
         string[] item = data.Split(',');
         Vector3 rnTemp;
-        rnTemp.x = float.Parse(item[0]);
-        rnTemp.y = ((item.Length <= 1) || string.IsNullOrEmpty(item[1])) ? 1 : float.Parse(item[1]);
-        rnTemp.z = ((item.Length <= 2) || string.IsNullOrEmpty(item[2])) ? 1 : float.Parse(item[2]);
+        rnTemp.x = float.Parse(item[0], CultureInfo.InvariantCulture);
+        rnTemp.y = ((item.Length <= 1) || string.IsNullOrEmpty(item[1])) ? 1 : float.Parse(item[1], CultureInfo.InvariantCulture);
+        rnTemp.z = ((item.Length <= 2) || string.IsNullOrEmpty(item[2])) ? 1 : float.Parse(item[2], CultureInfo.InvariantCulture);
         return rnTemp;
     }
     
