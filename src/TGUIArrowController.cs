@@ -127,15 +127,16 @@ public class TGUIArrowController : MonoBehaviour
 
 	public void OnUpdateArrow()
 	{
-		// A positive y offset hides the top arrow, a negative one the bottom arrow; zero shows
-		// both.
+		// A positive y offset (negative x offset when horizontal) hides the top arrow, the
+		// opposite sign the bottom arrow; zero shows both.
 		Vector3 constraint = ScrollView.panel.CalculateConstrainOffset((Vector2) ScrollView.bounds.min, (Vector2) ScrollView.bounds.max);
+		float offset = (ScrollView.movement == UIScrollView.Movement.Horizontal) ? -constraint.x : constraint.y;
 
-		if (constraint.y > 0) 
+		if (offset > 0) 
 		{
 			arrowTop.SetActive (false);
 		}
-		else if (constraint.y < 0) 
+		else if (offset < 0) 
 		{
 			arrowBottom.SetActive (false);
 		}
