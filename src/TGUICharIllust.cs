@@ -460,7 +460,7 @@ public class TGUICharIllust : UITexture
 
         // A portrait showing an emoticon, or belonging to a current narrator, is left bright and
         // at its current depth.
-        if (Emoticonparent.transform.childCount == 0 && !isNarrator)
+        if ((!Emoticonparent || Emoticonparent.transform.childCount == 0) && !isNarrator)
         {
             depth = 5;
 
