@@ -136,6 +136,7 @@ public class TGUIConv : MonoBehaviour
 		HasNextDialog = hasNextDialog;
 		// Reset so the runner waits until this line is closed or answered.
 		IsCanShowNext = false;
+		NoCloseButton = false;
 
         // The fade-in and portrait slide run only when the box opens. A follow-up line in an open
         // box just swaps its text.
@@ -234,9 +235,9 @@ public class TGUIConv : MonoBehaviour
 
 			Buttons[1].SetActive(true);
 			Buttons[1].GetComponentInChildren<UILabel>().text = (NoStr != string.Empty) ? NoStr : "UINo";
-			// InCancel is called without a null check, so callers that pass InOk must pass
-			// InCancel too.
-			EventDelegate.Set(Buttons[1].GetComponent<UIButton>().onClick,() => { InCancel(); });
+			// Without InCancel, the No button just hides the box.
+			// InCancel is optional.
+			EventDelegate.Set(Buttons[1].GetComponent<UIButton>().onClick,() => { if (InCancel != null) InCancel(); else Hide(); });
 
 			NoCloseButton = true;
 		} else {
