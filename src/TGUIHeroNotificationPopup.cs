@@ -58,6 +58,7 @@ public class TGUIHeroNotificationPopup : MonoBehaviour
 
     public IEnumerator MessagePopup()
     {
+        IsAnimFinished = true;
         TGHeroes.TGHeroSlot headlotslot = TGHeroes.Instance.GetHero(CharID);
         if (headlotslot == null)
         {
@@ -115,6 +116,7 @@ public class TGUIHeroNotificationPopup : MonoBehaviour
 
     public IEnumerator HomeFixedPopup()
     {
+        IsAnimFinished = true;
         TGHeroes.TGHeroSlot headlotslot = TGHeroes.Instance.GetHero(CharID);
         if (headlotslot == null)
         {
@@ -171,8 +173,8 @@ public class TGUIHeroNotificationPopup : MonoBehaviour
 
     public void OnClose()
     {
-        // Taps only hide the popup once the opening animation has finished, so any call earlier,
-        // including from the coroutines, does nothing.
+        // Taps only hide the popup once the opening animation has finished, so any call while it
+        // is opening does nothing; the coroutines' early exits still close it.
         if (IsAnimFinished == true)
             Root.SetActive(false);
     }
