@@ -274,6 +274,14 @@ internal class TGUIHome : MonoBehaviour
 
         StopAllCoroutines();
 
+        if (HomeFieldCamera && HomeFieldCamera.targetTexture)
+        {
+            RenderTexture rt = HomeFieldCamera.targetTexture;
+            HomeFieldCamera.targetTexture = null;
+            rt.Release();
+            Destroy(rt);
+        }
+
         if (BGMesh)
         {
             // The mesh and material are created at runtime and are not owned by any asset, so they
@@ -1292,9 +1300,8 @@ internal class TGUIHome : MonoBehaviour
 			return;
 		}
 
-		// "ret" is read without checking Success. The field has to be present in the reply even
-		// when the request failed, or the cast throws.
-		if( (bool)RecvJsonData["ret"] )
+		// A failed request, or a reply without "ret", takes the else branch.
+		if( Success && (bool)RecvJsonData["ret"] )
 		{
 			// "events" is a JSON array sent as a string, so it is parsed a second time here.
 			LitJson.JsonData GuerrillaEvent = LitJson.JsonMapper.ToObject ( (string)RecvJsonData["events"] );
@@ -1598,9 +1605,8 @@ internal class TGUIHome : MonoBehaviour
         // end the wait at once.
         LoginProcess = 0;
         TGWWW.Instance.RequestHttp(new TGPacketGetHelpGodStone(), OnRecvHelpGodStone, true);
-        // Blocks until OnRecvHelpGodStone sets LoginProcess to 1. That callback sets it only on
-        // success with a "godstone" field, so a failed or empty reply keeps this loop waiting for
-        // as long as the screen lives.
+        // Blocks until OnRecvHelpGodStone sets LoginProcess to 1. That callback sets it on every
+        // reply, and a failed or empty reply leaves GetGodStoneCount at 0.
         while (LoginProcess == 0) { yield return null; }
 
         if (GetGodStoneCount > 0)
@@ -1630,6 +1636,11 @@ internal class TGUIHome : MonoBehaviour
             TGMasterInfos.Instance.MasterGodStone = newValue;
 
             TGMasterInfos.Instance.SetCurrentEvent((string)Recv["events"]);
+        }
+        else
+        {
+            GetGodStoneCount = 0;
+            LoginProcess = 1;
         }
     }
     #endregion
