@@ -115,9 +115,9 @@ internal class TGUISystemMessage : MonoBehaviour
         if (dungeon != null && dungeon.Type == TGEnums.DungeonTypes.Raid && TGMasterInfos.Instance.MasterLevel >= 10)
         {
             System.TimeSpan span = InEventDungeon.StartTime - TGUtil.CurTime();
-            // Minutes is only the minute part of the span: 1h05m gives 5, and anything under a
+            // TotalMinutes is rounded down to whole minutes: 1h05m gives 65, and anything under a
             // minute gives 0, which posts nothing.
-            int min = span.Minutes;
+            int min = (int)span.TotalMinutes;
 
             if (min > 0)
             {
@@ -133,7 +133,7 @@ internal class TGUISystemMessage : MonoBehaviour
         if (dungeon != null && dungeon.Type == TGEnums.DungeonTypes.Raid && TGMasterInfos.Instance.MasterLevel >= 10)
         {
             System.TimeSpan span = InEventDungeon.EndTime - TGUtil.CurTime();
-            int min = span.Minutes;
+            int min = (int)span.TotalMinutes;
 
             if (min > 0)
             {
