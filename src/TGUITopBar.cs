@@ -951,7 +951,7 @@ class TGUITopBar : MonoBehaviour
                 bool allPopup = true;
                 for (int i = 0 ; i < OpenedWnds.Count ; ++i)
                 {
-                    if (((TGWndBase)wndRef.Target).IsPopup == false)
+                    if (OpenedWnds[i].Target != null && ((TGWndBase)OpenedWnds[i].Target).IsPopup == false)
                     {
                         allPopup = false;
                         break;
@@ -1090,7 +1090,7 @@ class TGUITopBar : MonoBehaviour
                 bool allPopup = true;
                 for (int i = 0 ; i < OpenedWnds.Count ; ++i)
                 {
-                    if (((TGWndBase)wndRef.Target).IsPopup == false)
+                    if (OpenedWnds[i].Target != null && ((TGWndBase)OpenedWnds[i].Target).IsPopup == false)
                     {
                         allPopup = false;
                         break;
@@ -1166,7 +1166,7 @@ class TGUITopBar : MonoBehaviour
             bool allPopup = true;
             for (int i = 0 ; i < OpenedWnds.Count ; ++i)
             {
-                if (((TGWndBase)wndRef.Target).IsPopup == false)
+                if (OpenedWnds[i].Target != null && ((TGWndBase)OpenedWnds[i].Target).IsPopup == false)
                 {
                     allPopup = false;
                     break;
@@ -1240,7 +1240,7 @@ class TGUITopBar : MonoBehaviour
             bool allPopup = true;
             for (int i = 0 ; i < OpenedWnds.Count ; ++i)
             {
-                if (((TGWndBase)wndRef.Target).IsPopup == false)
+                if (OpenedWnds[i].Target != null && ((TGWndBase)OpenedWnds[i].Target).IsPopup == false)
                 {
                     allPopup = false;
                     break;
