@@ -238,7 +238,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
         }
         else
         {
-            HandObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            HandObject.transform.localRotation = Quaternion.identity;
         }
 
         label.text = string.Empty;
@@ -289,8 +289,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
         StartCoroutine("ShowCharAnim", radius>0);
     }
     /// <summary>
-    /// Rectangular highlight; TouchType is not set here and keeps its value from the last call, so
-    /// bHold has no effect.
+    /// Rectangular highlight; bHold selects hold instead of tap as the touch type for the box.
     /// </summary>
     public void SetTutoData(string text, UnityEngine.Vector3 HighlightPos, UnityEngine.Vector3 NarratorOffset, float Width, float Height, EventDelegate InHighlightCallback, EventDelegate InBgCallback, PointType InPointType = PointType.None, Align align = Align.LeftTop, bool bHold = false, bool isSpecial = false)
     {
@@ -316,7 +315,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
         }
         else
         {
-            HandObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            HandObject.transform.localRotation = Quaternion.identity;
         }
 
         label.text = string.Empty;
@@ -330,6 +329,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
 
         label.text = string.Empty;
         label.text = TGUtil.ParseString(Localization.Get(text));
+        TouchType = bHold ? TGQuestProcedure.TouchType.Hold : TGQuestProcedure.TouchType.Click;
         highlightCallback = InHighlightCallback;
         bgCallback = InBgCallback;
 
@@ -374,7 +374,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
         }
         else
         {
-            HandObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            HandObject.transform.localRotation = Quaternion.identity;
         }
 
         label.text = string.Empty;
@@ -416,7 +416,7 @@ public class TGUIWizTutorialNarrator : MonoBehaviour
         }
         else
         {
-            HandObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            HandObject.transform.localRotation = Quaternion.identity;
         }
 
         label.text = string.Empty;
