@@ -248,6 +248,7 @@ class TGUIWndArenaInfo : MonoBehaviour {
         }
 
         ArenaUserList.Clear();
+        CurrentIndex = -1;
 
         if (Recv.HasValue("arena_list")) {
             // The list arrives as a JSON string inside the response, so it is parsed a second
@@ -269,7 +270,7 @@ class TGUIWndArenaInfo : MonoBehaviour {
 
                 // The shown nick falls back to the stored name when "nick" is missing or empty.
                 string Nick = Name;
-                if (jUserList[i]["nick"] != null && (string)jUserList[i]["nick"] != string.Empty)
+                if (jUserList[i].HasValue("nick") && jUserList[i]["nick"] != null && (string)jUserList[i]["nick"] != string.Empty)
                 {
                     Nick = (string)jUserList[i]["nick"];
                 }
