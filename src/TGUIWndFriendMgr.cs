@@ -193,13 +193,12 @@ public class TGUIWndFriendMgr : TGWndBase, TGWeblGL.IWebGLInputHandler
 			});
 			
 			
-			// The remove button is shown for Follower and Pair, but the confirm inside the handler
-			// only opens for Follower and None. A Pair row shows the button, yet clicking it does
-			// nothing.
+			// The remove button is shown for Follower and Pair, and the confirm inside the handler
+			// opens for the same two types.
 			RemoveFollowerBtn.gameObject.SetActive(user.HelperType == TGEnums.TGHelperType.Follower || user.HelperType == TGEnums.TGHelperType.Pair);
 			EventDelegate.Set(RemoveFollowerBtn.onClick, delegate()
 			{
-				if (user.HelperType == TGEnums.TGHelperType.Follower || user.HelperType == TGEnums.TGHelperType.None)
+				if (user.HelperType == TGEnums.TGHelperType.Follower || user.HelperType == TGEnums.TGHelperType.Pair)
 					TGWndOpenHelper.Instance.ShowConfirmWnd(string.Empty, Localization.Get("UIFriendFollowRemoveConfirm"), TGUIMsg.MsgType.YES_NO,
 					() => {
 						TGUIWndFriendMgr.Instance.OnUnFollower(FriendData);
