@@ -147,8 +147,6 @@ public class TGUIWndHTAltar : TGWndBase
 	{
 		base.Hide();
 
-		BuildingData = null;
-
 		RootObject.SetActive(false);
 	}
 
