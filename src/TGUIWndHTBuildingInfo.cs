@@ -207,6 +207,7 @@ public class TGUIWndHTBuildingInfo : TGWndBase
 				// 공사 완료 시 팝업 UI를 갱신하도록 적용
 				if( spProgress.fillAmount >= 1.0f )
 				{
+					yield return null;
 					Refresh();
 					break;
 				}
