@@ -229,8 +229,7 @@ public class TGUIWndHTBuildingUpgrade : TGWndBase
                     {
                         HasEnoughGoods = false;
 
-                        // The raw key is assigned here without Localization.Get.
-                        TGUtil.GetChild(RootObject.transform, "lblGoodsDesc").GetComponent<UILabel>().text = "UIMsgNotEnoughCrone";
+                        TGUtil.GetChild(RootObject.transform, "lblGoodsDesc").GetComponent<UILabel>().text = Localization.Get("UIMsgNotEnoughCrone");
                         ConstructionBtn.GetComponent<UIButton>().isEnabled = true;
                     }
                     else
@@ -241,7 +240,7 @@ public class TGUIWndHTBuildingUpgrade : TGWndBase
                 }
                 else
                 {
-                    TGUtil.GetChild(RootObject.transform, "lblGoodsDesc").GetComponent<UILabel>().text = "UIGoodsNotEnough";
+                    TGUtil.GetChild(RootObject.transform, "lblGoodsDesc").GetComponent<UILabel>().text = Localization.Get("UIGoodsNotEnough");
                     ConstructionBtn.GetComponent<UIButton>().isEnabled = true;
                 }
             }

@@ -413,18 +413,18 @@ public class TGUIWndHTConstruction : TGWndBase
         }
 
         // Goods or gold shortage does not disable the button. It only sets the text, and the flag
-        // makes the click offer stones. The keys are assigned without Localization.Get.
+        // makes the click offer stones.
         if (HasEnoughGoods)
         {
             if (BuildingTableData.NeedResources.BuildPrice > TGMasterInfos.Instance.MasterGold)
             {
                 HasEnoughGoods = false;
-                GoodsDescLabel.text = "UIMsgNotEnoughCrone";
+                GoodsDescLabel.text = Localization.Get("UIMsgNotEnoughCrone");
             }
         }
         else
         {
-            GoodsDescLabel.text = "UIGoodsNotEnough";
+            GoodsDescLabel.text = Localization.Get("UIGoodsNotEnough");
         }
     }
 
