@@ -79,9 +79,9 @@ public class TGUIWndHeroLevelUp : MonoBehaviour
 		{
 			processedTime += Time.deltaTime;
 			processedTime = Mathf.Min(processedTime, ExpGetDur);
-			// Interpolation is linear in processedTime, so the end value is reached only when
-			// ExpGetDur is 1. ExpGetCurve is not applied.
-			int curExp = (int)(startExp + (endExp - startExp) * processedTime);
+			// Interpolation is linear in processedTime / ExpGetDur, so the end value is reached
+			// when the duration elapses. ExpGetCurve is not applied.
+			int curExp = (int)(startExp + (endExp - startExp) * (processedTime / ExpGetDur));
 
             int curLv = ASlot.CharacterInfo.GetLevelFromExp(curExp);
 
