@@ -58,8 +58,8 @@ public class TGUIWndNewBiographyOpen : MonoBehaviour
 	public IEnumerator ShowNewBiographyOpen()
 	{
 		TGHeroes.TGHeroSlot heroSlot = TGHeroes.Instance.GetHero(CharID);
-		// When the hero, its table or its prefab is missing, OnClose runs. It only hides if an
-		// earlier animation has finished, so a first failed show can stay open.
+		// When the hero, its table or its prefab is missing, OnClose runs and hides the pop-up.
+		IsAnimFinished = true;
 		if (heroSlot == null)
 		{
 			OnClose();

@@ -51,8 +51,8 @@ public class TGUIWndNewMaxLevel : MonoBehaviour
 	public IEnumerator ShowNewBiographyOpen()
 	{
 		TGHeroes.TGHeroSlot heroSlot = TGHeroes.Instance.GetHero(CharID);
-		// If the data is missing and no earlier animation finished, IsAnimFinished stays false and
-		// OnClose cannot hide Root.
+		// If the data is missing, OnClose hides Root.
+		IsAnimFinished = true;
 		if (heroSlot == null)
 		{
 			OnClose();

@@ -56,8 +56,8 @@ public class TGUIWndNewTranscendOpen : MonoBehaviour
 	public IEnumerator ShowNewTranscendOpen()
 	{
 		TGHeroes.TGHeroSlot heroSlot = TGHeroes.Instance.GetHero(CharID);
-		// Missing data calls OnClose, which does nothing until a previous run has set
-		// IsAnimFinished.
+		// Missing data calls OnClose, which hides the pop-up.
+		IsAnimFinished = true;
 		if (heroSlot == null)
 		{
 			OnClose();
