@@ -34,6 +34,7 @@ class TGUIWndScrLoading : MonoBehaviour
     List<string> RandomTipText = new List<string>();
     static private System.WeakReference s_Instance = new System.WeakReference(null);
     bool IsDone = false;
+    int ShowToken = 0;
 
     void Awake()
     {
@@ -138,6 +139,7 @@ class TGUIWndScrLoading : MonoBehaviour
         // whenever InfoList is non-empty; with no loading-enabled characters the lookups below
         // throw.
         int CharIndex = Random.Range(0, InfoList.Count);
+        int token = ++ShowToken;
         loadingPanel.SetActive(false);
         BlockRoot.SetActive(true);
         SpriteChar.mainTexture = null;
@@ -170,6 +172,8 @@ class TGUIWndScrLoading : MonoBehaviour
         {
             TGCharprefabsTable.CharPrefab CharPrefabInfo = TGCharprefabsTable.Instance.GetCharPrefab(InfoList[CharIndex].CharPrefab);
             yield return TGLoader.Instance.StartCoroutine(TGUtil.SetIllustImageRoutine(SpriteChar, CharPrefabInfo, TGADV.Facial.Normal, TGLoader.AssetType.LOADINGIMG, true));
+            if (token != ShowToken)
+                yield break;
 
             GrpGacha.SetActive(false);
             GrpStart.SetActive(false);
@@ -201,11 +205,15 @@ class TGUIWndScrLoading : MonoBehaviour
 
         TweenAlpha.Begin(ImgRoot, 0.1f, 1.0f).ignoreTimeScale = false;
         yield return TGUtil.GetWaitForSeconds(0.1f);
+        if (token != ShowToken)
+            yield break;
 
         // Forces full opacity after the tween window, since the tween may not have finished within
         // the same wait.
         ImgRoot.GetComponent<UIPanel>().alpha = 1.0f;
         yield return TGUtil.GetWaitForSeconds(0.1f);
+        if (token != ShowToken)
+            yield break;
 
         // The screen transition is ended only after the loading image is fully shown, and this
         // waits until it has gone so the two never hide each other.
@@ -226,12 +234,15 @@ class TGUIWndScrLoading : MonoBehaviour
 
         // Main rendering is turned off only once the loading screen covers the view; Hide turns it
         // back on.
+        if (token != ShowToken)
+            yield break;
         TGGlobal.ToggleMainRender(false);
     }
 
     public void Hide()
     {
         TipBar.SetActive(false);
+        ShowToken++;
         TGGlobal.ToggleMainRender(true);
 
         // If Show never reached the point of activating the image there is nothing to fade out, so
