@@ -291,7 +291,7 @@ public class TGUIWndStageInfo : TGWndBase
 		{
 			int need_point = stage_info.BPoint;
 			
-			TGDungeonsTable.Dungeon dungeon_info = TGDungeonsTable.Instance.GetDungeon ( stage_info.Index );
+			TGDungeonsTable.Dungeon dungeon_info = TGDungeonsTable.Instance.GetDungeon ( InDungeonID );
 			if( dungeon_info != null )
 			{
 				if( dungeon_info.AttachField == 200 )
