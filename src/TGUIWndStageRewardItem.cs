@@ -159,8 +159,12 @@ public class TGUIWndStageRewardItem : MonoBehaviour
             TGSoundManager.Instance.PlaySound(1063, true);
             Processing.SetActive(false);
             Complete.SetActive(true);
-            // A completed stage closes the popup by itself after one second.
-            StartCoroutine("DelayClose");
+            // A completed stage closes the popup by itself after one second, or at once when the
+            // popup is inactive.
+            if (isActiveAndEnabled)
+                StartCoroutine("DelayClose");
+            else
+                OnClose();
         }
         else
         {            
