@@ -174,7 +174,7 @@ public class TGUIWndUseStone : TGWndBase
             }
             else if (CharacterData != null)
             {
-                float TotalMinites = Mathf.Max(0 , ( float ) ( TGUtil.CurTime() - CharacterData.BDAction.ActionTime ).TotalMinutes);
+                float TotalMinites = CharacterData.BDAction == null ? 0 : Mathf.Max(0 , ( float ) ( TGUtil.CurTime() - CharacterData.BDAction.ActionTime ).TotalMinutes);
                 // Training time is indexed by hero rarity minus one, so rarity must start at 1.
                 needStone = Mathf.CeilToInt((TGHolytownconstTable.Instance.MainConsts.Training.Times[CharacterData.HeroSlot.CharacterInfo.Table.Rarity - 1] - TotalMinites) / TGHolytownconstTable.Instance.MainConsts.ImmCompleteMin);
                 TGUtil.GetChild(transform, "lblDesc").GetComponent<UILabel>().text = string.Format(Localization.Get("UIHolyAskImmediFinish"), needStone);
@@ -188,7 +188,7 @@ public class TGUIWndUseStone : TGWndBase
             }
             else if (ReinforceItemData != null)
             {
-                float TotalMinites = Mathf.Max(0 , ( float ) ( TGUtil.CurTime() - ReinforceItemData.BDAction.ActionTime ).TotalMinutes);
+                float TotalMinites = ReinforceItemData.BDAction == null ? 0 : Mathf.Max(0 , ( float ) ( TGUtil.CurTime() - ReinforceItemData.BDAction.ActionTime ).TotalMinutes);
                 // Forging time is indexed by item rarity minus one, so rarity must start at 1.
                 needStone = Mathf.CeilToInt((TGHolytownconstTable.Instance.MainConsts.Reinforce.Times[ReinforceItemData.EquipmentData.ItemTable.Rarity - 1] - TotalMinites) / TGHolytownconstTable.Instance.MainConsts.ImmCompleteMin);
                 TGUtil.GetChild(transform, "lblDesc").GetComponent<UILabel>().text = string.Format(Localization.Get("UIHolyAskImmediFinish"), needStone);
