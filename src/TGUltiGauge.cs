@@ -122,7 +122,7 @@ public class TGUltiGauge : MonoBehaviour {
         }
         else
         {
-            if (TGSettings.Instance.IsSettingAuto && TGBattle.Instance.m_allies.Count > 0)
+            if (TGSettings.Instance.IsSettingAuto && TGBattle.Instance && TGBattle.Instance.m_allies.Count > 0)
             {
                 // Outside raids only the local slot's party fires, and only while auto is on.
                 foreach (TGBattleCharacter chara in TGBattle.Instance.m_allies[TGRaidManager.Instance.RaidRoomSlotIdx].Values)
