@@ -199,6 +199,11 @@ public class TGUpdate : MonoBehaviour
         GameObject leftLetterboxObj = TGUtil.GetChild(this.transform, "letterboxLeft");
         GameObject rightLetterboxObj = TGUtil.GetChild(this.transform, "letterboxRight");
 
+        upLetterboxObj.SetActive(true);
+        downLetterboxObj.SetActive(true);
+        leftLetterboxObj.SetActive(true);
+        rightLetterboxObj.SetActive(true);
+
         float nScreenRatio = ((float)Screen.width / (float)Screen.height);
         // Same ratio: no bars. A narrower screen puts bars above and below. A wider one puts them
         // left and right.
@@ -227,11 +232,6 @@ public class TGUpdate : MonoBehaviour
         }
 
         DownloadGuage.value = 0;
-
-        upLetterboxObj.SetActive(true);
-        downLetterboxObj.SetActive(true);
-        leftLetterboxObj.SetActive(true);
-        rightLetterboxObj.SetActive(true);
     }
 
     private void LoadGlobalLocalizationPack()
@@ -608,8 +608,8 @@ public class TGUpdate : MonoBehaviour
         {
             // This shift is applied only for TOG_SERVER. The other server types show the times as
             // parsed.
-            startDate = startDate.AddHours(-9);
-            endDate = endDate.AddHours(-9);
+            startDate = startDate.AddHours(9);
+            endDate = endDate.AddHours(9);
         }
 
         // The output reads month月day日 (weekday) HH:mm ～ HH:mm. Only the start date is printed, so

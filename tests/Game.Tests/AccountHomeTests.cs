@@ -265,6 +265,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnAScreenOfTheDefaultRatioTheUpdateShowsNoLetterboxBar()
+		{
+			NewWorld();
+			TGUpdate update = Updater();
+			foreach (string side in new[] { "Up", "Down", "Left", "Right" })
+				Assert.False(Find(update.gameObject, "letterbox" + side).activeSelf);
+		}
+
+		[Fact]
 		public void CautionAndTermsMustBeAgreedBeforeTheUpdateGoesOnAndAreNotAskedAgain()
 		{
 			NewWorld();
