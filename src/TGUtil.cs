@@ -1533,7 +1533,7 @@ public class TGUtil
             //옵션 값이 0일 경우 or 장비의 레벨이 해당 레벨 선결 조건 보다 작은경우
             if (EquipmentData.Options[i] == 0 || LevelValue < (i + 1) * unitLevel)
             {
-                strTemp = Localization.Format("UINeedMinLevelOpen", TGColors.StrGraylight + ((i + 1) * 5).ToString());
+                strTemp = Localization.Format("UINeedMinLevelOpen", TGColors.StrGraylight, ((i + 1) * 5).ToString());
             }
 
             // A non-empty strTemp marks the slot as locked and selects the gray colour.
