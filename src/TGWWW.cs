@@ -250,6 +250,7 @@ public class TGWWW :  MonoBehaviour {
             }
             catch {
                 if (InShowRing) TGWaitRing.Instance.Hide();
+                if (InDelegate != null) InDelegate.Invoke(false, new JsonData());
             }
         }
     }
