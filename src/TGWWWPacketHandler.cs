@@ -399,12 +399,15 @@ public class TGWWWPacketHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// Builds the opponent's party from "party_info" and switches to the arena scene. Success and
-    /// "ret" are not checked, so a failed reply reaches the JSON reads.
+    /// Builds the opponent's party from "party_info" and switches to the arena scene. A failed or
+    /// rejected reply returns before any arena state is changed.
     /// </summary>
     public void OnResposeArenaBegin(bool Success, JsonData Recv)
     {
         ReqStageStart = false;
+
+        if (!Success || !(bool)Recv["ret"])
+            return;
 
         TGArenaManager.Instance.CharInfos.Clear();
 
@@ -588,9 +591,9 @@ public class TGWWWPacketHandler : MonoBehaviour {
             TGRewardInfo.Instance.SpecialRewardIndex = specialRewardIndex;
             TGRewardInfo.Instance.SpecialRewardCount = (int)Recv["specialreward_count"];
 
-            // The condition joins three index comparisons with &&, so the block inside runs only
-            // when one index equals all three constants at once.
-            if (specialRewardIndex == TGGlobal.CroneIndex && specialRewardIndex == TGGlobal.SuperGodStoneIndex && specialRewardIndex == TGGlobal.GodStoneIndex)
+            // Gold, super god stone and god stone special rewards arrive through "userinfo". Only
+            // other indices add an item or an equipment.
+            if (specialRewardIndex != TGGlobal.CroneIndex && specialRewardIndex != TGGlobal.SuperGodStoneIndex && specialRewardIndex != TGGlobal.GodStoneIndex)
             {
 
                 {
@@ -631,9 +634,9 @@ public class TGWWWPacketHandler : MonoBehaviour {
 
         if (Success && (bool)Recv["ret"])
         {
-            // Unlike OnResponseStageStart, this does not check that the support-select window
-            // exists before reading from it. The null check comes only afterwards.
-            TGUserData SupportUser = TGWndBattleSupportSelect.Instance.GetSelectedFriend();
+            // The support-select window may not exist. In that case SupportUser stays null and no
+            // friend is marked as used.
+            TGUserData SupportUser = TGWndBattleSupportSelect.Instance ? TGWndBattleSupportSelect.Instance.GetSelectedFriend() : null;
             if (SupportUser != null)
             {
                 SupportUser.UseBattleTime = TGUtil.CurTime();

@@ -478,6 +478,22 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void RaidEndPutsASpecialRewardItemInTheBag()
+		{
+			World();
+			TGItemsTable items = ScriptableObject.CreateInstance<TGItemsTable>();
+			items.m_Items.Add(new TGItemsTable.Item { Index = 501, Type = ItemTypes.Jewel, isStackable = true });
+			items.ResetDictionary();
+			TGBagage bag = new GameObject("bag").AddComponent<TGBagage>();
+			Add(new GameObject("reward"), "TGRewardInfo");
+			TGWWWPacketHandler handler = new GameObject("handler").AddComponent<TGWWWPacketHandler>();
+
+			handler.OnResponseRaidEnd(true, LitJson.JsonMapper.ToObject("{\"ret\":true,\"levelup\":false,\"specialreward_index\":501," +
+				"\"specialreward_count\":2,\"specialreward\":\"{\\\"item_id\\\":10,\\\"itemindex\\\":501,\\\"count\\\":2}\"}"));
+			Assert.Equal(2, bag.GetItemCount(501));
+		}
+
 		static RalnoNor.RaidRoomUserInfoDigest RoomUser(long uid, string name, int mercenary = 0)
 		{
 			return new RalnoNor.RaidRoomUserInfoDigest { userUID = uid, userName = name, mercenaryIndex = mercenary };
