@@ -348,6 +348,8 @@ public class TGWndEquipLimitExceed : TGWndBase
                 // disabled.
                 if (this && isActiveAndEnabled)
 					StartCoroutine( ShowResultProcedure(2 ));
+				else
+					TGWaitRing.Instance.Hide();
 			}
 			else
 			{
