@@ -27,6 +27,8 @@ public class TGWndEquipmentBase : TGWndBase
 
 	bool IsForceDescomp = false;
 
+	bool IsForceDescompCall = false;
+
 	int Rarity = 0;
 
 	void Awake()
@@ -224,11 +226,16 @@ public class TGWndEquipmentBase : TGWndBase
 	public void OnForceDescomp()
 	{
 		this.IsForceDescomp = true;
+		this.IsForceDescompCall = true;
 		this.OnDescomp();
+		this.IsForceDescompCall = false;
 	}
 	
 	public void OnDescomp()
 	{
+		if( !this.IsForceDescompCall )
+			this.IsForceDescomp = false;
+
 		// Checks storage only when the break-down is not forced. A full material storage opens the
 		// extend window instead.
 		if( !this.IsForceDescomp && ( TGMasterInfos.Instance.MaterialStorageExceed <= TGBagage.Instance.GetMaterialItemCount() ) )
