@@ -165,6 +165,10 @@ public class TGWndEquipItem : TGWndEquipmentBase
 				SlotList.Add(TGEquipments.Instance.ItemDatas[i]);
 			}
 		}
+		if (!IsAscending)
+		{
+			SlotList.Reverse();
+		}
 		int count = SlotList.Count;
 		lblEquipCnt.text = count.ToString();
 	}

@@ -233,6 +233,9 @@ public class TGWndEquipmentSelect : TGWndEquipmentBase
 				SlotList.Add(TGEquipments.Instance.ItemDatas[i]);
 			}
 		}
+
+		if (!IsAscending)
+			SlotList.Reverse();
 	}
 
 	//---------------------------
@@ -399,7 +402,7 @@ public class TGWndEquipmentSelect : TGWndEquipmentBase
 	public void OnSortToggled()
 	{
 		IsAscending = !IsAscending;
-		Refresh();
+		Refresh(true);
 	}
 
 	public void OnEquipSlotPlus()

@@ -252,9 +252,9 @@ public class TGWndItemBagage : TGWndBase
 	}
 
 	/// <summary>
-	/// Rebuilds SlotList from the bag in the bag's current order. Sorting happens on
-	/// TGBagage.ItemDatas itself, so it has to run before this call to have any effect on what is
-	/// shown.
+	/// Rebuilds SlotList from the bag in the bag's current order, reversed while IsAscending is
+	/// false. Sorting happens on TGBagage.ItemDatas itself, so it has to run before this call to have
+	/// any effect on what is shown.
 	/// </summary>
 	public void Initialize()
 	{
@@ -267,6 +267,10 @@ public class TGWndItemBagage : TGWndBase
 			{
 				this.SlotList.Add(TGBagage.Instance.ItemDatas[i]);
 			}
+		}
+		if (!this.IsAscending)
+		{
+			this.SlotList.Reverse();
 		}
 	}
 
