@@ -711,6 +711,8 @@ public class TGWndHeroInfo : TGWndEquipmentBase
 		
 		HeroID = InHeroID;
 
+		SelectedSkill = 0;
+
 		// Friend data takes priority. Otherwise the hero must exist in TGHeroes, or the lookup
 		// below fails.
 		if(InFriendData != null)
@@ -1129,8 +1131,8 @@ public class TGWndHeroInfo : TGWndEquipmentBase
 		for( int i = 0; i < TranscendInfo.TSkills.Length; ++i )
 		{
 			// LuckOnly heroes use only the first transcend skill, and the other frames are hidden.
-			// SelectedSkill is set only through a frame's click handler, so it stays within the
-			// visible ones.
+			// SelectedSkill is reset in Show and otherwise set only through a frame's click
+			// handler, so it stays within the visible ones.
 			if( CharacterInfo.Table.Transcend.Type == TGEnums.TranscendType.LuckOnly &&
 			    i > 0 )
 			{
