@@ -85,9 +85,9 @@ class TGHeroLimitExceedSlot : MonoBehaviour
 			LblLimitExceedEffect.text = Localization.Get("UIMaxLevelUP") + " (" + TGUtil.GetLevelString(InventorySlot.CharacterInfo.MaxLevel) + " ▶ " + TGUtil.GetLevelString(InventorySlot.CharacterInfo.MaxLevel + 5) + ")";
 
 			// Materials are only reported missing when both the same-rarity count is below Equal
-			// and the one-lower-rarity count is below Under; with activedLimit of 1 or less, no
-			// lower rarity is checked.
-			if ((TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 1]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Equal) && ((activedLimit <= 1) || (TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 2]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under))) {
+			// and the one-lower-rarity count is below Under; with activedLimit of 2 or less, no
+			// lower rarity is checked, as the limit exceed window offers it only above 2.
+			if ((TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 1]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Equal) && ((activedLimit <= 2) || (TGBagage.Instance.GetItemCount (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys [activedLimit - 2]) < TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under))) {
 				LblError.text = TGColors.StrNegative + Localization.Get("UINeedMaterialLimit");
 			} else {
 				LblError.text = TGColors.StrPositive + Localization.Get("UILimitExceedOK");

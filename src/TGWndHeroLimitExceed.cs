@@ -317,9 +317,9 @@ public class TGWndHeroLimitExceed : TGWndBase
             BtnLimitExceed2.isEnabled = false;
         }
 
-        // This test uses "nRarityIndex > 1" while the layout above uses "> 2". At tier 2, button 1
-        // can be enabled while its root and material slot are hidden.
-        if (nRarityIndex > 1 && TGBagage.Instance.GetItemCount(TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys[nRarityIndex - 2]) >= TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under)
+        // This test uses "nRarityIndex > 2", the same as the layout above, so button 1 is enabled
+        // only when its root and material slot are shown.
+        if (nRarityIndex > 2 && TGBagage.Instance.GetItemCount(TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys[nRarityIndex - 2]) >= TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Under)
         {
             (TGUtil.GetChild(Materials[0].MaterialRoot.transform, "sprDimmed") as GameObject).SetActive(false);
             BtnLimitExceed1.isEnabled = true;
@@ -437,6 +437,11 @@ public class TGWndHeroLimitExceed : TGWndBase
                 // 결과 연출
                 if (this != null && isActiveAndEnabled)
                     StartCoroutine(ShowResultProcedure(1));
+                else
+                {
+                    LimitExceedIng = false;
+                    TGWaitRing.Instance.Hide();
+                }
             }
             else
             {
@@ -523,7 +528,13 @@ public class TGWndHeroLimitExceed : TGWndBase
                 TGAchievement.Instance.IncreaseValue(TGEnums.AchievementType.HeroUpgrade, 1);
 
                 // 결과 연출
-                StartCoroutine(ShowResultProcedure(2));
+                if (this != null && isActiveAndEnabled)
+                    StartCoroutine(ShowResultProcedure(2));
+                else
+                {
+                    LimitExceedIng = false;
+                    TGWaitRing.Instance.Hide();
+                }
             }
             else
             {
