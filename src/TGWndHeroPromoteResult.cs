@@ -137,7 +137,7 @@ public class TGWndHeroPromoteResult : MonoBehaviour
 		SpriteJob.spriteName = TGUtil.GetJobIcon(CharacterInfo.Table.Job);
 		SpriteRank.spriteName = TGUtil.GetRankIcon(CharacterInfo.Table.Rarity);
 		
-		TGCharsTable.Character tableCharacter = TGCharsTable.Instance.GetCharacter(CharacterInfoMax.CharacterPrefab.Index);
+		TGCharsTable.Character tableCharacter = TGCharsTable.Instance.GetCharacter(CharacterInfoMax.Table.Index);
 		// Exp is set before the stat labels read HP, ATK, DEF and ACT, so the MAX values reflect
 		// the maximum level.
 		CharacterInfoMax.Exp = TGUtil.GetCharMaxExpFromLevel(tableCharacter);
@@ -176,6 +176,7 @@ public class TGWndHeroPromoteResult : MonoBehaviour
 	public void OnCloseResult()
 	{
 		ResultPanel.SetActive(false);
+		PromotionRoot.SetActive(false);
 
 		// In the gacha scene no top-bar window is restored, since this screen was not opened from
 		// one.
