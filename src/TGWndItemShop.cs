@@ -170,7 +170,7 @@ public class TGWndItemShop : TGWndBase
             else if (shopItem.Index >= 3001 && shopItem.Index < 4000)
             {
                 newItem.transform.parent = EventTokenList.transform;
-                grid = RaidTokenList.gameObject;
+                grid = EventTokenList.gameObject;
 
                 // Only rows in the 3001–3999 range are tracked as event entries, so a later
                 // limited-shop reply can find their row by Index and fill in the period and limit.
@@ -236,8 +236,9 @@ public class TGWndItemShop : TGWndBase
         base.Show();
         Root.SetActive(true);
 
-        // Opens the tab the caller asked for. The tab handlers return early when that tab is
-        // already current, so reopening on the same tab leaves it as it was.
+        // Opens the tab the caller asked for. The current tab is cleared first, so the handler
+        // sets up the top bar and list again even when reopening on the same tab.
+        itemShopEnum = ItemShopEnum.None;
         if (reservedType == ItemShopEnum.Use)
             OnUse();
         else if (reservedType == ItemShopEnum.Buff)
