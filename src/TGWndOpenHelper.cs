@@ -698,7 +698,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGWaitRing.Instance.Show("UILoading", true);
 		yield return
 			TGLoader.Instance.StartCoroutine(
-				TGLoader.LoadAsync("UI/UI_nnew/UIWnd_Equip_Main", "prf", TGLoader.AssetType.PERMANENT, null, false));
+				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_Main", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemManageObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_Main","prf") as GameObject;
 		var ItemManageObject = Instantiate(ItemManageObjectPrf) as GameObject;
 		ItemManageObject.transform.parent = UIRootCamera.transform;
@@ -731,7 +731,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGWaitRing.Instance.Show("UILoading", true);
 		yield return
 			TGLoader.Instance.StartCoroutine(
-				TGLoader.LoadAsync("UI//UI_new/UIWnd_Equip_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
+				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemItemStatDetailObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_Detail","prf") as GameObject;
 		var ItemItemStatDetailObject = Instantiate(ItemItemStatDetailObjectPrf) as GameObject;
 		ItemItemStatDetailObject.transform.parent = UIRootCamera.transform;
