@@ -423,6 +423,8 @@ public class TGWndRaidRoom : TGWndBase
                 // an earlier chat message cannot show it again on an empty slot.
                 Destroy(RaidUIChat.BalloonObj[i].GetComponent<TweenScale>());
                 RaidUIChat.BalloonObj[i].SetActive(false);
+                RaidUsers[i].UserUID = 0;
+                RaidUsers[i].MercenaryIndex = 0;
                 bFlag = false;
                 continue;
             }
@@ -561,7 +563,7 @@ public class TGWndRaidRoom : TGWndBase
     private void SetCurrentParty(int index)
     {
         // TmpPartyIndex acts as an in-flight guard. Further party taps are ignored until
-        // OnResChangeParty resets it to -1, and that reset happens only when data.ret is true.
+        // OnResChangeParty resets it to -1 when the response arrives.
         if (TmpPartyIndex != -1)
             return;
         TmpPartyIndex = index;
@@ -579,9 +581,9 @@ public class TGWndRaidRoom : TGWndBase
     {
 		if( data.ret )
 		{
-            // Writes the new party into this user's own slot. This needs RaidRoomUsers to have at
-            // least RaidRoomUserFixed entries.
-            for (int i = 0; i < TGRaidManager.RaidRoomUserFixed; i++)
+            // Writes the new party into this user's own slot, scanning only the slots present in
+            // RaidRoomUsers.
+            for (int i = 0; i < TGRaidManager.RaidRoomUserFixed && i < TGRaidManager.Instance.RaidRoomUsers.Count; i++)
             {
                 if (TGRaidManager.Instance.RaidRoomUsers[i].userUid == TGMasterInfos.Instance.UserUID)
                 {
@@ -607,6 +609,10 @@ public class TGWndRaidRoom : TGWndBase
             TmpPartyIndex = -1;
 
             Refresh();
+		}
+		else
+		{
+            TmpPartyIndex = -1;
 		}
     }
 
