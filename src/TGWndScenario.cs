@@ -352,7 +352,7 @@ public class TGWndScenario : TGWndBase
 		public void SetInfo(GameObject gameObject, TGEventElement element)
 		{
 			TitleName = TGUtil.GetChild(gameObject.transform, "lbl_Text").GetComponent<UILabel>();
-			TitleName.text = TGScenarioTable.Instance.GetADVFile( TGWndScenario.Instance.m_FilesDic[element.GetString("ADVName",string.Empty)] ).NameSID;
+			TitleName.text = Localization.Get( TGScenarioTable.Instance.GetADVFile( TGWndScenario.Instance.m_FilesDic[element.GetString("ADVName",string.Empty)] ).NameSID );
 		
 			EventDelegate.Set( gameObject.GetComponent<UIButton>().onClick, () => {
 				TGWndScenario.Instance.StartCoroutine( TGWndScenario.Instance.PlayADV(element.GetString("ADVName",string.Empty)));
