@@ -80,6 +80,7 @@ public class TGWndSubQuestCompleteSenario : TGWndBase
 
         // The first condition whose reward count is positive is chosen; conditions without a
         // reward are skipped.
+        RelCondition = null;
         for (int i = 0; i < nowCond.Count;i++ )
         {
             int item_id = 0;
