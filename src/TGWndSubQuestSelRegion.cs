@@ -92,7 +92,6 @@ public class TGWndSubQuestSelRegion : TGWndBase
 		{
 			this.SlotObject[i].SetActive(false);
 		}
-		int initialSlotCount = this.SlotObject.Count;
 		// New slots are cloned only for the shortfall; for example, 1 pooled slot and 3 towns
 		// gives 2 clones.
 		for (int i = this.SlotObject.Count; i < openTowns.Count; i++)
@@ -137,10 +136,9 @@ public class TGWndSubQuestSelRegion : TGWndBase
 			button.onClick.Add(onSelect);
 		}
 		TGUtil.GetChild(base.transform, "ArrowRootLeftUp").SetActive(false);
-		// The down-right arrow appears when the towns outnumber the slots that existed before this
-		// refresh by more than 4; for example, 6 towns with 1 prior slot gives 5, so the arrow
-		// shows.
-		TGUtil.GetChild(base.transform, "ArrowRootRightDown").SetActive(openTowns.Count - initialSlotCount > 4);
+		// The down-right arrow appears when the towns outnumber the single template slot by more
+		// than 4; for example, 6 towns gives 5, so the arrow shows.
+		TGUtil.GetChild(base.transform, "ArrowRootRightDown").SetActive(openTowns.Count - 1 > 4);
 	}
 
 	private void OnTownSelected(int InTownIndex)
