@@ -1487,7 +1487,7 @@ class TGWndWin : MonoBehaviour
 		{
 			GetItemInfo item = NewItems[i];
 			TGItemsTable.Item ItemTable = TGItemsTable.Instance.GetItem (item.Index);
-			if (ItemTable == null)
+			if (ItemTable == null && item.Hero == -1)
 			{
 				ExceptionLog.Log(ExceptionLog.LogType.NullRef, this);
 			}
