@@ -115,16 +115,17 @@ namespace TORVATRA.Unity
 
 		/// <summary>
 		/// Receives a JSON message from native code with methodType, eventType, result and error.
-		/// Result becomes a string, int, double, bool, the JsonData object itself, or a string
-		/// array.
+		/// Result becomes a string, int, long, double, bool, the JsonData object itself, or a
+		/// string array.
 		/// </summary>
 		void ReceiveTaskEvent(string json)
 		{
 			JsonData response = JsonMapper.ToObject(json);
 			TaskEventMethodType methodType = (TaskEventMethodType)(int)response["methodType"];
 			TaskEventType eventType = (TaskEventType)(int)response["eventType"];
-			JsonData result = response["result"];
-			string error = (string)response["error"];
+			JsonData result = ((IDictionary)response).Contains("result") ? response["result"] : null;
+			JsonData errorData = ((IDictionary)response).Contains("error") ? response["error"] : null;
+			string error = errorData != null ? (string)errorData : null;
 			TaskEventArgs args = new TaskEventArgs(methodType, eventType);
 			if (result != null) {
 				object obj = null;
@@ -132,6 +133,8 @@ namespace TORVATRA.Unity
 					obj = (string)result;
 				} else if (result.IsInt) {
 					obj = (int)result;
+				} else if (result.IsLong) {
+					obj = (long)result;
 				} else if (result.IsDouble) {
 					obj = (double)result;
 				} else if (result.IsBoolean) {
