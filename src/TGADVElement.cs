@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// This is the base for one scripted scene step. Execute runs it as a coroutine. Wait and Line come
@@ -63,10 +64,10 @@ public abstract class TGADVElement {
 						float r, g, b;
 						r = g = b = 0;
 						float a0 = 0.0f;
-						float.TryParse(s_Param[0], out r);
-						float.TryParse(s_Param[1], out g);
-						float.TryParse(s_Param[2], out b);
-						float.TryParse(s_Param[3], out a0);
+						float.TryParse(s_Param[0], NumberStyles.Float, CultureInfo.InvariantCulture, out r);
+						float.TryParse(s_Param[1], NumberStyles.Float, CultureInfo.InvariantCulture, out g);
+						float.TryParse(s_Param[2], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
+						float.TryParse(s_Param[3], NumberStyles.Float, CultureInfo.InvariantCulture, out a0);
 						// Each channel is a 0-255 value multiplied by 1/255. For example,
 						// "255,128,0,255" gives about (1, 0.5, 0, 1).
 						r = r * 0.003921569f;
@@ -89,7 +90,7 @@ public abstract class TGADVElement {
 				else if(fi[i].FieldType == typeof(float))
 				{
 					float i_param = 0;
-					float.TryParse(elements[info.Name], out i_param);
+					float.TryParse(elements[info.Name], NumberStyles.Float, CultureInfo.InvariantCulture, out i_param);
 					fi[i].SetValue(this, i_param);
 				}
 				else if(fi[i].FieldType == typeof(bool))

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 /// <summary>
@@ -136,11 +137,11 @@ public class TGEventValues
 
 			string[] SplitedVector3 = CheckStrVal.Split(',');
 
-			Vector3 ResVector = new Vector3( (float)float.Parse( SplitedVector3[0] ) , 
+			Vector3 ResVector = new Vector3( (float)float.Parse( SplitedVector3[0], CultureInfo.InvariantCulture ) , 
 				SplitedVector3.Length > 1 && SplitedVector3[1] != string.Empty ?
-				float.Parse(SplitedVector3[1]) : 1 ,
+				float.Parse(SplitedVector3[1], CultureInfo.InvariantCulture) : 1 ,
 				SplitedVector3.Length > 2 && SplitedVector3[2] != string.Empty ?
-				float.Parse(SplitedVector3[2]) : 1 );
+				float.Parse(SplitedVector3[2], CultureInfo.InvariantCulture) : 1 );
 
 			return ResVector;
 		}
@@ -157,13 +158,13 @@ public class TGEventValues
 		{
 			string[] SplitedColor = CheckStrVal.Split(',');
 
-			Color ResColor = new Color( (float) System.Convert.ToDouble(SplitedColor[0])	
+			Color ResColor = new Color( (float) System.Convert.ToDouble(SplitedColor[0], CultureInfo.InvariantCulture)	
 										, SplitedColor.Length > 1 && SplitedColor[1] != string.Empty ? 
-											float.Parse(SplitedColor[1]) : 1 
+											float.Parse(SplitedColor[1], CultureInfo.InvariantCulture) : 1 
 										, SplitedColor.Length > 2 && SplitedColor[2] != string.Empty ? 
-											float.Parse(SplitedColor[2]) : 1 
+											float.Parse(SplitedColor[2], CultureInfo.InvariantCulture) : 1 
 										, SplitedColor.Length > 3 && SplitedColor[3] != string.Empty ? 
-											float.Parse(SplitedColor[3]) : 1 );
+											float.Parse(SplitedColor[3], CultureInfo.InvariantCulture) : 1 );
 
 			return ResColor;
 		}
@@ -202,7 +203,7 @@ public class TGEventValues
 		string CheckStrVal = string.Empty;
 		if (Values.TryGetValue(key , out CheckStrVal))
 		{
-			return float.Parse(CheckStrVal);
+			return float.Parse(CheckStrVal, CultureInfo.InvariantCulture);
 		}
 		return defaultVal;
 	}
