@@ -224,11 +224,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 		// SAF is null and the back skeleton provides the starting matrix.
 		if (SAF)
 		{
-            MatrixToParent = SAF.gameObject.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAF.gameObject.transform.localToWorldMatrix;
         }
 		else
 		{
-            MatrixToParent = SAB.gameObject.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAB.gameObject.transform.localToWorldMatrix;
 		}
         // RotateData does nothing until this flag is set, so turning a half-loaded character
         // cannot switch models.
@@ -430,11 +430,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
         // coordinates through it into the character's local space.
         if (curResource == m_charResourceF)
         {
-            MatrixToParent = SAF.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAF.transform.localToWorldMatrix;
         }
         else
         {
-            MatrixToParent = SAB.transform.localToWorldMatrix * CharBase.transform.worldToLocalMatrix;
+            MatrixToParent = CharBase.transform.worldToLocalMatrix * SAB.transform.localToWorldMatrix;
         }
 
         // When the visible side changes, the new skeleton takes over the same animation name, loop
@@ -757,9 +757,8 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
             (MovieB && MovieB.HasMovie(AnimationName))))
         {
             List<TGMovie.MovieEvent> events = null;
-            // Movie events are read from MovieF whenever it exists, even if only MovieB holds this
-            // movie.
-            if (MovieF)
+            // Movie events are read from MovieF when it holds this movie, otherwise from MovieB.
+            if (MovieF && MovieF.HasMovie(AnimationName))
             {
                 MovieF.Init();
                 events = MovieF.GetAnimEvents(AnimationName);
@@ -962,11 +961,11 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
     }
 
     /// <summary>
-    /// This returns true only while SAF is null.
+    /// This returns true while either skeleton is set.
     /// </summary>
     public override bool IsLoaded()
     {
-        if (SAF != null)
+        if (SAF == null && SAB == null)
         {
             return false;
         }

@@ -128,7 +128,7 @@ public class TGCommonSlot : MonoBehaviour
 
         if (b == null)
         {
-            if (SAActive.skeleton == null)
+            if (SAActive == null || SAActive.skeleton == null)
                 return Vector3.zero;
 
             b = SAActive.skeleton.FindBone(InBoneName);
@@ -140,6 +140,6 @@ public class TGCommonSlot : MonoBehaviour
         }
 
         // Maps the bone from skeleton space into the character object's space.
-        return SA.gameObject.transform.localToWorldMatrix * CharacterObject.transform.worldToLocalMatrix * (new Vector3(b.worldX, b.worldY, 0f));
+        return CharacterObject.transform.worldToLocalMatrix * SA.gameObject.transform.localToWorldMatrix * (new Vector3(b.worldX, b.worldY, 0f));
     }
 }

@@ -260,11 +260,11 @@ public class TGFormationsTable : TGTableBase {
                                 // A value that fails to parse leaves 0 here, the same as the
                                 // default.
                                 effect.MaxValue = 0;
-                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", out effect.MaxValue);
+                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out effect.MaxValue);
                             }
                             else if (eachBuff.Name.Equals("MinValue")) {
                                 effect.MinValue = 0;
-                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", out effect.MinValue);
+                                float.TryParse(eachBuff.InnerText != null ? eachBuff.InnerText : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out effect.MinValue);
                             }
                         }
                         // Every Effect element is appended, so a formation can carry several
@@ -379,7 +379,7 @@ public class TGFormationsTable : TGTableBase {
         Formation InFormation = GetFormation( formationIndex );
         for( int i = 0 ; i < InFormation.Rows.Count; i++ ) {
             for( int j = 0 ; j < InFormation.Rows[i].Cols.Count; j++ ) {
-                if( slotIndex == i * TGGlobal.PartyColNum + j ) {
+                if( slotIndex == i * TGGlobal.PartyColNum + j && InFormation.Rows[i].Cols[j].IsLeader ) {
                     return true;
                 }
             }
@@ -430,7 +430,7 @@ public class TGFormationsTable : TGTableBase {
         for( int i = 0 ; i < InFormation.Rows.Count; i++ ) {
             for( int j = 0 ; j < InFormation.Rows[i].Cols.Count; j++) {
                 if( InFormation.Rows[i].Cols[j].IsFriend ) {
-                    return i * InFormation.Rows[i].Cols.Count + j;
+                    return i * TGGlobal.PartyColNum + j;
                 }
             }
         }

@@ -265,6 +265,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnAScreenOfTheDefaultRatioTheUpdateShowsNoLetterboxBar()
+		{
+			NewWorld();
+			TGUpdate update = Updater();
+			foreach (string side in new[] { "Up", "Down", "Left", "Right" })
+				Assert.False(Find(update.gameObject, "letterbox" + side).activeSelf);
+		}
+
+		[Fact]
 		public void CautionAndTermsMustBeAgreedBeforeTheUpdateGoesOnAndAreNotAskedAgain()
 		{
 			NewWorld();
@@ -563,6 +572,16 @@ namespace Game.Tests
 			Assert.Equal(3, claimed.Reward);
 			Assert.Equal(13, claimed.LastTime.Day);
 			Assert.Single(rewards.LoginRewards);
+		}
+
+		[Fact]
+		public void AClaimForARewardNotYetListedIsAddedAsItsKind()
+		{
+			NewWorld();
+			TGLoginReward rewards = Add(null, "Globals").AddComponent<TGLoginReward>();
+			// the server's login answer listed no claimed rewards, so the first claim adds its entry
+			TGLoginReward.LoginReward claimed = rewards.UpdateLoginReward("{\"id\":71,\"type\":1,\"reward\":1,\"time\":\"2026-12-13 10:00:00\"}");
+			Assert.Same(claimed, rewards.GetLoginRewardByType(TGEnums.LoginEventType.Daily));
 		}
 
 		[Fact]

@@ -281,6 +281,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EventAdjustmentScalesAnEnemysMaxHpOnceAndLeavesTheMasters()
+		{
+			EngineHost.Reset();
+			BattleTables();
+			TGBattleCharacter foe = Enemy(Character(2, TGEnums.AttrTypes.Dark, 1000, 100, 0, 0, 1));
+			foe.EventCharADJ = 1.5f;
+			Assert.Equal(1500, foe.MAXHP);
+			TGBattleCharacter master = Master(Character(1, TGEnums.AttrTypes.Fire, 1000, 100, 0, 0, 1));
+			master.EventCharADJ = 1.5f;
+			Assert.Equal(1000, master.MAXHP);
+		}
+
+		[Fact]
 		public void ComboBonusIsReadFromItsTableAndTheComboBannerShowsItsKind()
 		{
 			EngineHost.Reset();
@@ -446,6 +459,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EnemyHpFollowsTheAdjustmentOfTheStageNowLoaded()
+		{
+			EngineHost.Reset();
+			BattleTables();
+			TGBattleStageManager stages = new GameObject("Stage").AddComponent<TGBattleStageManager>();
+			TGStagesTable.Stage Stage(float adj)
+			{
+				TGStagesTable.Stage stage = new TGStagesTable.Stage();
+				stage.Battles.Battles.Add(new TGStagesTable.Stage.sBattles.sBattle { AIAdj = adj });
+				return stage;
+			}
+			TGBattleCharacter foe = Enemy(Character(2, TGEnums.AttrTypes.Dark, 1000, 100, 0, 0, 1));
+			stages.stage = Stage(2f);
+			Assert.Equal(2000, foe.MAXHP);
+
+			// the next stage on another map clears the old one; one on the same map only resets
+			Set(stages, "dungeonObject", new GameObject("Dungeon"));
+			stages.stage = Stage(1.5f);
+			stages.Clear();
+			Assert.Equal(1500, foe.MAXHP);
+			stages.stage = Stage(3f);
+			stages.Reset();
+			Assert.Equal(3000, foe.MAXHP);
+		}
+
+		[Fact]
 		public void StageInfosReadTheServersClearsAndAchievementBits()
 		{
 			EngineHost.Reset();
@@ -545,6 +584,10 @@ namespace Game.Tests
 				// no level past the formation's own MaxLv
 				Assert.Equal(1, TGFormation.Instance.GetFormation(2).Level);
 				Assert.Equal(2, TGFormation.Instance.GetCount());
+				// exp past the exp table's last band is the top level
+				TGFormation.Instance.UpdateFormation("[{\"formation_index\":1,\"exp\":5000}]");
+				Assert.Equal(5, wedge.Level);
+				Assert.Equal(400, wedge.ExpMin);
 			}
 			finally
 			{
@@ -636,6 +679,17 @@ namespace Game.Tests
 			enemy.ReservedHP = 0;
 			Assert.False(skill.IsUsable());
 			enemy.ReservedHP = enemy.MAXHP;
+
+			// an area heal aimed at the party's slots takes the empty slots too
+			TGSkillsTable.Skill heal = new TGSkillsTable.Skill { Index = 300, SkillType = TGEnums.SkillTypes.Cast, ApplyType = TGEnums.SkillApplyTypes.Heal, CastType = TGEnums.SkillCastTypes.Active };
+			heal.Targetting.Target = TGEnums.TargettingDests.Slot;
+			heal.Targetting.Type = TGEnums.TargettingApplyTypes.Entireness;
+			heal.Targetting.Faction = TGEnums.TargettingFactions.Ally;
+			TGSkillsTable.Instance.m_Skills.Add(heal);
+			TGSkillsTable.Instance.ResetDictionary();
+			TGSkillBase areaHeal = TGSkillFactory.Instance.CreateSkill(300, "heal", hero);
+			Assert.True(areaHeal.IsUsable());
+			Assert.Equal(TGGlobal.MaxSlots, areaHeal.GetAvailableSlots().Count);
 
 			// the master's item skill serves once per battle and takes no cool time
 			TGSkillBase item = TGSkillFactory.Instance.CreateSkill(100, string.Empty, master);

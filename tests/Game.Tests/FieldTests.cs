@@ -258,6 +258,46 @@ namespace Game.Tests
 			Assert.Empty(walker.ReservedNodes);
 		}
 
+		[Fact]
+		public void FieldCameraMovedPastItsBoundStopsAtTheEdge()
+		{
+			EngineHost.Reset();
+			new GameObject("Scenes").AddComponent<TGSceneManager>();
+			GameObject rig = new GameObject("CameraRig");
+			GameObject cam = new GameObject("FieldCamera");
+			cam.transform.parent = rig.transform;
+			cam.AddComponent<Camera>();
+			TGDraggableCamera drag = cam.AddComponent<TGDraggableCamera>();
+
+			// the field model's bound: x -10..10, z -5..5 at height 2
+			drag.SetBounds(new Bounds(new Vector3(0, 2, 0), new Vector3(20, 0, 10)));
+			Assert.Equal(new Vector3(0, 2, 0), rig.transform.position);
+			drag.ForceSetPos(new Vector3(30, 0, -8));
+			Assert.Equal(new Vector3(10, 2, -5), rig.transform.position);
+		}
+
+		static string FieldEvent(long id, int node)
+		{
+			return "{\"id\":" + id + ",\"field_index\":1,\"field_node_index\":" + node
+				+ ",\"eventtype\":0,\"stage\":9001,\"spawntime\":\"2026-01-01 10:00:00\"}";
+		}
+
+		[Fact]
+		public void LoginFieldEventsKeepTheLaterEventOfANodeAndLoadTheRest()
+		{
+			EngineHost.Reset();
+			EventManager();
+			TGStagesTable stages = ScriptableObject.CreateInstance<TGStagesTable>();
+			stages.m_Stages.Add(new TGStagesTable.Stage { Index = 9001 });
+			stages.ResetDictionary();
+			TGFieldEventManager events = new GameObject("FieldEvents").AddComponent<TGFieldEventManager>();
+
+			// the login's field_events: an expired event and its successor on node 510, then node 520
+			events.DecryptFieldEvent("[" + FieldEvent(1, 510) + "," + FieldEvent(2, 510) + "," + FieldEvent(3, 520) + "]");
+			Assert.Equal(2, events.GetFieldEventInfo(1, 510).id);
+			Assert.Equal(3, events.GetFieldEventInfo(1, 520).id);
+		}
+
 		// The town's 5x4 nav grid: a wall at x=2 up to y=2, and a closed pocket at (1,2).
 		static TGTownNodeManager TownGrid()
 		{
@@ -310,6 +350,37 @@ namespace Game.Tests
 			way.Clear();
 			Assert.False(grid.CalcGridsOnWay(hero, TGNavGridHelper.ComposePos(0, 4), ref way));
 			Assert.Empty(way);
+		}
+
+		static TGTownGateArea Gate(TGTownNodeManager grid, TGBaseTownGateArea.TownGateTypeEnum type, TGEnums.TownGateDir dir, int x, int y)
+		{
+			GameObject go = new GameObject("Gate");
+			go.SetActive(false);
+			go.transform.parent = grid.transform;
+			TGTownGateArea gate = go.AddComponent<TGTownGateArea>();
+			gate.TownGateType = type;
+			gate.GateDir = dir;
+			gate.RelGridPos = new[] { x, y };
+			go.SetActive(true);
+			return gate;
+		}
+
+		[Fact]
+		public void TownEntryStartsAtATownGateWhenNoGateIsMarkedMain()
+		{
+			EngineHost.Reset();
+			Prefab("TogData/Common/F_O_Arrow_Blue");
+			TGMasterLocationInfo location = new GameObject("Location").AddComponent<TGMasterLocationInfo>();
+			TGTownNodeManager grid = TownGrid();
+			// the first gate is the one to a dungeon, the south gate leads out to the field
+			Gate(grid, TGBaseTownGateArea.TownGateTypeEnum.DUNGEON_GATE, TGEnums.TownGateDir.WEST, 4, 0);
+			Gate(grid, TGBaseTownGateArea.TownGateTypeEnum.MOVE_GATE, TGEnums.TownGateDir.SOUTH, 1, 3);
+
+			location.TownEnterDir = TGEnums.TownGateDir.END;
+			Assert.Equal(TGNavGridHelper.ComposePos(1, 3), grid.GetStartComposedPos());
+			// coming in from the north, where the town has no gate
+			location.TownEnterDir = TGEnums.TownGateDir.NORTH;
+			Assert.Equal(TGNavGridHelper.ComposePos(1, 3), grid.GetStartComposedPos());
 		}
 
 		[Fact]

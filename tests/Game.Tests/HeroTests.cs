@@ -133,6 +133,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHeroWhoseTableMaxLevelIsOneGetsItsCritAndDodgeInPercent()
+		{
+			World();
+			// the table holds these stats times 100
+			TGCharsTable.Character table = TGCharsTable.Instance.GetCharacter(1011);
+			table.MaxLv = 1;
+			table.Stats.CRIT.Base = 500;
+			table.Stats.CRIT.Ratio = 1;
+			table.Stats.DAA.Base = 300;
+			table.Stats.DAA.Ratio = 1;
+			TGHeroes.Instance.SetInventory("[" + Row(7, 1011, 0) + "]");
+
+			Assert.Equal(5, TGHeroes.Instance.GetHero(7).CharacterInfo.CRIT);
+			Assert.Equal(3, TGHeroes.Instance.GetHero(7).CharacterInfo.DAA);
+		}
+
+		[Fact]
 		public void StageEndLevelsHeroesUpAndRecordsTheExpGained()
 		{
 			World();
@@ -272,6 +289,9 @@ namespace Game.Tests
 			quest.CurProgress = 3;
 			Assert.Equal(1, hero.ClearBiographyCount);
 			Assert.False(hero.HasAvailableBioography());
+			// past the last chapter while the quest is still open: all of them read
+			quest.CurProgress = 6;
+			Assert.Equal(2, hero.ClearBiographyCount);
 
 			quest.State = TGQuest.QuestState.Finished;
 			Assert.Equal(2, hero.ClearBiographyCount);

@@ -461,6 +461,39 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AChannelTheServerRefusedCanBeAskedForAgain()
+		{
+			World();
+			using (HttpPeer server = new HttpPeer())
+			{
+				Http(server);
+				object community = Add(new GameObject("community"), "TGTCPCommunity");
+				Member(community, "ReqConnectChannel", new object[] { 5 });
+				Assert.Equal(5, (int)server.Answer("{\"ret\":false}")["channel_id"]);
+				// the refusal puts the channel back, so asking for the same one sends again
+				Pump(() => (int)Member(community, "commServerId") == -1);
+				Member(community, "ReqConnectChannel", new object[] { 5 });
+				Assert.Equal(5, (int)server.Answer("{\"ret\":false}")["channel_id"]);
+			}
+		}
+
+		[Fact]
+		public void RaidEndPutsASpecialRewardItemInTheBag()
+		{
+			World();
+			TGItemsTable items = ScriptableObject.CreateInstance<TGItemsTable>();
+			items.m_Items.Add(new TGItemsTable.Item { Index = 501, Type = ItemTypes.Jewel, isStackable = true });
+			items.ResetDictionary();
+			TGBagage bag = new GameObject("bag").AddComponent<TGBagage>();
+			Add(new GameObject("reward"), "TGRewardInfo");
+			TGWWWPacketHandler handler = new GameObject("handler").AddComponent<TGWWWPacketHandler>();
+
+			handler.OnResponseRaidEnd(true, LitJson.JsonMapper.ToObject("{\"ret\":true,\"levelup\":false,\"specialreward_index\":501," +
+				"\"specialreward_count\":2,\"specialreward\":\"{\\\"item_id\\\":10,\\\"itemindex\\\":501,\\\"count\\\":2}\"}"));
+			Assert.Equal(2, bag.GetItemCount(501));
+		}
+
 		static RalnoNor.RaidRoomUserInfoDigest RoomUser(long uid, string name, int mercenary = 0)
 		{
 			return new RalnoNor.RaidRoomUserInfoDigest { userUID = uid, userName = name, mercenaryIndex = mercenary };
