@@ -33,30 +33,30 @@ public class TGPacketS2CSystemMessage
 	}
 
 	public void StreamDecoding(System.IO.BinaryReader src) {
-		var remaining_8f779eee_438f_4314_b8f9_8377f2f008e2 = src.ReadInt32();
-		if(remaining_8f779eee_438f_4314_b8f9_8377f2f008e2 < 0)
+		var remaining = src.ReadInt32();
+		if(remaining < 0)
 		{
 			throw new System.IO.IOException("Invalid string length in packet.");
 		}
-		var stream_8f779eee_438f_4314_b8f9_8377f2f008e2 = src.BaseStream;
+		var stream = src.BaseStream;
 		// Only a seekable stream can be checked here, so a corrupt length fails before a large
 		// buffer is allocated.
-		if(stream_8f779eee_438f_4314_b8f9_8377f2f008e2 != null && stream_8f779eee_438f_4314_b8f9_8377f2f008e2.CanSeek
-			&& remaining_8f779eee_438f_4314_b8f9_8377f2f008e2 > stream_8f779eee_438f_4314_b8f9_8377f2f008e2.Length - stream_8f779eee_438f_4314_b8f9_8377f2f008e2.Position)
+		if(stream != null && stream.CanSeek
+			&& remaining > stream.Length - stream.Position)
 		{
 			throw new System.IO.EndOfStreamException("String length exceeds remaining packet data.");
 		}
-		var buf_8f779eee_438f_4314_b8f9_8377f2f008e2 = new byte[remaining_8f779eee_438f_4314_b8f9_8377f2f008e2];
-		var offset_8f779eee_438f_4314_b8f9_8377f2f008e2 = 0;
-		while(offset_8f779eee_438f_4314_b8f9_8377f2f008e2 < remaining_8f779eee_438f_4314_b8f9_8377f2f008e2)
+		var buf = new byte[remaining];
+		var offset = 0;
+		while(offset < remaining)
 		{
-			var read_8f779eee_438f_4314_b8f9_8377f2f008e2 = src.Read(buf_8f779eee_438f_4314_b8f9_8377f2f008e2, offset_8f779eee_438f_4314_b8f9_8377f2f008e2, remaining_8f779eee_438f_4314_b8f9_8377f2f008e2 - offset_8f779eee_438f_4314_b8f9_8377f2f008e2);
-			if(read_8f779eee_438f_4314_b8f9_8377f2f008e2 <= 0)
+			var read = src.Read(buf, offset, remaining - offset);
+			if(read <= 0)
 			{
 				throw new System.IO.EndOfStreamException("String length exceeds remaining packet data.");
 			}
-			offset_8f779eee_438f_4314_b8f9_8377f2f008e2 += read_8f779eee_438f_4314_b8f9_8377f2f008e2;
+			offset += read;
 		}
-		message = System.Text.Encoding.UTF8.GetString(buf_8f779eee_438f_4314_b8f9_8377f2f008e2);
+		message = System.Text.Encoding.UTF8.GetString(buf);
 	}
 }
