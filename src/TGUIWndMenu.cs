@@ -90,44 +90,44 @@ public class TGUIWndMenu : TGWndBase
 				// Each entry clones the go-title button, so it keeps that button's layout. Its
 				// click handlers are cleared before the new one is added, otherwise the clone
 				// would also ask to log out.
-				GameObject gameObject = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
-				gameObject.transform.parent = btnGoTitle.transform.parent;
-				gameObject.transform.localScale = UnityEngine.Vector3.one;
-				gameObject.transform.FindChild("lbl_text").GetComponent<UILabel>().text = TGUpdate.Instance.Terms[i].Desc;
-				gameObject.GetComponent<UIButton>().onClick.Clear();
+				GameObject termButton = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
+				termButton.transform.parent = btnGoTitle.transform.parent;
+				termButton.transform.localScale = UnityEngine.Vector3.one;
+				termButton.transform.FindChild("lbl_text").GetComponent<UILabel>().text = TGUpdate.Instance.Terms[i].Desc;
+				termButton.GetComponent<UIButton>().onClick.Clear();
 				// NGUI binds the handler by method name, so renaming OnOpenTermDetail on TGUpdate
 				// breaks this silently. The term url is passed as the first parameter.
 				item = new EventDelegate(TGUpdate.Instance, "OnOpenTermDetail");
 				item.parameters[0] = new EventDelegate.Parameter(TGUpdate.Instance.Terms[i].url);
-				gameObject.GetComponent<UIButton>().onClick.Add(item);
-				TermsAndHelp.Add(gameObject.GetComponent<UIButton>());
+				termButton.GetComponent<UIButton>().onClick.Add(item);
+				TermsAndHelp.Add(termButton.GetComponent<UIButton>());
 			}
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
-			gameObject2.transform.parent = btnGoTitle.transform.parent;
-			gameObject2.transform.localScale = UnityEngine.Vector3.one;
-			gameObject2.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UINotice";
-			gameObject2.GetComponent<UIButton>().onClick.Clear();
+			GameObject noticeButton = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
+			noticeButton.transform.parent = btnGoTitle.transform.parent;
+			noticeButton.transform.localScale = UnityEngine.Vector3.one;
+			noticeButton.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UINotice";
+			noticeButton.GetComponent<UIButton>().onClick.Clear();
 			// The label text is a key and not display text. The same binding by name applies, so
 			// OnOpenNotice, OnOpenHelp and OnOpenContact must keep these names.
 			item = new EventDelegate(this, "OnOpenNotice");
-			gameObject2.GetComponent<UIButton>().onClick.Add(item);
-			TermsAndHelp.Add(gameObject2.GetComponent<UIButton>());
-			GameObject gameObject3 = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
-			gameObject3.transform.parent = btnGoTitle.transform.parent;
-			gameObject3.transform.localScale = UnityEngine.Vector3.one;
-			gameObject3.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UIMenuHelp";
-			gameObject3.GetComponent<UIButton>().onClick.Clear();
+			noticeButton.GetComponent<UIButton>().onClick.Add(item);
+			TermsAndHelp.Add(noticeButton.GetComponent<UIButton>());
+			GameObject helpButton = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
+			helpButton.transform.parent = btnGoTitle.transform.parent;
+			helpButton.transform.localScale = UnityEngine.Vector3.one;
+			helpButton.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UIMenuHelp";
+			helpButton.GetComponent<UIButton>().onClick.Clear();
 			item = new EventDelegate(this, "OnOpenHelp");
-			gameObject3.GetComponent<UIButton>().onClick.Add(item);
-			TermsAndHelp.Add(gameObject3.GetComponent<UIButton>());
-			GameObject gameObject4 = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
-			gameObject4.transform.parent = btnGoTitle.transform.parent;
-			gameObject4.transform.localScale = UnityEngine.Vector3.one;
-			gameObject4.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UIMenuContactUs";
-			gameObject4.GetComponent<UIButton>().onClick.Clear();
+			helpButton.GetComponent<UIButton>().onClick.Add(item);
+			TermsAndHelp.Add(helpButton.GetComponent<UIButton>());
+			GameObject contactButton = UnityEngine.Object.Instantiate(btnGoTitle.gameObject);
+			contactButton.transform.parent = btnGoTitle.transform.parent;
+			contactButton.transform.localScale = UnityEngine.Vector3.one;
+			contactButton.transform.FindChild("lbl_text").GetComponent<UILabel>().text = "UIMenuContactUs";
+			contactButton.GetComponent<UIButton>().onClick.Clear();
 			item = new EventDelegate(this, "OnOpenContact");
-			gameObject4.GetComponent<UIButton>().onClick.Add(item);
-			TermsAndHelp.Add(gameObject4.GetComponent<UIButton>());
+			contactButton.GetComponent<UIButton>().onClick.Add(item);
+			TermsAndHelp.Add(contactButton.GetComponent<UIButton>());
 		}
 		// Reset the scroll position before the grid repositions, so that new or changed buttons
 		// are laid out from the top.
