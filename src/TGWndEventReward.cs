@@ -96,20 +96,20 @@ public class TGWndEventReward : TGWndBase
 					// The day number comes from the last character of the slot's parent name, so
 					// this only works for days 1 to 9. A slot name that does not end in a digit
 					// throws in int.Parse.
-					int num = int.Parse(children[i].transform.parent.name.Substring(children[i].transform.parent.name.Length - 1));
+					int day = int.Parse(children[i].transform.parent.name.Substring(children[i].transform.parent.name.Length - 1));
 					// A slot shows as claimed when its day is at or before the latest claimed day
 					// from the mask.
-					children[i].SetActive(TGWndEventReward.GetRewardDay(loginReward2.Reward) >= num);
+					children[i].SetActive(TGWndEventReward.GetRewardDay(loginReward2.Reward) >= day);
 				}
 				List<GameObject> children2 = TGUtil.GetChildren(this.AttendanceLoginPopup.transform, "texIcon");
 				for (int j = 0; j < children2.Count; j++)
 				{
 					// Icons sit two levels below the day slot, so the day comes from the
 					// grandparent's name. The table is indexed day - 1, so day 1 reads Rewards[0].
-					int num2 = int.Parse(children2[j].transform.parent.parent.name.Substring(children2[j].transform.parent.parent.name.Length - 1));
-					int iD2 = loginRewardTable2.Rewards[num2 - 1].Value;
+					int day = int.Parse(children2[j].transform.parent.parent.name.Substring(children2[j].transform.parent.parent.name.Length - 1));
+					int iD2 = loginRewardTable2.Rewards[day - 1].Value;
 					string text2 = string.Empty;
-					if (loginRewardTable2.Rewards[num2 - 1].RewardType == TGEnums.LoginRewardType.Char)
+					if (loginRewardTable2.Rewards[day - 1].RewardType == TGEnums.LoginRewardType.Char)
 					{
 						TGCharsTable.Character character2 = TGCharsTable.Instance.GetCharacter(iD2);
 						text2 = TGCharprefabsTable.Instance.GetCharPrefab(character2.CharPrefab).IconSquare;
@@ -127,15 +127,15 @@ public class TGWndEventReward : TGWndBase
 						children2[j].GetComponent<UITexture>().mainTexture = TGUtil.GetCommonItemIconTexture(text2);
 						this.SetItemSize(children2[j].GetComponent<UITexture>());
 					}
-					TGUtil.GetChild(children2[j].transform.parent.parent, "Label").GetComponent<UILabel>().text = string.Format("{0} {1}", num2, Localization.Get("Day"));
+					TGUtil.GetChild(children2[j].transform.parent.parent, "Label").GetComponent<UILabel>().text = string.Format("{0} {1}", day, Localization.Get("Day"));
 				}
 				List<GameObject> children3 = TGUtil.GetChildren(this.AttendanceLoginPopup.transform, "lblOwner");
 				for (int k = 0; k < children3.Count; k++)
 				{
 					// Count labels sit three levels below the day slot. Changing the prefab
 					// nesting breaks all three of these lookups.
-					int num3 = int.Parse(children3[k].transform.parent.parent.parent.name.Substring(children3[k].transform.parent.parent.parent.name.Length - 1));
-					int count = loginRewardTable2.Rewards[num3 - 1].Count;
+					int day = int.Parse(children3[k].transform.parent.parent.parent.name.Substring(children3[k].transform.parent.parent.parent.name.Length - 1));
+					int count = loginRewardTable2.Rewards[day - 1].Count;
 					children3[k].GetComponent<UILabel>().text = "x" + count;
 				}
 			}
@@ -149,16 +149,16 @@ public class TGWndEventReward : TGWndBase
 				List<GameObject> children4 = TGUtil.GetChildren(this.EventLoginPopup.transform, "GetImg");
 				for (int l = 0; l < children4.Count; l++)
 				{
-					int num4 = int.Parse(children4[l].transform.parent.name.Substring(children4[l].transform.parent.name.Length - 1));
-					children4[l].SetActive(TGWndEventReward.GetRewardDay(loginReward3.Reward) >= num4);
+					int day = int.Parse(children4[l].transform.parent.name.Substring(children4[l].transform.parent.name.Length - 1));
+					children4[l].SetActive(TGWndEventReward.GetRewardDay(loginReward3.Reward) >= day);
 				}
 				List<GameObject> children5 = TGUtil.GetChildren(this.EventLoginPopup.transform, "texIcon");
 				for (int m = 0; m < children5.Count; m++)
 				{
-					int num5 = int.Parse(children5[m].transform.parent.parent.name.Substring(children5[m].transform.parent.parent.name.Length - 1));
-					int iD3 = loginRewardTable3.Rewards[num5 - 1].Value;
+					int day = int.Parse(children5[m].transform.parent.parent.name.Substring(children5[m].transform.parent.parent.name.Length - 1));
+					int iD3 = loginRewardTable3.Rewards[day - 1].Value;
 					string text3 = string.Empty;
-					if (loginRewardTable3.Rewards[num5 - 1].RewardType == TGEnums.LoginRewardType.Char)
+					if (loginRewardTable3.Rewards[day - 1].RewardType == TGEnums.LoginRewardType.Char)
 					{
 						TGCharsTable.Character character3 = TGCharsTable.Instance.GetCharacter(iD3);
 						text3 = TGCharprefabsTable.Instance.GetCharPrefab(character3.CharPrefab).IconSquare;
@@ -176,13 +176,13 @@ public class TGWndEventReward : TGWndBase
 						children5[m].GetComponent<UITexture>().mainTexture = TGUtil.GetCommonItemIconTexture(text3);
 						this.SetItemSize(children5[m].GetComponent<UITexture>());
 					}
-					TGUtil.GetChild(children5[m].transform.parent.parent, "Label").GetComponent<UILabel>().text = string.Format("{0} {1}", num5, Localization.Get("Day"));
+					TGUtil.GetChild(children5[m].transform.parent.parent, "Label").GetComponent<UILabel>().text = string.Format("{0} {1}", day, Localization.Get("Day"));
 				}
 				List<GameObject> children6 = TGUtil.GetChildren(this.EventLoginPopup.transform, "lblOwner");
 				for (int n = 0; n < children6.Count; n++)
 				{
-					int num6 = int.Parse(children6[n].transform.parent.parent.parent.name.Substring(children6[n].transform.parent.parent.parent.name.Length - 1));
-					int count2 = loginRewardTable3.Rewards[num6 - 1].Count;
+					int day = int.Parse(children6[n].transform.parent.parent.parent.name.Substring(children6[n].transform.parent.parent.parent.name.Length - 1));
+					int count2 = loginRewardTable3.Rewards[day - 1].Count;
 					children6[n].GetComponent<UILabel>().text = "x" + count2;
 				}
 				UILabel component = TGUtil.GetChild(this.EventLoginPopup.transform, "term1").GetComponent<UILabel>();
