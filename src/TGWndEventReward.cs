@@ -381,17 +381,14 @@ public class TGWndEventReward : TGWndBase
 	/// </summary>
 	public static int GetRewardDay(int binaryday)
 	{
-		int result = 0;
 		int num = binaryday;
 		int num2 = 0;
-		num2 = 0;
 		while (num != 0)
 		{
 			num >>= 1;
 			num2++;
 		}
-		result = num2;
-		return result;
+		return num2;
 	}
 
 	private IEnumerator LoginProcedure()
