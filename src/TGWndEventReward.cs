@@ -381,14 +381,14 @@ public class TGWndEventReward : TGWndBase
 	/// </summary>
 	public static int GetRewardDay(int binaryday)
 	{
-		int num = binaryday;
-		int num2 = 0;
-		while (num != 0)
+		int mask = binaryday;
+		int day = 0;
+		while (mask != 0)
 		{
-			num >>= 1;
-			num2++;
+			mask >>= 1;
+			day++;
 		}
-		return num2;
+		return day;
 	}
 
 	private IEnumerator LoginProcedure()
