@@ -122,48 +122,48 @@ public class TGFishingOcean: MonoBehaviour
 		this.ButterflyLookupTable = new float[HeightCount * (int)log_2_N * 4];
 		for (int i = 0; (float)i < log_2_N; i++)
 		{
-			// num is the number of butterfly groups at stage i and num2 is the span. With N=64,
+			// groups is the number of butterfly groups at stage i and span their width. With N=64,
 			// stage 0 has 32 groups of span 1.
-			int num = (int)Mathf.Pow(2f, (float)log_2_N - 1 - (float)i);
-			int num2 = (int)Mathf.Pow(2f, (float)i);
-			for (int j = 0; j < num; j++)
+			int groups = (int)Mathf.Pow(2f, (float)log_2_N - 1 - (float)i);
+			int span = (int)Mathf.Pow(2f, (float)i);
+			for (int j = 0; j < groups; j++)
 			{
-				for (int k = 0; k < num2; k++)
+				for (int k = 0; k < span; k++)
 				{
-					int num3;
-					int num4;
+					int index;
+					int partner;
 					int bitReverse;
 					int bitReverse2;
 					// Only the first stage reads bit-reversed indices. This lets the input buffer
 					// stay in natural order.
 					if (i == 0)
 					{
-						num3 = j * num2 * 2 + k;
-						num4 = j * num2 * 2 + num2 + k;
-						bitReverse = this.BitReverse(num3);
-						bitReverse2 = this.BitReverse(num4);
+						index = j * span * 2 + k;
+						partner = j * span * 2 + span + k;
+						bitReverse = this.BitReverse(index);
+						bitReverse2 = this.BitReverse(partner);
 					}
 					else
 					{
-						num3 = j * num2 * 2 + k;
-						num4 = j * num2 * 2 + num2 + k;
-						bitReverse = num3;
-						bitReverse2 = num4;
+						index = j * span * 2 + k;
+						partner = j * span * 2 + span + k;
+						bitReverse = index;
+						bitReverse2 = partner;
 					}
-					float num5 = Mathf.Cos(6.28318548f * (float)(k * num) / (float)this.HeightCount);
-					float num6 = Mathf.Sin(6.28318548f * (float)(k * num) / (float)this.HeightCount);
-					int num7 = 4 * (num3 + i * this.HeightCount);
-					this.ButterflyLookupTable[num7] = (float)bitReverse;
-					this.ButterflyLookupTable[num7 + 1] = (float)bitReverse2;
-					this.ButterflyLookupTable[num7 + 2] = num5;
-					this.ButterflyLookupTable[num7 + 3] = num6;
+					float twiddleCos = Mathf.Cos(6.28318548f * (float)(k * groups) / (float)this.HeightCount);
+					float twiddleSin = Mathf.Sin(6.28318548f * (float)(k * groups) / (float)this.HeightCount);
+					int entry = 4 * (index + i * this.HeightCount);
+					this.ButterflyLookupTable[entry] = (float)bitReverse;
+					this.ButterflyLookupTable[entry + 1] = (float)bitReverse2;
+					this.ButterflyLookupTable[entry + 2] = twiddleCos;
+					this.ButterflyLookupTable[entry + 3] = twiddleSin;
 					// The partner entry stores the negated twiddle, so the pair computes a + w*b
 					// and a - w*b.
-					int num8 = 4 * (num4 + i * this.HeightCount);
-					this.ButterflyLookupTable[num8] = (float)bitReverse;
-					this.ButterflyLookupTable[num8 + 1] = (float)bitReverse2;
-					this.ButterflyLookupTable[num8 + 2] = -num5;
-					this.ButterflyLookupTable[num8 + 3] = -num6;
+					int partnerEntry = 4 * (partner + i * this.HeightCount);
+					this.ButterflyLookupTable[partnerEntry] = (float)bitReverse;
+					this.ButterflyLookupTable[partnerEntry + 1] = (float)bitReverse2;
+					this.ButterflyLookupTable[partnerEntry + 2] = -twiddleCos;
+					this.ButterflyLookupTable[partnerEntry + 3] = -twiddleSin;
 				}
 			}
 		}
