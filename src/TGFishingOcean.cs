@@ -174,16 +174,16 @@ public class TGFishingOcean: MonoBehaviour
 	/// </summary>
 	int BitReverse(int i)
 	{
-		int num = i;
-		int num2 = 0;
-		int num3 = 1;
-		for (int num4 = HeightCount / 2; num4 != 0; num4 /= 2)
+		int bit = i;
+		int reversed = 0;
+		int weight = 1;
+		for (int mask = HeightCount / 2; mask != 0; mask /= 2)
 		{
-			num = (((i & num4) <= num4 - 1) ? 0 : 1);
-			num2 += num * num3;
-			num3 *= 2;
+			bit = (((i & mask) <= mask - 1) ? 0 : 1);
+			reversed += bit * weight;
+			weight *= 2;
 		}
-		return num2;
+		return reversed;
 	}
 
 	float Dispersion(int n_prime, int m_prime)
