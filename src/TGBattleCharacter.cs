@@ -682,7 +682,7 @@ public class TGBattleCharacter : TGCharacterBase
             TGFormationsTable.Formation formation4 = TGFormationsTable.Instance.GetFormation(formation3);
             if (formation4 != null && TGMasterInfos.IsActiveForfmationEffectRaid(formation4, TGRaidManager.Instance.CorpsDatas[this.CorpsNum]))
             {
-                int num3 = 0;
+                int level = 0;
                 int maxLv = formation4.MaxLv;
                 // In raids the formation level comes from the first row of exp table 1 whose range
                 // holds the corps's formation exp. With no matching row the level stays 0, and
@@ -695,9 +695,9 @@ public class TGBattleCharacter : TGCharacterBase
                     {
                         if (sLv.Lvl > maxLv)
                         {
-                            num3 = maxLv;
+                            level = maxLv;
                         }
-                        num3 = sLv.Lvl;
+                        level = sLv.Lvl;
                         break;
                     }
                 }
@@ -707,13 +707,13 @@ public class TGBattleCharacter : TGCharacterBase
                     {
                         if (InStat == formation4.Effects[k].EffectType)
                         {
-                            num += Mathf.Lerp(formation4.Effects[k].MinValue, formation4.Effects[k].MaxValue, (float)num3 / (float)maxLv);
+                            num += Mathf.Lerp(formation4.Effects[k].MinValue, formation4.Effects[k].MaxValue, (float)level / (float)maxLv);
                         }
                     }
-                    int num4 = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
-                    if (InStat == formation4.Rows[num4 / 3].Cols[num4 % 3].EffectType)
+                    int cell = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
+                    if (InStat == formation4.Rows[cell / 3].Cols[cell % 3].EffectType)
                     {
-                        num += Mathf.Lerp((float)formation4.Rows[num4 / 3].Cols[num4 % 3].MinValue, (float)formation4.Rows[num4 / 3].Cols[num4 % 3].MaxValue, (float)num3 / (float)maxLv);
+                        num += Mathf.Lerp((float)formation4.Rows[cell / 3].Cols[cell % 3].MinValue, (float)formation4.Rows[cell / 3].Cols[cell % 3].MaxValue, (float)level / (float)maxLv);
                     }
                 }
             }
