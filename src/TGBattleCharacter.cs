@@ -2667,7 +2667,7 @@ public class TGBattleCharacter : TGCharacterBase
             }
         }
         // The old HP is kept so the UI bar can animate from it.
-        int num2 = this.m_HP;
+        int oldHP = this.m_HP;
 
         // Once the raid end has been received, HP stays frozen. The death checks and the relay
         // below still run.
@@ -2677,7 +2677,7 @@ public class TGBattleCharacter : TGCharacterBase
 
             if (this.m_CharacterUI)
             {
-                this.m_CharacterUI.SetHP(this.m_HP, num2, this.MAXHP);
+                this.m_CharacterUI.SetHP(this.m_HP, oldHP, this.MAXHP);
             }
 
             TGBattleHeroUIManager.Instance.RefreshHP(this);
@@ -2747,12 +2747,12 @@ public class TGBattleCharacter : TGCharacterBase
     /// </summary>
     public void SyncRaidCharacterHP(int HP)
     {
-        int num = this.m_HP;
+        int oldHP = this.m_HP;
         this.m_HP = Math.Max(0, Math.Min(HP, this.MAXHP));
         this.ReservedHP = this.m_HP;
         if (this.m_CharacterUI)
         {
-            this.m_CharacterUI.SetHP(this.m_HP, num, this.MAXHP);
+            this.m_CharacterUI.SetHP(this.m_HP, oldHP, this.MAXHP);
         }
         TGBattleHeroUIManager.Instance.RefreshHP(this);
         if (this.IsUndying && this.m_HP <= 0)
