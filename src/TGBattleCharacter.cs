@@ -2806,15 +2806,15 @@ public class TGBattleCharacter : TGCharacterBase
     /// </summary>
     public void ResetTargetCorps()
     {
-        int num = -1;
-        int num2 = 0;
+        int maxAggro = -1;
+        int targetCorps = 0;
         for (int i = 0; i < this.Aggro.Count; i++)
         {
             if (!TGBattle.Instance.IsAllyPartyDisabled(i))
             {
                 if (!TGBattle.Instance.IsAllyPartyReservedDisabled(i))
                 {
-                    bool flag = false;
+                    bool taunterFound = false;
                     foreach (TGBattleCharacter tgbattleCharacter in TGBattle.Instance.m_allies[i].Values)
                     {
                         if (!(tgbattleCharacter == null))
@@ -2825,24 +2825,24 @@ public class TGBattleCharacter : TGCharacterBase
                                 {
                                     if (tgbattleCharacter.GetContEffectByType(TGEnums.ContEffTypes.Taunt) != null)
                                     {
-                                        // Aggro is never below 0 and num starts at -1, so the
+                                        // Aggro is never below 0 and maxAggro starts at -1, so the
                                         // first corps found with a live taunter always wins and
                                         // the method returns right after it. A taunt therefore
                                         // goes to the lowest corps index, not the highest aggro.
-                                        if (this.Aggro[i] > num)
+                                        if (this.Aggro[i] > maxAggro)
                                         {
-                                            flag = true;
-                                            num2 = tgbattleCharacter.CorpsNum;
-                                            num = this.Aggro[i];
+                                            taunterFound = true;
+                                            targetCorps = tgbattleCharacter.CorpsNum;
+                                            maxAggro = this.Aggro[i];
                                         }
                                     }
                                 }
                             }
                         }
                     }
-                    if (flag)
+                    if (taunterFound)
                     {
-                        this.SetTargetCoprsNum(num2, true);
+                        this.SetTargetCoprsNum(targetCorps, true);
                         return;
                     }
                 }
@@ -2854,8 +2854,8 @@ public class TGBattleCharacter : TGCharacterBase
         {
             return;
         }
-        num = -1;
-        num2 = 0;
+        maxAggro = -1;
+        targetCorps = 0;
         for (int j = 0; j < this.Aggro.Count; j++)
         {
             if (!TGBattle.Instance.IsAllyPartyDisabled(j))
@@ -2864,10 +2864,10 @@ public class TGBattleCharacter : TGCharacterBase
                 { 
                     // The comparison is strictly greater, so ties go to the lower corps index.
                     // With no enabled corps, the target falls back to corps 0.
-                    if (this.Aggro[j] > num)
+                    if (this.Aggro[j] > maxAggro)
                     {
-                        num2 = j;
-                        num = this.Aggro[j];
+                        targetCorps = j;
+                        maxAggro = this.Aggro[j];
                     }
                 }
             }
@@ -2876,7 +2876,7 @@ public class TGBattleCharacter : TGCharacterBase
         // SetTargetCoprsNum. The taunt choice above is applied on every client.
         if (TGRaid.raidInstance != null && TGBattle.Instance.NeedControlBattle && !TGBattle.Instance.IsBattleOver())
         {
-            this.SetTargetCoprsNum(num2, true);
+            this.SetTargetCoprsNum(targetCorps, true);
         }
     }
     /// <summary>
