@@ -869,25 +869,25 @@ public class TGBattleCharacter : TGCharacterBase
             {
                 if (TGBattle.Instance.BattleMode == TGBattle.BattleModeEnum.BM_RAID)
                 {
-                    float num2 = (float)this.CharacterInfo.ATK;
+                    float baseATK = (float)this.CharacterInfo.ATK;
                     if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Easy)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Easy);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Easy);
                     }
                     else if(TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Hero)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Hero);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Hero);
                     }
                     else if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Abyss)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Abyss);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Abyss);
                     }
                     else if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Legend)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Legend);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Legend);
                     }
-                    num = num2 + num2 * this.LeaderEffect(TGEnums.StatTypes.ATK) + num2 * this.FormationEffect(TGEnums.StatTypes.ATK) + num2 * this.CharacterInfo.GetPassiveBonus(TGEnums.StatTypes.ATK);
-                    num += num2 * TGRaidManager.Instance.GetGodStat(this.CharacterTable.Stats.ATTR, TGEnums.StatTypes.ATK, this.CorpsNum);
+                    num = baseATK + baseATK * this.LeaderEffect(TGEnums.StatTypes.ATK) + baseATK * this.FormationEffect(TGEnums.StatTypes.ATK) + baseATK * this.CharacterInfo.GetPassiveBonus(TGEnums.StatTypes.ATK);
+                    num += baseATK * TGRaidManager.Instance.GetGodStat(this.CharacterTable.Stats.ATTR, TGEnums.StatTypes.ATK, this.CorpsNum);
                 }
                 else
                 {
