@@ -941,8 +941,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.ATK)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ATK, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ATK, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1014,8 +1013,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DEF)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DEF, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DEF, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1081,8 +1079,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DAA)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAA, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAA, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1146,8 +1143,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DAR)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAR, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAR, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1214,8 +1210,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.CRIT)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRIT, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRIT, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1275,8 +1270,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.CRITBonus)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRITBonus, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRITBonus, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1353,8 +1347,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DPEN)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DPEN, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DPEN, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1443,8 +1436,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.ACT)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ACT, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ACT, buffItems[j].CalcType, buffItems[j].Value);
                         // The floor of ACT.Min / 100 is applied after each ACT buff item is added,
                         // so it only acts on units with at least one ACT buff. Min 50 gives a
                         // floor of 0.5 before the division.
