@@ -1440,10 +1440,10 @@ public class TGBattleCharacter : TGCharacterBase
                         // The floor of ACT.Min / 100 is applied after each ACT buff item is added,
                         // so it only acts on units with at least one ACT buff. Min 50 gives a
                         // floor of 0.5 before the division.
-                        float num3 = (float)TGBattleconstsTable.Instance.MainConsts.ACT.Min / 100f;
-                        if (num <= num3)
+                        float actFloor = (float)TGBattleconstsTable.Instance.MainConsts.ACT.Min / 100f;
+                        if (num <= actFloor)
                         {
-                            num = num3;
+                            num = actFloor;
                         }
                     }
                 }
