@@ -148,10 +148,10 @@ public class TGCameraTrack : TGTrackBase
 					{
 						slotPos = TGBattleSlotManager.Instance.GetSlotPos(TGSlotPosition.EnemyCenter);
 					}
-					Vector3 vector3 = slotPos;
+					Vector3 closeUpPos = slotPos;
 					// Raises the close-up target 2.7 units above the slot position.
-					vector3.y = vector3.y + 2.7f;
-					TGBattle.Instance.StartCoroutine(TGBattle.Instance.CloseUp(vector3, this.Duration, this.CloseUpValue, this.PosMixValue));
+					closeUpPos.y = closeUpPos.y + 2.7f;
+					TGBattle.Instance.StartCoroutine(TGBattle.Instance.CloseUp(closeUpPos, this.Duration, this.CloseUpValue, this.PosMixValue));
 				}
 				else if (this.CameraCloseUpType == TGCameraTrack.CloseUpType.ToCenter)
 				{
@@ -159,20 +159,20 @@ public class TGCameraTrack : TGTrackBase
 				}
 				else if (this.CameraCloseUpType == TGCameraTrack.CloseUpType.ToEnemyBase)
 				{
-					Vector3 vector31 = Vector3.zero;
+					Vector3 slotPos = Vector3.zero;
 					if (base.Movie.RelBattleCharacter.IsFriendly)
 					{
-						vector31 = TGBattleSlotManager.Instance.GetSlotPos(TGSlotPosition.EnemyCenter);
+						slotPos = TGBattleSlotManager.Instance.GetSlotPos(TGSlotPosition.EnemyCenter);
 					}
 					else
 					{
 						// For an enemy caster the target is the party slot of its current skill's
 						// target corps.
-						vector31 = TGBattleSlotManager.Instance.GetSlotPos(TGSlotPosition.PartyPositions[base.Movie.RelBattleCharacter.CurrentSkill.TargetCorpsNum]);
+						slotPos = TGBattleSlotManager.Instance.GetSlotPos(TGSlotPosition.PartyPositions[base.Movie.RelBattleCharacter.CurrentSkill.TargetCorpsNum]);
 					}
-					Vector3 vector32 = vector31;
-					vector32.y = vector32.y + 2.7f;
-					TGBattle.Instance.StartCoroutine(TGBattle.Instance.CloseUp(vector32, this.Duration, this.CloseUpValue, this.PosMixValue));
+					Vector3 closeUpPos = slotPos;
+					closeUpPos.y = closeUpPos.y + 2.7f;
+					TGBattle.Instance.StartCoroutine(TGBattle.Instance.CloseUp(closeUpPos, this.Duration, this.CloseUpValue, this.PosMixValue));
 				}
 			}
 			if (this.CameraCloseUpType == TGCameraTrack.CloseUpType.FollowCaster)
