@@ -17,7 +17,7 @@ public class TGModalBox : MonoBehaviour
 	public static void OnModalBox()
 	{
 		// The calls do nothing until some TGModalBox has woken.
-		if ((UnityEngine.Object)TGModalBox.ModalBox != (UnityEngine.Object)null)
+		if (TGModalBox.ModalBox != null)
 		{
 			TGModalBox.ModalBox.enabled = true;
 		}
@@ -25,7 +25,7 @@ public class TGModalBox : MonoBehaviour
 
 	public static void OffModalBox()
 	{
-		if ((UnityEngine.Object)TGModalBox.ModalBox != (UnityEngine.Object)null)
+		if (TGModalBox.ModalBox != null)
 		{
 			TGModalBox.ModalBox.enabled = false;
 		}
