@@ -109,7 +109,7 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 		if(!isEnemy || !ChageSpine)
 		{
 			GameObject obj2 = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_F", "prf") as GameObject;
-			if (((UnityEngine.Object)obj2) != ((UnityEngine.Object)null))
+			if (obj2 != null)
 			{
 				m_charResourceF = GameObject.Instantiate(obj2) as GameObject;
 			}
@@ -158,7 +158,7 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 			{
 				SABBones.Clear();
 				GameObject obj = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_B", "prf") as GameObject;
-				if (((UnityEngine.Object)obj) != ((UnityEngine.Object)null))
+				if (obj != null)
 				{
 					m_charResourceB = GameObject.Instantiate(obj) as GameObject;
 				}
