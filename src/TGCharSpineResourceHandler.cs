@@ -108,10 +108,10 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 		// ChageSpine false and get only _F.
 		if(!isEnemy || !ChageSpine)
 		{
-			GameObject obj2 = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_F", "prf") as GameObject;
-			if (obj2 != null)
+			GameObject frontPrefab = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_F", "prf") as GameObject;
+			if (frontPrefab != null)
 			{
-				m_charResourceF = GameObject.Instantiate(obj2) as GameObject;
+				m_charResourceF = GameObject.Instantiate(frontPrefab) as GameObject;
 			}
 
 			if (m_charResourceF == null)
@@ -157,10 +157,10 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 			if(!isEnemy || ChageSpine)
 			{
 				SABBones.Clear();
-				GameObject obj = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_B", "prf") as GameObject;
-				if (obj != null)
+				GameObject backPrefab = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_B", "prf") as GameObject;
+				if (backPrefab != null)
 				{
-					m_charResourceB = GameObject.Instantiate(obj) as GameObject;
+					m_charResourceB = GameObject.Instantiate(backPrefab) as GameObject;
 				}
 
 				// If no _B prefab exists, the back side reuses the front instance. The back
