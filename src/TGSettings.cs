@@ -318,71 +318,71 @@ class TGSettings : MonoBehaviour
 	public void Reset()
 	{
 		// 自動設定＆昇順系統
-		PlayerPrefs.SetInt("IsSettingPlay",(int)0);
-		PlayerPrefs.SetInt("IsSettingAuto",(int)0);
+		PlayerPrefs.SetInt("IsSettingPlay",0);
+		PlayerPrefs.SetInt("IsSettingAuto",0);
 		// This writes the current value back, so a Reset leaves this option as the player had it.
 		PlayerPrefs.SetInt("IsShowFriendlyUI", this.IsShowFriendlyUI ? 1 : 0);
 		
-		PlayerPrefs.SetInt("IsFastBattle",(int)0);
-		PlayerPrefs.SetInt("IsFastADV",(int)0);
+		PlayerPrefs.SetInt("IsFastBattle",0);
+		PlayerPrefs.SetInt("IsFastADV",0);
 
 		// Push toggles are stored as 1 here, so they read true after Reset, even though a missing
 		// key in Load gives false.
-		PlayerPrefs.SetInt("IsAPBPPush",(int)(1));
-		PlayerPrefs.SetInt("IsRaidPush",(int)(1));
-		PlayerPrefs.SetInt("IsHolyTownPush",(int)(1));
+		PlayerPrefs.SetInt("IsAPBPPush",1);
+		PlayerPrefs.SetInt("IsRaidPush",1);
+		PlayerPrefs.SetInt("IsHolyTownPush",1);
 		// 仲間詳細
-		PlayerPrefs.SetInt("FilterKnight",(int)(1));
-		PlayerPrefs.SetInt("FilterWarrior",(int)(1));
-		PlayerPrefs.SetInt("FilterThief",(int)(1));
-		PlayerPrefs.SetInt("FilterArcher",(int)(1));
-		PlayerPrefs.SetInt("FilterWizard",(int)(1));
-		PlayerPrefs.SetInt("FilterCleric",(int)(1));
-		PlayerPrefs.SetInt("FilterFire",(int)(1));
-		PlayerPrefs.SetInt("FilterAqua",(int)(1));
-		PlayerPrefs.SetInt("FilterEarth",(int)(1));
-		PlayerPrefs.SetInt("FilterLight",(int)(1));
-		PlayerPrefs.SetInt("FilterDark",(int)(1));
+		PlayerPrefs.SetInt("FilterKnight",1);
+		PlayerPrefs.SetInt("FilterWarrior",1);
+		PlayerPrefs.SetInt("FilterThief",1);
+		PlayerPrefs.SetInt("FilterArcher",1);
+		PlayerPrefs.SetInt("FilterWizard",1);
+		PlayerPrefs.SetInt("FilterCleric",1);
+		PlayerPrefs.SetInt("FilterFire",1);
+		PlayerPrefs.SetInt("FilterAqua",1);
+		PlayerPrefs.SetInt("FilterEarth",1);
+		PlayerPrefs.SetInt("FilterLight",1);
+		PlayerPrefs.SetInt("FilterDark",1);
 		// 助っ人選択
-		PlayerPrefs.SetInt("FilterKnightFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterWarriorFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterThiefFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterArcherFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterWizardFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterClericFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterFireFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterAquaFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterEarthFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterLightFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterDarkFriend",(int)(1));
+		PlayerPrefs.SetInt("FilterKnightFriend",1);
+		PlayerPrefs.SetInt("FilterWarriorFriend",1);
+		PlayerPrefs.SetInt("FilterThiefFriend",1);
+		PlayerPrefs.SetInt("FilterArcherFriend",1);
+		PlayerPrefs.SetInt("FilterWizardFriend",1);
+		PlayerPrefs.SetInt("FilterClericFriend",1);
+		PlayerPrefs.SetInt("FilterFireFriend",1);
+		PlayerPrefs.SetInt("FilterAquaFriend",1);
+		PlayerPrefs.SetInt("FilterEarthFriend",1);
+		PlayerPrefs.SetInt("FilterLightFriend",1);
+		PlayerPrefs.SetInt("FilterDarkFriend",1);
 		// 武器防具アクセサリ
-		PlayerPrefs.SetInt("FilterWeapon",(int)(1));
-		PlayerPrefs.SetInt("FilterArmor",(int)(1));
-		PlayerPrefs.SetInt("FilterPandant",(int)(1));
+		PlayerPrefs.SetInt("FilterWeapon",1);
+		PlayerPrefs.SetInt("FilterArmor",1);
+		PlayerPrefs.SetInt("FilterPandant",1);
 		// その他絞り込み(区切り線で囲われているものは3つ共用)
-		PlayerPrefs.SetInt("FilterAtk",(int)(1));
-		PlayerPrefs.SetInt("FilterDef",(int)(1));
-		PlayerPrefs.SetInt("FilterDpen",(int)(1));
-		PlayerPrefs.SetInt("FilterAct",(int)(1));
-		PlayerPrefs.SetInt("FilterHP",(int)(1));
-		PlayerPrefs.SetInt("FilterCrit",(int)(1));		
-		PlayerPrefs.SetInt("FilterCritBonus",(int)(1));
-		PlayerPrefs.SetInt("FilterDaa",(int)(1));
-		PlayerPrefs.SetInt("FilterDar",(int)(1));
-		PlayerPrefs.SetInt("Filter3",(int)(1));
-		PlayerPrefs.SetInt("Filter4",(int)(1));
-		PlayerPrefs.SetInt("Filter5",(int)(1));
-		PlayerPrefs.SetInt("Filter6",(int)(1));
+		PlayerPrefs.SetInt("FilterAtk",1);
+		PlayerPrefs.SetInt("FilterDef",1);
+		PlayerPrefs.SetInt("FilterDpen",1);
+		PlayerPrefs.SetInt("FilterAct",1);
+		PlayerPrefs.SetInt("FilterHP",1);
+		PlayerPrefs.SetInt("FilterCrit",1);		
+		PlayerPrefs.SetInt("FilterCritBonus",1);
+		PlayerPrefs.SetInt("FilterDaa",1);
+		PlayerPrefs.SetInt("FilterDar",1);
+		PlayerPrefs.SetInt("Filter3",1);
+		PlayerPrefs.SetInt("Filter4",1);
+		PlayerPrefs.SetInt("Filter5",1);
+		PlayerPrefs.SetInt("Filter6",1);
 		// 助っ人詳細
-		PlayerPrefs.SetInt("FilterAtkFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterDefFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterDpenFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterActFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterHPFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterCritFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterCritBonusFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterDaaFriend",(int)(1));
-		PlayerPrefs.SetInt("FilterDarFriend",(int)(1));
+		PlayerPrefs.SetInt("FilterAtkFriend",1);
+		PlayerPrefs.SetInt("FilterDefFriend",1);
+		PlayerPrefs.SetInt("FilterDpenFriend",1);
+		PlayerPrefs.SetInt("FilterActFriend",1);
+		PlayerPrefs.SetInt("FilterHPFriend",1);
+		PlayerPrefs.SetInt("FilterCritFriend",1);
+		PlayerPrefs.SetInt("FilterCritBonusFriend",1);
+		PlayerPrefs.SetInt("FilterDaaFriend",1);
+		PlayerPrefs.SetInt("FilterDarFriend",1);
 
 		// These defaults must stay in step with the fallback values in Load, or a reset list sorts
 		// differently from a fresh install.
