@@ -11,7 +11,7 @@ class TGBattleDropManager : MonoBehaviour
     public IEnumerator AddItem(TGSlotPosition InPosition, int InItemIndex, int InRotation, int InItemCount)
     {
         GameObject DropItemPrefab = (GameObject)TGLoader.Load("Effect/DropItem/DropItem", "prf");
-        GameObject DropItemObject = (GameObject)MonoBehaviour.Instantiate(DropItemPrefab);
+        GameObject DropItemObject = MonoBehaviour.Instantiate(DropItemPrefab);
         DropItemObject.transform.parent = TGBattle.Instance.Root3D.transform;
         DropItemObject.transform.localPosition = TGBattleSlotManager.Instance.GetSlotPos(InPosition);
         DropItemObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -27,7 +27,7 @@ class TGBattleDropManager : MonoBehaviour
         TGSoundManager.Instance.PlayBattleSound(TGItemsTable.Instance.GetItem(InItemIndex).Sounds.Dropping);
 
         GameObject getCharacterPrefab = (GameObject)TGLoader.Load("Effect/DropItem/DroppedItemDefault", "prf");
-        GameObject getCharacterObject = (GameObject)MonoBehaviour.Instantiate(getCharacterPrefab);
+        GameObject getCharacterObject = MonoBehaviour.Instantiate(getCharacterPrefab);
         MeshRenderer[] Renderers = getCharacterObject.GetComponentsInChildren<MeshRenderer>(true);
         for (int i = 0; i < Renderers.Length; i++)
             Renderers[i].material.mainTexture = TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(InItemIndex).Icon);
@@ -50,7 +50,7 @@ class TGBattleDropManager : MonoBehaviour
     public IEnumerator AddHero(TGSlotPosition InPosition, int InHeroIndex, int InRotation)
     {
         GameObject DropItemPrefab = (GameObject)TGLoader.Load("Effect/DropItem/DropItem", "prf");
-        GameObject DropItemObject = (GameObject)MonoBehaviour.Instantiate(DropItemPrefab);
+        GameObject DropItemObject = MonoBehaviour.Instantiate(DropItemPrefab);
         DropItemObject.transform.parent = TGBattle.Instance.Root3D.transform;
         DropItemObject.transform.localPosition = TGBattleSlotManager.Instance.GetSlotPos(InPosition);
         DropItemObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -63,7 +63,7 @@ class TGBattleDropManager : MonoBehaviour
         TGSoundManager.Instance.PlayBattleSound(TGItemsTable.Instance.GetItem(TGGlobal.SuperGodStoneIndex).Sounds.Dropping);
 
         GameObject getCharacterPrefab = (GameObject)TGLoader.Load("Effect/DropItem/DroppedItemDefault", "prf");
-        GameObject getCharacterObject = (GameObject)MonoBehaviour.Instantiate(getCharacterPrefab);
+        GameObject getCharacterObject = MonoBehaviour.Instantiate(getCharacterPrefab);
         MeshRenderer[] Renderers = getCharacterObject.GetComponentsInChildren<MeshRenderer>(true);
         for (int i = 0; i < Renderers.Length; i++)
             Renderers[i].material.mainTexture = TGUtil.GetCharacterIconTexture(TGCharsTable.Instance.GetCharacter(InHeroIndex));
