@@ -953,7 +953,7 @@ class TGBattle : MonoBehaviour
             TGSoundManager.Instance.ChangeBGM(BGM);
             TGBattleUI.Instance.gameObject.SetActive(false);
 
-            IntroObject = (GameObject)Object.Instantiate(TGBattleStageManager.Instance.IntroObjectPrefab);
+            IntroObject = Object.Instantiate(TGBattleStageManager.Instance.IntroObjectPrefab);
 
             Camera introCamera = IntroObject.GetComponentsInChildren<Camera>(true)[0];
             introCamera.enabled = false;
@@ -1114,7 +1114,7 @@ class TGBattle : MonoBehaviour
         TGSkillButtonPanel.Instance.ClearButtons();
         TGItemSkillButtonPanel.Instance.ClearButtons();
 
-        TGBattleStageManager.Instance.stage = (TGStagesTable.Stage)TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
+        TGBattleStageManager.Instance.stage = TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
 
         yield return TGUtil.WaitForEndOfFrame;
 
@@ -1141,7 +1141,7 @@ class TGBattle : MonoBehaviour
 
         if (TGBattleStageManager.Instance.stage.Prefab != TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID).Prefab)
         {
-            TGBattleStageManager.Instance.stage = (TGStagesTable.Stage)TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
+            TGBattleStageManager.Instance.stage = TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
             TGBattleStageManager.Instance.Clear();
             yield return StartCoroutine(TGBattleStageManager.Instance.InitDungeon());
             BGM = TGBattleStageManager.Instance.stage.BGM;
@@ -1151,7 +1151,7 @@ class TGBattle : MonoBehaviour
         }
         else
         {
-            TGBattleStageManager.Instance.stage = (TGStagesTable.Stage)TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
+            TGBattleStageManager.Instance.stage = TGStagesTable.Instance.GetStage(TGMasterLocationInfo.Instance.StageID);
             TGBattleStageManager.Instance.Reset();
         }
 
@@ -1578,7 +1578,7 @@ class TGBattle : MonoBehaviour
         character.CreateSprite(true);
         character.CreateSkills();
 
-        GameObject _UIRoot = GameObject.Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = GameObject.Instantiate(CharacterUIPrefab);
         _UIRoot.transform.localScale = Vector3.one;
 
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
@@ -1616,7 +1616,7 @@ class TGBattle : MonoBehaviour
         TGCharsTable.Character
             charTable = TGCharsTable.Instance.GetCharacter(CharID);
         
-        GameObject characterobj = Instantiate(CharacterPrefab) as GameObject;
+        GameObject characterobj = Instantiate(CharacterPrefab);
 
         if (characterobj == null)
             yield break;
@@ -1704,7 +1704,7 @@ class TGBattle : MonoBehaviour
         character.CreateSprite(false);
         character.CreateSkills();
 
-        GameObject _UIRoot = GameObject.Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = GameObject.Instantiate(CharacterUIPrefab);
         _UIRoot.transform.localScale = Vector3.one;
 
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
@@ -1754,7 +1754,7 @@ class TGBattle : MonoBehaviour
         character.CreateSprite(true);
         character.CreateSkills();
 
-        GameObject _UIRoot = Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = Instantiate(CharacterUIPrefab);
         _UIRoot.transform.localScale = Vector3.one;
 
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
@@ -1826,7 +1826,7 @@ class TGBattle : MonoBehaviour
         character.CreateSprite(true);
         character.CreateSkills();
 
-        GameObject _UIRoot = Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = Instantiate(CharacterUIPrefab);
         _UIRoot.transform.localScale = Vector3.one;
 
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
@@ -1882,7 +1882,7 @@ class TGBattle : MonoBehaviour
         character.CreateSkills();
         character.ColData = colData;
 
-        GameObject _UIRoot = Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = Instantiate(CharacterUIPrefab);
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
         character.m_CharacterUI.gameObject.transform.parent = TGBattleUI.Instance.BattleUIRoot.transform;
         character.m_CharacterUI.gameObject.transform.localScale = Vector3.one;
@@ -1930,7 +1930,7 @@ class TGBattle : MonoBehaviour
         character.CreateSprite(true);
         character.CreateSkills();
 
-        GameObject _UIRoot = Instantiate(CharacterUIPrefab) as GameObject;
+        GameObject _UIRoot = Instantiate(CharacterUIPrefab);
         _UIRoot.transform.localScale = Vector3.one;
 
         character.m_CharacterUI = _UIRoot.GetComponent<TGBattleCharacterUI>();
