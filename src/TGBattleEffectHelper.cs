@@ -29,7 +29,7 @@ public class TGBattleEffectHelper : MonoBehaviour
         
         for (int i = 0; i < HitNotifyCacheMaxCnt; ++i)
         {
-            HitNotifyPrefabs[i] = (GameObject)MonoBehaviour.Instantiate(HitNotify_Prefab);
+            HitNotifyPrefabs[i] = MonoBehaviour.Instantiate(HitNotify_Prefab);
             HitNotifyPrefabs[i].SetActive(false);
             HitNotifyPrefabs[i].transform.parent = TGBattleHeroUIManager.Instance.transform;
             HitNotifyPrefabs[i].transform.localScale = Vector3.one;
@@ -119,7 +119,7 @@ public class TGBattleEffectHelper : MonoBehaviour
             if(needPrefab)
                 return effectPrefab;
 
-            GameObject effectObject = (GameObject)MonoBehaviour.Instantiate(effectPrefab);
+            GameObject effectObject = MonoBehaviour.Instantiate(effectPrefab);
             // A pinpoint is always added to instances here; needAddPinpoint makes no difference.
             TGPinPoint.AddAndStart(effectObject, true);
             effectObject.layer = LayerMask.NameToLayer("Effect");
