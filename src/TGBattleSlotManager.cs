@@ -148,7 +148,7 @@ public class TGBattleSlotManager : MonoBehaviour
 
         if (OriginalObject != null)
         {
-            GameObject NewObject = (GameObject)GameObject.Instantiate(OriginalObject);
+            GameObject NewObject = GameObject.Instantiate(OriginalObject);
             // 슬롯위치로 옮긴다
             NewObject.transform.parent = TGBattle.Instance.SlotRoot.transform;
             NewObject.layer = LayerMask.NameToLayer("Effect");
@@ -259,7 +259,7 @@ public class TGBattleSlotManager : MonoBehaviour
                     continue;
                 }
 
-                GameObject obj = (GameObject)GameObject.Instantiate(SlotPrefab);
+                GameObject obj = GameObject.Instantiate(SlotPrefab);
                 TGBattleSlot slot = obj.GetComponent<TGBattleSlot>();
 
                 obj.name = "slot_" + x.ToString() + "_" + z.ToString();
