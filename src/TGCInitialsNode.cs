@@ -31,7 +31,7 @@ public class TGCInitialsNode : TGCinematicNode {
 		if (!string.IsNullOrEmpty(BackGroundPrefab)) {
 			GameObject Prefab = TGLoader.Load(BackGroundPrefab, "prf") as GameObject;
 			if (Prefab) {
-				BackgroundObject = GameObject.Instantiate(Prefab) as GameObject;
+				BackgroundObject = GameObject.Instantiate(Prefab);
 			}
 			// Runs even when the prefab failed to load; BackgroundObject is then null or left from
 			// an earlier play.
