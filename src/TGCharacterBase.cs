@@ -431,7 +431,7 @@ public class TGCharacterBase : MonoBehaviour
                 // The walking resource is saved so dismounting can restore it.
                 OriCharResource = CharResource;
                 TGCharNative3DResourceHandler TmpDataResource = new TGCharNative3DResourceHandler();
-                this.VehicleObject = GameObject.Instantiate(TGField.Instance.FieldShipPrefab) as GameObject;
+                this.VehicleObject = GameObject.Instantiate(TGField.Instance.FieldShipPrefab);
                 this.VehicleObject.transform.parent = transform;
                 this.VehicleObject.transform.localPosition = Vector3.zero;
                 this.VehicleObject.transform.localScale = Vector3.one;
