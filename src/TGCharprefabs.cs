@@ -15,7 +15,7 @@ public class TGCharNative3DResourceHandler : TGCharResourceHandler
     {
         GameObject temp = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab, "prf") as GameObject;
 
-        m_charResource                     = GameObject.Instantiate(temp) as GameObject;
+        m_charResource                     = GameObject.Instantiate(temp);
 
         GameObject root = TGUtil.GetChild(m_charResource.transform, "root");
         // Z takes the X scale, keeping depth proportional to width because the table gives only X
@@ -64,7 +64,7 @@ public class TGCharNative3DResourceHandler : TGCharResourceHandler
 
     public override void AddEventHandleDatas()
     {
-        AnimEventHelper = m_charResource.GetComponentInChildren<TGAnimationEventHelper>() as TGAnimationEventHelper;
+        AnimEventHelper = m_charResource.GetComponentInChildren<TGAnimationEventHelper>();
         AnimEventHelper.ParentChar = CharBase as TGBattleCharacter;
     }
 
@@ -226,8 +226,8 @@ public class TGCharNativeResourceHandler : TGCharResourceHandler
             return;
         }
 
-        m_charResourceB = GameObject.Instantiate(tempB) as GameObject;
-        m_charResourceF = GameObject.Instantiate(tempF) as GameObject;
+        m_charResourceB = GameObject.Instantiate(tempB);
+        m_charResourceF = GameObject.Instantiate(tempF);
 
         GameObject root = TGUtil.GetChild(m_charResourceB.transform, "root");
         // Root X and Y are multiplied by table scale and ScaleBonus. The outer object is then
