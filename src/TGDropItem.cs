@@ -96,7 +96,7 @@ public class TGDropItem : MonoBehaviour {
 			TGLoader.LoadAsync("UI/UIWiz_BattleGetting", "prf", TGLoader.AssetType.VOLITILE));
 
 		GameObject UIPrefab = TGLoader.Load("UI/UIWiz_BattleGetting", "prf") as GameObject;
-		this.UIObject = GameObject.Instantiate(UIPrefab) as GameObject;
+		this.UIObject = GameObject.Instantiate(UIPrefab);
 	
 		if (HeroIndex == -1)
 		{
