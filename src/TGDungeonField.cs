@@ -332,7 +332,7 @@ public class TGDungeonField : MonoBehaviour
 
     public IEnumerator CreateCharacter()
     {
-        MainCharacter = (Instantiate(CharacterPrefab) as GameObject).GetComponent<TGDungeonFieldCharacter>();
+        MainCharacter = Instantiate(CharacterPrefab).GetComponent<TGDungeonFieldCharacter>();
         MainCharacter.transform.parent = transform.FindChild("3DRoot");
         MainCharacter.transform.localPosition = GetNodePosition(TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex);
         MainCharacter._Location = TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex;
@@ -402,7 +402,7 @@ public class TGDungeonField : MonoBehaviour
         if (userdata.fieldlocation == TGMasterLocationInfo.Instance.CurFieldNodeIndex &&
             userdata.isDungeon == true)
         {
-            TGDungeonFieldCharacter userCharacter = (Instantiate(CharacterPrefab) as GameObject).GetComponent<TGDungeonFieldCharacter>();
+            TGDungeonFieldCharacter userCharacter = Instantiate(CharacterPrefab).GetComponent<TGDungeonFieldCharacter>();
             userCharacter.transform.parent = transform.FindChild("3DRoot");
             userCharacter.transform.localScale = TGDungeonFieldConst.Instance.CharacterScale;
             userCharacter.CharacterTable = TGCharsTable.Instance.GetCharacter(userdata.DefaultCharacter);
@@ -464,7 +464,7 @@ public class TGDungeonField : MonoBehaviour
 
     public IEnumerator CreatePartyCharacter(long inventoryID, int charIdx)
     {
-        TGDungeonFieldCharacter PartyCharacter = (Instantiate(CharacterPrefab) as GameObject).GetComponent<TGDungeonFieldCharacter>();
+        TGDungeonFieldCharacter PartyCharacter = Instantiate(CharacterPrefab).GetComponent<TGDungeonFieldCharacter>();
         PartyCharacter.transform.parent = transform.FindChild("3DRoot");
         PartyCharacter.transform.localPosition = MainCharacter.transform.localPosition;
         PartyCharacter._Location = MainCharacter._Location;
@@ -516,7 +516,7 @@ public class TGDungeonField : MonoBehaviour
             return null;
         }
 
-        TGDungeonFieldCharacter characterMapObj = (Instantiate(CharacterPrefab) as GameObject).GetComponent<TGDungeonFieldCharacter>();
+        TGDungeonFieldCharacter characterMapObj = Instantiate(CharacterPrefab).GetComponent<TGDungeonFieldCharacter>();
         characterMapObj.transform.parent = transform.FindChild("3DRoot");
         // The local position is taken from the node's world position, which assumes 3DRoot has an
         // identity transform. The character is raised one unit above the node.
