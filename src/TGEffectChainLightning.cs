@@ -104,7 +104,7 @@ class TGEffectChainLightning : MonoBehaviour
 		// Waits one frame before creating the copy.
 		yield return TGUtil.WaitForEndOfFrame;
 
-		GameObject NewLight = Instantiate(LightningPrefab) as GameObject;
+		GameObject NewLight = Instantiate(LightningPrefab);
 		NewLight.SetActive(true);
 		// The copy is parented and reset so that it sits exactly on this object.
 		NewLight.transform.parent       = this.gameObject.transform;
