@@ -194,7 +194,7 @@ class TGEliminated : MonoBehaviour
 			// and reused on later refreshes.
 			if(ItemObjects.Count <= i)
 			{
-				ItemObj = GameObject.Instantiate(ItemTemplate) as GameObject;
+				ItemObj = GameObject.Instantiate(ItemTemplate);
 				ItemObj.transform.parent = ItemTemplate.transform.parent;
 				ItemObj.transform.localScale = Vector3.one;
 				
