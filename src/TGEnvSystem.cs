@@ -249,7 +249,7 @@ public class TGEnvSystem : MonoBehaviour
 			// With no main camera no rain is spawned, but the weather is still recorded as rainy.
 			if(Camera.main)
 			{
-				weatherObject = Instantiate(RainPrefab) as GameObject;
+				weatherObject = Instantiate(RainPrefab);
 				// Parented to the camera so the rain follows the view.
 				weatherObject.transform.parent = Camera.main.transform;
 				weatherObject.transform.localPosition = Vector3.zero;
