@@ -1449,14 +1449,14 @@ public class TGEventManager : MonoBehaviour
     {
         GameObject newWnd = (GameObject)TGLoader.Load("UI/UIWnd_QuestReward", "prf");
 
-        return Instantiate(newWnd) as GameObject;
+        return Instantiate(newWnd);
     }
 
     public GameObject ReqCreateIndicator(TGEventElement eventElement, TGIndicatorHandler baseNode = null)
     {
         GameObject newIndicator = null;
 
-        newIndicator = Instantiate(QuestMarkerPrefab) as GameObject;
+        newIndicator = Instantiate(QuestMarkerPrefab);
 
         // NOTICE: BaseNode 를 할당 받는 이유는 연속 퀘스트 Active를 하기 위해서는 노드를 할당받아야 하기 때문이다.
         newIndicator.GetComponent<TGIndicatorObject>().RelIndicatorHandler = baseNode;
