@@ -137,7 +137,7 @@ public class TGEventValues
 
 			string[] SplitedVector3 = CheckStrVal.Split(',');
 
-			Vector3 ResVector = new Vector3( (float)float.Parse( SplitedVector3[0], CultureInfo.InvariantCulture ) , 
+			Vector3 ResVector = new Vector3( float.Parse( SplitedVector3[0], CultureInfo.InvariantCulture ) , 
 				SplitedVector3.Length > 1 && SplitedVector3[1] != string.Empty ?
 				float.Parse(SplitedVector3[1], CultureInfo.InvariantCulture) : 1 ,
 				SplitedVector3.Length > 2 && SplitedVector3[2] != string.Empty ?
