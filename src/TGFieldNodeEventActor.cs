@@ -91,7 +91,7 @@ public class TGFieldNodeEventActor : TGEventActorInterface {
 		yield return TGLoader.Instance.StartCoroutine(TGLoader.LoadAsync(prefabName, "prf", TGLoader.AssetType.VOLITILE));
 		GameObject Prefab = TGLoader.Load(prefabName, "prf") as GameObject;
 		if (Prefab) {
-			LoadedPrefab = GameObject.Instantiate(Prefab) as GameObject;
+			LoadedPrefab = GameObject.Instantiate(Prefab);
 			LoadedPrefab.transform.position = FieldNode.transform.position;
 		}
 	}
