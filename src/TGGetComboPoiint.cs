@@ -28,7 +28,7 @@ public class TGGetComboPoiint : MonoBehaviour {
 		// 생성시 Effect 생성
 		GameObject UIPrefab = TGLoader.Load("Effect/UI_Effect/UI_Combo_Point_Get", "prf") as GameObject;
 		
-		this.Root = (GameObject)Object.Instantiate(UIPrefab);
+		this.Root = Object.Instantiate(UIPrefab);
 		this.Root.transform.parent = this.transform;
 		this.Root.transform.localPosition = new Vector3(0.0f,0.0f,0.0f);
 		this.Root.transform.localScale = Vector3.one;
@@ -67,7 +67,7 @@ public class TGGetComboPoiint : MonoBehaviour {
 			float ProcessTime = 0.0f;
 			while (TGBattleConst.Instance && ProcessTime < TGBattleConst.Instance.UltiGuageAnimDur)
 			{
-				float t = ((float)ProcessTime / TGBattleConst.Instance.UltiGuageAnimDur);
+				float t = (ProcessTime / TGBattleConst.Instance.UltiGuageAnimDur);
 				
 				Vector3 path = (UIPos - StartPos);
 				
