@@ -49,7 +49,7 @@ public class TGGetUltiPoint : MonoBehaviour
 			
 			while (ProcessTime < (TGBattleConst.Instance.UltiGuageAnimDur))
 			{
-				float t = ((float)ProcessTime / TGBattleConst.Instance.UltiGuageAnimDur);
+				float t = (ProcessTime / TGBattleConst.Instance.UltiGuageAnimDur);
 				
 				Vector3 path = (UIPos - StartPos);
 				
@@ -104,7 +104,7 @@ public class TGGetUltiPoint : MonoBehaviour
 			
 			for(; i < CachePrefabCnt; i++)
 			{
-				GameObject NewObj = GameObject.Instantiate(TGUtil.GetChild(transform, "UltiPointEffect").gameObject) as GameObject;
+				GameObject NewObj = GameObject.Instantiate(TGUtil.GetChild(transform, "UltiPointEffect").gameObject);
 				
 				NewObj.name = "UltiPointEffect_" + i;
 				
