@@ -120,7 +120,7 @@ public class TGGlobal
     /// <summary>
     /// 1280 / 720 = 1.777…, the reference 16:9 ratio that InitData compares against.
     /// </summary>
-    public static float DefaultScreenRatio = (float)DefaultScreenWidth / DefaultScreenHeight;
+    public static float DefaultScreenRatio = DefaultScreenWidth / DefaultScreenHeight;
     public static float UIActiveWidth = 0;
     public static float UIActiveHeight = 0;
     public static float DefaultScreenPerScreen = 1;
@@ -323,7 +323,7 @@ public class TGGlobal
         // On a screen narrower than 16:9, the height grows and the width stays 1280. For example,
         // at 4:3 the height is round(1280 / 1.333) = 960. At exactly 16:9 both keep their default
         // values.
-        UIActiveHeight = DefaultScreenRatio > screenRatio ? Mathf.RoundToInt((float)DefaultScreenWidth / screenRatio) : DefaultScreenHeight;
+        UIActiveHeight = DefaultScreenRatio > screenRatio ? Mathf.RoundToInt(DefaultScreenWidth / screenRatio) : DefaultScreenHeight;
 
         // Property IDs are looked up once here. They stay -1 until InitData runs, so any code
         // using them before that gets an invalid ID.
