@@ -42,7 +42,7 @@ public class TGHitNotify : MonoBehaviour
         // The critical flash is created once per notifier and toggled on and off, not instantiated
         // per hit.
         GameObject gameObject = TGLoader.Load("UI/Battle/UI_Battle_Critical", "prf") as GameObject;
-        this.CritObject = (UnityEngine.Object.Instantiate(gameObject) as GameObject);
+        this.CritObject = UnityEngine.Object.Instantiate(gameObject);
         this.CritObject.transform.parent = transform;
         // Places the flash 30 units below the number's start point.
         this.CritObject.transform.localPosition = new Vector3(0f, -30f, 0f);
