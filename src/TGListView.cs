@@ -49,7 +49,7 @@ public class TGListView : MonoBehaviour
 		}
 		while (m_Rows.Count < m_RowCount)
 		{
-			GameObject Row = (GameObject)Instantiate(m_pfItem);
+			GameObject Row = Instantiate(m_pfItem);
 			Row.name = m_pfItem.name + "_" + m_Rows.Count;
 			Row.transform.parent = m_scItemList.transform;
 			Row.transform.localScale = Vector3.one;
