@@ -65,7 +65,7 @@ public class TGMasterInfos : MonoBehaviour {
 						continue;
 
 					if( InMemberIndex == MemberCount )
-						return (int)(Row*3)+Col;
+						return (Row*3)+Col;
 					MemberCount++;
 				}
 			}
