@@ -329,18 +329,18 @@ public class TGMasterLocationInfo : MonoBehaviour
 
 	static public int GetMDungeonIndex()
 	{
-		return (int)(TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex >> 16);
+		return (TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex >> 16);
 	}
 
 	static public int GetMDTileIndex()
 	{
-		return (int)(TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex >> 16);
+		return (TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex >> 16);
 	}
 
 	static public int GetMDNodeIndex()
 	{
 		// Masks 8 bits, not 16, so only node numbers 0 to 255 read back unchanged.
-		return (int)(TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex & 0xff);
+		return (TGMasterLocationInfo.Instance.CurDungeonFieldNodeIndex & 0xff);
 	}
 
 	static private TGMasterLocationInfo s_Instance;
