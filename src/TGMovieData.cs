@@ -120,7 +120,7 @@ public class TGMovieData : ScriptableObject {
 	/// </summary>
 	public TGMovieData Clone()
 	{
-		TGMovieData mdata = Instantiate(this) as TGMovieData;
+		TGMovieData mdata = Instantiate(this);
 		
 		mdata.AnimPlayTracks.Clear();
 		foreach (TGAnimPlayTrack track in AnimPlayTracks) {
