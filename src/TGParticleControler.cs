@@ -21,7 +21,7 @@ public class TGParticleControler : MonoBehaviour {
 
 		// Starting the same ID twice overwrites the slot, and the earlier instance is no longer
 		// reachable by ParticleEnd.
-		ParticleObjects[InParticleID] = (GameObject)Object.Instantiate(ParticlePrefabs[InParticleID]); 
+		ParticleObjects[InParticleID] = Object.Instantiate(ParticlePrefabs[InParticleID]); 
 		ParticleObjects[InParticleID].transform.parent = LinkObjects[InParticleID].transform;
 		// Placed at the anchor, 10 units toward the camera on z so it draws in front of the
 		// anchor.
