@@ -45,23 +45,23 @@ public class TGPopupBagageItemDetail : TGWndBase
 
 		Root = TGUtil.GetChild(transform, "root");
 
-		lblItemName = TGUtil.GetChild(transform, "lbl_ItemName").GetComponent<UILabel>() as UILabel;
-		lblMsgTitle = TGUtil.GetChild(transform, "lbl_MsgTitle").GetComponent<UILabel>() as UILabel;
-		lblMsgContent = TGUtil.GetChild(transform, "lbl_MsgContent").GetComponent<UILabel>() as UILabel;
+		lblItemName = TGUtil.GetChild(transform, "lbl_ItemName").GetComponent<UILabel>();
+		lblMsgTitle = TGUtil.GetChild(transform, "lbl_MsgTitle").GetComponent<UILabel>();
+		lblMsgContent = TGUtil.GetChild(transform, "lbl_MsgContent").GetComponent<UILabel>();
 
-		lblSellTitle = TGUtil.GetChild(transform, "lbl_SellTItle").GetComponent<UILabel>() as UILabel;
-		lblSellNum = TGUtil.GetChild(transform, "lbl_sellNum").GetComponent<UILabel>() as UILabel;
+		lblSellTitle = TGUtil.GetChild(transform, "lbl_SellTItle").GetComponent<UILabel>();
+		lblSellNum = TGUtil.GetChild(transform, "lbl_sellNum").GetComponent<UILabel>();
 
-		lblItemTypeTitle = TGUtil.GetChild(transform, "lbl_ItemTypeTilte").GetComponent<UILabel>() as UILabel;
-		lblItemTypeContent = TGUtil.GetChild(transform, "lbl_ItemTypeContent").GetComponent<UILabel>() as UILabel;
+		lblItemTypeTitle = TGUtil.GetChild(transform, "lbl_ItemTypeTilte").GetComponent<UILabel>();
+		lblItemTypeContent = TGUtil.GetChild(transform, "lbl_ItemTypeContent").GetComponent<UILabel>();
 
-		lblHaveCntTitle = TGUtil.GetChild(transform, "lbl_HaveCntTitle").GetComponent<UILabel>() as UILabel;
-		lblHaveCntContent = TGUtil.GetChild(transform, "lbl_HaveCntContent").GetComponent<UILabel>() as UILabel;
+		lblHaveCntTitle = TGUtil.GetChild(transform, "lbl_HaveCntTitle").GetComponent<UILabel>();
+		lblHaveCntContent = TGUtil.GetChild(transform, "lbl_HaveCntContent").GetComponent<UILabel>();
 
-		btnSearch = TGUtil.GetChild(transform, "btn_ItemSearch").GetComponent<UIButton>() as UIButton;
+		btnSearch = TGUtil.GetChild(transform, "btn_ItemSearch").GetComponent<UIButton>();
 		btnSearch.onClick.Add(new EventDelegate(this, "OnSearch"));
 
-		ItemSlot = TGUtil.GetChild(transform, "ItemSlot").GetComponent<TGItemSelSlot>() as TGItemSelSlot;
+		ItemSlot = TGUtil.GetChild(transform, "ItemSlot").GetComponent<TGItemSelSlot>();
 		
 		// The slot is display only here; with its collider off it takes no taps.
 		ItemSlot.gameObject.GetComponent<BoxCollider>().enabled = false;
