@@ -64,39 +64,39 @@ public class TGPopupEquipStatDetail : TGWndBase
 	{
 		s_Instance.Target = this;
 		
-		Root = TGUtil.GetChild(transform, "root") as GameObject;
+		Root = TGUtil.GetChild(transform, "root");
 		
-		GameObject grpEquipItem = TGUtil.GetChild(transform, "grpItem") as GameObject;
+		GameObject grpEquipItem = TGUtil.GetChild(transform, "grpItem");
 		
-		texEquipIcon = TGUtil.GetChild(grpEquipItem.transform, "texEquipIcon").GetComponent<UITexture>() as UITexture;
-		sprEquipType = TGUtil.GetChild(grpEquipItem.transform, "sprEquipType").GetComponent<UISprite>() as UISprite;
-		sprEquipRank = TGUtil.GetChild(grpEquipItem.transform, "sprEquipRank").GetComponent<UISprite>() as UISprite;
+		texEquipIcon = TGUtil.GetChild(grpEquipItem.transform, "texEquipIcon").GetComponent<UITexture>();
+		sprEquipType = TGUtil.GetChild(grpEquipItem.transform, "sprEquipType").GetComponent<UISprite>();
+		sprEquipRank = TGUtil.GetChild(grpEquipItem.transform, "sprEquipRank").GetComponent<UISprite>();
 		
-		lblEquipName = TGUtil.GetChild(transform, "lbl_ItemName").GetComponent<UILabel>() as UILabel;
-		lblEquipJob = TGUtil.GetChild(transform, "lbl_EquipJob").GetComponent<UILabel>() as UILabel;
-		lblEquipStatDesc = TGUtil.GetChild(transform, "lbl_EquipStatDesc").GetComponent<UILabel>() as UILabel;
-		lblEquipStatValue = TGUtil.GetChild(transform, "lbl_EquipStatValue").GetComponent<UILabel>() as UILabel;
+		lblEquipName = TGUtil.GetChild(transform, "lbl_ItemName").GetComponent<UILabel>();
+		lblEquipJob = TGUtil.GetChild(transform, "lbl_EquipJob").GetComponent<UILabel>();
+		lblEquipStatDesc = TGUtil.GetChild(transform, "lbl_EquipStatDesc").GetComponent<UILabel>();
+		lblEquipStatValue = TGUtil.GetChild(transform, "lbl_EquipStatValue").GetComponent<UILabel>();
 		
-		lblEquipAddInfos = TGUtil.GetChild(transform, "lbl_EquipAddInfos").GetComponent<UILabel>() as UILabel;
-		lblEquipAddInfosLv = TGUtil.GetChild(transform, "lbl_EquipAddInfosLv").GetComponent<UILabel>() as UILabel;
+		lblEquipAddInfos = TGUtil.GetChild(transform, "lbl_EquipAddInfos").GetComponent<UILabel>();
+		lblEquipAddInfosLv = TGUtil.GetChild(transform, "lbl_EquipAddInfosLv").GetComponent<UILabel>();
 		
 		//------------------------------------------------------------
 		
 		
-		lblDesc = TGUtil.GetChild(transform, "lbl_MsgContent").GetComponent<UILabel>() as UILabel;
+		lblDesc = TGUtil.GetChild(transform, "lbl_MsgContent").GetComponent<UILabel>();
 		
-		GrpHero = TGUtil.GetChild(transform, "grp_Right") as GameObject;
-		lblHeroLv = TGUtil.GetChild(transform, "lbl_HeroLevel").GetComponent<UILabel>() as UILabel;
-		lblHeroEXPNum = TGUtil.GetChild(transform, "lbl_ExpNum").GetComponent<UILabel>() as UILabel;
-		sprHeroEXPSprite = TGUtil.GetChild(transform, "Exp").GetComponent<UISprite>() as UISprite;
+		GrpHero = TGUtil.GetChild(transform, "grp_Right");
+		lblHeroLv = TGUtil.GetChild(transform, "lbl_HeroLevel").GetComponent<UILabel>();
+		lblHeroEXPNum = TGUtil.GetChild(transform, "lbl_ExpNum").GetComponent<UILabel>();
+		sprHeroEXPSprite = TGUtil.GetChild(transform, "Exp").GetComponent<UISprite>();
 		
-		HeroPortrait = TGUtil.GetChild(transform, "HeroSlots").GetComponent<TGHeroSlotPortrait>() as TGHeroSlotPortrait;
+		HeroPortrait = TGUtil.GetChild(transform, "HeroSlots").GetComponent<TGHeroSlotPortrait>();
 		
-		BtnInfoChange = TGUtil.GetChild(transform, "btn_Information_Change").GetComponent<UIButton>() as UIButton;
+		BtnInfoChange = TGUtil.GetChild(transform, "btn_Information_Change").GetComponent<UIButton>();
 		BtnInfoChange.onClick.Add(new EventDelegate(this, "OnInfoChange"));
-		BtnDecompose = TGUtil.GetChild(transform, "btn_DeCompose").GetComponent<UIButton>() as UIButton;
-		BtnSell = TGUtil.GetChild(transform, "btn_Sell").GetComponent<UIButton>() as UIButton;
-		BtnUnEquip = TGUtil.GetChild(transform, "btn_UnEquip").GetComponent<UIButton>() as UIButton;
+		BtnDecompose = TGUtil.GetChild(transform, "btn_DeCompose").GetComponent<UIButton>();
+		BtnSell = TGUtil.GetChild(transform, "btn_Sell").GetComponent<UIButton>();
+		BtnUnEquip = TGUtil.GetChild(transform, "btn_UnEquip").GetComponent<UIButton>();
 		BtnUnEquip.onClick.Add(new EventDelegate(this, "OnUnEquip"));
 	}
 	
