@@ -63,7 +63,7 @@ public class TGPrefabSpawnTrack :TGTrackBase
 		if(PrefabObject == null) return;
 		
 		
-		gameObject = GameObject.Instantiate(PrefabObject)as GameObject;
+		gameObject = GameObject.Instantiate(PrefabObject);
 		
 		TGMovieDataHandler mh = gameObject.GetComponent<TGMovieDataHandler>();
 		if(mh)
