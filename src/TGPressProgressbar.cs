@@ -32,7 +32,7 @@ public class TGPressProgressbar : MonoBehaviour
 	{
 		s_Instance.Target = this;
 		Root = TGUtil.GetChild(transform, "Root");
-		PressEffect = TGUtil.GetChild(Root.transform,"spr_InImg").GetComponent<UISprite>() as UISprite;
+		PressEffect = TGUtil.GetChild(Root.transform,"spr_InImg").GetComponent<UISprite>();
 
 		Root.SetActive( false );
 	}
@@ -154,16 +154,16 @@ public class TGPressProgressbar : MonoBehaviour
 		if (luaScreenRatio > screenRatio) 
 		{
 			float ratio = 1280f / vecScreenSize.x * 720f / TGGlobal.UIActiveHeight;
-			pos.y = ( (float)UICamera.currentTouch.pos.y * ratio * TGGlobal.UIActiveHeight / 720f ) - TGGlobal.UIActiveHeight * 0.5f;
-			pos.x = ( (float)UICamera.currentTouch.pos.x * ratio * TGGlobal.UIActiveHeight / 720f ) - 640f;
+			pos.y = ( UICamera.currentTouch.pos.y * ratio * TGGlobal.UIActiveHeight / 720f ) - TGGlobal.UIActiveHeight * 0.5f;
+			pos.x = ( UICamera.currentTouch.pos.x * ratio * TGGlobal.UIActiveHeight / 720f ) - 640f;
 		} 
 		else 
 		{
 			float ratio = 720f / vecScreenSize.y;
 			// For example, on a 1920 by 1080 screen the ratio is 2/3, so a touch at y 540 maps to
 			// 0, the centre.
-			pos.y = (float)UICamera.currentTouch.pos.y * ratio - 360f;
-			pos.x = (float)UICamera.currentTouch.pos.x * ratio - TGGlobal.UIActiveWidth * 0.5f;
+			pos.y = UICamera.currentTouch.pos.y * ratio - 360f;
+			pos.x = UICamera.currentTouch.pos.x * ratio - TGGlobal.UIActiveWidth * 0.5f;
 		}
 		
 		return pos;
