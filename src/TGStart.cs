@@ -259,7 +259,7 @@ class TGStart : MonoBehaviour, TGWeblGL.IWebGLInputHandler
 		string head = userID.Substring(0,2).ToUpper();
 		string tail = userID.Substring(2).ToLower();
 		
-		TGWWW.Instance.RequestHttp(new TGPacketValidateAccount(head+tail, password, (int)0, string.Empty, SystemInfo.deviceName), OnResponseCheckAccout, true);
+		TGWWW.Instance.RequestHttp(new TGPacketValidateAccount(head+tail, password, 0, string.Empty, SystemInfo.deviceName), OnResponseCheckAccout, true);
 
 		SelPlatform.SetActive(false);
 		GuestLogin.SetActive(false);
@@ -279,7 +279,7 @@ class TGStart : MonoBehaviour, TGWeblGL.IWebGLInputHandler
 		string head = userID.Substring(0,2).ToUpper();
 		string tail = userID.Substring(2).ToLower();
 		
-		TGWWW.Instance.RequestHttp(new TGPacketValidateAccount(head+tail, password, (int)0, string.Empty, SystemInfo.deviceName), OnResponseCheckAccout, true);
+		TGWWW.Instance.RequestHttp(new TGPacketValidateAccount(head+tail, password, 0, string.Empty, SystemInfo.deviceName), OnResponseCheckAccout, true);
 
 		SelPlatform.SetActive(false);
 		GuestLogin.SetActive(false);
