@@ -187,7 +187,7 @@ class TGTown : MonoBehaviour
 
         if ((TownTouchPoint == null) && (TownTouchPointPrefab != null))
         {
-            TownTouchPoint = (GameObject)Instantiate(TownTouchPointPrefab);
+            TownTouchPoint = Instantiate(TownTouchPointPrefab);
             TownTouchPoint.SetActive(false);
         }
 
@@ -196,7 +196,7 @@ class TGTown : MonoBehaviour
             GameObject TownConstPrefab = TGLoader.Load("TogData/Town/TownConst", "prf") as GameObject;
             if (TownConstPrefab != null)
             {
-                TownConst = (GameObject)Instantiate(TownConstPrefab);
+                TownConst = Instantiate(TownConstPrefab);
             }
         }
 
@@ -442,7 +442,7 @@ class TGTown : MonoBehaviour
 
         if (TownObjectPrefab != null)
         {
-            TownObject = (GameObject)Instantiate(TownObjectPrefab);
+            TownObject = Instantiate(TownObjectPrefab);
             lightMapHandler = TownObject.GetComponent<TGLightMapDataHandler>();
 
             if (TGUtil.GetChild(transform, "3DRoot") != null)
