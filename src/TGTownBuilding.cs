@@ -199,7 +199,7 @@ public class TGTownBuilding : TGIndicatorHandler
         GameObject townObjPrefab = TGLoader.Load(townObjTable.Prefab, "prf") as GameObject;
         if (townObjPrefab == null)
             yield break;
-        GameObject townObj = GameObject.Instantiate(townObjPrefab) as GameObject;
+        GameObject townObj = GameObject.Instantiate(townObjPrefab);
         RelTownBuildingInside = townObj.GetComponent<TGTownBuildingInside>();
         RelTownBuildingInside.RelTownBuilding = this;
         townObj.transform.parent = TGTownNodeManager.Instance.transform;
@@ -244,7 +244,7 @@ public class TGTownBuilding : TGIndicatorHandler
         GameObject townObjPrefab = TGLoader.Load(townObjTable.Prefab, "prf") as GameObject;
         if (townObjPrefab == null)
             yield break;
-        GameObject townObj = GameObject.Instantiate(townObjPrefab) as GameObject;
+        GameObject townObj = GameObject.Instantiate(townObjPrefab);
         LinkedTownBuildingInside[(int)InDir] = townObj.GetComponent<TGTownBuildingInside>();
         LinkedTownBuildingInside[(int)InDir].RelTownBuilding = this;
 
@@ -266,7 +266,7 @@ public class TGTownBuilding : TGIndicatorHandler
         {
             TGTownbuildingsTable.TownBuilding.sNPCS.sNPC NPCTable = LinkedTable[(int)InDir].NPCS.NPCs[j];
             int[] gridPos = new int[2] { (int)NPCTable.GridPos.x, (int)NPCTable.GridPos.y };
-            GameObject TownNode = GameObject.Instantiate(TownNodePrf) as GameObject;
+            GameObject TownNode = GameObject.Instantiate(TownNodePrf);
             TownNode.transform.parent = LinkedTownBuildingInside[(int)InDir].transform;
             TownNode.transform.position = LinkedTownBuildingInside[(int)InDir].GetGridPos(gridPos[0], gridPos[1], Vector3.zero);
             // Dir counts quarter turns; the collider center is rotated back by the same angle so
@@ -319,7 +319,7 @@ public class TGTownBuilding : TGIndicatorHandler
         {
             TGTownbuildingsTable.TownBuilding.sNPCS.sNPC NPCTable = RelTable.NPCS.NPCs[j];
             int[] gridPos = new int[2] { (int)NPCTable.GridPos.x, (int)NPCTable.GridPos.y };
-            GameObject TownNode = GameObject.Instantiate(TownNodePrf) as GameObject;
+            GameObject TownNode = GameObject.Instantiate(TownNodePrf);
             TownNode.transform.parent = RelTownBuildingInside.transform;
             TownNode.transform.position = GetGridPos(gridPos[0], gridPos[1], Vector3.zero);
             TownNode.transform.localRotation = Quaternion.Euler(0, NPCTable.Dir * 90, 0);
