@@ -116,7 +116,7 @@ public class TGTownCharacter : TGCharacterBase
             // Only main and friend characters get a name label; NPC, dummy and party characters
             // have none.
             GameObject go = TGLoader.Load("UI/World/UIWiz_FieldCharacter", "prf") as GameObject;
-            CharacterUI = GameObject.Instantiate(go) as GameObject;
+            CharacterUI = GameObject.Instantiate(go);
             CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
             CharacterUI.transform.localScale = Vector3.one;
 
