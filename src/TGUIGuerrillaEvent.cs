@@ -48,7 +48,7 @@ public class TGUIGuerrillaEvent : TGWndBase
 			// same index, so it must be at least as long.
 			if(i < types.Count && i < counts.Count)
 			{
-				GameObject obj = GameObject.Instantiate( ItemBox ) as GameObject;
+				GameObject obj = GameObject.Instantiate( ItemBox );
 				obj.transform.parent = Grid.transform;
 				obj.transform.localScale = Vector3.one;
                 obj.transform.localPosition = Vector3.zero;
@@ -157,7 +157,7 @@ public class TGUIGuerrillaEvent : TGWndBase
         	if (itemData != null)
             {
                 texIcon.mainTexture = TGUtil.GetCommonItemIconTexture(itemData.Icon);
-            	sprRank.spriteName = TGUtil.GetRankIcon ((int)itemData.Rarity);
+            	sprRank.spriteName = TGUtil.GetRankIcon (itemData.Rarity);
         	    lblCount.text = "X" + count.ToString (); 
                 
 				if (itemData.Type == TGEnums.ItemTypes.Equipment)
