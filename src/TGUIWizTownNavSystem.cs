@@ -68,7 +68,7 @@ public class TGUIWizTownNavSystem : MonoBehaviour
         // rows, with the extra ones parked by ResetPos.
         for (int a = 0; a < ViewElementCount; a++)
         {
-            GameObject newObject = GameObject.Instantiate(NavWizPrefab) as GameObject;
+            GameObject newObject = GameObject.Instantiate(NavWizPrefab);
             newObject.transform.parent = EleRootPanel.transform;
             NavElements.Add(newObject);
         }
