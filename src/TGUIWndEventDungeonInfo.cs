@@ -446,7 +446,7 @@ public class TGUIWndEventDungeonInfo : TGWndBase
 			TGCharprefabsTable.CharPrefab charprefab = CurMonsterInfo.CharInfo.CharacterPrefab;
 			// Each row is a copy of the hidden template, parented under the grid at unit scale so
 			// the grid lays it out.
-			GameObject newMonster = GameObject.Instantiate(DefaultMonsterPrefab) as GameObject;
+			GameObject newMonster = GameObject.Instantiate(DefaultMonsterPrefab);
 			newMonster.transform.parent = MonsterGrid.transform;
 			newMonster.transform.localScale = Vector3.one;
 			newMonster.transform.localPosition = Vector3.zero;
@@ -492,7 +492,7 @@ public class TGUIWndEventDungeonInfo : TGWndBase
 		for( int i=0; i<Stage.Purifiables.Purifiables.Count; ++i )
 		{
 			TGCharsTable.Character Character = TGCharsTable.Instance.GetCharacter(Stage.Purifiables.Purifiables[i] );
-			GameObject newItem = GameObject.Instantiate(DefaultItemPrefab) as GameObject;
+			GameObject newItem = GameObject.Instantiate(DefaultItemPrefab);
 			newItem.transform.parent = ItemGrid.transform;
 			newItem.transform.localScale = Vector3.one;
 			newItem.transform.localPosition = Vector3.zero;
@@ -509,7 +509,7 @@ public class TGUIWndEventDungeonInfo : TGWndBase
 		for( int i=0; i<Stage.LootableItems.Items.Count; ++i )
 		{
 			TGItemsTable.Item item = TGItemsTable.Instance.GetItem(Stage.LootableItems.Items[i] );
-			GameObject newItem = GameObject.Instantiate(DefaultItemPrefab) as GameObject;
+			GameObject newItem = GameObject.Instantiate(DefaultItemPrefab);
 			newItem.transform.parent = ItemGrid.transform;
 			newItem.transform.localScale = Vector3.one;
 			newItem.transform.localPosition = Vector3.zero;
