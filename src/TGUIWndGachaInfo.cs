@@ -271,7 +271,7 @@ public class TGUIWndGachaInfo : TGWndBase {
 		// then set to the level maximum.
 		TGCharacterInfo CharacterInfo 		= new TGCharacterInfo(inHeroIndex, 0, 0, 0, 0, 0, 0, 0, 0, null, true);
 
-		TGCharsTable.Character CharTable 	= TGCharsTable.Instance.GetCharacter(CharacterInfo.CharacterPrefab.Index) as TGCharsTable.Character;
+		TGCharsTable.Character CharTable 	= TGCharsTable.Instance.GetCharacter(CharacterInfo.CharacterPrefab.Index);
 
 		CharacterInfo.Exp								= TGUtil.GetCharMaxExpFromLevel(CharTable);
 		
@@ -309,7 +309,7 @@ public class TGUIWndGachaInfo : TGWndBase {
 		
 		GroupItemInfo.transform.localPosition = NewPos;
 		
-		TGItemsTable.Item ItemTable 		= TGItemsTable.Instance.GetItem(inItemIndex) as TGItemsTable.Item;
+		TGItemsTable.Item ItemTable 		= TGItemsTable.Instance.GetItem(inItemIndex);
 
 		UILabel LabelItemName 				= TGUtil.GetChild(GroupItemInfo.transform, "lbl_HeroName").GetComponent<UILabel>();
 		UILabel LabelItemType 				= TGUtil.GetChild(GroupItemInfo.transform, "lbl_Type").GetComponent<UILabel>();
