@@ -175,7 +175,7 @@ public class TGUIWndGetItem : MonoBehaviour
                 {
                     // The next box is opened through the bag window's response handler, one unit
                     // at a time, so the bag refreshes and can reopen this popup.
-                    TGWWW.Instance.RequestHttp(new TGPacketUseItem(RandomBox, (int)TGBagage.Instance.GetItem(RandomBox).ItemIndex, 1), TGWndItemBagage.Instance.OnResponseUseItem, false);
+                    TGWWW.Instance.RequestHttp(new TGPacketUseItem(RandomBox, TGBagage.Instance.GetItem(RandomBox).ItemIndex, 1), TGWndItemBagage.Instance.OnResponseUseItem, false);
                 });
                 EventDelegate.Set(TGUtil.GetChild(TGUtil.GetChild(this.PopupRoot.transform, "BoxOpenEX").transform, "BOXOpenBtn_Close").GetComponent<UIButton>().onClick, () =>
                 {
