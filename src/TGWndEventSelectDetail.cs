@@ -79,7 +79,7 @@ public class TGWndEventSelectDetail : TGWndBase
 		// The slot widget is created once and then kept, so later refreshes only rebind and refill
 		// it.
 		if (raidWidget == null) {
-			raidWidget = (GameObject)GameObject.Instantiate(RaidSlot);
+			raidWidget = GameObject.Instantiate(RaidSlot);
 		}
 		raidWidget.transform.parent = raidRoot.transform;
 		raidWidget.transform.localPosition = Vector3.zero;
