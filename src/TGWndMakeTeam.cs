@@ -942,7 +942,7 @@ public class TGWndMakeTeam : TGWndBase
         if (spr != null)
             spr.enabled = false;
 
-        UnityEngine.GameObject TmpObj = UnityEngine.Object.Instantiate(illust.gameObject) as UnityEngine.GameObject;
+        UnityEngine.GameObject TmpObj = UnityEngine.Object.Instantiate(illust.gameObject);
         TmpObj.GetComponent<TGUICharIllust>().SetIllustImg(TGADV.Facial.Normal, illust.GetPrefab());
         TmpObj.transform.parent = illust.transform.parent;
         TmpObj.transform.localScale = illust.transform.localScale;
