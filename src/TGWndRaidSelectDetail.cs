@@ -72,7 +72,7 @@ public class TGWndRaidSelectDetail : TGWndBase
 
 		if (raidWidget == null)
 		{
-			raidWidget = (GameObject)GameObject.Instantiate(RaidSlot);
+			raidWidget = GameObject.Instantiate(RaidSlot);
 		}
 		raidWidget.transform.parent = TGUtil.GetChild(Root.transform, "RaidRoot").transform;
 		raidWidget.transform.localPosition = Vector3.zero;
