@@ -256,7 +256,7 @@ public class TGWndShopDetail : TGWndBase
                 // existing slots in order.
                 if (SlotObjects.Count <= slotCount)
                 {
-                    GameObject Obj = GameObject.Instantiate(SlotObject) as GameObject;
+                    GameObject Obj = GameObject.Instantiate(SlotObject);
                     Obj.transform.parent = GridRoot.transform;
                     Obj.transform.localScale = Vector3.one;
                     SlotObjects.Add(Obj);
@@ -436,7 +436,7 @@ public class TGWndShopDetail : TGWndBase
                 // Zero-count stocks and stocks with no item row are left out of the popup.
                 if (InItem.Stocks[i].Count == 0 || ItemTable == null) continue;
 
-                GameObject Object = GameObject.Instantiate(PopupItem) as GameObject;
+                GameObject Object = GameObject.Instantiate(PopupItem);
                 Object.transform.parent = PopupGrid.transform;
                 Object.transform.localScale = Vector3.one;
                 Object.SetActive(true);
