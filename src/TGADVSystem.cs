@@ -385,7 +385,7 @@ public class TGADVSystem : MonoBehaviour {
 		if(ADVObject == null)
 		{
 			yield return TGLoader.Instance.StartCoroutine(TGLoader.LoadAsync ("ui/UIWnd_ADV","prf",TGLoader.AssetType.PERMANENT,null));
-			ADVObject = ((GameObject)Instantiate(TGLoader.Load("ui/UIWnd_ADV" ,"prf") as GameObject)).transform;
+			ADVObject = Instantiate(TGLoader.Load("ui/UIWnd_ADV" ,"prf") as GameObject).transform;
 			ADVObject.parent = TGWndOpenHelper.Instance.UIRootCamera.transform;
 			ADVObject.localScale = Vector3.one;
 			ADVObject.localPosition = Vector3.zero;	
@@ -1151,7 +1151,7 @@ public class TGADVSystem : MonoBehaviour {
 		}
 		// Emoticon offsets are given in source-image pixels and are scaled down to the size shown
 		// on screen.
-		float scale = (float)TGGlobal.ADVCharViewSize / (float)TGGlobal.ADVCharImageSize;
+		float scale = TGGlobal.ADVCharViewSize / TGGlobal.ADVCharImageSize;
 		//Update Position
 		TGCharprefabsTable.CharPrefab charprefab = CharTables [Narrator - 1];
 		TGAdvcharsTable.ADVCharacter advchar = null;
@@ -1164,7 +1164,7 @@ public class TGADVSystem : MonoBehaviour {
 				advchar = TGAdvcharsTable.Instance.GetADVCharacter (charprefab.ADVCharacter);
 			}
 		}
-		GameObject go = (GameObject)GameObject.Instantiate(SkDataTables [(int)EmotionType]);
+		GameObject go = GameObject.Instantiate(SkDataTables [(int)EmotionType]);
 		go.transform.parent = EmoticonRoots[Narrator - 1].transform;
 
 		// The position is relative to the character's dialog anchor; the y value is negated
@@ -1232,7 +1232,7 @@ public class TGADVSystem : MonoBehaviour {
 		int orogridheight = 0;
 		// DialogLogs keys run from 0 to Count - 1, so indexing by i covers every entry.
 		for(int i = 0 ; i < DialogLogs.Count; i ++){
-			GameObject gosample = GameObject.Instantiate(DefaultLogPrefabObj) as GameObject;
+			GameObject gosample = GameObject.Instantiate(DefaultLogPrefabObj);
 			UILabel lblname = TGUtil.GetChild(gosample.transform,"lbl_Name").GetComponent<UILabel>();
 			UILabel lblmessage = TGUtil.GetChild(gosample.transform,"lbl_Text").GetComponent<UILabel>();
 			// The label is set to ResizeHeight while the text is assigned so its height fits the
