@@ -797,11 +797,11 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     // The stage multiplier applies to enemy HP, ATK and DEF only. ColData.ADJ
                     // below applies only when the column's StatType names this stat.
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.HP.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -912,11 +912,11 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (TGBattleStageManager.Instance != null)
                 {
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.ATK.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -985,11 +985,11 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (TGBattleStageManager.Instance != null)
                 {
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DEF.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -1059,7 +1059,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DAA.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1123,7 +1123,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DAR.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1190,7 +1190,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.CRIT.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1250,7 +1250,7 @@ public class TGBattleCharacter : TGCharacterBase
                 num = (float)this.CharacterInfo.CRITBonus;
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.CRITBonus.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1327,7 +1327,7 @@ public class TGBattleCharacter : TGCharacterBase
                 num = (float)this.CharacterInfo.DPEN;
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DPEN.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1413,7 +1413,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.ACT.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return num;
