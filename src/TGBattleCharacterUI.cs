@@ -249,7 +249,7 @@ public class TGBattleCharacterUI : MonoBehaviour
         LastAddTime = Time.realtimeSinceStartup;
 
         GameObject UIPrefab = TGLoader.Load("TogData/Battle/ContEffApplying", "prf") as GameObject;		
-        GameObject UIObject = (GameObject)MonoBehaviour.Instantiate(UIPrefab);
+        GameObject UIObject = MonoBehaviour.Instantiate(UIPrefab);
         if (InEffectType == TGEnums.ContEffApplyingTextTypes.None)
         {
             TGUtil.GetChild(UIObject.transform, "lblNegative").SetActive(false);
