@@ -111,7 +111,7 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 			GameObject frontPrefab = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_F", "prf") as GameObject;
 			if (frontPrefab != null)
 			{
-				m_charResourceF = GameObject.Instantiate(frontPrefab) as GameObject;
+				m_charResourceF = GameObject.Instantiate(frontPrefab);
 			}
 
 			if (m_charResourceF == null)
@@ -160,7 +160,7 @@ public class TGCharSpineResourceHandler : TGCharResourceHandler
 				GameObject backPrefab = TGLoader.Load("Character/" + CharPrefabTable.Race + "/" + CharPrefabTable.Prefab + "_B", "prf") as GameObject;
 				if (backPrefab != null)
 				{
-					m_charResourceB = GameObject.Instantiate(backPrefab) as GameObject;
+					m_charResourceB = GameObject.Instantiate(backPrefab);
 				}
 
 				// If no _B prefab exists, the back side reuses the front instance. The back
