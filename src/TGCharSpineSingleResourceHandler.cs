@@ -38,7 +38,7 @@ public class TGCharSpineSingleResourceHandler : TGCharResourceHandler
             TGLogHandler.DebugWarning("not found resource " + this.CharPrefabTable.Race + "/" + this.CharPrefabTable.Prefab);
         }
 		
-		m_charResource = GameObject.Instantiate(charPrefabResource) as GameObject;
+		m_charResource = GameObject.Instantiate(charPrefabResource);
 		SA = m_charResource.GetComponentInChildren<SkeletonAnimation>();
 		
 		// Wakes the skeleton right away so state and skeleton exist before the first animation or
