@@ -52,7 +52,7 @@ public class TGCommonSlot : MonoBehaviour
 			yield break;
         }
 
-        CharacterObject = GameObject.Instantiate(charPrefabF) as GameObject;
+        CharacterObject = GameObject.Instantiate(charPrefabF);
 
         CharacterObject.SetActive(true);
         SkeletonAnimation SkeletonRenderer = CharacterObject.GetComponentInChildren<SkeletonAnimation>();
