@@ -15,7 +15,7 @@ public class TGDMMLink : MonoBehaviour
   static WeakReference s_Instance = new WeakReference(null);
   void Awake()
   {
-    s_Instance.Target = (TGDMMLink)this;
+    s_Instance.Target = this;
 
     InitTORVATRAAccountButtons();
   }
