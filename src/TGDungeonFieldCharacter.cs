@@ -41,7 +41,7 @@ public class TGDungeonFieldCharacter : TGCharacterBase {
         // player's nickname in the user label. Other types get no label.
         if (characterType == CharacterType.FRIEND_CHARACTER) {
             GameObject newObj = (GameObject)TGLoader.Load ("UI/World/UIWiz_FieldCharacter", "prf");
-            CharacterUI = (GameObject)GameObject.Instantiate (newObj);
+            CharacterUI = GameObject.Instantiate (newObj);
             CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
             CharacterUI.transform.localScale = new Vector3 (1, 1, 1);
 			// A friend starts at the dungeon location carried in its user data.
@@ -52,7 +52,7 @@ public class TGDungeonFieldCharacter : TGCharacterBase {
         } else 
 		if (characterType == CharacterType.MAIN_CHARACTER) {
             GameObject newObj = (GameObject)TGLoader.Load ("UI/World/UIWiz_FieldCharacter", "prf");
-            CharacterUI = (GameObject)GameObject.Instantiate (newObj);
+            CharacterUI = GameObject.Instantiate (newObj);
             CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
             CharacterUI.transform.localScale = new Vector3 (1, 1, 1);
 
