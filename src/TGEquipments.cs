@@ -494,7 +494,7 @@ public class TGEquipments : MonoBehaviour
 	{
 		for(int i = 0; i < ItemDatas.Count; ++i)
 		{
-			TGEquipmentData ItemData = ItemDatas[i] as TGEquipmentData;
+			TGEquipmentData ItemData = ItemDatas[i];
 			if(ItemData.ItemID == InItemID)
 			{
 				return ItemData;
