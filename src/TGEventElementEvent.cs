@@ -576,7 +576,7 @@ public class TGEventElementEvent : TGEventElement
                     GameObject EventPrefab = TGLoader.Load(PrefabName, "prf") as GameObject;
                     if (EventPrefab != null)
                     {
-                        GameObject EventObj = GameObject.Instantiate(EventPrefab) as GameObject;
+                        GameObject EventObj = GameObject.Instantiate(EventPrefab);
 
                         yield return AddEventObject(EventObj);
                     }
