@@ -282,7 +282,7 @@ internal class TGField : MonoBehaviour
 		TGUIWndScrLoading.Instance.SetProgress(0.4f);
 		if(FieldObjectPrefab != null)
 		{
-			FieldObject = Instantiate(FieldObjectPrefab) as GameObject;
+			FieldObject = Instantiate(FieldObjectPrefab);
 			lightMapHandler = FieldObject.GetComponent<TGLightMapDataHandler>();
 			FieldObject.transform.parent = this.transform.FindChild("3DRoot");
 			FieldObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
@@ -329,7 +329,7 @@ internal class TGField : MonoBehaviour
 		TGUIWndScrLoading.Instance.SetProgress(0.65f);
 		if(FieldObjectPrefab != null)
 		{
-			FieldNodeObject = Instantiate(FieldObjectPrefab) as GameObject;
+			FieldNodeObject = Instantiate(FieldObjectPrefab);
 			FieldNodeObject.transform.parent = this.transform.FindChild("3DRoot");
 			FieldNodeObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 		}
@@ -1162,7 +1162,7 @@ internal class TGField : MonoBehaviour
 			{
 				// The field location is narrowed to int; a value outside int range would not
 				// survive the cast.
-				userChar.Location = (int)notiMoveUser.fieldLocation;
+				userChar.Location = notiMoveUser.fieldLocation;
 			}
 		}
 		else
