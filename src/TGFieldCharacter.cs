@@ -69,7 +69,7 @@ public class TGFieldCharacter : TGCharacterBase
 		if (CharacterType.FIELDEVENT_CHARACTER == characterType)
 		{
 			GameObject CharacterUIPrf = TGLoader.Load("UI/World/UIWiz_FieldCharacter", "prf") as GameObject;
-			CharacterUI = GameObject.Instantiate(CharacterUIPrf) as GameObject;
+			CharacterUI = GameObject.Instantiate(CharacterUIPrf);
 			CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
 			CharacterUI.transform.localScale = new Vector3(1f, 1f, 1f);
 			CharacterUI.transform.FindChild("lblField_User").gameObject.SetActive(false);
@@ -81,7 +81,7 @@ public class TGFieldCharacter : TGCharacterBase
 		else if (CharacterType.RAIDMOB_CHARACTER == characterType)
 		{
 			GameObject CharacterUIPrf = TGLoader.Load("UI/World/UIWiz_FieldCharacter", "prf") as GameObject;
-			CharacterUI = GameObject.Instantiate(CharacterUIPrf) as GameObject;
+			CharacterUI = GameObject.Instantiate(CharacterUIPrf);
 			CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
 			CharacterUI.transform.localScale = new Vector3(1f, 1f, 1f);
 			CharacterUI.transform.FindChild("lblField_User").gameObject.SetActive(false);
@@ -92,7 +92,7 @@ public class TGFieldCharacter : TGCharacterBase
 		else if (CharacterType.MAIN_CHARACTER == characterType)
 		{
 			GameObject CharacterUIPrf = TGLoader.Load("UI/World/UIWiz_FieldCharacter", "prf") as GameObject;
-			CharacterUI = GameObject.Instantiate(CharacterUIPrf) as GameObject;
+			CharacterUI = GameObject.Instantiate(CharacterUIPrf);
 			CharacterUI.transform.parent = TGGlobal.WidgetCenter.transform;
 			CharacterUI.transform.localScale = new Vector3(1f, 1f, 1f);
 			CharacterUI.transform.FindChild("lblField_Char").gameObject.SetActive(false);
@@ -877,7 +877,7 @@ public class TGFieldCharacter : TGCharacterBase
 		if (null == obj)
 			return;
 
-		Prison = GameObject.Instantiate(obj) as GameObject;
+		Prison = GameObject.Instantiate(obj);
 		Prison.transform.position = transform.position;
 		if (needShowAni)
 		{
