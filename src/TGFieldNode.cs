@@ -310,7 +310,7 @@ public class TGFieldNode : TGBaseNode
         }
         
         GameObject prefabObject = TGLoader.Load("UI/World/" + prefabName, "prf") as GameObject;
-        NodeLabel = (GameObject)GameObject.Instantiate(prefabObject);
+        NodeLabel = GameObject.Instantiate(prefabObject);
         UILabel label = NodeLabel.GetComponentInChildren<UILabel>();
 
         if (nodeType == NodeType.DungeonNode || nodeType == NodeType.RaidNode)
