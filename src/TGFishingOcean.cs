@@ -124,7 +124,7 @@ public class TGFishingOcean: MonoBehaviour
 		{
 			// groups is the number of butterfly groups at stage i and span their width. With N=64,
 			// stage 0 has 32 groups of span 1.
-			int groups = (int)Mathf.Pow(2f, (float)log_2_N - 1 - (float)i);
+			int groups = (int)Mathf.Pow(2f, log_2_N - 1 - (float)i);
 			int span = (int)Mathf.Pow(2f, (float)i);
 			for (int j = 0; j < groups; j++)
 			{
@@ -190,8 +190,8 @@ public class TGFishingOcean: MonoBehaviour
 	{
 
         float deltaK = 0.0314159f;
-        float wx = Mathf.PI * (2 * (int)n_prime - HeightCount) * InvLength;
-        float wz = Mathf.PI * (2 * (int)m_prime - HeightCount) * InvLength;
+        float wx = Mathf.PI * (2 * n_prime - HeightCount) * InvLength;
+        float wz = Mathf.PI * (2 * m_prime - HeightCount) * InvLength;
         // The frequency sqrt(g*|k|) is floored and multiplied by deltaK, so every frequency is a
         // whole multiple of deltaK. The motion then repeats with period 2*PI/deltaK.
         return Mathf.Floor(Mathf.Sqrt(GRAVITY * Mathf.Sqrt(wx * wx + wz * wz)) * 31.831015f) * deltaK;
