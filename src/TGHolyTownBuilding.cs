@@ -375,7 +375,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 	public static float GetResourcesProductionCount(TGHolyTownManager.HolyTownBuildingData BDdata)
 	{
 		TimeSpan BuildingTime = TGUtil.CurTime() - BDdata.ActionTime;
-		float ProdcutionTime = (float)BDdata.Table.Production.ProductionPerHour + (((float)BDdata.Level - 1) * BDdata.Table.Production.LevelBonus);
+		float ProdcutionTime = BDdata.Table.Production.ProductionPerHour + (((float)BDdata.Level - 1) * BDdata.Table.Production.LevelBonus);
 		float ProdcutionMaxTime = BDdata.Table.Production.MaxTime * 60f;
 		float ProdcutionCurTime = (float)BuildingTime.TotalSeconds;
 
@@ -383,7 +383,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 		{
 			ProdcutionCurTime = ProdcutionMaxTime;
 		}
-		float ProductionCnt = (float)(ProdcutionCurTime * ProdcutionTime / 3600f);
+		float ProductionCnt = (ProdcutionCurTime * ProdcutionTime / 3600f);
 		
 		return Math.Max(0, ProductionCnt);
 	}
@@ -396,7 +396,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 	{
 		bool check = false;
 		TimeSpan BuildingTime = TGUtil.CurTime() - BDdata.ActionTime;
-		float ProdcutionTime = (float)BDdata.Table.Production.ProductionPerHour + (((float)BDdata.Level - 1) * BDdata.Table.Production.LevelBonus);
+		float ProdcutionTime = BDdata.Table.Production.ProductionPerHour + (((float)BDdata.Level - 1) * BDdata.Table.Production.LevelBonus);
 		float ProdcutionMaxTime = BDdata.Table.Production.MaxTime * 60f;
 		float ProdcutionCurTime = (float)BuildingTime.TotalSeconds;
 
@@ -594,9 +594,9 @@ public class TGHolyTownBuilding : MonoBehaviour
 				float prodcnt = GetResourcesProductionCount(HolyTownBuildingData);
 				// MaxTime is in minutes, so /60 converts it to hours. Example: 40/h over 120
 				// minutes gives a cap of 80.
-				float prodMaxcnt = (float)((HolyTownBuildingData.Table.Production.ProductionPerHour + HolyTownBuildingData.Table.Production.LevelBonus * (HolyTownBuildingData.Level - 1)) * (HolyTownBuildingData.Table.Production.MaxTime / 60f));
+				float prodMaxcnt = ((HolyTownBuildingData.Table.Production.ProductionPerHour + HolyTownBuildingData.Table.Production.LevelBonus * (HolyTownBuildingData.Level - 1)) * (HolyTownBuildingData.Table.Production.MaxTime / 60f));
 				RemainTime.text = ((int)prodcnt).ToString() + " / " + prodMaxcnt;
-				guage.fillAmount = (float)prodcnt / (float)prodMaxcnt;
+				guage.fillAmount = prodcnt / prodMaxcnt;
 			}
 			else
 			{
@@ -1219,7 +1219,7 @@ public class TGHolyTownBuilding : MonoBehaviour
 	private void ResetTempleColor(TGEnums.AttrTypes InATTR)
 	{
 		int setInATTR = (int)InATTR;
-		TGColorDatas[] render = (TGColorDatas[])GetComponentsInChildren<TGColorDatas>();
+		TGColorDatas[] render = GetComponentsInChildren<TGColorDatas>();
 		
 		for(int i = 0; i < render.Length; ++i)
 		{
