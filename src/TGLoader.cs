@@ -305,7 +305,7 @@ public class TGLoader : MonoBehaviour
 		{
 			GameObject prefab = Load(paths[i], "prf") as GameObject;
 			if (prefab != null)
-				objects.Add(Instantiate(prefab) as GameObject);
+				objects.Add(Instantiate(prefab));
 		}
 		return objects;
 	}
@@ -352,7 +352,7 @@ public class TGLoader : MonoBehaviour
 		if (InPrefab == null || InRoot == null)
 			return;
 
-		GameObject go = Instantiate(InPrefab) as GameObject;
+		GameObject go = Instantiate(InPrefab);
 		go.transform.parent = InRoot.transform;
 		go.SetActive(false);
 	}
