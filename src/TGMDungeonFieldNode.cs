@@ -286,24 +286,24 @@ public class TGMDungeonFieldNode : TGBaseNode
 			if(LinkInfo.Type == TGEnums.NodeType.InstanceEntrance)
 			{
 				GameObject dNodeRes = TGLoader.Load("Character/Portal/Portal_Fire", "prf") as GameObject;
-				NodeMark = (Instantiate(dNodeRes) as GameObject).transform;
+				NodeMark = Instantiate(dNodeRes).transform;
 			}
 			else
 			{
 				if(!mIsReachable)
 				{
 					GameObject dNodeRes = TGLoader.Load("TogData/Common/F_O_Arrow_Gray", "prf") as GameObject;
-					NodeMark = (Instantiate(dNodeRes) as GameObject).transform;
+					NodeMark = Instantiate(dNodeRes).transform;
 				}
 				else if(LinkInfo.Type == TGEnums.NodeType.WarpTile)
 				{
 					GameObject dNodeRes = TGLoader.Load("TogData/Common/F_O_Arrow_Yellow", "prf") as GameObject;
-					NodeMark = (Instantiate(dNodeRes) as GameObject).transform;
+					NodeMark = Instantiate(dNodeRes).transform;
 				}
 				else
 				{
 					GameObject dNodeRes = TGLoader.Load("TogData/Common/F_O_Arrow_Blue", "prf") as GameObject;
-					NodeMark = (Instantiate(dNodeRes) as GameObject).transform;
+					NodeMark = Instantiate(dNodeRes).transform;
 				}
 			}
 			NodeMark.parent = transform;
@@ -373,7 +373,7 @@ public class TGMDungeonFieldNode : TGBaseNode
 				
 				if(NodeMark) Destroy(NodeMark.gameObject);
 				GameObject dNodeRes = TGLoader.Load("TogData/Common/F_O_SteppingStone_NoSC", "prf") as GameObject;
-				NodeMark = (Instantiate(dNodeRes) as GameObject).transform;
+				NodeMark = Instantiate(dNodeRes).transform;
 				NodeMark.parent = transform;
 				NodeMark.localPosition = Vector3.zero;
 				NodeMark.localScale = Vector3.one;
@@ -796,8 +796,8 @@ public class TGMDungeonFieldNode : TGBaseNode
 			float gravityDownHeigh = (float)Screen.height / ratio * gravityDown;
 			float gravitySidesWidth = (float)Screen.height / ratio * gravitySides;
 	
-			float h = (float) (gravityDownHeigh * gravityDownHeigh);
-			float w = (float) (gravitySidesWidth * gravitySidesWidth);
+			float h = (gravityDownHeigh * gravityDownHeigh);
+			float w = (gravitySidesWidth * gravitySidesWidth);
 			
 			// Outside the ellipse, the point is scaled back onto it along its direction from the
 			// origin. The arrow then turns toward the node and the line is hidden.
