@@ -533,7 +533,7 @@ public class TGMovie : MonoBehaviour {
 					{
 						continue;
 					}
-					GameObject go = GameObject.Instantiate(tmpTrack.PrefabObject) as GameObject;
+					GameObject go = GameObject.Instantiate(tmpTrack.PrefabObject);
 					go.transform.parent = PreLoadRoot.transform;
 					go.SetActive(false);
 					PreloadPrefabs.Add(tmpTrack.PrefabObject.name, go);
