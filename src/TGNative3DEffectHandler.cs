@@ -157,7 +157,7 @@ public class TGNative3DEffectHandler : TGCharResourceEffectHandler
 			// component, before a new one starts.
 			StopAllCoroutines ();
 		}
-		EffectObject = GameObject.Instantiate (EffectPrefab) as GameObject;
+		EffectObject = GameObject.Instantiate (EffectPrefab);
 		
 		Boolean needDelay = false;
 		ParticleSystem[] ParticleSystems = EffectObject.GetComponentsInChildren<ParticleSystem> ();
