@@ -99,7 +99,7 @@ using UnityEngine;
 
 		if(isSkillEffect)
 		{
-			Renderers = (Renderer[])gameObject.GetComponentsInChildren<Renderer>(true);
+			Renderers = gameObject.GetComponentsInChildren<Renderer>(true);
 
 			for (int i=0;i<Renderers.Length;i++) 
 			{
@@ -142,7 +142,7 @@ using UnityEngine;
 			// plain pin-point queue.
 			if(SkeletonRenderers.Length == 0)
 			{
-				Renderers = (Renderer[])gameObject.GetComponentsInChildren<Renderer>(true);
+				Renderers = gameObject.GetComponentsInChildren<Renderer>(true);
 				
 				for (int i=0;i<Renderers.Length;i++) 
 				{
@@ -191,7 +191,7 @@ using UnityEngine;
 				}
 				if(SkeletonRenderers.Length == 0)
 				{
-					Renderers = (Renderer[])gameObject.GetComponentsInChildren<Renderer>(true);
+					Renderers = gameObject.GetComponentsInChildren<Renderer>(true);
 					
 					for (int i=0;i<Renderers.Length;i++) 
 					{
