@@ -886,7 +886,7 @@ internal class TGRaid : TGBattle
 					}
 					yield return StartCoroutine(PhaseRoutine(RaidBoss.BossAdj.Phases.Count - 1));
 				}
-				else if ((bool)RaidBoss && CurrentPhase + 1 < RaidBoss.BossAdj.Phases.Count && ((float)RaidBoss.BossAdj.Phases[CurrentPhase + 1].ConditionHP > (float)RaidBoss.HP / (float)RaidBoss.MAXHP && CurrentPhase + 1 != RaidBoss.BossAdj.Phases.Count - 1))
+				else if ((bool)RaidBoss && CurrentPhase + 1 < RaidBoss.BossAdj.Phases.Count && (RaidBoss.BossAdj.Phases[CurrentPhase + 1].ConditionHP > (float)RaidBoss.HP / (float)RaidBoss.MAXHP && CurrentPhase + 1 != RaidBoss.BossAdj.Phases.Count - 1))
 				{
 					while (CurrentSkillQueue.Count > 0)
 					{
@@ -903,7 +903,7 @@ internal class TGRaid : TGBattle
 			float smallestTime = float.MaxValue;
 			for (int i = 0; i < BattleCharacters.Count; i++)
 			{
-				float curCharTime = BattleCharacters[i].RemainActionTime / (float)BattleCharacters[i].ACT;
+				float curCharTime = BattleCharacters[i].RemainActionTime / BattleCharacters[i].ACT;
 				if (smallestTime > curCharTime)
 				{
 					smallestTime = curCharTime;
@@ -1311,7 +1311,7 @@ internal class TGRaid : TGBattle
 			float ProcessTime = (float)jsonData["ProcessTime"];
 			for (int i = 0; i < AliveCharacterList.Count; i++)
 			{
-				AliveCharacterList[i].RemainActionTime -= (float)AliveCharacterList[i].ACT * ProcessTime;
+				AliveCharacterList[i].RemainActionTime -= AliveCharacterList[i].ACT * ProcessTime;
 			}
 		}
 		else if (C2CPacketOnRelayData.reservedValue == 100)
