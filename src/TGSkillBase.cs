@@ -1695,7 +1695,7 @@ public abstract class TGSkillBase
 
                 case TGEnums.EffectTypes.BUFF:
                     {
-                        EffectHit Hit = (EffectHit)CheckEffectHit(Target, AddEffect.ContEffectsID, 1.0f);
+                        EffectHit Hit = CheckEffectHit(Target, AddEffect.ContEffectsID, 1.0f);
 
                         if (Hit == EffectHit.Success)
                         {
@@ -2059,7 +2059,7 @@ public abstract class TGSkillBase
                     // In raids, only ultimates trigger the caster's critical voice and the
                     // target's voice is skipped.
                     if (Target.HP > 0 && TGBattle.Instance.BattleMode != TGBattle.BattleModeEnum.BM_RAID)
-                        TGSoundManager.Instance.PlayVoices(Target.CharacterInfo.CharacterID, (int)TGSoundManager.Instance.GetRandomVoiceID((int)TGEnums.VoiceType.emCalled, (int)TGEnums.VoiceType.emSurprised), IsPlayer);
+                        TGSoundManager.Instance.PlayVoices(Target.CharacterInfo.CharacterID, TGSoundManager.Instance.GetRandomVoiceID((int)TGEnums.VoiceType.emCalled, (int)TGEnums.VoiceType.emSurprised), IsPlayer);
 
 
                     if (TGBattle.Instance.BattleMode == TGBattle.BattleModeEnum.BM_RAID)
