@@ -265,7 +265,7 @@ public class TGUIAPChargePopup : TGWndBase
         if (item != null)
         {
             createCount++;
-            GameObject obj = Instantiate(Item) as GameObject;
+            GameObject obj = Instantiate(Item);
             if (obj != null)
             {
                 obj.transform.SetParent(Grid.transform);
