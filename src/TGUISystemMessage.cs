@@ -280,7 +280,7 @@ internal class TGUISystemMessage : MonoBehaviour
             yield break;
         }
 
-        GameObject NewObject = GameObject.Instantiate(LabelPrefab.gameObject) as GameObject;
+        GameObject NewObject = GameObject.Instantiate(LabelPrefab.gameObject);
 		NewObject.transform.parent = PanelRoot.transform;
         NewObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
