@@ -1832,7 +1832,7 @@ class TGUITopBar : MonoBehaviour
                 return TGMasterInfos.Instance._MasterET;
 
             default:
-                return (int)0;
+                return 0;
         }
     }
 
@@ -1881,23 +1881,23 @@ class TGUITopBar : MonoBehaviour
                 // Token slots are offsets from DarkTokenIndex, so Dark is 0. This assumes the five
                 // token indices are consecutive and in the order Dark, Light, Fire, Aqua, Earth,
                 // which matches the label arrays and the cases in CurTokenAutoChange.
-                TokenValue = (int)TGGlobal.DarkTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.DarkTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.ShopItemType.LightToken:
-                TokenValue = (int)TGGlobal.LightTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.LightTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.ShopItemType.FireToken:
-                TokenValue = (int)TGGlobal.FireTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.FireTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.ShopItemType.AquaToken:
-                TokenValue = (int)TGGlobal.AquaTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.AquaTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.ShopItemType.EarthToken:
-                TokenValue = (int)TGGlobal.EarthTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.EarthTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             default:
@@ -1920,27 +1920,27 @@ class TGUITopBar : MonoBehaviour
         {
             case TGEnums.AttrTypes.Dark:
                 CurToken = TGEnums.ShopItemType.DarkToken;
-                TokenValue = (int)TGGlobal.DarkTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.DarkTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.AttrTypes.Light:
                 CurToken = TGEnums.ShopItemType.LightToken;
-                TokenValue = (int)TGGlobal.LightTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.LightTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.AttrTypes.Fire:
                 CurToken = TGEnums.ShopItemType.FireToken;
-                TokenValue = (int)TGGlobal.FireTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.FireTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.AttrTypes.Aqua:
                 CurToken = TGEnums.ShopItemType.AquaToken;
-                TokenValue = (int)TGGlobal.AquaTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.AquaTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             case TGEnums.AttrTypes.Earth:
                 CurToken = TGEnums.ShopItemType.EarthToken;
-                TokenValue = (int)TGGlobal.EarthTokenIndex - TGGlobal.DarkTokenIndex;
+                TokenValue = TGGlobal.EarthTokenIndex - TGGlobal.DarkTokenIndex;
                 break;
 
             default:
