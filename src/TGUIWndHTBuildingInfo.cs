@@ -270,7 +270,7 @@ public class TGUIWndHTBuildingInfo : TGWndBase
 						
 						lblPogress.text = ((int)prodcnt).ToString() + " / " + prodMaxcnt;
 						
-						spProgress.fillAmount = (float)prodcnt / (float)prodMaxcnt;
+						spProgress.fillAmount = prodcnt / prodMaxcnt;
 					}
 					else
 					{
