@@ -441,7 +441,7 @@ public class TGUIWndStageInfo : TGWndBase
 			
 			// Rows are copies of the template found in Awake; the MonsterInfoPrefab constructor
 			// turns each copy active.
-			GameObject go = (GameObject)Instantiate ( DefaultMonsterPrefab ).gameObject;
+			GameObject go = Instantiate ( DefaultMonsterPrefab ).gameObject;
 			go.transform.parent	= MonsterGrid.transform;
 			go.transform.localScale	= Vector3.one;
 			go.transform.localPosition 	= Vector3.zero;
@@ -487,7 +487,7 @@ public class TGUIWndStageInfo : TGWndBase
 		{
 			TGCharsTable.Character			char_info	= TGCharsTable.Instance.GetCharacter ( stage_info.Purifiables.Purifiables[i] );
 
-			GameObject go = (GameObject)Instantiate ( DefaultItemPrefab ).gameObject;
+			GameObject go = Instantiate ( DefaultItemPrefab ).gameObject;
 			go.transform.parent	= ItemGrid.transform;
 			go.transform.localScale	= Vector3.one;
 			go.transform.localPosition 	= Vector3.zero;
@@ -507,7 +507,7 @@ public class TGUIWndStageInfo : TGWndBase
 		{
 			TGItemsTable.Item				item_info	= TGItemsTable.Instance.GetItem ( stage_info.LootableItems.Items[i] );
 			
-			GameObject go = (GameObject)Instantiate ( DefaultItemPrefab ).gameObject;
+			GameObject go = Instantiate ( DefaultItemPrefab ).gameObject;
 			go.transform.parent	= ItemGrid.transform;
 			go.transform.localScale	= Vector3.one;
 			go.transform.localPosition 	= Vector3.zero;
