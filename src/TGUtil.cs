@@ -1769,7 +1769,7 @@ public class TGUtil
     {
         GameObject prefab = TGLoader.Load("UI/UI_new/UIWiz_ItemEquip", "prf") as GameObject;
 
-        GameObject go = GameObject.Instantiate(prefab) as GameObject;
+        GameObject go = GameObject.Instantiate(prefab);
 
         if (InParent != null)
         {
@@ -2610,7 +2610,7 @@ public class TGUtil
     {
         if (!APBaseMaxCheckOnPopup(needPoint)) return false;
 
-        if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.APoint < (int)needPoint)
+        if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.APoint < needPoint)
         {
             TGWndOpenHelper.Instance.ShowConfirmWnd
             (
@@ -2652,7 +2652,7 @@ public class TGUtil
     {
         if (!BPBaseMaxCheckOnPopup(needPoint)) return false;
 
-        if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.BPoint < (int)needPoint)
+        if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.BPoint < needPoint)
         {
             TGWndOpenHelper.Instance.ShowConfirmWnd
             (
@@ -2691,7 +2691,7 @@ public class TGUtil
 	/// </summary>
 	public static bool APBaseMaxCheckOnPopup(int needPoint)
 	{
-	    if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.MaxAPoint < (int)needPoint)
+	    if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.MaxAPoint < needPoint)
         {
             TGWndOpenHelper.Instance.ShowConfirmWnd
             (
@@ -2707,7 +2707,7 @@ public class TGUtil
 
 	public static bool BPBaseMaxCheckOnPopup(int needPoint)
     {
-	    if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.MaxBPoint < (int)needPoint)
+	    if (TGMasterInfos.Instance != null && TGMasterInfos.Instance.MaxBPoint < needPoint)
         {
             TGWndOpenHelper.Instance.ShowConfirmWnd
             (
