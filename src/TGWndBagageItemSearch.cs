@@ -313,7 +313,7 @@ public class TGWndBagageItemSearch : TGWndBase
     void OnLevelChange()
     {
         // Values above 2 wrap back to Easy: 2 becomes 3 and then Easy.
-        CurrentLevel = (TGEnums.DungeonDifficulty)CurrentLevel + 1;
+        CurrentLevel = CurrentLevel + 1;
         if ((int)CurrentLevel > 2)
             CurrentLevel = TGEnums.DungeonDifficulty.Easy;
 
