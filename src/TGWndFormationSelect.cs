@@ -154,7 +154,7 @@ public class TGWndFormationSelect : TGWndBase
     for (int i = 0; i < slotCount; i++)
     {
       int tmpIndex = i + 1;
-      var obj = Instantiate(topButton) as GameObject;
+      var obj = Instantiate(topButton);
       obj.transform.parent = topButtonTransform;
       obj.transform.localScale = Vector3.one;
       // Icons are laid out 105 units apart starting at -105. Names are "1", "2", ... so
@@ -182,7 +182,7 @@ public class TGWndFormationSelect : TGWndBase
     {
       if(IsFiltered(formation)) continue;
 
-      GameObject go = Instantiate(SlotPrefab) as GameObject;
+      GameObject go = Instantiate(SlotPrefab);
       go.transform.parent = FormationGrid.transform;
       go.transform.localScale = Vector3.one;
       go.transform.localPosition = Vector3.zero;
