@@ -1152,12 +1152,12 @@ public class TGWndGacha : TGWndBase
 
 	public void OnItemGacha0GachaInfo()
 	{
-		TGWndOpenHelper.Instance.ShowGachaInfo( (int)TGItemScoutType.Mandole, false );
+		TGWndOpenHelper.Instance.ShowGachaInfo( TGItemScoutType.Mandole, false );
 	}
 	
 	public void OnItemGacha1GachaInfo()
 	{
-		TGWndOpenHelper.Instance.ShowGachaInfo( (int)TGItemScoutType.Rua, false );
+		TGWndOpenHelper.Instance.ShowGachaInfo( TGItemScoutType.Rua, false );
 	}
 
 	/// <summary>
