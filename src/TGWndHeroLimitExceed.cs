@@ -59,46 +59,46 @@ public class TGWndHeroLimitExceed : TGWndBase
         // item-detail callbacks pass Instance.gameObject as the previous window.
         s_Instance.Target = this;
 
-        PromotionRoot = TGUtil.GetChild(transform, "root") as GameObject;
+        PromotionRoot = TGUtil.GetChild(transform, "root");
 
-        BtnLimitExceed1 = (TGUtil.GetChild(transform, "btn_NeedsNum1") as GameObject).GetComponent<UIButton>();
+        BtnLimitExceed1 = TGUtil.GetChild(transform, "btn_NeedsNum1").GetComponent<UIButton>();
         BtnLimitExceed1.onClick.Add(new EventDelegate(this, "OnLimitExceed1"));
 
-        BtnLimitExceed2 = (TGUtil.GetChild(transform, "btn_NeedsNum2") as GameObject).GetComponent<UIButton>();
+        BtnLimitExceed2 = TGUtil.GetChild(transform, "btn_NeedsNum2").GetComponent<UIButton>();
         BtnLimitExceed2.onClick.Add(new EventDelegate(this, "OnLimitExceed2"));
 
-        spineHero = (TGUtil.GetChild(transform, "spineHero") as GameObject).GetComponent<TGCommonSlot>();
+        spineHero = TGUtil.GetChild(transform, "spineHero").GetComponent<TGCommonSlot>();
         sprRank = ((TGUtil.GetChild(spineHero.transform.parent as Transform, "sprRank")) as GameObject).GetComponent<UISprite>();
         sprJob = ((TGUtil.GetChild(spineHero.transform.parent as Transform, "sprJob")) as GameObject).GetComponent<UISprite>();
         sprAttribute = ((TGUtil.GetChild(spineHero.transform.parent as Transform, "sprAttribute")) as GameObject).GetComponent<UISprite>();
-        lblHeroName = (TGUtil.GetChild(transform, "lbl_HeroName") as GameObject).GetComponent<UILabel>();
-        lblOr = (TGUtil.GetChild(transform, "lbl_or") as GameObject).GetComponent<UILabel>();
+        lblHeroName = TGUtil.GetChild(transform, "lbl_HeroName").GetComponent<UILabel>();
+        lblOr = TGUtil.GetChild(transform, "lbl_or").GetComponent<UILabel>();
 
         // The original label position is captured once here, because Refresh may move lbl_LimitNum
         // to zero when the hero is maxed and StatInfoSet has to restore it.
-        OriPos = (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum") as GameObject).transform.localPosition;
+        OriPos = TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum").transform.localPosition;
 
         // Promote Materials //어떠한 이유로 인하여 Hard Coding.
         for (int i = 0; i < 2; ++i)
         {
             Materials[i] = new PromoteMaterial();
-            Materials[i].MaterialRoot = TGUtil.GetChild(transform, "grpOwnItem" + (i + 1).ToString()) as GameObject;
-            Materials[i].MaterialCount = (TGUtil.GetChild(Materials[i].MaterialRoot.transform, "lblNum") as GameObject).GetComponent<UILabel>();
-            Materials[i].MaterialIcon = (TGUtil.GetChild(Materials[i].MaterialRoot.transform, "sprItemIcon2") as GameObject).GetComponent<UITexture>();
-            Materials[i].MaterialRank = (TGUtil.GetChild(Materials[i].MaterialRoot.transform, "sprRank") as GameObject).GetComponent<UISprite>();
+            Materials[i].MaterialRoot = TGUtil.GetChild(transform, "grpOwnItem" + (i + 1).ToString());
+            Materials[i].MaterialCount = TGUtil.GetChild(Materials[i].MaterialRoot.transform, "lblNum").GetComponent<UILabel>();
+            Materials[i].MaterialIcon = TGUtil.GetChild(Materials[i].MaterialRoot.transform, "sprItemIcon2").GetComponent<UITexture>();
+            Materials[i].MaterialRank = TGUtil.GetChild(Materials[i].MaterialRoot.transform, "sprRank").GetComponent<UISprite>();
         }
 
         // Buttons
         for (int i = 0; i < 2; ++i)
         {
             Buttons[i] = new LimitExceedButton();
-            Buttons[i].ButtonRoot = TGUtil.GetChild(transform, "btn_NeedsNum" + (i + 1).ToString()) as GameObject;
+            Buttons[i].ButtonRoot = TGUtil.GetChild(transform, "btn_NeedsNum" + (i + 1).ToString());
             Buttons[i].LblButton = TGUtil.GetChild(Buttons[i].ButtonRoot.transform, "lbl_Text").GetComponent<UILabel>();
             Buttons[i].LblButtonError = TGUtil.GetChild(Buttons[i].ButtonRoot.transform, "lbl_TextUILimitExceedNO").GetComponent<UILabel>();
             Buttons[i].SprButton = TGUtil.GetChild(Buttons[i].ButtonRoot.transform, "sprIcon").GetComponent<UITexture>();
         }
 
-        LimitExceedMessage = (TGUtil.GetChild(transform, "lbl_Msg") as GameObject).GetComponent<UILabel>();
+        LimitExceedMessage = TGUtil.GetChild(transform, "lbl_Msg").GetComponent<UILabel>();
 
         // Starts hidden. Show sets the target hero before the first Refresh, which needs HeroID.
         Hide();
@@ -169,24 +169,24 @@ public class TGWndHeroLimitExceed : TGWndBase
         // 최대 진출 회수 
         if (TGEconomyconstsTable.Instance.MainConsts.CharGetOver.MaxCount - heroSlot.CharacterInfo.Upgrade - 1 < 0)
         {
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_NowLv") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_TotalLv") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_HP") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ATK") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_DEF") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ACT") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_CRIT") as GameObject).GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_NowLv").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_TotalLv").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_HP").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ATK").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_DEF").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ACT").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_CRIT").GetComponent<UILabel>().text = string.Empty;
 
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_NowLvNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_TotalLvNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_HPNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ATKNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_DEFNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ACTNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_CRITNum") as GameObject).GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_NowLvNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_TotalLvNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_HPNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ATKNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_DEFNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_ACTNum").GetComponent<UILabel>().text = string.Empty;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_CRITNum").GetComponent<UILabel>().text = string.Empty;
 
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum") as GameObject).transform.localPosition = Vector3.zero;
-            (TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum") as GameObject).GetComponent<UILabel>().text = TGColors.StrNegative + Localization.Get("UILimitExceedNO");
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum").transform.localPosition = Vector3.zero;
+            TGUtil.GetChild(TGUtil.GetChild(transform, "grp_After").transform, "lbl_LimitNum").GetComponent<UILabel>().text = TGColors.StrNegative + Localization.Get("UILimitExceedNO");
             Buttons[0].SprButton.gameObject.SetActive(false);
             Buttons[1].SprButton.gameObject.SetActive(false);
             Buttons[0].LblButton.gameObject.SetActive(false);
@@ -307,7 +307,7 @@ public class TGWndHeroLimitExceed : TGWndBase
         // positive message.
         if (TGBagage.Instance.GetItemCount(TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys[nRarityIndex - 1]) >= TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Resource.Equal)
         {
-            (TGUtil.GetChild(Materials[1].MaterialRoot.transform, "sprDimmed") as GameObject).SetActive(false);
+            TGUtil.GetChild(Materials[1].MaterialRoot.transform, "sprDimmed").SetActive(false);
             BtnLimitExceed2.isEnabled = true;
             bMaterialSetted = true;
         }
@@ -349,7 +349,7 @@ public class TGWndHeroLimitExceed : TGWndBase
         yield return StartCoroutine(spineHero.SetCharacter(new TGCharacterInfo(HeroIndex, 0, 0, 0L, 0L, 0L, 0, 0L, 0, (int[])null, true), HeroIndex > TGHeroes.Instance.GetHero(HeroID).CharacterInfo.Table.Index));
 
         TGCharprefabsTable.CharPrefab CharacterPrefab = TGHeroes.Instance.GetHero(HeroID).CharacterInfo.CharacterPrefab;
-        GameObject CharRoot = (TGUtil.GetChild(spineHero.CharacterObject.transform, "root") as GameObject);
+        GameObject CharRoot = TGUtil.GetChild(spineHero.CharacterObject.transform, "root");
         // The root is scaled by the shared display size times the prefab pivot scale on x and y. z
         // uses only the shared size.
         CharRoot.transform.localScale = new Vector3(CharacterReosurceSize * CharacterPrefab.Pivots.Scale.x
@@ -373,25 +373,25 @@ public class TGWndHeroLimitExceed : TGWndBase
                 CharacterInfo.Upgrade = Slot.CharacterInfo.Upgrade + 1;  
         }
 
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_LimitNum") as GameObject).transform.localPosition = OriPos;
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_LimitNum").transform.localPosition = OriPos;
 
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_NowLv") as GameObject).GetComponent<UILabel>().text = Localization.Get("UIPresent") + " LV";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_TotalLv") as GameObject).GetComponent<UILabel>().text = Localization.Get("UIMaximum") + " LV";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_NowLv").GetComponent<UILabel>().text = Localization.Get("UIPresent") + " LV";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_TotalLv").GetComponent<UILabel>().text = Localization.Get("UIMaximum") + " LV";
 
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_HP") as GameObject).GetComponent<UILabel>().text = "StatHP";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ATK") as GameObject).GetComponent<UILabel>().text = "StatAtk";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_DEF") as GameObject).GetComponent<UILabel>().text = "StatDef";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ACT") as GameObject).GetComponent<UILabel>().text = "StatAct";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_CRIT") as GameObject).GetComponent<UILabel>().text = "StatCrit";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_HP").GetComponent<UILabel>().text = "StatHP";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ATK").GetComponent<UILabel>().text = "StatAtk";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_DEF").GetComponent<UILabel>().text = "StatDef";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ACT").GetComponent<UILabel>().text = "StatAct";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_CRIT").GetComponent<UILabel>().text = "StatCrit";
 
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_NowLvNum") as GameObject).GetComponent<UILabel>().text = CharacterInfo.Level.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_TotalLvNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.MaxLevel > Slot.CharacterInfo.MaxLevel ? TGColors.StrPositive : string.Empty) + CharacterInfo.MaxLevel.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_HPNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.HP > Slot.CharacterInfo.HP ? TGColors.StrPositive : string.Empty) + CharacterInfo.HP.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ATKNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.ATK > Slot.CharacterInfo.ATK ? TGColors.StrPositive : string.Empty) + CharacterInfo.ATK.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_DEFNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.DEF > Slot.CharacterInfo.DEF ? TGColors.StrPositive : string.Empty) + CharacterInfo.DEF.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ACTNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.ACT > Slot.CharacterInfo.ACT ? TGColors.StrPositive : string.Empty) + CharacterInfo.ACT.ToString();
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_CRITNum") as GameObject).GetComponent<UILabel>().text = (CharacterInfo.CRIT > Slot.CharacterInfo.CRIT ? TGColors.StrPositive : string.Empty) + CharacterInfo.CRIT.ToString() + "%";
-        (TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_LimitNum") as GameObject).GetComponent<UILabel>().text = TGColors.StrSky + Localization.Get("UILeaveLimitExcCnt") + "\n" + Mathf.Clamp((nMaxUpgrade - CharacterInfo.Upgrade), 0, nMaxUpgrade) + Localization.Get("UICycle");
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_NowLvNum").GetComponent<UILabel>().text = CharacterInfo.Level.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_TotalLvNum").GetComponent<UILabel>().text = (CharacterInfo.MaxLevel > Slot.CharacterInfo.MaxLevel ? TGColors.StrPositive : string.Empty) + CharacterInfo.MaxLevel.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_HPNum").GetComponent<UILabel>().text = (CharacterInfo.HP > Slot.CharacterInfo.HP ? TGColors.StrPositive : string.Empty) + CharacterInfo.HP.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ATKNum").GetComponent<UILabel>().text = (CharacterInfo.ATK > Slot.CharacterInfo.ATK ? TGColors.StrPositive : string.Empty) + CharacterInfo.ATK.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_DEFNum").GetComponent<UILabel>().text = (CharacterInfo.DEF > Slot.CharacterInfo.DEF ? TGColors.StrPositive : string.Empty) + CharacterInfo.DEF.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_ACTNum").GetComponent<UILabel>().text = (CharacterInfo.ACT > Slot.CharacterInfo.ACT ? TGColors.StrPositive : string.Empty) + CharacterInfo.ACT.ToString();
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_CRITNum").GetComponent<UILabel>().text = (CharacterInfo.CRIT > Slot.CharacterInfo.CRIT ? TGColors.StrPositive : string.Empty) + CharacterInfo.CRIT.ToString() + "%";
+        TGUtil.GetChild(TGUtil.GetChild(transform, ParentName).transform, "lbl_LimitNum").GetComponent<UILabel>().text = TGColors.StrSky + Localization.Get("UILeaveLimitExcCnt") + "\n" + Mathf.Clamp((nMaxUpgrade - CharacterInfo.Upgrade), 0, nMaxUpgrade) + Localization.Get("UICycle");
     }
 
     void OnLimitExceed1()
@@ -463,7 +463,7 @@ public class TGWndHeroLimitExceed : TGWndBase
     /// </summary>
     IEnumerator ShowResultProcedure(int useItem)
     {
-        GameObject resultRoot = TGUtil.GetChild(transform, "ResultRoot") as GameObject;
+        GameObject resultRoot = TGUtil.GetChild(transform, "ResultRoot");
         if (resultRoot != null)
         {
             resultRoot.SetActive(true);
@@ -474,7 +474,7 @@ public class TGWndHeroLimitExceed : TGWndBase
         // 영웅 win
         if (spineHero != null)
         {
-            SkeletonAnimation sAni = spineHero.GetComponentInChildren<SkeletonAnimation>() as SkeletonAnimation;
+            SkeletonAnimation sAni = spineHero.GetComponentInChildren<SkeletonAnimation>();
             if (sAni != null)
             {
                 sAni.AnimationName = "win";
