@@ -179,7 +179,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		// The synchronous Load only returns the asset that LoadAsync finished loading above; it
 		// must use the same path, or it may load from scratch or return null.
 		var ItemObjectPrf = TGLoader.Load("UI/UIWnd_MakeTeam","prf") as GameObject;
-		var ItemObject = Instantiate(ItemObjectPrf) as GameObject;
+		var ItemObject = Instantiate(ItemObjectPrf);
 		// Setting parent keeps the world pose. The local position and scale are reset afterwards
 		// so the window sits at the camera origin at unit scale, whatever the camera's transform
 		// is.
@@ -215,7 +215,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Shop", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ShopObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Shop", "prf") as GameObject;
-		var ShopObject = Instantiate(ShopObjectPrf) as GameObject;
+		var ShopObject = Instantiate(ShopObjectPrf);
 		ShopObject.transform.parent = UIRootCamera.transform;
 		ShopObject.transform.localPosition = Vector3.zero;
 		ShopObject.transform.localScale = Vector3.one;
@@ -244,7 +244,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Shop_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ShopObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Shop_Detail", "prf") as GameObject;
-		var ShopObject = Instantiate(ShopObjectPrf) as GameObject;
+		var ShopObject = Instantiate(ShopObjectPrf);
 		ShopObject.transform.parent = UIRootCamera.transform;
 		ShopObject.transform.localPosition = Vector3.zero;
 		ShopObject.transform.localScale = Vector3.one;
@@ -275,7 +275,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWnd_Biography", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var FormationShopObjectPrf = TGLoader.Load("UI/UIWnd_Biography", "prf") as GameObject;
-		var FormationShopObject = Instantiate(FormationShopObjectPrf) as GameObject;
+		var FormationShopObject = Instantiate(FormationShopObjectPrf);
 		FormationShopObject.transform.parent = UIRootCamera.transform;
 		FormationShopObject.transform.localPosition = Vector3.zero;
 		FormationShopObject.transform.localScale = Vector3.one;
@@ -304,7 +304,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWnd_Biography_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var FormationShopObjectPrf = TGLoader.Load("UI/UIWnd_Biography_Detail", "prf") as GameObject;
-		var FormationShopObject = Instantiate(FormationShopObjectPrf) as GameObject;
+		var FormationShopObject = Instantiate(FormationShopObjectPrf);
 		FormationShopObject.transform.parent = UIRootCamera.transform;
 		FormationShopObject.transform.localPosition = Vector3.zero;
 		FormationShopObject.transform.localScale = Vector3.one;
@@ -334,7 +334,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_DetailInfo", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroInfoObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_DetailInfo","prf") as GameObject;
-		var HeroInfoObject = Instantiate(HeroInfoObjectPrf) as GameObject;
+		var HeroInfoObject = Instantiate(HeroInfoObjectPrf);
 		HeroInfoObject.transform.parent = UIRootCamera.transform;
 		HeroInfoObject.transform.localPosition = Vector3.zero;
 		HeroInfoObject.transform.localScale = Vector3.one;
@@ -364,7 +364,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Battle_Supporter", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var FriendSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Battle_Supporter","prf") as GameObject;
-		var FriendSelectObject = Instantiate(FriendSelectObjectPrf) as GameObject;
+		var FriendSelectObject = Instantiate(FriendSelectObjectPrf);
 		FriendSelectObject.transform.parent = UIRootCamera.transform;
 		FriendSelectObject.transform.localPosition = Vector3.zero;
 		FriendSelectObject.transform.localScale = Vector3.one;
@@ -393,7 +393,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Battle_SupporterReady", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var FriendSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Battle_SupporterReady", "prf") as GameObject;
-		var FriendSelectObject = Instantiate(FriendSelectObjectPrf) as GameObject;
+		var FriendSelectObject = Instantiate(FriendSelectObjectPrf);
 		FriendSelectObject.transform.parent = UIRootCamera.transform;
 		FriendSelectObject.transform.localPosition = Vector3.zero;
 		FriendSelectObject.transform.localScale = Vector3.one;
@@ -463,7 +463,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_DungeonInfo", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var StageInfoObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_DungeonInfo","prf") as GameObject;
-		var StageInfoObject = Instantiate(StageInfoObjectPrf) as GameObject;
+		var StageInfoObject = Instantiate(StageInfoObjectPrf);
 		StageInfoObject.transform.parent = UIRootCamera.transform;
 		StageInfoObject.transform.localPosition = Vector3.zero;
 		StageInfoObject.transform.localScale = Vector3.one;
@@ -498,7 +498,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_EventDungeonInfo", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var StageInfoObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_EventDungeonInfo","prf") as GameObject;
-		var StageInfoObject = Instantiate(StageInfoObjectPrf) as GameObject;
+		var StageInfoObject = Instantiate(StageInfoObjectPrf);
 		StageInfoObject.transform.parent = UIRootCamera.transform;
 		StageInfoObject.transform.localPosition = Vector3.zero;
 		StageInfoObject.transform.localScale = Vector3.one;
@@ -529,7 +529,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Chatting", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ChatObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Chatting", "prf") as GameObject;
-		var ChatObject = Instantiate(ChatObjectPrf) as GameObject;
+		var ChatObject = Instantiate(ChatObjectPrf);
 		ChatObject.transform.parent = UIRootCamera.transform;
 		ChatObject.transform.localPosition = Vector3.zero;
 		ChatObject.transform.localScale = Vector3.one;
@@ -592,7 +592,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWiz_SkillTooltip", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var SkillTooltipObjectPrf = TGLoader.Load("UI/UIWiz_SkillTooltip", "prf") as GameObject;
-		var SkillTooltipObject = Instantiate(SkillTooltipObjectPrf) as GameObject;
+		var SkillTooltipObject = Instantiate(SkillTooltipObjectPrf);
 		SkillTooltipObject.transform.parent = UIRootCamera.transform;
 		SkillTooltipObject.transform.localPosition = Vector3.zero;
 		SkillTooltipObject.transform.localScale = Vector3.one;
@@ -622,7 +622,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWiz_SkillTooltip", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var SkillTooltipObjectPrf = TGLoader.Load("UI/UIWiz_SkillTooltip", "prf") as GameObject;
-		var SkillTooltipObject = Instantiate(SkillTooltipObjectPrf) as GameObject;
+		var SkillTooltipObject = Instantiate(SkillTooltipObjectPrf);
 		SkillTooltipObject.transform.parent = UIRootCamera.transform;
 		SkillTooltipObject.transform.localPosition = Vector3.zero;
 		SkillTooltipObject.transform.localScale = Vector3.one;
@@ -664,7 +664,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_Main", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroManageObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_Main","prf") as GameObject;
-		var HeroManageObject = Instantiate(HeroManageObjectPrf) as GameObject;
+		var HeroManageObject = Instantiate(HeroManageObjectPrf);
 		HeroManageObject.transform.parent = UIRootCamera.transform;
 		HeroManageObject.transform.localPosition = Vector3.zero;
 		HeroManageObject.transform.localScale = Vector3.one;
@@ -733,7 +733,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemItemStatDetailObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_Detail","prf") as GameObject;
-		var ItemItemStatDetailObject = Instantiate(ItemItemStatDetailObjectPrf) as GameObject;
+		var ItemItemStatDetailObject = Instantiate(ItemItemStatDetailObjectPrf);
 		ItemItemStatDetailObject.transform.parent = UIRootCamera.transform;
 		ItemItemStatDetailObject.transform.localPosition = Vector3.zero;
 		ItemItemStatDetailObject.transform.localScale = Vector3.one;
@@ -766,7 +766,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_BagageItem_Detail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemItemStatDetailObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_BagageItem_Detail","prf") as GameObject;
-		var ItemItemStatDetailObject = Instantiate(ItemItemStatDetailObjectPrf) as GameObject;
+		var ItemItemStatDetailObject = Instantiate(ItemItemStatDetailObjectPrf);
 		ItemItemStatDetailObject.transform.parent = UIRootCamera.transform;
 		ItemItemStatDetailObject.transform.localPosition = Vector3.zero;
 		ItemItemStatDetailObject.transform.localScale = Vector3.one;
@@ -799,7 +799,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_ItemSearch", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemItemSearchObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_ItemSearch","prf") as GameObject;
-		var ItemItemSearchObject = Instantiate(ItemItemSearchObjectPrf) as GameObject;
+		var ItemItemSearchObject = Instantiate(ItemItemSearchObjectPrf);
 		ItemItemSearchObject.transform.parent = UIRootCamera.transform;
 		ItemItemSearchObject.transform.localPosition = Vector3.zero;
 		ItemItemSearchObject.transform.localScale = Vector3.one;
@@ -836,7 +836,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWnd_Hero_Upgrades", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroPromoteSelectObjectPrf = TGLoader.Load("UI/UIWnd_Hero_Upgrades","prf") as GameObject;
-		var HeroPromoteSelectObject = Instantiate(HeroPromoteSelectObjectPrf) as GameObject;
+		var HeroPromoteSelectObject = Instantiate(HeroPromoteSelectObjectPrf);
 		HeroPromoteSelectObject.transform.parent = UIRootCamera.transform;
 		HeroPromoteSelectObject.transform.localPosition = Vector3.zero;
 		HeroPromoteSelectObject.transform.localScale = Vector3.one;
@@ -872,7 +872,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_LimitExceeded_Select", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroLimitExceedSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_LimitExceeded_Select","prf") as GameObject;
-		var HeroLimitExceedSelectObject = Instantiate(HeroLimitExceedSelectObjectPrf) as GameObject;
+		var HeroLimitExceedSelectObject = Instantiate(HeroLimitExceedSelectObjectPrf);
 		HeroLimitExceedSelectObject.transform.parent = UIRootCamera.transform;
 		HeroLimitExceedSelectObject.transform.localPosition = Vector3.zero;
 		HeroLimitExceedSelectObject.transform.localScale = Vector3.one;
@@ -908,7 +908,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_List", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroSelectNewObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_List","prf") as GameObject;
-		var HeroSelectNewObject = Instantiate(HeroSelectNewObjectPrf) as GameObject;
+		var HeroSelectNewObject = Instantiate(HeroSelectNewObjectPrf);
 		HeroSelectNewObject.transform.parent = UIRootCamera.transform;
 		HeroSelectNewObject.transform.localPosition = Vector3.zero;
 		HeroSelectNewObject.transform.localScale = Vector3.one;
@@ -945,7 +945,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_List", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var EquipmentSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_List","prf") as GameObject;
-		var EquipmentSelectObject = Instantiate(EquipmentSelectObjectPrf) as GameObject;
+		var EquipmentSelectObject = Instantiate(EquipmentSelectObjectPrf);
 		EquipmentSelectObject.transform.parent = UIRootCamera.transform;
 		EquipmentSelectObject.transform.localPosition = Vector3.zero;
 		EquipmentSelectObject.transform.localScale = Vector3.one;
@@ -979,7 +979,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Bagage_List", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var BagageSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Bagage_List","prf") as GameObject;
-		var BagageSelectObject = Instantiate(BagageSelectObjectPrf) as GameObject;
+		var BagageSelectObject = Instantiate(BagageSelectObjectPrf);
 		BagageSelectObject.transform.parent = UIRootCamera.transform;
 		BagageSelectObject.transform.localPosition = Vector3.zero;
 		BagageSelectObject.transform.localScale = Vector3.one;
@@ -1013,7 +1013,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UIWnd_Equip_StatsComparison", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var EquipItemObjectPrf = TGLoader.Load("UI/UIWnd_Equip_StatsComparison","prf") as GameObject;
-		var EquipItemObject = Instantiate(EquipItemObjectPrf) as GameObject;
+		var EquipItemObject = Instantiate(EquipItemObjectPrf);
 		EquipItemObject.transform.parent = UIRootCamera.transform;
 		EquipItemObject.transform.localPosition = Vector3.zero;
 		EquipItemObject.transform.localScale = Vector3.one;
@@ -1046,7 +1046,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_Upgrades_Progress", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroPromoteNewObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_Upgrades_Progress","prf") as GameObject;
-		var HeroPromoteNewObject = Instantiate(HeroPromoteNewObjectPrf) as GameObject;
+		var HeroPromoteNewObject = Instantiate(HeroPromoteNewObjectPrf);
 		HeroPromoteNewObject.transform.parent = UIRootCamera.transform;
 		HeroPromoteNewObject.transform.localPosition = Vector3.zero;
 		HeroPromoteNewObject.transform.localScale = Vector3.one;
@@ -1080,7 +1080,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Hero_LimitExceeded_Progress", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroLimitExceedObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Hero_LimitExceeded_Progress","prf") as GameObject;
-		var HeroLimitExceedObject = Instantiate(HeroLimitExceedObjectPrf) as GameObject;
+		var HeroLimitExceedObject = Instantiate(HeroLimitExceedObjectPrf);
 		HeroLimitExceedObject.transform.parent = UIRootCamera.transform;
 		HeroLimitExceedObject.transform.localPosition = Vector3.zero;
 		HeroLimitExceedObject.transform.localScale = Vector3.one;
@@ -1113,7 +1113,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_LimitExceeded_Select", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var EquipLimitExceedSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_LimitExceeded_Select","prf") as GameObject;
-		var EquipLimitExceedSelectObject = Instantiate(EquipLimitExceedSelectObjectPrf) as GameObject;
+		var EquipLimitExceedSelectObject = Instantiate(EquipLimitExceedSelectObjectPrf);
 		EquipLimitExceedSelectObject.transform.parent = UIRootCamera.transform;
 		EquipLimitExceedSelectObject.transform.localPosition = Vector3.zero;
 		EquipLimitExceedSelectObject.transform.localScale = Vector3.one;
@@ -1147,7 +1147,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Equip_LimitExceeded_Progress", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroLimitExceedObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Equip_LimitExceeded_Progress","prf") as GameObject;
-		var HeroLimitExceedObject = Instantiate(HeroLimitExceedObjectPrf) as GameObject;
+		var HeroLimitExceedObject = Instantiate(HeroLimitExceedObjectPrf);
 		HeroLimitExceedObject.transform.parent = UIRootCamera.transform;
 		HeroLimitExceedObject.transform.localPosition = Vector3.zero;
 		HeroLimitExceedObject.transform.localScale = Vector3.one;
@@ -1181,7 +1181,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/GaChya/UIWnd_HeroPromoteResult", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var HeroPromoteResultObjectPrf = TGLoader.Load("UI/GaChya/UIWnd_HeroPromoteResult","prf") as GameObject;
-		var HeroPromoteResultObject = Instantiate(HeroPromoteResultObjectPrf) as GameObject;
+		var HeroPromoteResultObject = Instantiate(HeroPromoteResultObjectPrf);
 		HeroPromoteResultObject.transform.parent = UIRootCamera.transform;
 		HeroPromoteResultObject.transform.localPosition = Vector3.zero;
 		HeroPromoteResultObject.transform.localScale = Vector3.one;
@@ -1219,7 +1219,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_Formation", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var FormationSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_Formation","prf") as GameObject;
-		var FormationSelectObject = Instantiate(FormationSelectObjectPrf) as GameObject;
+		var FormationSelectObject = Instantiate(FormationSelectObjectPrf);
 		FormationSelectObject.transform.parent = UIRootCamera.transform;
 		FormationSelectObject.transform.localPosition = Vector3.zero;
 		FormationSelectObject.transform.localScale = Vector3.one;
@@ -1253,7 +1253,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_HeroItem_Gacha", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var GachaObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_HeroItem_Gacha","prf") as GameObject;
-		var GachaObject = Instantiate(GachaObjectPrf) as GameObject;
+		var GachaObject = Instantiate(GachaObjectPrf);
 		GachaObject.transform.parent = UIRootCamera.transform;
 		GachaObject.transform.localPosition = Vector3.zero;
 		GachaObject.transform.localScale = Vector3.one;
@@ -1294,7 +1294,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_GachaInfo", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var GachaObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_GachaInfo","prf") as GameObject;
-		var GachaObject = Instantiate(GachaObjectPrf) as GameObject;
+		var GachaObject = Instantiate(GachaObjectPrf);
 		GachaObject.transform.parent = UIRootCamera.transform;
 		GachaObject.transform.localPosition = Vector3.zero;
 		GachaObject.transform.localScale = Vector3.one;
@@ -1328,7 +1328,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_ItemShop", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var ItemShopObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_ItemShop", "prf") as GameObject;
-		var ItemShopObject = Instantiate(ItemShopObjectPrf) as GameObject;
+		var ItemShopObject = Instantiate(ItemShopObjectPrf);
 		ItemShopObject.transform.parent = UIRootCamera.transform;
 		ItemShopObject.transform.localPosition = Vector3.zero;
 		ItemShopObject.transform.localScale = Vector3.one;
@@ -1362,7 +1362,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_RaidSelect", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var RaidSelectObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_RaidSelect", "prf") as GameObject;
-		var RaidSelectObject = Instantiate(RaidSelectObjectPrf) as GameObject;
+		var RaidSelectObject = Instantiate(RaidSelectObjectPrf);
 		RaidSelectObject.transform.parent = UIRootCamera.transform;
 		RaidSelectObject.transform.localPosition = Vector3.zero;
 		RaidSelectObject.transform.localScale = Vector3.one;
@@ -1395,7 +1395,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGLoader.Instance.StartCoroutine(
 			TGLoader.LoadAsync("UI/UI_new/UIWnd_EventSelectDetail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var EventSelectDetailObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_EventSelectDetail", "prf") as GameObject;
-		var EventSelectDetailObject = Instantiate(EventSelectDetailObjectPrf) as GameObject;
+		var EventSelectDetailObject = Instantiate(EventSelectDetailObjectPrf);
 		EventSelectDetailObject.transform.parent = UIRootCamera.transform;
 		EventSelectDetailObject.transform.localPosition = Vector3.zero;
 		EventSelectDetailObject.transform.localScale = Vector3.one;
@@ -1428,7 +1428,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/UIWnd_RaidSelectDetail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var RaidSelectDetailObjectPrf = TGLoader.Load("UI/UI_new/UIWnd_RaidSelectDetail", "prf") as GameObject;
-		var RaidSelectDetailObject = Instantiate(RaidSelectDetailObjectPrf) as GameObject;
+		var RaidSelectDetailObject = Instantiate(RaidSelectDetailObjectPrf);
 		RaidSelectDetailObject.transform.parent = UIRootCamera.transform;
 		RaidSelectDetailObject.transform.localPosition = Vector3.zero;
 		RaidSelectDetailObject.transform.localScale = Vector3.one;
@@ -1461,7 +1461,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGLoader.Instance.StartCoroutine(
 			TGLoader.LoadAsync("UI/UI_new/UIWnd_EventSelect", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var EventSelectPrf = TGLoader.Load("UI/UI_new/UIWnd_EventSelect", "prf") as GameObject;
-		var EventSelectObject = Instantiate(EventSelectPrf) as GameObject;
+		var EventSelectObject = Instantiate(EventSelectPrf);
 		EventSelectObject.transform.parent = UIRootCamera.transform;
 		EventSelectObject.transform.localPosition = Vector3.zero;
 		EventSelectObject.transform.localScale = Vector3.one;
@@ -1497,7 +1497,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/Quest/UIWnd_SubQuest", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var SubQuestPrf = TGLoader.Load("UI/UI_new/Quest/UIWnd_SubQuest", "prf") as GameObject;
-		var SubQuestObject = Instantiate(SubQuestPrf) as GameObject;
+		var SubQuestObject = Instantiate(SubQuestPrf);
 		SubQuestObject.transform.parent = UIRootCamera.transform;
 		SubQuestObject.transform.localPosition = Vector3.zero;
 		SubQuestObject.transform.localScale = Vector3.one;
@@ -1531,7 +1531,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/Quest/UIWnd_SubQuestSelRegion", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var SubQuestPrf = TGLoader.Load("UI/UI_new/Quest/UIWnd_SubQuestSelRegion", "prf") as GameObject;
-		var SubQuestObject = Instantiate(SubQuestPrf) as GameObject;
+		var SubQuestObject = Instantiate(SubQuestPrf);
 		SubQuestObject.transform.parent = UIRootCamera.transform;
 		SubQuestObject.transform.localPosition = Vector3.zero;
 		SubQuestObject.transform.localScale = Vector3.one;
@@ -1565,7 +1565,7 @@ public class TGWndOpenHelper : MonoBehaviour
 			TGLoader.Instance.StartCoroutine(
 				TGLoader.LoadAsync("UI/UI_new/Quest/UIWnd_SubQuestDetail", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var SubQuestPrf = TGLoader.Load("UI/UI_new/Quest/UIWnd_SubQuestDetail", "prf") as GameObject;
-		var SubQuestObject = Instantiate(SubQuestPrf) as GameObject;
+		var SubQuestObject = Instantiate(SubQuestPrf);
 		SubQuestObject.transform.parent = UIRootCamera.transform;
 		SubQuestObject.transform.localPosition = Vector3.zero;
 		SubQuestObject.transform.localScale = Vector3.one;
@@ -1610,7 +1610,7 @@ public class TGWndOpenHelper : MonoBehaviour
 				TGLoader.Instance.StartCoroutine(
 					TGLoader.LoadAsync("UI/UI_new/Quest/UIWnd_SubQuestCompleteSenario", "prf", TGLoader.AssetType.PERMANENT, null, false));
 			var SubQuestPrf = TGLoader.Load("UI/UI_new/Quest/UIWnd_SubQuestCompleteSenario", "prf") as GameObject;
-			var SubQuestObject = Instantiate(SubQuestPrf) as GameObject;
+			var SubQuestObject = Instantiate(SubQuestPrf);
 			SubQuestObject.transform.parent = UIRootCamera.transform;
 			SubQuestObject.transform.localPosition = Vector3.zero;
 			SubQuestObject.transform.localScale = Vector3.one;
@@ -1626,7 +1626,7 @@ public class TGWndOpenHelper : MonoBehaviour
 				TGLoader.Instance.StartCoroutine(
 					TGLoader.LoadAsync("UI/UI_new/Quest/UIWnd_SubQuestComplete", "prf", TGLoader.AssetType.PERMANENT, null, false));
 			var SubQuestPrf = TGLoader.Load("UI/UI_new/Quest/UIWnd_SubQuestComplete", "prf") as GameObject;
-			var SubQuestObject = Instantiate(SubQuestPrf) as GameObject;
+			var SubQuestObject = Instantiate(SubQuestPrf);
 			SubQuestObject.transform.parent = UIRootCamera.transform;
 			SubQuestObject.transform.localPosition = Vector3.zero;
 			SubQuestObject.transform.localScale = Vector3.one;
@@ -1657,7 +1657,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGLoader.Instance.StartCoroutine(
 			TGLoader.LoadAsync("UI/UI_new/UIWnd_RaidRoomList", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var RaidRoomListPrf = TGLoader.Load("UI/UI_new/UIWnd_RaidRoomList", "prf") as GameObject;
-		var RaidRoomListObject = Instantiate(RaidRoomListPrf) as GameObject;
+		var RaidRoomListObject = Instantiate(RaidRoomListPrf);
 		RaidRoomListObject.transform.parent = UIRootCamera.transform;
 		RaidRoomListObject.transform.localPosition = Vector3.zero;
 		RaidRoomListObject.transform.localScale = Vector3.one;
@@ -1690,7 +1690,7 @@ public class TGWndOpenHelper : MonoBehaviour
 		TGLoader.Instance.StartCoroutine(
 			TGLoader.LoadAsync("UI/UI_new/UIWnd_RaidRoom", "prf", TGLoader.AssetType.PERMANENT, null, false));
 		var RaidRoomPrf = TGLoader.Load("UI/UI_new/UIWnd_RaidRoom", "prf") as GameObject;
-		var RaidRoomObject = Instantiate(RaidRoomPrf) as GameObject;
+		var RaidRoomObject = Instantiate(RaidRoomPrf);
 		RaidRoomObject.transform.parent = UIRootCamera.transform;
 		RaidRoomObject.transform.localPosition = Vector3.zero;
 		RaidRoomObject.transform.localScale = Vector3.one;
