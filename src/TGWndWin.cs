@@ -1082,7 +1082,7 @@ class TGWndWin : MonoBehaviour
 	 
 					// The template is cloned and reparented. The scale is reset to one because
 					// reparenting can change it.
-					curItemBox = (GameObject) Instantiate(HoroBox);
+					curItemBox = Instantiate(HoroBox);
 					curItemBox.transform.parent = ItemsRoot.transform;
 					curItemBox.transform.localScale = Vector3.one;
 					curItemBox.SetActive(true);
@@ -1222,13 +1222,13 @@ class TGWndWin : MonoBehaviour
 				{
 					if (ItemTable.Type == TGEnums.ItemTypes.Equipment)
 					{
-						curItemBox = (GameObject) Instantiate(equipBox);
+						curItemBox = Instantiate(equipBox);
 						curItemBox.transform.parent = ItemsRoot.transform;
 						curItemBox.transform.localScale = Vector3.one;
 					}
 					else
 					{
-						curItemBox = (GameObject) Instantiate(ItemBox);
+						curItemBox = Instantiate(ItemBox);
 						curItemBox.transform.parent = ItemsRoot.transform;
 						curItemBox.transform.localScale = Vector3.one;
 					}
