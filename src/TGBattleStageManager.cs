@@ -115,19 +115,19 @@ public class TGBattleStageManager : MonoBehaviour
 
         switch(stage.Prefab)
         {
-        case 902:
+        case TGGlobal.RaidSylarStagePrefab:
             yield return TGLoader.Instance.StartCoroutine( TGSoundManager.Instance.PreLoadSound("Sound/SoundEffects/Raid_Sylar_Cutscene") );
             break;
-        case 904:
+        case TGGlobal.RaidIzacStagePrefab:
             yield return TGLoader.Instance.StartCoroutine( TGSoundManager.Instance.PreLoadSound("Sound/SoundEffects/Raid_Izac_Cutscene") );
             break;
-        case 905:
+        case TGGlobal.RaidGaillerStagePrefab:
             yield return TGLoader.Instance.StartCoroutine( TGSoundManager.Instance.PreLoadSound("Sound/SoundEffects/Raid_Gailler_Cutscene") );
             break;
-        case 906:
+        case TGGlobal.RaidLarspirasStagePrefab:
             yield return TGLoader.Instance.StartCoroutine( TGSoundManager.Instance.PreLoadSound("Sound/SoundEffects/Raid_Larspiras_Cutscene") );
             break;
-        case 907:
+        case TGGlobal.RaidVallorionStagePrefab:
             yield return TGLoader.Instance.StartCoroutine( TGSoundManager.Instance.PreLoadSound("Sound/SoundEffects/Raid_Vallorion_Cutscene") );
             break;
         }
