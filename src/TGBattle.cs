@@ -971,27 +971,27 @@ class TGBattle : MonoBehaviour
 
             switch (TGBattleStageManager.Instance.stage.Prefab)
             {
-                case 902:   //НЧЖѓ
+                case TGGlobal.RaidSylarStagePrefab:   //НЧЖѓ
                     TGRaid.raidInstance.SetRaidAggressiveColor(true);
                     yield return TGUtil.GetWaitForSeconds(3.0f);
                     TGSoundManager.Instance.PlaySound("SylarIntro", "Sound/SoundEffects/Raid_Sylar_Cutscene");
                     break;
-                case 904:   //РЬРЇХЉ
+                case TGGlobal.RaidIzacStagePrefab:   //РЬРЇХЉ
                     TGRaid.raidInstance.SetRaidAggressiveColor(true);
                     yield return TGUtil.GetWaitForSeconds(0.75f);
                     TGSoundManager.Instance.PlaySound("SylarIntro", "Sound/SoundEffects/Raid_Izac_Cutscene");
                     break;
-                case 905:   //АДЗЏ
+                case TGGlobal.RaidGaillerStagePrefab:   //АДЗЏ
                     TGRaid.raidInstance.SetRaidAggressiveColor(true);
                     yield return TGUtil.GetWaitForSeconds(5.2f);
                     TGSoundManager.Instance.PlaySound("SylarIntro", "Sound/SoundEffects/Raid_Gailler_Cutscene");
                     break;
-                case 906:   //ЗЙНКЧЧЖѓНК
+                case TGGlobal.RaidLarspirasStagePrefab:   //ЗЙНКЧЧЖѓНК
                     TGRaid.raidInstance.SetRaidAggressiveColor(true);
                     yield return TGUtil.GetWaitForSeconds(0.7f);
                     TGSoundManager.Instance.PlaySound("LarspirasIntro", "Sound/SoundEffects/Raid_Larspiras_Cutscene");
                     break;
-                case 907:   //ЙкЗЙОюНК
+                case TGGlobal.RaidVallorionStagePrefab:   //ЙкЗЙОюНК
                     TGRaid.raidInstance.SetRaidAggressiveColor(true);
                     yield return TGUtil.GetWaitForSeconds(0.7f);
                     TGSoundManager.Instance.PlaySound("SylarIntro", "Sound/SoundEffects/Raid_Vallorion_Cutscene");
