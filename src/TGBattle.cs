@@ -3660,7 +3660,7 @@ class TGBattle : MonoBehaviour
             {
                 if (FriendlyOrderIndex <= 2)
                 {
-                    if (ShuffledCharacterOrder[i].CharacterTable.Index == 25050011)             //ДыСіРЯ
+                    if (ShuffledCharacterOrder[i].CharacterTable.Index == TGGlobal.KailCharacterIndex)             //ДыСіРЯ
                     {
                         ShuffledCharacterOrder[i].RemainActionTime = 0;
                     }
@@ -3675,7 +3675,7 @@ class TGBattle : MonoBehaviour
                 }
                 else if (FriendlyOrderIndex <= 3)
                 {
-                    if (ShuffledCharacterOrder[i].CharacterTable.Index == 25050011)             //ДыСіРЯ
+                    if (ShuffledCharacterOrder[i].CharacterTable.Index == TGGlobal.KailCharacterIndex)             //ДыСіРЯ
                     {
                         ShuffledCharacterOrder[i].RemainActionTime = 3;
                     }
