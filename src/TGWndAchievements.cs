@@ -1147,11 +1147,11 @@ public class TGWndAchievements : TGWndBase
         switch (_Achieve.Reward.Type)
         {
             case TGEnums.MailType.Gold:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(1).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemGold).Icon);
             case TGEnums.MailType.SuperGodStone:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(3).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemSuperGodStone).Icon);
             case TGEnums.MailType.GodStone:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(4).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemGodStone).Icon);
             case TGEnums.MailType.Item:
                 if (TGItemsTable.Instance.GetItem(_Achieve.Reward.ID) != null)
                     return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(_Achieve.Reward.ID).Icon);
