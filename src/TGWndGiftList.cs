@@ -142,11 +142,11 @@ public class TGWndGiftList : TGWndBase
         switch ((TGEnums.MailType)TGPostGift.Instance.PostList[InMailID].Type)
         {
             case TGEnums.MailType.Gold:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(1).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemGold).Icon);
             case TGEnums.MailType.SuperGodStone:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(3).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemSuperGodStone).Icon);
             case TGEnums.MailType.GodStone:
-                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(4).Icon);
+                return TGUtil.GetCommonItemIconTexture(TGItemsTable.Instance.GetItem(TGGlobal.ItemGodStone).Icon);
             case TGEnums.MailType.Item:
                 // A missing item entry yields null. SetInfo then shows the type name and value
                 // instead of the quantity.
