@@ -517,7 +517,7 @@ public class TGWndItemBagage : TGWndBase
 			{
 				// Read before AddHero, because after the add the hero always exists. True means
 				// the hero was newly obtained and not a duplicate.
-				bool flag = TGHeroes.Instance.GetHero((long)jsonData[i]["hero_id"]) == null;
+				bool isNewHero = TGHeroes.Instance.GetHero((long)jsonData[i]["hero_id"]) == null;
 				TGHeroes.Instance.AddHero(jsonData[i]);
 				int key = (int)jsonData[i]["characterindex"];
 				if (!dictionary.ContainsKey(key))
@@ -526,7 +526,7 @@ public class TGWndItemBagage : TGWndBase
 				}
 				// A duplicate hero does not count as a new character. Its entry drops by one, so
 				// one duplicate leaves -1 against that character index.
-				if (!flag)
+				if (!isNewHero)
 				{
 					int key2 = (int)jsonData[i]["characterindex"];
 					dictionary[key2] = dictionary[key2] - 1;
@@ -536,16 +536,16 @@ public class TGWndItemBagage : TGWndBase
 						TGCharsTable.Character character2 = TGCharsTable.Instance.GetCharacter(character.Base);
 						// The rarity table is indexed from zero while Rarity starts at 1. Rarity 1
 						// reads Raritys[0].
-						int num2 = TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys[character2.Rarity - 1];
+						int convertItem = TGEconomyconstsTable.Instance.MainConsts.CharGetOver.Reduction.Raritys[character2.Rarity - 1];
 						// The conversion item for a duplicate is reduced only if it was already
 						// counted. An entry that reaches zero is removed so the popup does not
 						// show a zero amount.
-						if (dictionary.ContainsKey(num2))
+						if (dictionary.ContainsKey(convertItem))
 						{
-							dictionary[num2] = dictionary[num2] - 1;
-							if (dictionary[num2] == 0)
+							dictionary[convertItem] = dictionary[convertItem] - 1;
+							if (dictionary[convertItem] == 0)
 							{
-								dictionary.Remove(num2);
+								dictionary.Remove(convertItem);
 							}
 						}
 					}
