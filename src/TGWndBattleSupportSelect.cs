@@ -553,12 +553,12 @@ public class TGWndBattleSupportSelect : TGWndBase
 
 	public void OnFollow(TGUserData userdata)
 	{
-		int num = 0;
-		int num2 = 0;
-		TGUserManager.Instance.UpdateFollowFollowerCnt(out num, out num2);
+		int followCount = 0;
+		int followerCount = 0;
+		TGUserManager.Instance.UpdateFollowFollowerCnt(out followCount, out followerCount);
 		// Follow is requested only while the current follow count is below the maximum; otherwise
 		// a limit message is shown.
-		if (TGMasterInfos.Instance.MaxFollowCount > num)
+		if (TGMasterInfos.Instance.MaxFollowCount > followCount)
 		{
 			TGUserManager.Instance.ReqOnFollow(userdata.UserUID, delegate(bool Success, TGUserData _userdata)
 			{
