@@ -57,37 +57,37 @@ public class TGHitNotify : MonoBehaviour
         TGHitNotify.Count++;
         GetComponent<UIPanel>().depth = TGHitNotify.Count;
 
-        UILabel component = TGUtil.GetChild(transform, "lbl_Damage").GetComponent<UILabel>();
+        UILabel damageLabel = TGUtil.GetChild(transform, "lbl_Damage").GetComponent<UILabel>();
         if (damageInfo.damageType == TGDamageCalculator.DamageInfo.DamageType.CRITICAL)
         {
-            component.fontSize = this.CriticalFontSize;
-            component.gradientTop = this.CriticalFontTop;
-            component.gradientBottom = this.CriticalFontBottom;
-            component.color = this.CriticalFontColor;
+            damageLabel.fontSize = this.CriticalFontSize;
+            damageLabel.gradientTop = this.CriticalFontTop;
+            damageLabel.gradientBottom = this.CriticalFontBottom;
+            damageLabel.color = this.CriticalFontColor;
             base.StartCoroutine(this.CriticalAnim());
         }
         else if (damageInfo.damageType == TGDamageCalculator.DamageInfo.DamageType.HEAL)
         {
-            component.fontSize = this.HealFontSize;
-            component.gradientTop = this.HealFontTop;
-            component.gradientBottom = this.HealFontBottom;
-            component.color = this.HealFontColor;
+            damageLabel.fontSize = this.HealFontSize;
+            damageLabel.gradientTop = this.HealFontTop;
+            damageLabel.gradientBottom = this.HealFontBottom;
+            damageLabel.color = this.HealFontColor;
         }
         else
         {
-            component.fontSize = this.NormalFontSize;
-            component.gradientTop = this.NormalFontTop;
-            component.gradientBottom = this.NormalFontBottom;
-            component.color = this.NormalFontColor;
+            damageLabel.fontSize = this.NormalFontSize;
+            damageLabel.gradientTop = this.NormalFontTop;
+            damageLabel.gradientBottom = this.NormalFontBottom;
+            damageLabel.color = this.NormalFontColor;
         }
 
         // Clears the previous number, so a skipped animation leaves no stale value on screen.
-        component.text = string.Empty;
+        damageLabel.text = string.Empty;
         // Unity cannot start coroutines on an inactive object. The number is also suppressed while
         // the battle UI fades out.
         if (this.gameObject.activeSelf && !TGBattle.Instance.IsUIFadeOut)
         {
-            base.StartCoroutine(this.DamageNumAnim(damageInfo.damage, component, InAbsorb));
+            base.StartCoroutine(this.DamageNumAnim(damageInfo.damage, damageLabel, InAbsorb));
         }
     }
 
