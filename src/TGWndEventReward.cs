@@ -185,9 +185,9 @@ public class TGWndEventReward : TGWndBase
 					int count2 = loginRewardTable3.Rewards[day - 1].Count;
 					children6[n].GetComponent<UILabel>().text = "x" + count2;
 				}
-				UILabel component = TGUtil.GetChild(this.EventLoginPopup.transform, "term1").GetComponent<UILabel>();
+				UILabel periodLabel = TGUtil.GetChild(this.EventLoginPopup.transform, "term1").GetComponent<UILabel>();
 				// Shows the event period as "start~end" using the default ToString of each value.
-				component.text = loginRewardTable3.Period.M_Start.ToString() + "~" + loginRewardTable3.Period.End.ToString();
+				periodLabel.text = loginRewardTable3.Period.M_Start.ToString() + "~" + loginRewardTable3.Period.End.ToString();
 			}
 		}
 	}
