@@ -632,8 +632,7 @@ public class TGWndBattleSupportSelect : TGWndBase
 		{
 			// A candidate is kept only when neither its job nor its attribute is filtered out by
 			// the sort popup settings for this window.
-			bool flag = !TGSortPopup.IsJobFilter(list2[i].CharacterInfo.Table.Job, TGSortPopup.PopupType.TGWndBattleSupport) && !TGSortPopup.IsAttributeFilter(list2[i].CharacterInfo.Attribute, TGSortPopup.PopupType.TGWndBattleSupport);
-			if (flag)
+			if (!TGSortPopup.IsJobFilter(list2[i].CharacterInfo.Table.Job, TGSortPopup.PopupType.TGWndBattleSupport) && !TGSortPopup.IsAttributeFilter(list2[i].CharacterInfo.Attribute, TGSortPopup.PopupType.TGWndBattleSupport))
 			{
 				this.SlotList.Add(list2[i]);
 			}
@@ -642,8 +641,7 @@ public class TGWndBattleSupportSelect : TGWndBase
 
 	public void OnUpdateItem(int index, GameObject go)
 	{
-		TGWndBattleSupportSelect.SupporterPrefabClass component = go.GetComponent<TGWndBattleSupportSelect.SupporterPrefabClass>();
-		component.SetInfo(this.SlotList[index]);
+		go.GetComponent<TGWndBattleSupportSelect.SupporterPrefabClass>().SetInfo(this.SlotList[index]);
 	}
 
 	public int OnGetItemCount()
