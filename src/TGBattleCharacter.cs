@@ -682,7 +682,7 @@ public class TGBattleCharacter : TGCharacterBase
             TGFormationsTable.Formation formation4 = TGFormationsTable.Instance.GetFormation(formation3);
             if (formation4 != null && TGMasterInfos.IsActiveForfmationEffectRaid(formation4, TGRaidManager.Instance.CorpsDatas[this.CorpsNum]))
             {
-                int num3 = 0;
+                int level = 0;
                 int maxLv = formation4.MaxLv;
                 // In raids the formation level comes from the first row of exp table 1 whose range
                 // holds the corps's formation exp. With no matching row the level stays 0, and
@@ -695,9 +695,9 @@ public class TGBattleCharacter : TGCharacterBase
                     {
                         if (sLv.Lvl > maxLv)
                         {
-                            num3 = maxLv;
+                            level = maxLv;
                         }
-                        num3 = sLv.Lvl;
+                        level = sLv.Lvl;
                         break;
                     }
                 }
@@ -707,13 +707,13 @@ public class TGBattleCharacter : TGCharacterBase
                     {
                         if (InStat == formation4.Effects[k].EffectType)
                         {
-                            num += Mathf.Lerp(formation4.Effects[k].MinValue, formation4.Effects[k].MaxValue, (float)num3 / (float)maxLv);
+                            num += Mathf.Lerp(formation4.Effects[k].MinValue, formation4.Effects[k].MaxValue, (float)level / (float)maxLv);
                         }
                     }
-                    int num4 = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
-                    if (InStat == formation4.Rows[num4 / 3].Cols[num4 % 3].EffectType)
+                    int cell = TGBattleSlotManager.Instance.GetIndexBySlot((TGSlotPosition.BattleLocation)this.CorpsNum, this.SlotPosition);
+                    if (InStat == formation4.Rows[cell / 3].Cols[cell % 3].EffectType)
                     {
-                        num += Mathf.Lerp((float)formation4.Rows[num4 / 3].Cols[num4 % 3].MinValue, (float)formation4.Rows[num4 / 3].Cols[num4 % 3].MaxValue, (float)num3 / (float)maxLv);
+                        num += Mathf.Lerp((float)formation4.Rows[cell / 3].Cols[cell % 3].MinValue, (float)formation4.Rows[cell / 3].Cols[cell % 3].MaxValue, (float)level / (float)maxLv);
                     }
                 }
             }
@@ -797,11 +797,11 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     // The stage multiplier applies to enemy HP, ATK and DEF only. ColData.ADJ
                     // below applies only when the column's StatType names this stat.
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.HP.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -869,25 +869,25 @@ public class TGBattleCharacter : TGCharacterBase
             {
                 if (TGBattle.Instance.BattleMode == TGBattle.BattleModeEnum.BM_RAID)
                 {
-                    float num2 = (float)this.CharacterInfo.ATK;
+                    float baseATK = (float)this.CharacterInfo.ATK;
                     if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Easy)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Easy);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Easy);
                     }
                     else if(TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Hero)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Hero);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Hero);
                     }
                     else if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Abyss)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Abyss);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Abyss);
                     }
                     else if (TGBattleStageManager.Instance.stage.Difficulty == TGEnums.DungeonDifficulty.Legend)
                     {
-                        num2 = Mathf.Min(num2, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Legend);
+                        baseATK = Mathf.Min(baseATK, (float)TGBattleconstsTable.Instance.MainConsts.RaidATKCorrection.Legend);
                     }
-                    num = num2 + num2 * this.LeaderEffect(TGEnums.StatTypes.ATK) + num2 * this.FormationEffect(TGEnums.StatTypes.ATK) + num2 * this.CharacterInfo.GetPassiveBonus(TGEnums.StatTypes.ATK);
-                    num += num2 * TGRaidManager.Instance.GetGodStat(this.CharacterTable.Stats.ATTR, TGEnums.StatTypes.ATK, this.CorpsNum);
+                    num = baseATK + baseATK * this.LeaderEffect(TGEnums.StatTypes.ATK) + baseATK * this.FormationEffect(TGEnums.StatTypes.ATK) + baseATK * this.CharacterInfo.GetPassiveBonus(TGEnums.StatTypes.ATK);
+                    num += baseATK * TGRaidManager.Instance.GetGodStat(this.CharacterTable.Stats.ATTR, TGEnums.StatTypes.ATK, this.CorpsNum);
                 }
                 else
                 {
@@ -912,11 +912,11 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (TGBattleStageManager.Instance != null)
                 {
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.ATK.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -941,8 +941,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.ATK)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ATK, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ATK, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -986,11 +985,11 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (TGBattleStageManager.Instance != null)
                 {
-                    num = (float)((int)((float)num * TGBattleStageManager.Instance.CurAIADJ));
+                    num = (float)((int)(num * TGBattleStageManager.Instance.CurAIADJ));
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DEF.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num * this.EventCharADJ);
@@ -1014,8 +1013,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DEF)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DEF, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DEF, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1061,7 +1059,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DAA.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1081,8 +1079,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DAA)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAA, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAA, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1126,7 +1123,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DAR.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1146,8 +1143,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DAR)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAR, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DAR, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1194,7 +1190,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.CRIT.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1214,8 +1210,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.CRIT)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRIT, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRIT, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1255,7 +1250,7 @@ public class TGBattleCharacter : TGCharacterBase
                 num = (float)this.CharacterInfo.CRITBonus;
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.CRITBonus.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1275,8 +1270,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.CRITBonus)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRITBonus, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.CRITBonus, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1333,7 +1327,7 @@ public class TGBattleCharacter : TGCharacterBase
                 num = (float)this.CharacterInfo.DPEN;
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.DPEN.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return Mathf.RoundToInt(num);
@@ -1353,8 +1347,7 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.DPEN)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DPEN, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.DPEN, buffItems[j].CalcType, buffItems[j].Value);
                     }
                 }
             }
@@ -1420,7 +1413,7 @@ public class TGBattleCharacter : TGCharacterBase
                 }
                 if (this.ColData != null && this.ColData.StatType == TGEnums.StatTypes.ACT.ToString())
                 {
-                    num = (float)((int)((float)num * this.ColData.ADJ));
+                    num = (float)((int)(num * this.ColData.ADJ));
                 }
             }
             return num;
@@ -1443,15 +1436,14 @@ public class TGBattleCharacter : TGCharacterBase
                 {
                     if (buffItems[j].Target == TGEnums.StatTypes.ACT)
                     {
-                        float num2 = this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ACT, buffItems[j].CalcType, buffItems[j].Value);
-                        num += num2;
+                        num += this.GetBuffValue(contEffectList[i], (float)this.CharacterInfo.ACT, buffItems[j].CalcType, buffItems[j].Value);
                         // The floor of ACT.Min / 100 is applied after each ACT buff item is added,
                         // so it only acts on units with at least one ACT buff. Min 50 gives a
                         // floor of 0.5 before the division.
-                        float num3 = (float)TGBattleconstsTable.Instance.MainConsts.ACT.Min / 100f;
-                        if (num <= num3)
+                        float actFloor = (float)TGBattleconstsTable.Instance.MainConsts.ACT.Min / 100f;
+                        if (num <= actFloor)
                         {
-                            num = num3;
+                            num = actFloor;
                         }
                     }
                 }
@@ -2667,7 +2659,7 @@ public class TGBattleCharacter : TGCharacterBase
             }
         }
         // The old HP is kept so the UI bar can animate from it.
-        int num2 = this.m_HP;
+        int oldHP = this.m_HP;
 
         // Once the raid end has been received, HP stays frozen. The death checks and the relay
         // below still run.
@@ -2677,7 +2669,7 @@ public class TGBattleCharacter : TGCharacterBase
 
             if (this.m_CharacterUI)
             {
-                this.m_CharacterUI.SetHP(this.m_HP, num2, this.MAXHP);
+                this.m_CharacterUI.SetHP(this.m_HP, oldHP, this.MAXHP);
             }
 
             TGBattleHeroUIManager.Instance.RefreshHP(this);
@@ -2747,12 +2739,12 @@ public class TGBattleCharacter : TGCharacterBase
     /// </summary>
     public void SyncRaidCharacterHP(int HP)
     {
-        int num = this.m_HP;
+        int oldHP = this.m_HP;
         this.m_HP = Math.Max(0, Math.Min(HP, this.MAXHP));
         this.ReservedHP = this.m_HP;
         if (this.m_CharacterUI)
         {
-            this.m_CharacterUI.SetHP(this.m_HP, num, this.MAXHP);
+            this.m_CharacterUI.SetHP(this.m_HP, oldHP, this.MAXHP);
         }
         TGBattleHeroUIManager.Instance.RefreshHP(this);
         if (this.IsUndying && this.m_HP <= 0)
@@ -2806,15 +2798,15 @@ public class TGBattleCharacter : TGCharacterBase
     /// </summary>
     public void ResetTargetCorps()
     {
-        int num = -1;
-        int num2 = 0;
+        int maxAggro = -1;
+        int targetCorps = 0;
         for (int i = 0; i < this.Aggro.Count; i++)
         {
             if (!TGBattle.Instance.IsAllyPartyDisabled(i))
             {
                 if (!TGBattle.Instance.IsAllyPartyReservedDisabled(i))
                 {
-                    bool flag = false;
+                    bool taunterFound = false;
                     foreach (TGBattleCharacter tgbattleCharacter in TGBattle.Instance.m_allies[i].Values)
                     {
                         if (!(tgbattleCharacter == null))
@@ -2825,24 +2817,24 @@ public class TGBattleCharacter : TGCharacterBase
                                 {
                                     if (tgbattleCharacter.GetContEffectByType(TGEnums.ContEffTypes.Taunt) != null)
                                     {
-                                        // Aggro is never below 0 and num starts at -1, so the
+                                        // Aggro is never below 0 and maxAggro starts at -1, so the
                                         // first corps found with a live taunter always wins and
                                         // the method returns right after it. A taunt therefore
                                         // goes to the lowest corps index, not the highest aggro.
-                                        if (this.Aggro[i] > num)
+                                        if (this.Aggro[i] > maxAggro)
                                         {
-                                            flag = true;
-                                            num2 = tgbattleCharacter.CorpsNum;
-                                            num = this.Aggro[i];
+                                            taunterFound = true;
+                                            targetCorps = tgbattleCharacter.CorpsNum;
+                                            maxAggro = this.Aggro[i];
                                         }
                                     }
                                 }
                             }
                         }
                     }
-                    if (flag)
+                    if (taunterFound)
                     {
-                        this.SetTargetCoprsNum(num2, true);
+                        this.SetTargetCoprsNum(targetCorps, true);
                         return;
                     }
                 }
@@ -2854,8 +2846,8 @@ public class TGBattleCharacter : TGCharacterBase
         {
             return;
         }
-        num = -1;
-        num2 = 0;
+        maxAggro = -1;
+        targetCorps = 0;
         for (int j = 0; j < this.Aggro.Count; j++)
         {
             if (!TGBattle.Instance.IsAllyPartyDisabled(j))
@@ -2864,10 +2856,10 @@ public class TGBattleCharacter : TGCharacterBase
                 { 
                     // The comparison is strictly greater, so ties go to the lower corps index.
                     // With no enabled corps, the target falls back to corps 0.
-                    if (this.Aggro[j] > num)
+                    if (this.Aggro[j] > maxAggro)
                     {
-                        num2 = j;
-                        num = this.Aggro[j];
+                        targetCorps = j;
+                        maxAggro = this.Aggro[j];
                     }
                 }
             }
@@ -2876,7 +2868,7 @@ public class TGBattleCharacter : TGCharacterBase
         // SetTargetCoprsNum. The taunt choice above is applied on every client.
         if (TGRaid.raidInstance != null && TGBattle.Instance.NeedControlBattle && !TGBattle.Instance.IsBattleOver())
         {
-            this.SetTargetCoprsNum(num2, true);
+            this.SetTargetCoprsNum(targetCorps, true);
         }
     }
     /// <summary>

@@ -553,12 +553,12 @@ public class TGWndBattleSupportSelect : TGWndBase
 
 	public void OnFollow(TGUserData userdata)
 	{
-		int num = 0;
-		int num2 = 0;
-		TGUserManager.Instance.UpdateFollowFollowerCnt(out num, out num2);
+		int followCount = 0;
+		int followerCount = 0;
+		TGUserManager.Instance.UpdateFollowFollowerCnt(out followCount, out followerCount);
 		// Follow is requested only while the current follow count is below the maximum; otherwise
 		// a limit message is shown.
-		if (TGMasterInfos.Instance.MaxFollowCount > num)
+		if (TGMasterInfos.Instance.MaxFollowCount > followCount)
 		{
 			TGUserManager.Instance.ReqOnFollow(userdata.UserUID, delegate(bool Success, TGUserData _userdata)
 			{
@@ -632,8 +632,7 @@ public class TGWndBattleSupportSelect : TGWndBase
 		{
 			// A candidate is kept only when neither its job nor its attribute is filtered out by
 			// the sort popup settings for this window.
-			bool flag = !TGSortPopup.IsJobFilter(list2[i].CharacterInfo.Table.Job, TGSortPopup.PopupType.TGWndBattleSupport) && !TGSortPopup.IsAttributeFilter(list2[i].CharacterInfo.Attribute, TGSortPopup.PopupType.TGWndBattleSupport);
-			if (flag)
+			if (!TGSortPopup.IsJobFilter(list2[i].CharacterInfo.Table.Job, TGSortPopup.PopupType.TGWndBattleSupport) && !TGSortPopup.IsAttributeFilter(list2[i].CharacterInfo.Attribute, TGSortPopup.PopupType.TGWndBattleSupport))
 			{
 				this.SlotList.Add(list2[i]);
 			}
@@ -642,8 +641,7 @@ public class TGWndBattleSupportSelect : TGWndBase
 
 	public void OnUpdateItem(int index, GameObject go)
 	{
-		TGWndBattleSupportSelect.SupporterPrefabClass component = go.GetComponent<TGWndBattleSupportSelect.SupporterPrefabClass>();
-		component.SetInfo(this.SlotList[index]);
+		go.GetComponent<TGWndBattleSupportSelect.SupporterPrefabClass>().SetInfo(this.SlotList[index]);
 	}
 
 	public int OnGetItemCount()
