@@ -390,7 +390,7 @@ public class TGEventDungeonManager : MonoBehaviour {
 				DateTime newTime = time.AddDays (plusDays);
 				return new DateTime (newTime.Year, newTime.Month, newTime.Day, 0, 0, 0);
 			} else if (scheduleTable.DungeonType == TGEnums.ScheduleEventDungeonType.Monthly) {
-				DateTime newTime = time.AddMonths (1);
+				DateTime newTime = new DateTime (time.Year, (int)scheduleTable.Month, 1, 0, 0, 0).AddMonths (1);
 				return new DateTime (newTime.Year, newTime.Month, 1, 0, 0, 0);
 			}
 		} else if (scheduleTable.Event == TGEnums.ScheduleEventScheduleType.Time) {

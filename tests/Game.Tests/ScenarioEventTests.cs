@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -446,6 +447,46 @@ namespace Game.Tests
 			Assert.Equal(new DateTime(2026, 12, 19, 0, 0, 0), later.EndTime);
 			Assert.Equal(later.StartTime.AddMinutes(-5), later.WillStartTime[0].Time);
 			Assert.Empty(manager.GetActiveEventDungeons(TGEnums.DungeonTypes.Raid));
+			ServerClock(DateTime.UtcNow);
+		}
+
+		// A manager over the given schedules, each on its own dungeon of Event type.
+		static TGEventDungeonManager EventDungeonManager(params TGDungeonscheduleTable.Schedule[] list)
+		{
+			EngineHost.Reset();
+			TGDungeonsTable dungeons = ScriptableObject.CreateInstance<TGDungeonsTable>();
+			TGDungeonscheduleTable schedules = ScriptableObject.CreateInstance<TGDungeonscheduleTable>();
+			foreach (TGDungeonscheduleTable.Schedule schedule in list)
+			{
+				dungeons.m_Dungeons.Add(new TGDungeonsTable.Dungeon { Index = schedule.DungeonIndex, Type = TGEnums.DungeonTypes.Event });
+				schedules.m_Schedules.Add(schedule);
+			}
+			dungeons.ResetDictionary();
+			schedules.ResetDictionary();
+			return new GameObject("EventDungeonManager").AddComponent<TGEventDungeonManager>();
+		}
+
+		// One pass of the manager's Update for a dungeon: the schedules are read again, then its notices raised.
+		static void RaiseNotices(TGEventDungeonManager manager, int dungeonIndex)
+		{
+			manager.UpdateEventDungeonInfo();
+			typeof(TGEventDungeonManager).GetMethod("UpdateEventDungeon", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(manager, new object[] { manager.GetEventDungeon(dungeonIndex) });
+		}
+
+		// A monthly schedule for a month already past ends with that month, so it does not start now.
+		[Fact]
+		public void MonthlyEventDungeonOfAnotherMonthEndsWithThatMonth()
+		{
+			TGEventDungeonManager manager = EventDungeonManager(new TGDungeonscheduleTable.Schedule { Index = 1, DungeonIndex = 10, Event = TGEnums.ScheduleEventScheduleType.Date, DungeonType = TGEnums.ScheduleEventDungeonType.Monthly, Month = TGEnums.MonthType.Mar });
+			ServerClock(new DateTime(2026, 12, 16, 10, 30, 0));
+			int started = 0;
+			manager.OnEventStarted += dungeon => started++;
+
+			RaiseNotices(manager, 10);
+
+			Assert.Equal(new DateTime(2026, 4, 1, 0, 0, 0), manager.GetEventDungeon(10).EndTime);
+			Assert.Equal(0, started);
 			ServerClock(DateTime.UtcNow);
 		}
 	}
