@@ -528,6 +528,14 @@ public class TGEventDungeonManager : MonoBehaviour {
 						bPush = true;
 					}
 				}
+
+				// A schedule open again after the stored entry has ended is a new occurrence, so its
+				// notices are raised again.
+				if (dayWeeklySchedule.ContainsKey (e.Current.Value.Index)) {
+					if (startTime >= TableEventDungeons [e.Current.Value.DungeonIndex].EndTime) {
+						bPush = true;
+					}
+				}
 			} else {
 				// First time this dungeon is seen from the table, so an entry is always created.
 				bPush = true;

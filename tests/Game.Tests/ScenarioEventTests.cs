@@ -489,5 +489,30 @@ namespace Game.Tests
 			Assert.Equal(0, started);
 			ServerClock(DateTime.UtcNow);
 		}
+
+		// A daily slot raises its start, closing and end notices again for the next day's slot.
+		[Fact]
+		public void DailyEventDungeonRaisesItsNoticesAgainTheNextDay()
+		{
+			TGDungeonscheduleTable.Schedule daily = new TGDungeonscheduleTable.Schedule { Index = 1, DungeonIndex = 10, Event = TGEnums.ScheduleEventScheduleType.Time, DungeonType = TGEnums.ScheduleEventDungeonType.Weekly, Mon = true, Tue = true, Wed = true, Thu = true, Fri = true, Sat = true, Sun = true };
+			daily.Times.Times.Add(new TGDungeonscheduleTable.Schedule.sTimes.sTime { StartTime = 9, EndTime = 12 });
+			TGEventDungeonManager manager = EventDungeonManager(daily);
+			List<string> notices = new List<string>();
+			manager.OnEventStarted += dungeon => notices.Add("start " + dungeon.StartTime.Day);
+			manager.OnEventWillInactive += dungeon => notices.Add("closing " + dungeon.EndTime.Day);
+			manager.OnEventFinished += dungeon => notices.Add("end " + dungeon.EndTime.Day);
+
+			foreach (int day in new int[] { 16, 17 })
+			{
+				foreach (int minutes in new int[] { 10 * 60 + 30, 11 * 60 + 52, 12 * 60 + 30 })
+				{
+					ServerClock(new DateTime(2026, 12, day).AddMinutes(minutes));
+					RaiseNotices(manager, 10);
+				}
+			}
+
+			Assert.Equal(new string[] { "start 16", "closing 16", "end 16", "start 17", "closing 17", "end 17" }, notices);
+			ServerClock(DateTime.UtcNow);
+		}
 	}
 }
