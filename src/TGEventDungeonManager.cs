@@ -316,8 +316,8 @@ public class TGEventDungeonManager : MonoBehaviour {
 				}
 			}
 
-			// Every slot today has passed, so the first usable slot is taken a day later, or a
-			// week later when isPush is set.
+			// Every slot today has passed, so the first usable slot is taken on the next open day,
+			// or a week later when isPush is set.
 			if (isLastTime) {
 				for (int i = 0; i < scheduleTable.Times.Times.Count; ++i) {
 					if (scheduleTable.Times.Times [i].StartTime == 0 && scheduleTable.Times.Times [i].EndTime == 0) {
@@ -329,7 +329,10 @@ public class TGEventDungeonManager : MonoBehaviour {
 						return newTime.AddDays (7);
 					} else {
 						DateTime newTime = new DateTime (time.Year, time.Month, time.Day, scheduleTable.Times.Times [i].StartTime, 0, 0);
-						return newTime.AddDays (1);
+						do {
+							newTime = newTime.AddDays (1);
+						} while (CheckDay (scheduleTable, newTime) == false);
+						return newTime;
 					}
 				}
 			}

@@ -514,5 +514,21 @@ namespace Game.Tests
 			Assert.Equal(new string[] { "start 16", "closing 16", "end 16", "start 17", "closing 17", "end 17" }, notices);
 			ServerClock(DateTime.UtcNow);
 		}
+
+		// A weekly slot asked after today's last slot starts on the next open weekday, not tomorrow.
+		[Fact]
+		public void WeeklySlotPastTodaysLastStartsOnTheNextOpenDay()
+		{
+			TGDungeonscheduleTable.Schedule weekly = new TGDungeonscheduleTable.Schedule { Index = 1, DungeonIndex = 10, Event = TGEnums.ScheduleEventScheduleType.Time, DungeonType = TGEnums.ScheduleEventDungeonType.Weekly, Mon = true, Wed = true };
+			weekly.Times.Times.Add(new TGDungeonscheduleTable.Schedule.sTimes.sTime { StartTime = 9, EndTime = 12 });
+			TGEventDungeonManager manager = EventDungeonManager(weekly);
+			// a Monday, 13:30
+			ServerClock(new DateTime(2026, 12, 14, 13, 30, 0));
+
+			manager.UpdateEventDungeonInfo();
+
+			Assert.Equal(new DateTime(2026, 12, 16, 9, 0, 0), manager.GetEventDungeon(10).StartTime);
+			ServerClock(DateTime.UtcNow);
+		}
 	}
 }
