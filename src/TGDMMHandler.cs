@@ -343,11 +343,11 @@ public class TGDMMHandler : TGBaseHandler<TGDMMHandler>
 
 		if (TGMasterInfos.Instance.AccountPlatform == TGEnums.TGAccoutPlatform.TORVATRA)
 		{
-			url += "?token=" + UnityEngine.Random.Range(0, 1.0f) + "&olgid=" + TGMasterInfos.Instance.OlgID + "&dmmsessionkey=" + SessionKey + "&nick=" + TGMasterInfos.Instance.NickName + "&baseurl=http://game-server.example/WebGLBuild/sinhora_test&account=torvatra";
+			url += "?token=" + UnityEngine.Random.Range(0, 1.0f) + "&olgid=" + TGMasterInfos.Instance.OlgID + "&dmmsessionkey=" + SessionKey + "&nick=" + Uri.EscapeDataString(TGMasterInfos.Instance.NickName) + "&baseurl=http://game-server.example/WebGLBuild/sinhora_test&account=torvatra";
 		}
 		else if (TGMasterInfos.Instance.AccountPlatform == TGEnums.TGAccoutPlatform.GUEST)
 		{
-			url += "?token=" + UnityEngine.Random.Range(0, 1.0f) + "&uid=" + TGMasterInfos.Instance.UserUID + "&sessionkey=" + TGMasterInfos.Instance.SessionKey + "&nick=" + TGMasterInfos.Instance.NickName + "&baseurl=http://game-server.example/WebGLBuild/sinhora_test&account=guest";
+			url += "?token=" + UnityEngine.Random.Range(0, 1.0f) + "&uid=" + TGMasterInfos.Instance.UserUID + "&sessionkey=" + TGMasterInfos.Instance.SessionKey + "&nick=" + Uri.EscapeDataString(TGMasterInfos.Instance.NickName) + "&baseurl=http://game-server.example/WebGLBuild/sinhora_test&account=guest";
 		}
 
 		if (TGWebPageHandler.Instance != null)
