@@ -430,13 +430,12 @@ public class TGADVCommentElement : TGADVElement
 
     public override IEnumerator Execute()
     {
-		getOK = false;
+		// A comment opens no window that could answer it, so the step is done at once.
+		getOK = true;
 		
 		// Every "//" is stripped from the message before it is shown.
 		ParentSystem.SetInputDialog(CommentMessage.Replace("//", string.Empty));
 		
-		// getOK is only reset to false in this class, so this loop ends only if something outside
-		// sets it.
 		while (!getOK)
 		{
 			yield return TGUtil.WaitForEndOfFrame;

@@ -84,6 +84,29 @@ namespace Game.Tests
 			}
 		}
 
+		// An ADV system as a script step sees it: the dialog roots that closing a choice hides.
+		static TGADVSystem AdvRoots()
+		{
+			EngineHost.Reset();
+			GameObject go = new GameObject("ADVSystem");
+			go.SetActive(false);
+			TGADVSystem adv = go.AddComponent<TGADVSystem>();
+			adv.NarrationRoot = new GameObject("narrationRoot");
+			adv.PointingHand = new GameObject("PointingHand");
+			adv.SelButtonssRoot = new GameObject("btns");
+			adv.InputRoot = new GameObject("Input");
+			adv.DialogMark = new GameObject("btnDialog_Mark");
+			return adv;
+		}
+
+		// A comment step shows nothing and waits for nothing.
+		[Fact]
+		public void CommentStepEndsAtOnce()
+		{
+			TGADVCommentElement comment = new TGADVCommentElement { ParentSystem = AdvRoots(), CommentMessage = "// the bridge scene", Wait = true };
+			Assert.False(comment.Execute().MoveNext());
+		}
+
 		// A cinematic file: Initials move the cinematic root, each EventSequence plays its entities' Do
 		// steps in order (here a delay, then hiding the camera rig), and the cinematic ends.
 		[Fact]
