@@ -70,6 +70,7 @@ public class TGEventElementEvent : TGEventElement
     public TGEventElementEvent.EventType type;
 
     private bool getMovePacket = false;
+    private bool movePacketOK = false;
 
     /// <summary>
     /// Lookup from the exact, case-sensitive enum name to the value. Each new EventType member
@@ -927,8 +928,8 @@ public class TGEventElementEvent : TGEventElement
                         TGMasterLocationInfo.Instance.CurFieldNodeIndex = UserPos;
                         TGMasterLocationInfo.Instance.IsInTown = false;
 
-                        // The flag is reset before sending. OnGetMovePacket sets it only on
-                        // success, so a failed request leaves this loop waiting forever.
+                        // The flag is reset before sending. OnGetMovePacket sets it on any
+                        // answer; the scene changes only when the move succeeded.
                         getMovePacket = false;
                         TGMasterLocationInfo.Instance.SendMovePacket(OnGetMovePacket);
 
@@ -936,6 +937,8 @@ public class TGEventElementEvent : TGEventElement
                         {
                             yield return TGUtil.WaitForEndOfFrame;
                         }
+                        if (!movePacketOK)
+                            yield break;
 
                         // The scene change is started on the scene manager, so it continues after
                         // this coroutine ends.
@@ -970,6 +973,8 @@ public class TGEventElementEvent : TGEventElement
                     {
                         yield return TGUtil.WaitForEndOfFrame;
                     }
+                    if (!movePacketOK)
+                        yield break;
 
                     TGSceneManager.Instance.StartCoroutine(TGSceneManager.Instance.StartSceneTransition(TGSceneManager.TGScene.TG_TOWN));
                 }
@@ -2041,13 +2046,12 @@ public class TGEventElementEvent : TGEventElement
     }
 
     /// <summary>
-    /// A failed response leaves getMovePacket false, so the LoadField and LoadTown waits never end.
+    /// Any answer ends the LoadField and LoadTown waits; movePacketOK tells them whether the move
+    /// succeeded.
     /// </summary>
     private void OnGetMovePacket(bool Success, LitJson.JsonData Recv)
     {
-        if (Success)
-        {
-            getMovePacket = true;
-        }
+        movePacketOK = Success;
+        getMovePacket = true;
     }
 }

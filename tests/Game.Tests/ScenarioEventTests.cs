@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -323,6 +324,39 @@ namespace Game.Tests
 			events.StartCoroutine(town.ProcessEvent());
 			EngineHost.Frame(0.1f);
 			Assert.Equal("Open", town.GetString("Gate"));
+		}
+
+		// An event step that moves the player, run until it waits on the server's answer.
+		static IEnumerator MoveStep(string type, RaidChatTests.HttpPeer server)
+		{
+			EngineHost.Reset();
+			new GameObject("MasterInfos").AddComponent<TGMasterInfos>();
+			new GameObject("Heroes").AddComponent<TGHeroes>();
+			new GameObject("Location").AddComponent<TGMasterLocationInfo>();
+			ScriptableObject.CreateInstance<TGTownsTable>().ResetDictionary();
+			ScriptableObject.CreateInstance<TGDungeonsTable>().ResetDictionary();
+			new GameObject("PacketHandler").AddComponent<TGWWWPacketHandler>();
+			GameObject community = new GameObject("Community");
+			community.AddComponent(Type.GetType("TGTCPCommunity, Game", true));
+			RaidChatTests.Http(server);
+			TGEventElementEvent step = new TGEventElementEvent();
+			step.ParseCSV(new Dictionary<string, string> { { "Type", type }, { "FieldIndex", "3" }, { "TownIndex", "7" }, { "DestFieldIndex", "4" } });
+			IEnumerator run = step.Execute(null);
+			Assert.True(run.MoveNext());
+			return run;
+		}
+
+		// A move to a town that the server refuses ends the step, with no scene change (there is no
+		// scene manager here, so starting one would throw).
+		[Fact]
+		public void RefusedTownMoveEndsTheEventStep()
+		{
+			using (RaidChatTests.HttpPeer server = new RaidChatTests.HttpPeer())
+			{
+				IEnumerator run = MoveStep("LoadTown", server);
+				Assert.Equal("move", (string)server.Answer("{\"ret\":false}")["cmd"]);
+				RaidChatTests.Pump(() => !run.MoveNext());
+			}
 		}
 
 		// A guerrilla event's reward popup: one slot a reward, in order, an empty reward type leaves
