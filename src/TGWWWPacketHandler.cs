@@ -795,10 +795,10 @@ public class TGWWWPacketHandler : MonoBehaviour {
     /// </summary>
     public void OnResponseFieldMove(bool Success, JsonData Recv)
     {
+        ReqFieldMove = false;
+
         if (Success)
         {
-            ReqFieldMove = false;
-
             if (!(bool)Recv["ret"])
             {
                 // Fail

@@ -359,6 +359,18 @@ namespace Game.Tests
 			}
 		}
 
+		// A field move that the server refuses ends the step that waits on it.
+		[Fact]
+		public void RefusedFieldMoveEndsTheEventStep()
+		{
+			using (RaidChatTests.HttpPeer server = new RaidChatTests.HttpPeer())
+			{
+				IEnumerator run = MoveStep("ReqFieldMove", server);
+				Assert.Equal("field_move", (string)server.Answer("{\"ret\":false}")["cmd"]);
+				RaidChatTests.Pump(() => !run.MoveNext());
+			}
+		}
+
 		// A guerrilla event's reward popup: one slot a reward, in order, an empty reward type leaves
 		// no slot, and the grid lays the slots out.
 		[Fact]
