@@ -32,11 +32,9 @@ public class TGCInitialsNode : TGCinematicNode {
 			GameObject Prefab = TGLoader.Load(BackGroundPrefab, "prf") as GameObject;
 			if (Prefab) {
 				BackgroundObject = GameObject.Instantiate(Prefab);
+				BackgroundObject.transform.parent = TGCinematicManager.Instance.CinematicRoot.transform;
+				BackgroundObject.transform.localPosition = Vector3.zero;
 			}
-			// Runs even when the prefab failed to load; BackgroundObject is then null or left from
-			// an earlier play.
-			BackgroundObject.transform.parent = TGCinematicManager.Instance.CinematicRoot.transform;
-			BackgroundObject.transform.localPosition = Vector3.zero;
 		}
 		else if (TownIndex != -1) {
 			if (TGTown.Instance) {

@@ -181,6 +181,35 @@ namespace Game.Tests
 			}
 		}
 
+		// A background prefab that does not load leaves the cinematic without a backdrop; the
+		// Initials' own entities still play and the cinematic ends.
+		[Fact]
+		public void CinematicWhoseBackgroundDoesNotLoadStillPlaysAndEnds()
+		{
+			string folder = NewResources();
+			try
+			{
+				Write(folder, "Events/Scripts/Cinematic/Tog_NoBackground.xml",
+					"<Cinematic><Initials BackGroundPrefab=\"Events/Backgrounds/Bridge\"><Entity EntityType=\"Camera\" EntityName=\"Cam\">" +
+					"<Do Action=\"SetActive\" Active=\"false\"/></Entity></Initials></Cinematic>");
+				GameObject rig = new GameObject("CameraRig");
+				GameObject cam = new GameObject("MainCamera");
+				cam.tag = "MainCamera";
+				cam.AddComponent<Camera>();
+				cam.transform.parent = rig.transform;
+				TGCinematicManager manager = new GameObject("CinematicManager").AddComponent<TGCinematicManager>();
+
+				manager.PlayCinematic("Tog_NoBackground");
+				for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+				Assert.False(rig.activeSelf);
+				Assert.False(TGCinematic.isPlaying);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		// A movie: its tracks start at their times on their actors, its events fire once at their
 		// times, and at the end the track restores the actor and the movie reports completion.
 		[Fact]
