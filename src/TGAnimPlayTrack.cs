@@ -29,8 +29,8 @@ public class TGAnimPlayTrack : TGTrackBase
 	}
 
 	/// <summary>
-	/// A TIMESCALE track restores the Spine time scale to 1 on end, not to the value it had before
-	/// Start.
+	/// A TIMESCALE track restores the Spine time scale (or the legacy Animation's clip speeds) to 1
+	/// on end, not to the value it had before Start.
 	/// </summary>
 	public override void End()
 	{
@@ -41,6 +41,13 @@ public class TGAnimPlayTrack : TGTrackBase
 			if (componentInChildren)
 			{
 				componentInChildren.timeScale = 1f;
+			}
+			else if (this.Actor.GetComponentInChildren<Animation>())
+			{
+				foreach (AnimationState state in this.Actor.GetComponentInChildren<Animation>())
+				{
+					state.speed = 1f;
+				}
 			}
 		}
 	}
@@ -73,7 +80,14 @@ public class TGAnimPlayTrack : TGTrackBase
 		else
 		{
 			Animation animation = this.Actor.GetComponentInChildren<Animation>();
-			if (animation)
+			if (animation && this.animPlayType == TGAnimPlayTrack.AnimPlayType.TIMESCALE)
+			{
+				foreach (AnimationState state in animation)
+				{
+					state.speed = this.timeScaleVal;
+				}
+			}
+			else if (animation)
 			{
 				animation.CrossFade(this.AnimName, 0.1f);
 				// Throws if the Animation has no clip named AnimName, since the indexer returns

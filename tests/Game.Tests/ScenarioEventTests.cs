@@ -279,6 +279,33 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Return", "Return" }, events);
 		}
 
+		// A time-scale track on an actor with a legacy Animation sets its clips' speed while the
+		// track runs, as it does a skeleton's time scale, and puts it back at the end.
+		[Fact]
+		public void MovieTimeScaleTrackSlowsALegacyAnimationWhileItRuns()
+		{
+			EngineHost.Reset();
+			TGMovieData data = ScriptableObject.CreateInstance<TGMovieData>();
+			data.name = "Slow";
+			data.AnimPlayTracks.Add(new TGAnimPlayTrack { ActorInTrack = "Golem", StartTime = 0.2f, Duration = 1f, animPlayType = TGAnimPlayTrack.AnimPlayType.TIMESCALE, timeScaleVal = 0.5f });
+			GameObject owner = new GameObject("Boss");
+			GameObject golem = new GameObject("Golem");
+			golem.transform.parent = owner.transform;
+			Animation animation = golem.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip { length = 1f }, "Idle");
+			animation.Play("Idle");
+			TGMovie movie = owner.AddComponent<TGMovie>();
+			movie.MovieDatas.Add(data);
+
+			movie.Play("Slow");
+			EngineHost.Frame(0.3f);
+			Assert.Equal(0.5f, animation["Idle"].speed);
+			Assert.True(animation.IsPlaying("Idle"));
+			for (int i = 0; i < 5; i++) EngineHost.Frame(0.3f);
+			Assert.False(movie.isPlaying);
+			Assert.Equal(1f, animation["Idle"].speed);
+		}
+
 		// The bag-full guidance's sell button: an item overflow opens the sell list (which loads
 		// behind the wait ring first); a hero overflow only closes the window.
 		[Fact]
