@@ -1420,6 +1420,11 @@ public class TGADVSystem : MonoBehaviour {
 		int selectid = int.Parse(name.Replace("btnSel","")) - 1;
 		string Answer = string.Empty;
 		TGADVSelectDialogElement temp = CurADVElement as TGADVSelectDialogElement;
+		// Empty answers get no button, so a button past one holds the next answer.
+		if(string.IsNullOrEmpty(temp.Answer1))
+			selectid++;
+		if(selectid >= 1 && string.IsNullOrEmpty(temp.Answer2))
+			selectid++;
 		switch(selectid){
 		case 0:
 			Answer = temp.Answer1;

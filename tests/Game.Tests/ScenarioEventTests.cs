@@ -100,6 +100,25 @@ namespace Game.Tests
 			return adv;
 		}
 
+		// With the middle answer empty the choice shows two buttons, the second holding the third
+		// answer: picking it goes to the third answer's line and logs that answer.
+		[Fact]
+		public void SelectDialogButtonPastAnEmptyAnswerTakesTheAnswerItShows()
+		{
+			TGADVSystem adv = AdvRoots();
+			TGADVSelectDialogElement select = new TGADVSelectDialogElement { ParentSystem = adv, Answer1 = "Stay", Answer3 = "Leave", Target1 = 20, Target2 = 30, Target3 = 40 };
+			System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			typeof(TGADVSystem).GetField("CurADVElement", hidden).SetValue(adv, select);
+			typeof(TGADVSystem).GetField("LogsIndex", hidden).SetValue(adv, 1);
+			var logs = (Dictionary<int, TGADVSystem.LogPrefab>)typeof(TGADVSystem).GetField("DialogLogs", hidden).GetValue(adv);
+			logs.Add(0, new TGADVSystem.LogPrefab(0, "Guide", "Which way?"));
+
+			adv.OnSelect("btnSel2");
+			Assert.Equal(40, adv.TargetLine);
+			Assert.EndsWith("Leave", logs[0].Message);
+			Assert.False(adv.SelButtonssRoot.activeSelf);
+		}
+
 		// A comment step shows nothing and waits for nothing.
 		[Fact]
 		public void CommentStepEndsAtOnce()
