@@ -421,27 +421,17 @@ namespace Game.Tests
 			return run;
 		}
 
-		// A move to a town that the server refuses ends the step, with no scene change (there is no
-		// scene manager here, so starting one would throw).
-		[Fact]
-		public void RefusedTownMoveEndsTheEventStep()
+		// A move to a town, or a field move, that the server refuses ends the step that waits on it,
+		// with no scene change (there is no scene manager here, so starting one would throw).
+		[Theory]
+		[InlineData("LoadTown", "move")]
+		[InlineData("ReqFieldMove", "field_move")]
+		public void RefusedMoveEndsTheEventStep(string type, string command)
 		{
 			using (RaidChatTests.HttpPeer server = new RaidChatTests.HttpPeer())
 			{
-				IEnumerator run = MoveStep("LoadTown", server);
-				Assert.Equal("move", (string)server.Answer("{\"ret\":false}")["cmd"]);
-				RaidChatTests.Pump(() => !run.MoveNext());
-			}
-		}
-
-		// A field move that the server refuses ends the step that waits on it.
-		[Fact]
-		public void RefusedFieldMoveEndsTheEventStep()
-		{
-			using (RaidChatTests.HttpPeer server = new RaidChatTests.HttpPeer())
-			{
-				IEnumerator run = MoveStep("ReqFieldMove", server);
-				Assert.Equal("field_move", (string)server.Answer("{\"ret\":false}")["cmd"]);
+				IEnumerator run = MoveStep(type, server);
+				Assert.Equal(command, (string)server.Answer("{\"ret\":false}")["cmd"]);
 				RaidChatTests.Pump(() => !run.MoveNext());
 			}
 		}
